@@ -1,0 +1,92 @@
+using UnityEngine;
+using System;
+
+namespace Handelabra.Sentinels.View
+{
+  /// <summary>
+  /// OnEnable reads the toggle, and the accessibility check reads a UIButton on this object as
+  /// well.
+  /// </summary>
+  [RequireComponent(typeof(UIToggle))]
+  public class OptionsCheckbox : MonoBehaviour
+  {
+    public string PlayerPrefsKey;
+    public bool DefaultValue;
+    public string MultiplayerRoomPropertyKey;
+    public bool CanMasterChangeValue;
+
+    [NonSerialized]
+    private UIToggle Toggle;
+
+    /// <summary>
+    /// Starts true so the first onChange, raised when OnEnable assigns the loaded value, is
+    /// swallowed instead of being saved and logged as a user change.
+    /// </summary>
+    [NonSerialized]
+    private bool _ignoreChangeEvent = true;
+
+    void OnEnable()
+    {
+        Toggle = this.GetComponent<UIToggle> ();
+
+        // Runs on every enable, so the same handler may be added again each time the panel is
+        // reopened.
+        EventDelegate.Add (Toggle.onChange, OnCheckboxChange);
+
+        bool val;
+        // Outside a room, or with no room key, the stored preference wins; inside a room the
+        // shared room value is shown instead.
+        if (string.IsNullOrEmpty(MultiplayerRoomPropertyKey) || !MultiplayerManager.IsInRoom)
+        {
+            val = PlayerPrefsX.GetBool(PlayerPrefsKey, DefaultValue);
+        }
+        else
+        {
+            val = MultiplayerManager.GetRoomProperty<bool>(MultiplayerRoomPropertyKey);
+            UpdateMultiplayerAccessibility();
+        }
+
+        Toggle.value = val;
+    }
+
+    public void UpdateMultiplayerAccessibility ()
+    {
+        if (MultiplayerManager.IsInRoom) {
+            // Only the room master may edit, only when the option allows it, and only before the
+            // master has marked ready.
+            if (MultiplayerManager.IsRoomMaster && CanMasterChangeValue && !MultiplayerManager.IsLocalPlayerReady) {
+                this.GetComponent<UIButton> ().isEnabled = true;
+            } else {
+                this.GetComponent<UIButton> ().isEnabled = false;
+            }
+        }
+    }
+
+    public void OnCheckboxChange()
+    {
+      if (_ignoreChangeEvent)
+        {
+          _ignoreChangeEvent = false;
+        }
+        else
+        {
+          PlayerPrefsX.SetBool (PlayerPrefsKey, Toggle.value);
+          PlayerPrefsX.Save ();
+
+          // Writes to the room only for the master, so other players' toggles change local
+          // preferences alone.
+          if (MultiplayerManager.IsRoomMaster && CanMasterChangeValue && !string.IsNullOrEmpty(MultiplayerRoomPropertyKey))
+          {
+            MultiplayerManager.SetRoomProperty(MultiplayerRoomPropertyKey, Toggle.value);
+          }
+
+          Analytics.LogOptionsCheckboxChanged(PlayerPrefsKey, Toggle.value);
+
+          if (UIGameView.Instance != null)
+          {
+            UIGameView.Instance.UpdateFromOptions();
+          }
+        }
+    }
+  }
+}

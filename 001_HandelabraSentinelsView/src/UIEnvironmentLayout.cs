@@ -1,0 +1,21 @@
+using UnityEngine;
+using Holoville.HOTween;
+using Handelabra;
+
+using Handelabra.Sentinels.Engine;
+using Handelabra.Sentinels.Engine.Model;
+using Handelabra.Sentinels.Engine.SerializationPOCOs;
+
+namespace Handelabra.Sentinels.View
+{
+    /// <summary>
+    /// Environment layout; adds nothing to the base turn-taker layout.
+    /// </summary>
+    public class UIEnvironmentLayout : UITurnTakerLayout
+    {
+
+        // ReSharper disable once UnusedMember.Local
+        void Start () {
+	    }
+    }
+}

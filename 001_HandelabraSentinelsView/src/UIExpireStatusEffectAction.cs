@@ -1,0 +1,12 @@
+namespace Handelabra.Sentinels.View
+{
+    using UnityEngine;
+    using Engine.Controller;
+
+    /// <summary>
+    /// No handler overrides; the base behaviour is used.
+    /// </summary>
+    public class UIExpireStatusEffectAction : UIGameAction
+    {
+    }
+}

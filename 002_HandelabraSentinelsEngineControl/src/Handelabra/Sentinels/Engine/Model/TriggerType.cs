@@ -1,0 +1,78 @@
+namespace Handelabra.Sentinels.Engine.Model
+{
+    /// <summary>
+    /// Trigger kinds; a trigger can have several, such as CancelAction for this hero's third
+    /// incapacitated ability.
+    /// </summary>
+    public enum TriggerType
+    {
+        ActivateTriggers,
+        AddStatusEffectToDamage,
+        AddTokensToPool,
+        AddTrigger,
+        /// <summary>
+        /// Used by triggers that respond to an action being cancelled.
+        /// </summary>
+        CancelAction,
+        ChangeDamageType,
+        ChangePhaseOrder,
+        ChangeTriggerCriteria,
+        DealDamage,
+        DestroyCard,
+        DestroyCardIfZeroOrLessHitPoints,
+        DiscardCard,
+        DrawCard,
+        EnneadAnhkEffect,
+        EnneadElementsEffect,
+        EnneadSunEffect,
+        FirstTrigger,
+        FlipCard,
+        GainHP,
+        GameOver,
+        Hidden,
+        ImmuneToDamage,
+        IncreaseHPGain,
+        InhibitCard,
+        IncreaseDamage,
+        IncreasePowerNumberOfUses,
+        IncreasePhaseActionCount,
+        MakeDamageIrreducible,
+        MakeDamageNotRedirectable,
+        MakeDamageUnincreasable,
+        MakeImmuneToDamage,
+        ModifyDamageAmount,
+        ModifyStatusEffect,
+        ReduceDamageLimited,
+        ReduceDamageOneUse,
+        ModifyTokens,
+        MoveCard,
+        Other,
+        PlayCard,
+        PhaseChange,
+        PreventPhaseAction,
+        PutIntoPlay,
+        PutOnDeck,
+        RedirectDamage,
+        ReduceDamage,
+        ReduceHPGain,
+        ReducePhaseActionCount,
+        RemoveDecision,
+        RemoveFromGame,
+        RemoveTarget,
+        RemoveTrigger,
+        RevealCard,
+        SelectDamageType,
+        SetPhaseActionCount,
+        ShowMessage,
+        ShuffleCardIntoDeck,
+        ShuffleCards,
+        ShuffleDeck,
+        ShuffleTrashIntoDeck,
+        SkipPhase,
+        SkipTurn,
+        UsePower,
+        WouldBeDealtDamage,
+        WouldGainHP,
+        PretendGameOver
+    }
+}

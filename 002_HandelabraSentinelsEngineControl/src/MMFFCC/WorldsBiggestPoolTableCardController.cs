@@ -1,0 +1,71 @@
+using Handelabra;
+using System.Collections;
+using System.Collections.Generic;
+using Handelabra.Sentinels.Engine.Controller;
+using Handelabra.Sentinels.Engine.Model;
+
+namespace Handelabra.Sentinels.Engine.Controller.MMFFCC
+{
+    public class WorldsBiggestPoolTableCardController : CardController
+    {
+        public WorldsBiggestPoolTableCardController(Card card, TurnTakerController turnTakerController) : base(card, turnTakerController)
+        {
+            // Display the hero and villain targets with the highest HP
+            base.SpecialStringMaker.ShowHeroTargetWithHighestHP();
+            base.SpecialStringMaker.ShowVillainTargetWithHighestHP();
+        }
+
+        public override void AddTriggers()
+        {
+            // Fires at the end of this card's owner's turn.
+            base.AddEndOfTurnTrigger((TurnTaker tt) => tt == TurnTaker, DealDamageResponse, TriggerType.DealDamage, null);
+        }
+
+        IEnumerator DealDamageResponse(PhaseChangeAction phaseChange)
+        {
+            // In the no-Unity path both coroutines are built before either runs. The villain
+            // target with the highest HP is therefore chosen only after the hero damage has
+            // resolved.
+            IEnumerator deal1 = DealDamageToHighestHP(
+                card: Card,
+                cardIndex: 1,
+                cardCriteria: (Card c) => c.IsHero,
+                amount: 2,
+                damageType: DamageType.Projectile,
+                isIrreducible: false,
+                isOptional: false,
+                storedResults: null,
+                numberOfTargets: 1,
+                additionalDamageMakeGoAction: null,
+                damageSourceInfo: null,
+                isCounterDamage: false
+            );
+            IEnumerator deal2 = DealDamageToHighestHP(
+                card: Card,
+                cardIndex: 1,
+                cardCriteria: (Card c) => c.IsVillain,
+                amount: 2,
+                damageType: DamageType.Projectile,
+                isIrreducible: false,
+                isOptional: false,
+                storedResults: null,
+                numberOfTargets: 1,
+                additionalDamageMakeGoAction: null,
+                damageSourceInfo: null,
+                isCounterDamage: false
+            );
+            if(UseUnityCoroutines)
+            {
+                yield return GameController.StartCoroutine(deal1);
+                yield return GameController.StartCoroutine(deal2);
+            }
+            else
+            {
+                GameController.ExhaustCoroutine(deal1);
+                GameController.ExhaustCoroutine(deal2);
+                yield return null;
+            }
+            yield break;
+        }
+    }
+}

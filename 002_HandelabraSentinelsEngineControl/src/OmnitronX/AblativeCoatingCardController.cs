@@ -1,0 +1,20 @@
+using Handelabra;
+using Handelabra.Sentinels.Engine.Controller;
+using Handelabra.Sentinels.Engine.Model;
+
+
+namespace Handelabra.Sentinels.Engine.Controller.OmnitronX
+{
+	/// <summary>
+	/// Plating that reduces melee, projectile and toxic damage to the hero character card, using
+	/// the shared plating behaviour.
+	/// </summary>
+	public class AblativeCoatingCardController : PlatingCardController
+	{
+		public AblativeCoatingCardController(Card card, TurnTakerController turnTakerController) : base(card, turnTakerController, new DamageType[] { DamageType.Melee, DamageType.Projectile, DamageType.Toxic })
+		{
+
+		}
+
+	}
+}

@@ -1,0 +1,38 @@
+using System.Collections;
+using Handelabra.Sentinels.Engine.Model;
+using Handelabra.Sentinels.Engine.Controller;
+
+namespace Handelabra.Sentinels.Engine.Controller.Progeny
+{
+    /// <summary>
+    /// Reveals villain cards until a scion turns up, puts it into play, discards the rest, then
+    /// deals each hero target 1 energy damage.
+    /// </summary>
+    public class FormOfTheHarbingerCardController : CardController
+    {
+        public FormOfTheHarbingerCardController(Card card, TurnTakerController turnTakerController)
+            : base(card, turnTakerController)
+        {
+        }
+
+        public override IEnumerator Play()
+        {
+            IEnumerator coroutine = base.RevealCards_PutSomeIntoPlay_DiscardRemaining(this.TurnTaker.Deck, null, new LinqCardCriteria((Card c) => c.IsScion, "scion", true, false, null, null), true, null, null, null, false, new int?(1));
+            // The damage runs after the reveal, so a scion played first adds its own damage
+            // boosts, such as Scion of Flame's +1.
+            IEnumerator coroutine2 = base.DealDamage(this.CharacterCard, (Card c) => c.IsHero, 1, DamageType.Energy, false, false, null, null, null, false, null, null, false);
+            if (this.UseUnityCoroutines)
+            {
+                yield return base.GameController.StartCoroutine(coroutine);
+                yield return base.GameController.StartCoroutine(coroutine2);
+            }
+            else
+            {
+                base.GameController.ExhaustCoroutine(coroutine);
+                base.GameController.ExhaustCoroutine(coroutine2);
+                yield return null;
+            }
+            yield break;
+        }
+    }
+}

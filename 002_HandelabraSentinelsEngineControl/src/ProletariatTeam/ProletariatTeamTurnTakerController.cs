@@ -1,0 +1,34 @@
+using System.Collections;
+using System.Collections.Generic;
+using Handelabra;
+using Handelabra.Sentinels.Engine.Controller;
+using Handelabra.Sentinels.Engine.Model;
+
+namespace Handelabra.Sentinels.Engine.Controller.ProletariatTeam
+{
+    public class ProletariatTeamTurnTakerController : TurnTakerController
+    {
+        // Constructor.
+        public ProletariatTeamTurnTakerController(TurnTaker turnTaker, GameController gameController) : base(turnTaker, gameController)
+        {
+        }
+
+        // Do some setup on game start.
+        public override IEnumerator StartGame()
+        {
+            // Put a copy of each of the Proletariat cards in the deck into play. Shuffle deck.
+            var c = PutCardsIntoPlay_ShuffleDeck(new LinqCardCriteria((Card card) => card.Identifier == "Proletariat", "cards named Proletariat"), 2);
+
+            if (UseUnityCoroutines)
+            {
+                yield return GameController.StartCoroutine(c);
+            }
+            else
+            {
+                GameController.ExhaustCoroutine(c);
+                yield return null;
+            }
+            yield break;
+        }
+    }
+}

@@ -1,0 +1,40 @@
+using System;
+using System.Collections;
+using Handelabra.Sentinels.Engine.Controller;
+using Handelabra.Sentinels.Engine.Model;
+using System.Linq;
+
+namespace Handelabra.Sentinels.Engine.Controller.Spite
+{
+    //Play victim under Safe House. Destroy a victim.
+	public class ForcedEntryCardController : CardController
+	{
+		public ForcedEntryCardController(Card card, TurnTakerController turnTakerController)
+			: base(card, turnTakerController)
+		{
+		}
+
+        public override IEnumerator Play()
+        {
+            //Play victim from safe house, destroy victim
+            var cardsUnderSafeHouse = GameController.FindCardController("SafeHouse").Card.UnderLocation.Cards;
+
+            IEnumerator action1 = PlayCards(DecisionMaker, (Card c) => cardsUnderSafeHouse.Contains(c), false, true, null, null, true, null, "cards under Safe House");
+            IEnumerator action2 = SelectAndDestroyCard(DecisionMaker, new LinqCardCriteria((Card c) => c.IsVictim, "victim"));
+
+            if (UseUnityCoroutines)
+            {
+                yield return GameController.StartCoroutine(action1);
+                yield return GameController.StartCoroutine(action2);
+            }
+            else
+            {
+                GameController.ExhaustCoroutine(action1);
+                GameController.ExhaustCoroutine(action2);
+
+            }
+
+            yield break;
+        }
+    }
+}

@@ -1,0 +1,45 @@
+using System;
+using System.Linq;
+using Handelabra.Sentinels.Engine.Controller;
+using Handelabra.Sentinels.Engine.Model;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace Handelabra.Sentinels.Engine.Controller.TheCelestialTribunal
+{
+	/// <summary>
+	/// Trial that attaches to an active hero character card and, like Found Wanting, replaces
+	/// itself when destroyed.
+	/// </summary>
+	public class ParagonOfSentienceCardController : CardController
+	{
+		public ParagonOfSentienceCardController(Card card, TurnTakerController turnTakerController) : base(card, turnTakerController)
+		{
+		}
+
+		public override IEnumerator DeterminePlayLocation(List<MoveCardDestination> storedResults, bool isPutIntoPlay, List<IDecision> decisionSources, Location overridePlayArea = null, LinqTurnTakerCriteria additionalTurnTakerCriteria = null)
+		{
+			//Play this card next to an active hero character card without a Trial adjacent.
+			IEnumerator e = SelectCardThisCardWillMoveNextTo(new LinqCardCriteria((Card c) => c.IsHeroCharacterCard && !c.IsIncapacitatedOrOutOfGame && 
+								 (!c.Location.IsNextToCard || !c.Location.OwnerCard.IsTrial) && c.NextToLocation.Cards.Where((Card nc) => nc.IsTrial).Count() == 0, "hero character cards with without trials", false, false, null, null), storedResults, isPutIntoPlay, decisionSources);
+			if (UseUnityCoroutines)
+			{
+				yield return GameController.StartCoroutine(e);
+			}
+			else
+			{
+				GameController.ExhaustCoroutine(e);
+				yield return null;
+			}
+		}
+
+		public override void AddTriggers()
+		{
+			//When the target next to this card leaves play, destroy this card.
+			AddTrigger((TargetLeavesPlayAction tlp) => tlp.TargetLeavingPlay == GetCardThisCardIsNextTo(), (TargetLeavesPlayAction tlp) => DestroyCard(Card, false, null, null, null, null, null, null), TriggerType.DestroyCard, TriggerTiming.After);
+
+			//When this card is destroyed, the environment draws a card and plays it.
+			AddWhenDestroyedTrigger((DestroyCardAction dc) => PlayTopCardOfDeck(FindEnvironment(), false, 1, false, null, null, null, false, null, false, false, true), TriggerType.PlayCard);
+		}
+	}
+}

@@ -1,0 +1,95 @@
+using Handelabra.Sentinels.Engine.Controller;
+using Handelabra.Sentinels.Engine.Model;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace Handelabra.Sentinels.Engine.Controller.TheTempleOfZhuLong
+{
+    public class MysteriousCeremoniesCardController : CardController
+    {
+
+        public MysteriousCeremoniesCardController(Card card, TurnTakerController turnTakerController)
+            : base(card, turnTakerController)
+        {
+
+        }
+
+        public override void AddTriggers()
+        {
+
+            // Reveals until one non-target card turns up, puts it into play, and discards the
+            // other revealed cards.
+            AddStartOfTurnTrigger((TurnTaker tt) => tt == TurnTaker, (PhaseChangeAction p) => RevealCards_PutSomeIntoPlay_DiscardRemaining(TurnTaker.Deck, 1, new LinqCardCriteria(c => !c.IsTarget, "not a target"), true), TriggerType.RevealCard);
+            AddEndOfTurnTrigger((TurnTaker tt) => tt == base.TurnTaker, DrawOrPlayResponse, TriggerType.PlayCard);
+        }
+
+        /// <summary>
+        /// The choice of hero is optional, so declining it falls to the else branch and destroys
+        /// this card.
+        /// </summary>
+        private IEnumerator DrawOrPlayResponse(PhaseChangeAction phaseChange)
+        {
+            List<SelectTurnTakerDecision> storedResults = new List<SelectTurnTakerDecision>();
+            // The selection type here is only the prompt shown; the draw or play choice comes next
+            // through the function list.
+            IEnumerator coroutine = SelectHeroTurnTaker(null, SelectionType.DrawCard, storedResults, true, false, null, null, null);
+            if (UseUnityCoroutines)
+            {
+                yield return GameController.StartCoroutine(coroutine);
+            }
+            else
+            {
+                GameController.ExhaustCoroutine(coroutine);
+                yield return null;
+            }
+            if (DidSelectTurnTaker(storedResults))
+            {
+                TurnTaker hero = GetSelectedTurnTaker(storedResults);
+                HeroTurnTakerController selected = FindHeroTurnTakerController(hero.ToHero());
+                List<DrawCardAction> storedResults2 = new List<DrawCardAction>();
+                List<PlayCardAction> storedResults3 = new List<PlayCardAction>();
+                var functionDictionary = new List<Function>();
+                functionDictionary.Add(new Function(selected, "Draw 3 cards", SelectionType.DrawCard, () => DrawCards(selected, 3, true, false, storedResults2)));
+                functionDictionary.Add(new Function(selected, "Play a card", SelectionType.PlayCard, () => SelectAndPlayCardFromHand(selected, true, storedResults3)));
+                coroutine = SelectAndPerformFunction(selected, functionDictionary);
+                if (UseUnityCoroutines)
+                {
+                    yield return GameController.StartCoroutine(coroutine);
+                }
+                else
+                {
+                    GameController.ExhaustCoroutine(coroutine);
+                    yield return null;
+                }
+                // If hero didn't draw or play a card, destroy self
+                if (!DidDrawCards(storedResults2) && !DidPlayCards(storedResults3))
+                {
+                    coroutine = DestroyCard(base.Card);
+                    if (UseUnityCoroutines)
+                    {
+                        yield return GameController.StartCoroutine(coroutine);
+                    }
+                    else
+                    {
+                        GameController.ExhaustCoroutine(coroutine);
+                        yield return null;
+                    }
+                }
+            }
+            else
+            {
+                coroutine = DestroyCard(base.Card);
+                if (UseUnityCoroutines)
+                {
+                    yield return GameController.StartCoroutine(coroutine);
+                }
+                else
+                {
+                    GameController.ExhaustCoroutine(coroutine);
+                    yield return null;
+                }
+            }
+            yield break;
+        }
+    }
+}

@@ -1,0 +1,41 @@
+using System.Collections;
+using System.Collections.Generic;
+using Handelabra;
+using Handelabra.Sentinels;
+using Handelabra.Sentinels.Engine.Controller;
+using Handelabra.Sentinels.Engine.Model;
+
+namespace Handelabra.Sentinels.Engine.Controller.Unity
+{
+    public class RobotReclamationCardController : CardController
+    {
+        public RobotReclamationCardController(Card card, TurnTakerController turnTakerController)
+            : base(card, turnTakerController)
+        {
+            base.SpecialStringMaker.ShowNumberOfCardsAtLocation(this.TurnTaker.Trash, new LinqCardCriteria((Card c) => c.IsMechanicalGolem, "mechanical golem", true, false, null, null), null);
+        }
+
+        public override IEnumerator Play()
+        {
+            // Up to five mechanical golems may be taken from the trash; the minimum of zero allows
+            // taking none.
+            IEnumerator coroutine = this.SearchForCards(base.HeroTurnTakerController, false, true, new int?(0), 5, new LinqCardCriteria((Card c) => c.IsMechanicalGolem, "mechanical golem", true, false, null, null), false, false, true, false, null, false, null);
+            // The draw happens after the search and is not optional.
+            IEnumerator coroutine2 = this.DrawCard(base.HeroTurnTakerController.HeroTurnTaker, false, null, true);
+            bool flag = base.UseUnityCoroutines;
+            if (flag)
+            {
+                yield return base.GameController.StartCoroutine(coroutine);
+                yield return base.GameController.StartCoroutine(coroutine2);
+            }
+            else
+            {
+                base.GameController.ExhaustCoroutine(coroutine);
+                base.GameController.ExhaustCoroutine(coroutine2);
+                yield return null;
+                yield break;
+            }
+            yield break;
+        }
+    }
+}
