@@ -202,7 +202,7 @@ namespace Handelabra.Sentinels.Engine.Controller
                 Card selectedCard = GetSelectedCard(selectCardDecision);
 				if(selectedCard != null)
 				{
-					var moveCardE = MoveCard(selectedCard, firstCardDestination, firstOnBottom, decisionSources: selectCardDecision.Cast<IDecision>(), cardSourceExpected: false, responsibleTurnTaker: responsibleTurnTaker, isDiscard: isDiscard);
+					var moveCardE = MoveCard(selectedCard, firstCardDestination, firstOnBottom, decisionSources: selectCardDecision.Cast<IDecision>(), nullCardSource: true, responsibleTurnTaker: responsibleTurnTaker, isDiscard: isDiscard);
 					if (UseUnityCoroutines)
 					{
 						yield return GameController.StartCoroutine(moveCardE);
@@ -235,12 +235,12 @@ namespace Handelabra.Sentinels.Engine.Controller
                             GameController.ExhaustCoroutine(bottomE);
                             yield return null;
                         }
-                        var moveCard2 = MoveCard(veryTopBottom.FirstOrDefault().SelectedCard, secondAndThirdDestination, secondAndThirdToBottom, decisionSources: veryTopBottom.Cast<IDecision>(), cardSourceExpected: false, responsibleTurnTaker: responsibleTurnTaker);
+                        var moveCard2 = MoveCard(veryTopBottom.FirstOrDefault().SelectedCard, secondAndThirdDestination, secondAndThirdToBottom, decisionSources: veryTopBottom.Cast<IDecision>(), nullCardSource: true, responsibleTurnTaker: responsibleTurnTaker);
 						revealedCards.Remove(veryTopBottom.FirstOrDefault().SelectedCard);
 						// moveCard1 runs before moveCard2. The player's pick is placed second, so
 						// it ends up outermost: on top when putting on top, or at the very bottom
 						// when putting on the bottom.
-						var moveCard1 = MoveCard(revealedCards.FirstOrDefault(), secondAndThirdDestination, secondAndThirdToBottom, decisionSources: veryTopBottom.Cast<IDecision>(), cardSourceExpected: false, responsibleTurnTaker: responsibleTurnTaker);
+						var moveCard1 = MoveCard(revealedCards.FirstOrDefault(), secondAndThirdDestination, secondAndThirdToBottom, decisionSources: veryTopBottom.Cast<IDecision>(), nullCardSource: true, responsibleTurnTaker: responsibleTurnTaker);
                         if (UseUnityCoroutines)
                         {
                             yield return GameController.StartCoroutine(moveCard1);
@@ -257,14 +257,14 @@ namespace Handelabra.Sentinels.Engine.Controller
 					{
 						// Non-deck destinations need no ordering, so the remaining cards move
 						// together.
-						var moveCardE = MoveCards(revealedCards, secondAndThirdDestination, responsibleTurnTaker: responsibleTurnTaker);
+						var moveCardsE = MoveCards(revealedCards, secondAndThirdDestination, responsibleTurnTaker: responsibleTurnTaker);
                         if (UseUnityCoroutines)
                         {
-                            yield return GameController.StartCoroutine(moveCardE);
+                            yield return GameController.StartCoroutine(moveCardsE);
                         }
                         else
                         {
-                            GameController.ExhaustCoroutine(moveCardE);
+                            GameController.ExhaustCoroutine(moveCardsE);
                             yield return null;
                         }
                     }
@@ -272,7 +272,7 @@ namespace Handelabra.Sentinels.Engine.Controller
                     {
 						// This covers a single remaining card going to a deck. It goes to the
 						// owner's deck rather than to secondAndThirdDestination.
-						var moveCard1 = MoveCard(revealedCards.FirstOrDefault(), tt.Deck, secondAndThirdToBottom, decisionSources: selectCardDecision.Cast<IDecision>(), cardSourceExpected: false, responsibleTurnTaker: responsibleTurnTaker);
+						var moveCard1 = MoveCard(revealedCards.FirstOrDefault(), tt.Deck, secondAndThirdToBottom, decisionSources: selectCardDecision.Cast<IDecision>(), nullCardSource: true, responsibleTurnTaker: responsibleTurnTaker);
                         if (UseUnityCoroutines)
                         {
                             yield return GameController.StartCoroutine(moveCard1);
@@ -288,7 +288,7 @@ namespace Handelabra.Sentinels.Engine.Controller
 			else if (revealedCards.Count() == 1)
 			{
 				Card oneCard = revealedCards.FirstOrDefault();
-				var enoughCardsE = SendMessage(oneCard.Title + " is the only card to reveal.", cardsToHighlight: new Card[] { oneCard });
+				var enoughCardsE = SendMessage(oneCard.Title + " is the only card to reveal.", associatedCards: new Card[] { oneCard });
                 if (UseUnityCoroutines)
                 {
                     yield return GameController.StartCoroutine(enoughCardsE);
@@ -385,7 +385,7 @@ namespace Handelabra.Sentinels.Engine.Controller
 				if (revealedCards.Count() > 1)
 				{
 					List<SelectCardDecision> storedResults = new List<SelectCardDecision>();
-					var selectMove = SelectCardFromLocationAndMoveIt(HeroTurnTakerController, deckOwner.Revealed, new LinqCardCriteria((Card c) => revealedCards.Contains(c), null, true, false), destination, isDiscard: false, singular: true, allowAutoDecide: false, storedResults: storedResults, playIfMovingToPlayArea: false, doesNotEnterPlay: false);
+					var selectMove = SelectCardFromLocationAndMoveIt(HeroTurnTakerController, deckOwner.Revealed, new LinqCardCriteria((Card c) => revealedCards.Contains(c), (string)null, true, false), destination, allowAutoDecide: false, storedResults: storedResults, playIfMovingToPlayArea: false);
                     if (UseUnityCoroutines)
                     {
                         yield return GameController.StartCoroutine(selectMove);
@@ -404,7 +404,7 @@ namespace Handelabra.Sentinels.Engine.Controller
 					// every other destination moves it without entering play.
 					bool doesNotEnterPlay = destination.Location.IsInPlayAndNotUnderCard ? false : true;
 					Card selectedCard = revealedCards.First();
-					var moveSelected = MoveCard(selectedCard, destination.Location, toBottom: destination.ToBottom, doesNotEnterPlay: doesNotEnterPlay);
+					var moveSelected = MoveCard(selectedCard, destination.Location, toBottom: destination.ToBottom, playCardIfMovingToPlayArea: !doesNotEnterPlay);
                     if (UseUnityCoroutines)
                     {
                         yield return GameController.StartCoroutine(moveSelected);
@@ -477,9 +477,9 @@ namespace Handelabra.Sentinels.Engine.Controller
                     Card topCard = selectCardDecisions.FirstOrDefault().SelectedCard;
 					if (topCard != null)
 					{
-						var moveCard1 = MoveCard(topCard, deck, decisionSources: selectCardDecisions.Cast<IDecision>(), cardSourceExpected: false);
+						var moveCard1 = MoveCard(topCard, deck, decisionSources: selectCardDecisions.Cast<IDecision>(), nullCardSource: true);
 						revealedCards.Remove(topCard);
-						var moveCard2 = MoveCard(revealedCards.FirstOrDefault(), deck, true, decisionSources: selectCardDecisions.Cast<IDecision>(), cardSourceExpected: false);
+						var moveCard2 = MoveCard(revealedCards.FirstOrDefault(), deck, true, decisionSources: selectCardDecisions.Cast<IDecision>(), nullCardSource: true);
                         if (UseUnityCoroutines)
                         {
                             yield return GameController.StartCoroutine(moveCard1);

@@ -504,7 +504,7 @@ namespace Handelabra.Sentinels.Engine.Controller
                 HeroTurnTakerController decider = GameController.FindHeroTurnTakerController(card.Owner.ToHero());
                 CardController cardController = this.GameController.FindCardController(card);
                 // index must be within the card's CurrentPowers, or ElementAt throws.
-                IEnumerator usePowerRoutine = this.GameController.UsePower(new Power(decider, cardController, cardController.Card.CurrentPowers.ElementAt(index), cardController.UsePower(index), index, cardSource: cardController.GetCardSource()), canBeCancelled, cardController.GetCardSource());
+                IEnumerator usePowerRoutine = this.GameController.UsePower(new Power(decider, cardController, cardController.Card.CurrentPowers.ElementAt(index), cardController.UsePower(index), index, null, cardController.GetCardSource()), canBeCancelled, cardController.GetCardSource());
                 if (UseUnityCoroutines)
                 {
                     yield return GameController.StartCoroutine(usePowerRoutine);

@@ -57,7 +57,7 @@ namespace Handelabra.Sentinels.Engine.Controller
         {
             // A range of zero to one card per player makes the move optional for each hero, with
             // the trash as source and the top of that hero's own deck as the only destination.
-            IEnumerator routine = EachPlayerMovesCards(0, 1, SelectionType.MoveCardFromTrashToTopOfDeck, cardCriteria, htt => htt.Trash, htt => new List<MoveCardDestination>() { new MoveCardDestination(htt.Deck) }, null, 0);
+            IEnumerator routine = EachPlayerMovesCards(0, 1, SelectionType.MoveCardOnDeck, cardCriteria, htt => htt.Trash, htt => new List<MoveCardDestination>() { new MoveCardDestination(htt.Deck) }, null, 0);
             if (UseUnityCoroutines)
             {
                 yield return GameController.StartCoroutine(routine);
@@ -105,7 +105,7 @@ namespace Handelabra.Sentinels.Engine.Controller
             // The number of cards also serves as the required number of heroes, and each chosen
             // hero must move exactly that many cards, as minimum and maximum are both
             // numberOfCards.
-            IEnumerator routine = GameController.SelectTurnTakersAndDoAction(new SelectTurnTakersDecision(GameController, hero, fullCriteria, SelectionType.CardFromLocationToLocation, requiredDecisionsRange: 0, allowAutoDecide: true, associatedCards: GetCardSource(), requiredNumberOfTurnTakers: numberOfCards), (TurnTaker tt) => SelectCardsFromLocationAndMoveThem(GameController.FindHeroTurnTakerController(tt.ToHero()), sourceLocationBasedOnHero(tt.ToHero()), numberOfCards, numberOfCards, cardCriteria, destinationsBasedOnHero(tt.ToHero()), allowAutoDecide: true, isPutIntoPlay: false), associatedCards: GetCardSource());
+            IEnumerator routine = GameController.SelectTurnTakersAndDoAction(new SelectTurnTakersDecision(GameController, hero, fullCriteria, SelectionType.MoveCard, numberOfCards, false, 0, allowAutoDecide: true, cardSource: GetCardSource()), (TurnTaker tt) => SelectCardsFromLocationAndMoveThem(GameController.FindHeroTurnTakerController(tt.ToHero()), sourceLocationBasedOnHero(tt.ToHero()), numberOfCards, numberOfCards, cardCriteria, destinationsBasedOnHero(tt.ToHero()), allowAutoDecide: true, isPutIntoPlay: false), cardSource: GetCardSource());
             if (UseUnityCoroutines)
             {
                 yield return GameController.StartCoroutine(routine);
@@ -129,7 +129,7 @@ namespace Handelabra.Sentinels.Engine.Controller
             // An empty hand yields no card, so nothing is discarded and nothing is stored.
             if(rndCard.Count() > 0)
             {
-                IEnumerator coroutine = DiscardCard(httc, rndCard.First());
+                IEnumerator coroutine = DiscardCard(httc, rndCard.First(), null);
                 if (UseUnityCoroutines)
                 {
                     yield return GameController.StartCoroutine(coroutine);
@@ -318,7 +318,7 @@ namespace Handelabra.Sentinels.Engine.Controller
             // card, so criteria can differ per hero.
             Func<HeroTurnTakerController, SelectCardDecision> GetSelectCardDecision = (HeroTurnTakerController hero) =>
                new SelectCardDecision(GameController, hero, SelectionType.DestroyCard, AllCards, optional, false,
-               (Card c) => cardCriteria(hero, c), associatedCards: GetCardSource());
+               (Card c) => cardCriteria(hero, c), cardSource: GetCardSource());
 
             Func<SelectCardDecision, IEnumerator> DestroyCardResponse = (SelectCardDecision d) => DestroyCard(d.SelectedCard);
 

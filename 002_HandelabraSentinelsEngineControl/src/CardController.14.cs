@@ -80,7 +80,7 @@ namespace Handelabra.Sentinels.Engine.Controller
                         {
                             // move it to its owner's play area and then play it
                             IEnumerator playE = MoveCard(revealedCard, deckOwner.PlayArea, false, isPutIntoPlay,
-                                showMessage: true, orderMatters: false, storedResults: storedResults);
+                                showMessage: true, storedResults: storedResults);
                             if (UseUnityCoroutines)
                             {
                                 yield return GameController.StartCoroutine(playE);
@@ -170,7 +170,7 @@ namespace Handelabra.Sentinels.Engine.Controller
             // includes when nothing was revealed or the chosen move left the card there.
             List<Location> cardSourcesToCleanUp = new List<Location>();
             cardSourcesToCleanUp.Add(deck.OwnerTurnTaker.Revealed);
-            IEnumerator e = CleanupCardsAtLocations(cardSourcesToCleanUp, deck, cleanUpTriggersOnCardsMoved: true);
+            IEnumerator e = CleanupCardsAtLocations(cardSourcesToCleanUp, deck);
             if (UseUnityCoroutines)
             {
                 yield return GameController.StartCoroutine(e);
@@ -222,7 +222,7 @@ namespace Handelabra.Sentinels.Engine.Controller
 
             List<Location> cardSourcesToCleanUp = new List<Location>();
             cardSourcesToCleanUp.Add(deck.OwnerTurnTaker.Revealed);
-            e = CleanupCardsAtLocations(cardSourcesToCleanUp, deck, cleanUpTriggersOnCardsMoved: true);
+            e = CleanupCardsAtLocations(cardSourcesToCleanUp, deck);
             if (UseUnityCoroutines)
             {
                 yield return GameController.StartCoroutine(e);
@@ -309,7 +309,7 @@ namespace Handelabra.Sentinels.Engine.Controller
 
             List<Location> cardSourcesToCleanUp = new List<Location>();
             cardSourcesToCleanUp.Add(deckOwner.Revealed);
-            e = CleanupCardsAtLocations(cardSourcesToCleanUp, deck, cleanUpTriggersOnCardsMoved: true);
+            e = CleanupCardsAtLocations(cardSourcesToCleanUp, deck);
             if (UseUnityCoroutines)
             {
                 yield return GameController.StartCoroutine(e);
@@ -498,7 +498,7 @@ namespace Handelabra.Sentinels.Engine.Controller
 
             List<Location> source = new List<Location>();
             source.Add(turnTaker.Revealed);
-            e = CleanupCardsAtLocations(source, cleanUpDestination, showMessage: showCleanupMessage);
+            e = CleanupCardsAtLocations(source, cleanUpDestination, sendMessage: showCleanupMessage);
             if(UseUnityCoroutines)
             {
                 yield return GameController.StartCoroutine(e);

@@ -363,7 +363,7 @@ namespace Handelabra.Sentinels.Engine.Controller
             {
                 List<Location> list = new List<Location>();
                 list.Add(h.TurnTaker.Revealed);                
-                routine2 = this.CleanupCardsAtLocations(list, h.TurnTaker.Deck, returnCards: false, flipCardsFaceDown: true);
+                routine2 = this.CleanupCardsAtLocations(list, h.TurnTaker.Deck);
                 if (UseUnityCoroutines)
                 {
                     yield return GameController.StartCoroutine(routine2);
@@ -503,7 +503,7 @@ namespace Handelabra.Sentinels.Engine.Controller
                 RemoveTargetAction remove = a as RemoveTargetAction;
                 // The removal is cancelled as a prevention, and later decisions tied to it are
                 // cancelled too.
-                IEnumerator routine = this.CancelAction(remove, isPreventEffect: true, cancelFutureRelatedDecisions: true);
+                IEnumerator routine = this.CancelAction(remove, cancelFutureRelatedDecisions: true);
                 if (UseUnityCoroutines)
                 {
                     yield return GameController.StartCoroutine(routine);

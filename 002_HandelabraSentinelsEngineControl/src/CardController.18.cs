@@ -12,7 +12,7 @@ namespace Handelabra.Sentinels.Engine.Controller
         /// Lets each in-play card matching damageSourceCriteria deal damage once, with the decision
         /// maker picking the order; if none match, sends a message instead of dealing damage.
         /// </summary>
-        private IEnumerator DealHighestCardsDamage(LinqCardCriteria damageSourceCriteria, TargetType targetType, int amount, DamageType type, bool isIrreducible, int? ranking, List<DealDamageAction> damageResults, LinqCardCriteria targetCriteria = null)
+        protected IEnumerator MultipleDamageSourcesDealDamageToOneTarget(LinqCardCriteria damageSourceCriteria, TargetType targetType, int? ranking, LinqCardCriteria targetCriteria, int amount, DamageType type, bool isIrreducible = false, List<DealDamageAction> damageResults = null)
         {
             // Record which damage sources have already dealt damage
             Dictionary<Card, int?> damageRecords = new Dictionary<Card, int?>();

@@ -304,9 +304,8 @@ namespace Handelabra.Sentinels.Engine.Controller
 		{
 			if (Card.IsFlipped)
 			{
-				// Card out-of-play triggers, out-of-game triggers and one-shots survive the flip.
-				// Turn-phase and character out-of-play triggers are removed.
-				RemoveAllTriggers(removeTurnPhaseOutOfPlayTriggers: true, removeCardOutOfPlayTriggers: false, removeCharacterOutOfPlayTriggers: true, removeOutOfGameTriggers: false, removeOneShots: false);
+				// The card's out-of-play triggers survive the flip; its other triggers are removed.
+				RemoveAllTriggers(includingOutOfPlay: false);
 			}
 			else
 			{
@@ -730,7 +729,7 @@ namespace Handelabra.Sentinels.Engine.Controller
 			{
 				// A card counts as having an active play only when its own type overrides Play,
 				// which is checked by reflection.
-				return this.GetType().IsOverride("Play");
+				return this.GetType().GetMethod("Play").DeclaringType != typeof(CardController);
 			}
 		}
 
@@ -784,7 +783,7 @@ namespace Handelabra.Sentinels.Engine.Controller
             // In network-only mode one decision marked requireUnanimous stands for all players,
             // with no hero as decision maker, instead of asking each hero in turn. storedResults
             // is written without a null check on both paths, so callers must always pass a list.
-            if (GameController.PlayerMode == GameMode.NetworkOnly)
+            if (GameController.PlayerMode == PlayerMode.MultiPlayer)
             {
                 List<YesNoDecision> storedResultsYesNo = new List<YesNoDecision>();
                 IEnumerator yesNoE;

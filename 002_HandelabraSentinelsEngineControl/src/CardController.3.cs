@@ -301,7 +301,7 @@ namespace Handelabra.Sentinels.Engine.Controller
                     {
                         // With multipleTargetCriteria the hit goes to every matching target
                         // instead of back at the source, and it can't be skipped.
-                        dealDamageE = DealDamage(cardDealingCounterDamage(), multipleTargetCriteria, damageAmount, damageType, isCounterDamage: false, isIrreducible: false);
+                        dealDamageE = DealDamage(cardDealingCounterDamage(), multipleTargetCriteria, damageAmount, damageType, isIrreducible: false);
                     }
                     else
                     {

@@ -171,6 +171,12 @@ namespace Handelabra.Sentinels.Engine.Controller
             return AddReduceDamageTrigger(dd => true, amount, null, targetCriteria);
         }
 
+        protected ITrigger AddReduceDamageTrigger(Func<DealDamageAction, bool> criteria, int amount)
+        {
+            // Here the action criteria alone decide which hits are reduced, whatever the target.
+            return AddReduceDamageTrigger(criteria, amount, null, null);
+        }
+
         #region Coroutines
 
         /// <summary>

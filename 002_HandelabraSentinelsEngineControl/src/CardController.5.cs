@@ -440,8 +440,7 @@ namespace Handelabra.Sentinels.Engine.Controller
 				storedResults: storedResults,
 				evenIfCannotDealDamage: evenIfCannotDealDamage,
 				cardSource: GetCardSource(),
-				mostFewestSelectionType: mostFewestSelectionType.Value,
-				message: null);
+				mostFewestSelectionType: mostFewestSelectionType.Value);
 
 			if (UseUnityCoroutines)
 			{
@@ -485,8 +484,7 @@ namespace Handelabra.Sentinels.Engine.Controller
 				storedResults: storedResults,
 				evenIfCannotDealDamage: evenIfCannotDealDamage,
 				cardSource: GetCardSource(),
-				mostFewestSelectionType: SelectionType.FewestCardsInPlayArea,
-				message: null);
+				mostFewestSelectionType: SelectionType.FewestCardsInPlayArea);
 
 			if (UseUnityCoroutines)
 			{
@@ -530,8 +528,7 @@ namespace Handelabra.Sentinels.Engine.Controller
 				storedResults: storedResults,
 				evenIfCannotDealDamage: evenIfCannotDealDamage,
 				cardSource: GetCardSource(),
-				mostFewestSelectionType: SelectionType.MostCardsInHand,
-				message: null);
+				mostFewestSelectionType: SelectionType.MostCardsInHand);
 
 			if (UseUnityCoroutines)
 			{
@@ -575,8 +572,7 @@ namespace Handelabra.Sentinels.Engine.Controller
 				storedResults: storedResults,
 				evenIfCannotDealDamage: evenIfCannotDealDamage,
 				cardSource: GetCardSource(),
-				mostFewestSelectionType: SelectionType.MostCardsInTrash,
-				message: null);
+				mostFewestSelectionType: SelectionType.MostCardsInTrash);
 
 			if (UseUnityCoroutines)
 			{
@@ -621,8 +617,7 @@ namespace Handelabra.Sentinels.Engine.Controller
 				storedResults: storedResults,
 				evenIfCannotDealDamage: evenIfCannotDealDamage,
 				cardSource: GetCardSource(),
-				mostFewestSelectionType: SelectionType.FewestCardsInPlay,
-				message: null);
+				mostFewestSelectionType: SelectionType.FewestCardsInPlay);
 
 			if (UseUnityCoroutines)
 			{

@@ -252,7 +252,7 @@ namespace Handelabra.Sentinels.Engine.Controller
             List<RevealCardsAction> storedResultsAction = new List<RevealCardsAction>();
             if (numberOfCards != null)
             {
-                coroutine = RevealCards(source, numberOfCards.Value, storedResultsCard, showRevealedCards: revealedCardDisplay);
+                coroutine = RevealCards(source, numberOfCards.Value, storedResultsCard, revealedCardDisplay: revealedCardDisplay);
                 if (UseUnityCoroutines)
                 {
                     yield return GameController.StartCoroutine(coroutine);
@@ -445,11 +445,11 @@ namespace Handelabra.Sentinels.Engine.Controller
                         {
                             // When one card is revealed, the message is replaced by a singular
                             // form, and that single revealed card is attached so it can be shown.
-                            string m = $"The top {numberOfCards.Value} cards of {source.GetFriendlyName()} did not contain a {cardCriteria.GetDescription(mustBeSingular: false)}.";
+                            string m = $"The top {numberOfCards.Value} cards of {source.GetFriendlyName()} did not contain a {cardCriteria.GetDescription()}.";
                             List<Card> showCards = null;
                             if (numberOfCards == 1)
                             {
-                                m = $"The top card of {source.GetFriendlyName()} was not a {cardCriteria.GetDescription(mustBeSingular: false)}.";
+                                m = $"The top card of {source.GetFriendlyName()} was not a {cardCriteria.GetDescription()}.";
                                 if (storedResultsCard.Count() > 0)
                                 {
                                     showCards = new List<Card>();
@@ -670,7 +670,7 @@ namespace Handelabra.Sentinels.Engine.Controller
             }
         }
 
-        protected IEnumerator SendMessage(string message, Priority priority, IEnumerable<Card> associatedCards = null, bool showCardSource = false)
+        protected IEnumerator SendMessage(string message, Priority priority = Priority.Medium, IEnumerable<Card> associatedCards = null, bool showCardSource = false)
         {
             var coroutine = GameController.SendMessageAction(message, priority, GetCardSource(), associatedCards, showCardSource);
             if (UseUnityCoroutines)

@@ -126,7 +126,7 @@ namespace Handelabra.Sentinels.Engine.Controller
 
         protected IEnumerator SelectAndReturnCardsToPlayersHands(HeroTurnTakerController hero, int? numberOfCards, LinqCardCriteria cardCriteria, bool optional = false, int? requiredDecisions = null, List<MoveCardAction> storedResults = null, Func<int> dynamicNumberOfCards = null)
         {
-            var e = GameController.SelectAndReturnCards(hero, numberOfCards, cardCriteria, returnToHand: true, returnToTopOfDeck: false, optional: optional, requiredDecisions: requiredDecisions, storedResults: storedResults, dynamicNumberOfCards: dynamicNumberOfCards, cardSource: GetCardSource());
+            var e = GameController.SelectAndReturnCards(hero, numberOfCards, cardCriteria, toHand: true, toDeck: false, optional: optional, requiredDecisions: requiredDecisions, storedResults: storedResults, dynamicNumberOfCards: dynamicNumberOfCards, cardSource: GetCardSource());
             if (UseUnityCoroutines) {
                 yield return GameController.StartCoroutine(e);
             }
@@ -229,7 +229,7 @@ namespace Handelabra.Sentinels.Engine.Controller
                 if (exceptFor != null)
                 {
                     var exceptions = new List<Model.Card>();
-                    var e = exceptFor.GetTargets(GameController, exceptions, new DealDamageAction(GetCardSource(), damageInfo.FirstOrDefault().DamageSource, showOutput: false, amount: damageInfo.FirstOrDefault().Amount, damageType: damageInfo.FirstOrDefault().DamageType, isIrreducible: damageInfo.FirstOrDefault().IsIrreducible), evenIfCannotDealDamage, SelectionType.CharacterCard, GetCardSource());
+                    var e = exceptFor.GetTargets(GameController, exceptions, new DealDamageAction(GetCardSource(), damageInfo.FirstOrDefault().DamageSource, null, damageInfo.FirstOrDefault().Amount, damageInfo.FirstOrDefault().DamageType, isIrreducible: damageInfo.FirstOrDefault().IsIrreducible) { ShowOutput = false }, evenIfCannotDealDamage, SelectionType.CharacterCard, GetCardSource());
 
                     if (UseUnityCoroutines) {
                         yield return GameController.StartCoroutine(e);
@@ -329,7 +329,7 @@ namespace Handelabra.Sentinels.Engine.Controller
                         // A turn-taker source picks exactly one target per pass; the minimum falls
                         // to zero when the pick is optional.
                         var minimum = optional ? 0 : 1;
-                        e = GameController.SelectTargetsAndDealDamage(DecisionMaker, initialDamage.DamageSource, initialDamage.Amount, initialDamage.DamageType, 1, optional, minimum, initialDamage.IsIrreducible, required, autoDecide, (Model.Card c) => targets.Contains(c), storedResults, followUpDamage: followUp, sequenceIndex: sequenceIndex, cardSource: GetCardSource());
+                        e = GameController.SelectTargetsAndDealDamage(DecisionMaker, initialDamage.DamageSource, initialDamage.Amount, initialDamage.DamageType, 1, optional, minimum, initialDamage.IsIrreducible, required, autoDecide, (Model.Card c) => targets.Contains(c), storedResults, followUpDamageInformation: followUp, overrideSequenceIndex: sequenceIndex, cardSource: GetCardSource());
 					}
 
                     if (e != null)

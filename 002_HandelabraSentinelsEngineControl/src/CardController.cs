@@ -850,12 +850,9 @@ namespace Handelabra.Sentinels.Engine.Controller
             }
         }
 
-        public void RemoveAllTriggersAndRemoveFromLists(bool includeOutOfPlayTriggers, bool includeUnresolvedOnDestroyTriggers, bool includeSelfDestructTriggers, bool includePretendGameOverTriggers)
+        public void RemoveAllTriggersAndRemoveFromLists(bool includeOutOfPlayTriggers = false, bool includeUnresolvedOnDestroyTriggers = true, bool includeSelfDestructTriggers = false, bool includePretendGameOverTriggers = false)
         {
-            // The arguments are passed by position. includeSelfDestructTriggers lands in
-            // includeNemesisTriggers, and includePretendGameOverTriggers lands in
-            // includingSelfDestructTriggers.
-            RemoveAllTriggers(includeOutOfPlayTriggers, includeUnresolvedOnDestroyTriggers, includeSelfDestructTriggers, includePretendGameOverTriggers);
+            RemoveAllTriggers(includeOutOfPlayTriggers, includeUnresolvedOnDestroyTriggers, includingSelfDestructTriggers: includeSelfDestructTriggers, includePretendGameOverTriggers: includePretendGameOverTriggers);
         }
 
         public void RemoveTrigger(ITrigger trigger, bool includeOutOfPlay = false)

@@ -53,10 +53,13 @@ namespace Handelabra.Sentinels.Engine.Controller
 			}
 
 			// This covers a missing type, a failed construction, or a type that is not a
-			// CardController.
+			// CardController. A character card then still gets the character controller of its
+			// kind.
 			if(cardController == null)
             {
-				cardController = new CardController(card, turnTakerController);
+				cardController = card.IsHeroCharacterCard ? new HeroCharacterCardController(card, turnTakerController)
+					: card.IsVillainTeamCharacter ? new VillainTeamCharacterCardController(card, turnTakerController)
+					: new CardController(card, turnTakerController);
 			}
 
 			return cardController;

@@ -6,7 +6,6 @@ using Handelabra.Sentinels;
 using Handelabra.Sentinels.Engine.Model;
 using Handelabra.Sentinels.Engine.Controller;
 using Handelabra;
-using Handelabra.Sentinels.ModelHelper;
 
 namespace Handelabra.Sentinels.Engine.Controller
 {
@@ -24,7 +23,7 @@ namespace Handelabra.Sentinels.Engine.Controller
             Location notInPlay = destinations.Where(mcd => mcd.Location.IsInPlay).Select(d => d.Location).FirstOrDefault();
             // Only a card not already in play with game text can be blocked here. If it could be
             // played or put into play, the in-play destinations stay available.
-            if (!cardToMove.IsInPlayAndHasGameText && notInPlay != null && CanPlayCard(FindCardController(cardToMove), isPutIntoPlay) != CanPlayCardOption.CanPlay)
+            if (!cardToMove.IsInPlayAndHasGameText && notInPlay != null && CanPlayCard(FindCardController(cardToMove), isPutIntoPlay) != CanPlayCardResult.CanPlay)
             {
                 // Every in-play destination is dropped, so the choice below only covers the
                 // remaining places. If nothing remains, the count is zero and the stored
@@ -220,7 +219,7 @@ namespace Handelabra.Sentinels.Engine.Controller
 
             // The per-card action is DoNothing. Only the selection is recorded in the decision
             // held by storedResults.
-            IEnumerator selectCardsAndDoActionCoroutine = this.SelectCardsAndDoAction(decision, card => this.DoNothing(), noValidCardsMessage: null, cardSource: cardSource);
+            IEnumerator selectCardsAndDoActionCoroutine = this.SelectCardsAndDoAction(decision, card => this.DoNothing(), cardSource: cardSource);
 
             if (this.UseUnityCoroutines)
             {
@@ -232,6 +231,47 @@ namespace Handelabra.Sentinels.Engine.Controller
                 yield return null;
             }
             yield break;
+        }
+
+        /// <summary>
+        /// Makes one card decision over the given choices and stores it; nothing else is done with the
+        /// selected card.
+        /// </summary>
+        public IEnumerator SelectCardAndStoreResults(HeroTurnTakerController hero, SelectionType selectionType, IEnumerable<Card> choices, List<SelectCardDecision> storedResults, bool optional, bool allowAutoDecide = false, Func<Card, bool> additionalCriteria = null, GameAction gameAction = null, IEnumerable<DealDamageAction> damageInfo = null, SelectionType? secondarySelectionType = null, int? selectionTypeOrdinal = null, bool maintainCardOrder = false, CardSource cardSource = null)
+        {
+            SelectCardDecision decision = new SelectCardDecision(this, hero, selectionType, choices, optional, allowAutoDecide, additionalCriteria, gameAction, damageInfo, null, null, maintainCardOrder, true, cardSource);
+            decision.SecondarySelectionType = secondarySelectionType;
+            decision.SelectionTypeOrdinal = selectionTypeOrdinal;
+            if (storedResults != null)
+                storedResults.Add(decision);
+
+            IEnumerator selectCardCoroutine = this.SelectCardAndDoAction(decision, card => this.DoNothing());
+            if (this.UseUnityCoroutines)
+            {
+                yield return this.StartCoroutine(selectCardCoroutine);
+            }
+            else
+            {
+                this.ExhaustCoroutine(selectCardCoroutine);
+                yield return null;
+            }
+        }
+
+        /// <summary>
+        /// The same, with the choices being the cards that match cardCriteria.
+        /// </summary>
+        public IEnumerator SelectCardAndStoreResults(HeroTurnTakerController hero, SelectionType selectionType, LinqCardCriteria cardCriteria, List<SelectCardDecision> storedResults, bool optional, bool allowAutoDecide = false, GameAction gameAction = null, CardSource cardSource = null)
+        {
+            IEnumerator selectCardCoroutine = this.SelectCardAndStoreResults(hero, selectionType, this.FindCardsWhere(cardCriteria), storedResults, optional, allowAutoDecide, null, gameAction, null, null, null, false, cardSource);
+            if (this.UseUnityCoroutines)
+            {
+                yield return this.StartCoroutine(selectCardCoroutine);
+            }
+            else
+            {
+                this.ExhaustCoroutine(selectCardCoroutine);
+                yield return null;
+            }
         }
 
         public IEnumerator SelectDamageType(HeroTurnTakerController hero, List<SelectDamageTypeDecision> storedResults = null, CardSource cardSource = null, IEnumerable<DamageType> choices = null, 
@@ -356,6 +396,34 @@ namespace Handelabra.Sentinels.Engine.Controller
             }
             yield break;
         }
+        /// <summary>
+        /// Each active hero discards from minNumberOfCardsPerHero to maxNumberOfCardsPerHero cards
+        /// (any number when the maximum is null) that match cardCriteria. showCounter shows the
+        /// number of cards discarded so far with each card choice.
+        /// </summary>
+        public IEnumerator EachPlayerDiscardsCards(int minNumberOfCardsPerHero, int? maxNumberOfCardsPerHero, List<DiscardCardAction> storedResultsDiscard = null, bool allowAutoDecideHeroes = true, int? requiredNumberOfHeroes = null, bool showCounter = false, LinqCardCriteria cardCriteria = null, CardSource cardSource = null)
+        {
+            if (storedResultsDiscard == null)
+            {
+                storedResultsDiscard = new List<DiscardCardAction>();
+            }
+            Func<string> counter = null;
+            if (showCounter)
+            {
+                counter = () => "Cards discarded: " + storedResultsDiscard.Count((DiscardCardAction d) => d.WasCardDiscarded);
+            }
+            LinqTurnTakerCriteria heroCriteria = new LinqTurnTakerCriteria((TurnTaker tt) => tt.IsHero && !tt.ToHero().IsIncapacitatedOrOutOfGame, "active heroes");
+            IEnumerator discardCoroutine = this.SelectTurnTakersAndDoAction(null, heroCriteria, SelectionType.DiscardCard, (TurnTaker tt) => this.SelectAndDiscardCards(this.FindHeroTurnTakerController(tt.ToHero()), maxNumberOfCardsPerHero, false, minNumberOfCardsPerHero, storedResultsDiscard, false, null, null, counter, cardCriteria, cardSource: cardSource), null, false, requiredNumberOfHeroes, null, allowAutoDecideHeroes, cardSource: cardSource);
+            if (this.UseUnityCoroutines)
+            {
+                yield return this.StartCoroutine(discardCoroutine);
+            }
+            else
+            {
+                this.ExhaustCoroutine(discardCoroutine);
+                yield return null;
+            }
+        }
         public IEnumerator SelectHeroToDiscardTheirHand(HeroTurnTakerController decisionMaker, bool optionalSelectHero = false, bool optionalDiscardCards = true, bool allowAutoDecide = false,
             Func<TurnTaker, bool> additionalHeroCriteria = null, List<SelectTurnTakerDecision> storedResultsTurnTaker = null, List<DiscardCardAction> storedResultsDiscard = null, CardSource cardSource = null)
         {
@@ -418,7 +486,7 @@ namespace Handelabra.Sentinels.Engine.Controller
                     if (this.ShouldAutoDiscardHand())
                     {
                         // With auto-discard, one top card is discarded per pass.
-                        discardHandCoroutine = this.DiscardCard(hero, hero.HeroTurnTaker.Hand.TopCard, storedResults: storedResults, cardSource: cardSource);
+                        discardHandCoroutine = this.DiscardCard(hero, hero.HeroTurnTaker.Hand.TopCard, null, storedResults: storedResults, cardSource: cardSource);
                     }
                     else
                     {
@@ -519,7 +587,7 @@ namespace Handelabra.Sentinels.Engine.Controller
                 YesNoAmountDecision yesNo = null;
                 // When the draws would be automatic for this hero, the yes/no question is skipped
                 // and the draws become mandatory.
-                if (this.ShouldAutoDrawCards(turnTaker.ToHero(), numberOfCards, forced: true))
+                if (this.ShouldAutoDrawCards(turnTaker.ToHero(), numberOfCards))
                 {
                     // Function requires a player to be chosen, but the specific player might allow us to skip sending a player decision. If this is the case,
                     // we still need to draw cards, but we don't need to ask the player any questions.

@@ -312,6 +312,30 @@ namespace Handelabra.Sentinels.Engine.Controller
 		}
 
 		/// <summary>
+		/// Makes one target decision over the given targets, with the damage the chosen target would
+		/// take (for the preview), and stores it; nothing else is done with the selected target.
+		/// </summary>
+		public IEnumerator SelectTargetAndStoreResults(HeroTurnTakerController hero, IEnumerable<Card> targets, List<SelectTargetDecision> storedResults, bool optional, bool allowAutoDecide, Func<Card, bool> additionalCriteria, Card damageSource, Func<Card, int?> dynamicAmount, DamageType? damageType, bool isIrreducible, Func<Card, int?> dynamicNumberOfTimes, GameAction gameAction, IEnumerable<DealDamageAction> followUpDamageInformation, Func<Card, IEnumerable<DealDamageAction>> dynamicFollowUpDamageInformation, Func<string> extraInfo, SelectionType selectionType, CardSource cardSource)
+		{
+			DamageSource source = damageSource != null ? new DamageSource(this, damageSource) : null;
+			SelectTargetDecision decision = new SelectTargetDecision(this, hero, targets, optional, allowAutoDecide, additionalCriteria, source, dynamicAmount, damageType, isIrreducible, dynamicNumberOfTimes, gameAction, followUpDamageInformation, dynamicFollowUpDamageInformation, false, null, extraInfo, selectionType, null, null, cardSource);
+			if (storedResults != null)
+			{
+				storedResults.Add(decision);
+			}
+			IEnumerator selectTargetE = SelectCardAndDoAction(decision, (SelectCardDecision d) => DoNothing());
+			if (UseUnityCoroutines)
+			{
+				yield return StartCoroutine(selectTargetE);
+			}
+			else
+			{
+				ExhaustCoroutine(selectTargetE);
+				yield return null;
+			}
+		}
+
+		/// <summary>
 		/// Adds a status effect that raises damage dealt by the chosen target for numberOfUses
 		/// instances of damage; the target selection is mandatory.
 		/// </summary>
@@ -322,7 +346,7 @@ namespace Handelabra.Sentinels.Engine.Controller
 			{
 				additionalCriteria = new LinqCardCriteria();
 			}
-			IEnumerator selectTargetE = SelectTargetAndStoreResults(hero, FindTargetsInPlay(), storedResults, optional: false, allowAutoDecide: false, additionalCriteria.Criteria, null, null, null, showOutput: false, null, null, null, null, null, SelectionType.SelectTargetFriendly, cardSource);
+			IEnumerator selectTargetE = SelectTargetAndStoreResults(hero, FindTargetsInPlay(), storedResults, optional: false, allowAutoDecide: false, additionalCriteria.Criteria, null, null, null, false, null, null, null, null, null, SelectionType.SelectTargetFriendly, cardSource);
 			if (UseUnityCoroutines)
 			{
 				yield return StartCoroutine(selectTargetE);
@@ -342,7 +366,7 @@ namespace Handelabra.Sentinels.Engine.Controller
 				increaseDamageStatusEffect.SourceCriteria.IsSpecificCard = selectTarget.SelectedCard;
 				increaseDamageStatusEffect.NumberOfUses = numberOfUses;
 				// Added at the bottom of the status effect list.
-				selectTargetE = AddStatusEffect(increaseDamageStatusEffect, toBottom: true, cardSource);
+				selectTargetE = AddStatusEffect(increaseDamageStatusEffect, true, cardSource);
 				if (UseUnityCoroutines)
 				{
 					yield return StartCoroutine(selectTargetE);
@@ -384,7 +408,7 @@ namespace Handelabra.Sentinels.Engine.Controller
 					increaseDamageStatusEffect.Identifier = "IncreaseNextDamageDealtBy" + characterCard.Identifier + "ThanksTo" + cardSource.Card.Identifier;
 					increaseDamageStatusEffect.SourceCriteria.IsSpecificCard = characterCard;
 					increaseDamageStatusEffect.NumberOfUses = numberOfUses;
-					selectCharacterCard = AddStatusEffect(increaseDamageStatusEffect, toBottom: true, cardSource);
+					selectCharacterCard = AddStatusEffect(increaseDamageStatusEffect, true, cardSource);
 					if (UseUnityCoroutines)
 					{
 						yield return StartCoroutine(selectCharacterCard);
@@ -449,7 +473,7 @@ namespace Handelabra.Sentinels.Engine.Controller
 					// which key on the damage source.
 					reduceDamageStatusEffect.TargetCriteria.IsSpecificCard = characterCard;
 					reduceDamageStatusEffect.NumberOfUses = numberOfUses;
-					selectCharacterCard = AddStatusEffect(reduceDamageStatusEffect, toBottom: true, cardSource);
+					selectCharacterCard = AddStatusEffect(reduceDamageStatusEffect, true, cardSource);
 					if (UseUnityCoroutines)
 					{
 						yield return StartCoroutine(selectCharacterCard);
@@ -505,7 +529,7 @@ namespace Handelabra.Sentinels.Engine.Controller
 			{
 				choices = choices.Where(criteria);
 			}
-			SelectCardDecision selectCard = new SelectCardDecision(this, hero, SelectionType.RedirectDamage, choices, optional, allowAutoDecide: false, null, dealDamageAction, null, null, null, associateImmuneToDamageCheck: false, allowAutoDecideIfSolo: true, cardSource);
+			SelectCardDecision selectCard = new SelectCardDecision(this, hero, SelectionType.RedirectDamage, choices, optional, allowAutoDecide: false, null, dealDamageAction, null, null, null, false, true, cardSource);
 			if (storedResults != null)
 			{
 				storedResults.Add(selectCard);

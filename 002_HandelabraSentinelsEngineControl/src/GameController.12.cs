@@ -26,7 +26,7 @@ namespace Handelabra.Sentinels.Engine.Controller
 			{
 				criteria = (Card card) => IsTargetable(card) && additionalCriteria(card);
 			}
-			CardSource cardSource2 = CanDealDamage(source, cooperativeMode: true, cardSource);
+			CardSource cardSource2 = CanDealDamage(source, true, cardSource);
 			if (cardSource2 != null)
 			{
 				// Damage may be prevented only a limited number of times. If that limit is smaller
@@ -182,7 +182,7 @@ namespace Handelabra.Sentinels.Engine.Controller
 					}
 				}
 			}
-			CardSource cardSource2 = CanDealDamage(source, cooperativeMode: true, cardSource);
+			CardSource cardSource2 = CanDealDamage(source, true, cardSource);
 			if (cardSource2 != null)
 			{
 				int? numberOfPotentialTargets2 = HowManyTimesIsDamagePrevented(source);
@@ -265,7 +265,7 @@ namespace Handelabra.Sentinels.Engine.Controller
 			}
 			else if (allTurnTakers.Count() > 1 || optional)
 			{
-				IEnumerator routine = MakeDecisionAction(decision, allowSetAutoDecide: true);
+				IEnumerator routine = MakeDecisionAction(decision);
 				if (UseUnityCoroutines)
 				{
 					yield return StartCoroutine(routine);
@@ -291,7 +291,7 @@ namespace Handelabra.Sentinels.Engine.Controller
 			}
 			else if (!selectTurnTaker.FinishedSelecting)
 			{
-				IEnumerator routine = MakeDecisionAction(selectTurnTaker, allowSetAutoDecide: true);
+				IEnumerator routine = MakeDecisionAction(selectTurnTaker);
 				if (UseUnityCoroutines)
 				{
 					yield return StartCoroutine(routine);
@@ -349,7 +349,7 @@ namespace Handelabra.Sentinels.Engine.Controller
 					forcedNo = true;
 				}
 				yesNo = new YesNoAmountDecision(this, selectTurnTakersDecision.HeroTurnTakerController, selectTurnTakersDecision.SelectionType, selectTurnTakersDecision.NumberOfTurnTakers, forcedNo, false, null, null, cardSource);
-				IEnumerator yesNoE = MakeDecisionAction(yesNo, allowSetAutoDecide: true);
+				IEnumerator yesNoE = MakeDecisionAction(yesNo);
 				if (UseUnityCoroutines)
 				{
 					yield return StartCoroutine(yesNoE);
@@ -633,11 +633,11 @@ namespace Handelabra.Sentinels.Engine.Controller
 			SkipToTurnPhaseAction action = null;
 			if (cardSource != null)
 			{
-				action = new SkipToTurnPhaseAction(cardSource, nextTurnPhase, nextTurnPhase.IsEphemeral, forceIncrementTurnIndex: false);
+				action = new SkipToTurnPhaseAction(cardSource, nextTurnPhase, nextTurnPhase.IsEphemeral);
 			}
 			else
 			{
-				action = new SkipToTurnPhaseAction(this, nextTurnPhase, nextTurnPhase.IsEphemeral, forceIncrementTurnIndex: false);
+				action = new SkipToTurnPhaseAction(this, nextTurnPhase, nextTurnPhase.IsEphemeral);
 			}
 			IEnumerator doActionE = DoAction(action);
 			if (UseUnityCoroutines)

@@ -56,6 +56,40 @@ namespace Handelabra.Sentinels.Engine.Controller
         }
 
         /// <summary>
+        /// Lets an incapacitated hero choose one of the abilities of their incapacitation card and uses
+        /// it. The hero may decline.
+        /// </summary>
+        public IEnumerator SelectAndUseIncapacitatedAbility(HeroTurnTakerController hero)
+        {
+            var choices = Enumerable.Range(0, hero.IncapacitationCardController.Card.IncapacitatedAbilities.Count()).Select(i => new IncapacitatedAbility(hero, i)).ToList();
+            var decision = new UseIncapacitatedAbilityDecision(this, hero, choices);
+            var decisionE = MakeDecisionAction(decision);
+            if (UseUnityCoroutines)
+            {
+                yield return StartCoroutine(decisionE);
+            }
+            else
+            {
+                ExhaustCoroutine(decisionE);
+                yield return null;
+            }
+
+            if (decision.SelectedAbility != null)
+            {
+                var useE = UseIncapacitatedAbility(decision.SelectedAbility);
+                if (UseUnityCoroutines)
+                {
+                    yield return StartCoroutine(useE);
+                }
+                else
+                {
+                    ExhaustCoroutine(useE);
+                    yield return null;
+                }
+            }
+        }
+
+        /// <summary>
         /// Routine to use a power for a card in play from a card source. Cards in play which match the identifier are valid.
         /// </summary>
         /// <param name="cardIdentifier">Identifier of the card to use the power of</param>
@@ -156,6 +190,72 @@ namespace Handelabra.Sentinels.Engine.Controller
             IncreasePhaseActionUsedCountIfApplicable(cardSource, Phase.UsePower, tt, false);
         }
 
+        /// <summary>
+        /// Lets the hero choose and use up to numberOfPowers powers, one decision each. Only powers usable
+        /// this turn that match powerCriteria are offered; with eliminateUsedPowers, powers already used
+        /// this turn are left out. Declining, or having nothing to choose, ends the choosing; showMessage
+        /// then tells that no usable power is left.
+        /// </summary>
+        public IEnumerator SelectAndUsePower(HeroTurnTakerController hero, bool optional = true, Func<Power, bool> powerCriteria = null, int numberOfPowers = 1, bool eliminateUsedPowers = true, List<UsePowerDecision> storedResults = null, bool showMessage = false, bool allowAnyHeroPower = false, bool allowReplacements = true, bool canBeCancelled = true, CardSource cardSource = null)
+        {
+            for (int i = 0; i < numberOfPowers; i++)
+            {
+                IEnumerable<Power> powers = GetUsablePowersThisTurn(hero, eliminateUsedPowers, allowAnyHeroPower, allowReplacements, canBeCancelled, cardSource);
+                if (powerCriteria != null)
+                {
+                    powers = powers.Where(powerCriteria).ToList();
+                }
+                if (powers.Count() == 0)
+                {
+                    if (showMessage)
+                    {
+                        var messageE = SendMessageAction(hero.Name + " has no usable powers.", Priority.High, cardSource);
+                        if (UseUnityCoroutines)
+                        {
+                            yield return StartCoroutine(messageE);
+                        }
+                        else
+                        {
+                            ExhaustCoroutine(messageE);
+                            yield return null;
+                        }
+                    }
+                    yield break;
+                }
+
+                var decision = new UsePowerDecision(this, hero, powers, optional, cardSource);
+                if (storedResults != null)
+                {
+                    storedResults.Add(decision);
+                }
+                var decisionE = MakeDecisionAction(decision, canBeCancelled);
+                if (UseUnityCoroutines)
+                {
+                    yield return StartCoroutine(decisionE);
+                }
+                else
+                {
+                    ExhaustCoroutine(decisionE);
+                    yield return null;
+                }
+                if (decision.SelectedPower == null)
+                {
+                    yield break;
+                }
+
+                var usePowerE = UsePower(decision.SelectedPower, canBeCancelled, cardSource);
+                if (UseUnityCoroutines)
+                {
+                    yield return StartCoroutine(usePowerE);
+                }
+                else
+                {
+                    ExhaustCoroutine(usePowerE);
+                    yield return null;
+                }
+            }
+        }
+
         public IEnumerator ActivateAbility(ActivatableAbility abilityToUse, CardSource cardSource = null)
         {
             var action = default(ActivateAbilityAction);
@@ -178,6 +278,47 @@ namespace Handelabra.Sentinels.Engine.Controller
             {
                 ExhaustCoroutine(activateE);
                 yield return null;
+            }
+        }
+
+        /// <summary>
+        /// Lets the hero choose one ability under abilityKey among the cards in play that match
+        /// cardCriteria, and activates it. With no such ability nothing is asked or stored.
+        /// </summary>
+        public IEnumerator SelectAndActivateAbility(HeroTurnTakerController hero, string abilityKey, LinqCardCriteria cardCriteria = null, List<ActivateAbilityDecision> storedResults = null, bool optional = false, CardSource cardSource = null)
+        {
+            IEnumerable<ActivatableAbility> choices = GetActivatableAbilitiesInPlay(hero, abilityKey).Where(a => cardCriteria == null || cardCriteria.Criteria(a.CardController.Card)).ToList();
+            if (choices.Count() > 0)
+            {
+                var decision = new ActivateAbilityDecision(this, hero, abilityKey, choices, optional, cardSource);
+                if (storedResults != null)
+                {
+                    storedResults.Add(decision);
+                }
+                var decisionE = MakeDecisionAction(decision);
+                if (UseUnityCoroutines)
+                {
+                    yield return StartCoroutine(decisionE);
+                }
+                else
+                {
+                    ExhaustCoroutine(decisionE);
+                    yield return null;
+                }
+
+                if (decision.SelectedAbility != null)
+                {
+                    var activateE = ActivateAbility(decision.SelectedAbility, cardSource);
+                    if (UseUnityCoroutines)
+                    {
+                        yield return StartCoroutine(activateE);
+                    }
+                    else
+                    {
+                        ExhaustCoroutine(activateE);
+                        yield return null;
+                    }
+                }
             }
         }
 
@@ -264,6 +405,76 @@ namespace Handelabra.Sentinels.Engine.Controller
                 else
                 {
                     ExhaustCoroutine(route);
+                    yield return null;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Each hero that matches heroCriteria gets the decision makeDecision builds for it, and all of them
+        /// are asked together. Then yesAction or noAction runs for each answered decision, in turn order.
+        /// </summary>
+        public IEnumerator YesNoDoAction_ManyPlayers(Func<HeroTurnTakerController, bool> heroCriteria, Func<HeroTurnTakerController, YesNoDecision> makeDecision, Func<HeroTurnTakerController, YesNoDecision, IEnumerator> yesAction = null, Func<HeroTurnTakerController, YesNoDecision, IEnumerator> noAction = null, List<YesNoDecision> storedResults = null, SelectionType? selectionType = null, CardSource cardSource = null)
+        {
+            List<IDecision> decisions = AllHeroControllers.Where(heroCriteria).Select(hero => (IDecision)makeDecision(hero)).ToList();
+            var makeDecisionsE = MakeDecisions(decisions, selectionType, cardSource);
+            if (UseUnityCoroutines)
+            {
+                yield return StartCoroutine(makeDecisionsE);
+            }
+            else
+            {
+                ExhaustCoroutine(makeDecisionsE);
+                yield return null;
+            }
+
+            foreach (YesNoDecision decision in decisions)
+            {
+                if (storedResults != null)
+                {
+                    storedResults.Add(decision);
+                }
+                IEnumerator route = null;
+                if (decision.Answer == true && yesAction != null)
+                {
+                    route = yesAction(decision.HeroTurnTakerController, decision);
+                }
+                else if (decision.Answer == false && noAction != null)
+                {
+                    route = noAction(decision.HeroTurnTakerController, decision);
+                }
+                if (route != null)
+                {
+                    if (UseUnityCoroutines)
+                    {
+                        yield return StartCoroutine(route);
+                    }
+                    else
+                    {
+                        ExhaustCoroutine(route);
+                        yield return null;
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Asks all the decisions at once through one MakeDecisionsAction. Its triggers may remove some of
+        /// them first, so afterwards the list holds only the decisions that were put to the players.
+        /// </summary>
+        private IEnumerator MakeDecisions(List<IDecision> decisions, SelectionType? selectionType, CardSource cardSource)
+        {
+            if (decisions.Count() > 0)
+            {
+                var action = cardSource != null ? new MakeDecisionsAction(cardSource, decisions, selectionType) : new MakeDecisionsAction(this, decisions, selectionType);
+                var makeDecisionsE = DoAction(action);
+                if (UseUnityCoroutines)
+                {
+                    yield return StartCoroutine(makeDecisionsE);
+                }
+                else
+                {
+                    ExhaustCoroutine(makeDecisionsE);
                     yield return null;
                 }
             }

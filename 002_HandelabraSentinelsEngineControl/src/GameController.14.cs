@@ -108,7 +108,7 @@ namespace Handelabra.Sentinels.Engine.Controller
             // With nothing to destroy, no message is sent and no yield happens.
             if (cardsToDestroy.Count() > 0)
             {
-                IEnumerator cr = SendMessageAction(cardsToDestroy.Select(c => c.Title).ToCommaList() + " " + cardsToDestroy.Count().ToString_IsOrAre() + " no longer indestructible, and will be destroyed!", Priority.Medium);
+                IEnumerator cr = SendMessageAction(cardsToDestroy.Select(c => c.Title).ToCommaList() + " " + cardsToDestroy.Count().ToString_IsOrAre() + " no longer indestructible, and will be destroyed!", Priority.Medium, cardSource);
                 IEnumerator coroutine = DestroyCards(null, linqCardCriteria, cardSource: cardSource);
                 if (UseUnityCoroutines)
                 {
@@ -435,10 +435,10 @@ namespace Handelabra.Sentinels.Engine.Controller
             List<Card> destinationCards = destination.Cards.ToList();
 
             // Move source into OutOfGame.
-            IEnumerator moveSourceToOutCr = BulkMoveCards(tt, sourceCards, tt.TurnTaker.OutOfGame, showOutput: false, overrideTrigger: true, cardSource: cardSource);
+            IEnumerator moveSourceToOutCr = BulkMoveCards(tt, sourceCards, tt.TurnTaker.OutOfGame, cardSource: cardSource);
             // Both locations are emptied into OutOfGame before either refill, so neither batch
             // lands on top of the other and gets carried back by the second move.
-            IEnumerator moveDestinationToOutCr = BulkMoveCards(tt, destinationCards, tt.TurnTaker.OutOfGame, showOutput: false, overrideTrigger: true, cardSource: cardSource);
+            IEnumerator moveDestinationToOutCr = BulkMoveCards(tt, destinationCards, tt.TurnTaker.OutOfGame, cardSource: cardSource);
             if (UseUnityCoroutines)
             {
                 yield return StartCoroutine(moveSourceToOutCr);
@@ -460,10 +460,10 @@ namespace Handelabra.Sentinels.Engine.Controller
             }
 
             // Move both sets of cards to their new homes.
-            moveSourceToOutCr = BulkMoveCards(tt, sourceCards, destination, showOutput: false, overrideTrigger: true, cardSource: cardSource);
+            moveSourceToOutCr = BulkMoveCards(tt, sourceCards, destination, cardSource: cardSource);
             // This variable now holds the destination-to-source move despite its name; the source
             // batch goes first.
-            moveDestinationToOutCr = BulkMoveCards(tt, destinationCards, source, showOutput: false, overrideTrigger: true, cardSource: cardSource);
+            moveDestinationToOutCr = BulkMoveCards(tt, destinationCards, source, cardSource: cardSource);
             if (UseUnityCoroutines)
             {
                 yield return StartCoroutine(moveSourceToOutCr);
@@ -593,7 +593,7 @@ namespace Handelabra.Sentinels.Engine.Controller
         /// or null when all agree or abstain. Callers treat a non-null result as an override of the
         /// assumed answer.
         /// </summary>
-        private CardController AskAllCardControllersInPlay(Func<CardController, bool?> questionToAsk, bool assumption)
+        private CardController AskAllCardControllersInPlay(Func<CardController, bool?> questionToAsk, bool assumption = true)
         {
             IEnumerable<CardController> ccs = FindCardControllersWhere(c => c.IsInPlayAndHasGameText, false);
             foreach (var cc in ccs)
@@ -614,7 +614,7 @@ namespace Handelabra.Sentinels.Engine.Controller
         /// Returns the first non-null answer from the listed in-play controllers, in list order.
         /// For a non-nullable T the null check never fails, so the first controller always decides.
         /// </summary>
-        private T AskAllCardControllersInList<T>(CardControllerListType list, Func<CardController, T> questionToAsk, bool includeInhibitorExceptions)
+        private T AskAllCardControllersInList<T>(CardControllerListType list, Func<CardController, T> questionToAsk, bool includeInhibitorExceptions = false)
         { // T must be nullable
             foreach (var cc in GetCardControllersInListAndInPlay(list, includeInhibitorExceptions))
             {

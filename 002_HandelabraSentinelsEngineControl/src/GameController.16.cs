@@ -215,7 +215,7 @@ namespace Handelabra.Sentinels.Engine.Controller
         /// </summary>
         public bool AskCardControllersIfIsVillain(Card card, CardSource cardSource)
         {
-            bool? result = AskAllCardControllersInList<bool?>(CardControllerListType.ModifiesDeckKind, cc => cc.AskIfIsVillain(card, cardSource), includeCardsWithoutReplacements: true);
+            bool? result = AskAllCardControllersInList<bool?>(CardControllerListType.ModifiesDeckKind, cc => cc.AskIfIsVillain(card, cardSource));
             if (result.HasValue)
             {
                 return result.Value;
@@ -231,7 +231,7 @@ namespace Handelabra.Sentinels.Engine.Controller
         /// </summary>
         public bool AskCardControllersIfIsVillain(TurnTaker tt, CardSource cardSource)
         {
-            bool? result = AskAllCardControllersInList<bool?>(CardControllerListType.ModifiesDeckKind, cc => cc.AskIfIsVillain(tt, cardSource), includeCardsWithoutReplacements: true);
+            bool? result = AskAllCardControllersInList<bool?>(CardControllerListType.ModifiesDeckKind, cc => cc.AskIfIsVillain(tt, cardSource));
             if (result.HasValue)
             {
                 return result.Value;

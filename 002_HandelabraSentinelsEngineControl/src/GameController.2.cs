@@ -331,7 +331,7 @@ namespace Handelabra.Sentinels.Engine.Controller
             // Each chosen card is both the source and the target of its own damage.
             IEnumerator dealDamageE = SelectCardsAndDoAction(select, (SelectCardDecision d) => DealDamage(new DamageSource(this, d.SelectedCard),
                 d.SelectedCard, amount, type, isIrreducible, false, storedResults, null, null, null, cardSource),
-                cardSource: cardSource, requireAction: requireTurnTakerIncludesCardSource);
+                cardSource: cardSource, cancelDecisionsIfTrue: requireTurnTakerIncludesCardSource);
             if (UseUnityCoroutines)
             {
                 yield return StartCoroutine(dealDamageE);
@@ -354,7 +354,7 @@ namespace Handelabra.Sentinels.Engine.Controller
 
             IEnumerator dealDamageE = SelectCardsAndDoAction(select, (SelectCardDecision d) => DealDamage(new DamageSource(this, d.SelectedCard), d.SelectedCard,
                 dynamicAmount, type, cardSource: cardSource),
-                cardSource: cardSource, requireAction: requireTurnTakerIncludesCardSource);
+                cardSource: cardSource, cancelDecisionsIfTrue: requireTurnTakerIncludesCardSource);
             if (UseUnityCoroutines)
             {
                 yield return StartCoroutine(dealDamageE);
@@ -480,9 +480,9 @@ namespace Handelabra.Sentinels.Engine.Controller
             Func<DealDamageAction, IEnumerator> addStatusEffect = null, bool selectTargetsEvenIfCannotPerformAction = false, Func<int> dynamicNumberOfTargets = null, TargetInfo damageSourceInfo = null,
             CardSource cardSource = null)
         {
-            IEnumerator dealE = SelectTargetsAndDealDamage(hero, new DamageSource(this, source), dynamicAmount, type, cardCriteria: targetCriteria, optional: optional,
-                isIrreducible: isIrreducible, storedResults: storedResults, dynamicFollowUpDamageSources: dynamicFollowUpDamageInformation, addStatusEffect: addStatusEffect,
-                selectTargetsEvenIfCannotDealDamage: selectTargetsEvenIfCannotPerformAction, dynamicNumberOfTargets: dynamicNumberOfTargets, damageSourceInfo: damageSourceInfo, cardSource: cardSource);
+            IEnumerator dealE = SelectTargetsAndDealDamage(hero, new DamageSource(this, source), dynamicAmount, type, dynamicNumberOfTargets, optional, null,
+                isIrreducible: isIrreducible, additionalCriteria: targetCriteria, storedResultsDamage: storedResults, dynamicFollowUpDamageInformation: dynamicFollowUpDamageInformation, addStatusEffect: addStatusEffect,
+                selectTargetsEvenIfCannotDealDamage: selectTargetsEvenIfCannotPerformAction, damageSourceInfo: damageSourceInfo, cardSource: cardSource);
 
             if (UseUnityCoroutines)
             {
@@ -548,7 +548,7 @@ namespace Handelabra.Sentinels.Engine.Controller
                         // optional calls need a cardSource that has a CardController.
                         HeroTurnTakerController decisionMaker = cardSource.CardController.DecisionMaker;
 
-                        yesNo = new YesNoDecision(this, decisionMaker, SelectionType.DealDamage, associatedAction: dda, cardSource: cardSource);
+                        yesNo = new YesNoDecision(this, decisionMaker, SelectionType.DealDamage, gameAction: dda, cardSource: cardSource);
                         IEnumerator yesNoE = MakeDecisionAction(yesNo, true);
                         if (UseUnityCoroutines)
                         {
@@ -657,7 +657,7 @@ namespace Handelabra.Sentinels.Engine.Controller
                             decisionMaker = playerCardOwner != null ? playerCardOwner : (target.Owner.IsHero ? decisionMaker = FindHeroTurnTakerController(target.Owner.ToHero()) : null);
                         }
 
-                        yesNo = new YesNoDecision(this, decisionMaker, SelectionType.DealDamage, associatedAction: dda, cardSource: cardSource);
+                        yesNo = new YesNoDecision(this, decisionMaker, SelectionType.DealDamage, gameAction: dda, cardSource: cardSource);
                         IEnumerator yesNoE = MakeDecisionAction(yesNo, true);
                         if (UseUnityCoroutines)
                         {

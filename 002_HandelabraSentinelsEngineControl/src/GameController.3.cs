@@ -228,22 +228,22 @@ namespace Handelabra.Sentinels.Engine.Controller
             }
             yield break;
         }
-        public IEnumerator DetermineTurnTakersWithMostOrFewest(bool most, int ranking, int numberOfTurnTakers, Func<TurnTaker, bool> turnTakerCriteria, Func<TurnTaker, int> integerToEvaluate, SelectionType selectionType, List<TurnTaker> storedResults, bool evenIfCannotDealDamage = false, CardSource cardSource = null, bool optional = false, GameAction gameAction = null)
+        public IEnumerator DetermineTurnTakersWithMostOrFewest(bool most, int ranking, int numberOfTurnTakers, Func<TurnTaker, bool> ttCriteria, Func<TurnTaker, int> valueFunc, SelectionType mostFewestSelectionType, List<TurnTaker> storedResults, bool evenIfCannotDealDamage = false, CardSource cardSource = null, bool optional = false, GameAction gameAction = null)
         {
             IEnumerable<TurnTaker> orderedTurnTakers = null;
 
             if (most)
             {
                 orderedTurnTakers = from turnTaker in AllTurnTakers
-                                    where turnTakerCriteria(turnTaker)
-                                    orderby integerToEvaluate(turnTaker) descending
+                                    where ttCriteria(turnTaker)
+                                    orderby valueFunc(turnTaker) descending
                                     select turnTaker;
             }
             else
             {
                 orderedTurnTakers = from hero in AllTurnTakers
-                                    where turnTakerCriteria(hero)
-                                    orderby integerToEvaluate(hero) ascending
+                                    where ttCriteria(hero)
+                                    orderby valueFunc(hero) ascending
                                     select hero;
             }
             // Nothing is stored unless at least one turn taker matches and there are at least as
@@ -255,11 +255,11 @@ namespace Handelabra.Sentinels.Engine.Controller
                 // strictly better than it are certain picks; anyone equal to it may be tied with
                 // others outside the count. Example with most: values 5,4,4,3 and two wanted gives
                 // 4, so only the 5 is stored here.
-                int ambiguousNumber = integerToEvaluate(sortedTurnTakers.ElementAt(sortedTurnTakers.Count() - 1));
+                int ambiguousNumber = valueFunc(sortedTurnTakers.ElementAt(sortedTurnTakers.Count() - 1));
                 for (int i = 0; i < sortedTurnTakers.Count() - 1; i++)
                 {
                     TurnTaker maxTurnTaker = sortedTurnTakers.ElementAt(i);
-                    int rank = integerToEvaluate(maxTurnTaker);
+                    int rank = valueFunc(maxTurnTaker);
 
                     if ((most && rank > ambiguousNumber) ||
                         (!most && rank < ambiguousNumber))
@@ -269,7 +269,7 @@ namespace Handelabra.Sentinels.Engine.Controller
                 }
                 // All turn takers sharing the tie value, including those beyond the requested
                 // count, not just the ones Take returned.
-                List<TurnTaker> ambiguousTurnTakers = orderedTurnTakers.Where(tt => integerToEvaluate(tt) == ambiguousNumber).ToList();
+                List<TurnTaker> ambiguousTurnTakers = orderedTurnTakers.Where(tt => valueFunc(tt) == ambiguousNumber).ToList();
                 // If every tied turn taker fits in the remaining slots, there is no choice to
                 // make, so the taken ones not already stored are added. In the example, one slot
                 // is left and two are tied at 4, so this branch is skipped.
@@ -295,7 +295,7 @@ namespace Handelabra.Sentinels.Engine.Controller
                         // candidate is left or enough have been chosen.
                         while (ambiguousTurnTakers.Count() > 1 && storedResults.Count() < numberOfTurnTakers)
                         {
-                            SelectTurnTakerDecision selectTurnTakerDecision = new SelectTurnTakerDecision(this, null, ambiguousTurnTakers, selectionType, optional, false, sequence, gameAction, null, null, cardSource);
+                            SelectTurnTakerDecision selectTurnTakerDecision = new SelectTurnTakerDecision(this, null, ambiguousTurnTakers, mostFewestSelectionType, optional, false, sequence, gameAction, null, null, cardSource);
                             // The ordinal tells the decision which place in the results, counting
                             // from 1, is being filled.
                             selectTurnTakerDecision.SelectionTypeOrdinal = storedResults.Count + 1;

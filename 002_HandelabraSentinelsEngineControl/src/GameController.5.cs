@@ -491,7 +491,7 @@ namespace Handelabra.Sentinels.Engine.Controller
                 {
                     criteria = (TurnTaker tt) => AskCardControllersIfIsVillain(tt, cardSource) && additionalCriteria(tt);
                 }
-                IEnumerator selectTurnTakerE = SelectTurnTaker(decisionMaker, selectionType, storedResults: decisionResults, turnTakerCriteria: criteria, cardSource: cardSource);
+                IEnumerator selectTurnTakerE = SelectTurnTaker(decisionMaker, selectionType, false, false, decisionResults, criteria, cardSource: cardSource);
                 if (UseUnityCoroutines)
                 {
                     yield return StartCoroutine(selectTurnTakerE);

@@ -643,11 +643,11 @@ namespace Handelabra.Sentinels.Engine.Controller
 						PlayCardAction playCardAction;
 						if (cardSource != null)
 						{
-							playCardAction = new PlayCardAction(cardSource, turnTakerController, cardToPlay, isPutIntoPlay, responsibleTurnTaker, overridePlayLocation, reassignPlayIndex, associateCardSource: associateCardSource, fromBottom: fromBottom, canBeCancelled: canBeCancelled);
+							playCardAction = new PlayCardAction(cardSource, turnTakerController, cardToPlay, isPutIntoPlay, responsibleTurnTaker, overridePlayLocation, reassignPlayIndex, associateCardSource: associateCardSource, actionSource: actionSource, fromBottom: fromBottom, canBeCancelled: canBeCancelled);
 						}
 						else
 						{
-							playCardAction = new PlayCardAction(this, turnTakerController, cardToPlay, isPutIntoPlay, responsibleTurnTaker, overridePlayLocation, reassignPlayIndex, fromBottom: fromBottom, canBeCancelled: canBeCancelled);
+							playCardAction = new PlayCardAction(this, turnTakerController, cardToPlay, isPutIntoPlay, responsibleTurnTaker, overridePlayLocation, reassignPlayIndex, actionSource: actionSource, fromBottom: fromBottom, canBeCancelled: canBeCancelled);
 						}
 
 						if (storedResults != null)

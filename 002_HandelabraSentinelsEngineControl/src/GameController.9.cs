@@ -3,10 +3,8 @@ using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
 using Handelabra;
-using Handelabra.Sentinels.Engine.Controller.ActionHandlers;
 using Handelabra.Sentinels.Engine.Model;
 using Handelabra.Sentinels.Engine.Controller;
-using Handelabra.Sentinels.Engine.Settings;
 
 namespace Handelabra.Sentinels.Engine.Controller
 {

@@ -210,6 +210,92 @@ namespace Handelabra.Sentinels.Engine.Controller
         }
 
         /// <summary>
+        /// Makes the card decision and runs actionWithCard with it once a card is selected. A decision
+        /// with no choices is finished without asking. An auto-decided decision takes its first choice,
+        /// without asking when it was auto-decided before.
+        /// </summary>
+        public IEnumerator SelectCardAndDoAction(SelectCardDecision selectCardDecision, Func<SelectCardDecision, IEnumerator> actionWithCard, bool canBeCancelled = true)
+        {
+            if (selectCardDecision.Choices.Count() == 0)
+            {
+                selectCardDecision.FinishedSelecting = true;
+            }
+            else if (!selectCardDecision.AutoDecided)
+            {
+                IEnumerator makeDecisionE = MakeDecisionAction(selectCardDecision, canBeCancelled);
+                if (UseUnityCoroutines)
+                {
+                    yield return StartCoroutine(makeDecisionE);
+                }
+                else
+                {
+                    ExhaustCoroutine(makeDecisionE);
+                    yield return null;
+                }
+            }
+
+            if (selectCardDecision.AutoDecided && selectCardDecision.SelectedCard == null)
+            {
+                selectCardDecision.SelectedCard = selectCardDecision.Choices.FirstOrDefault();
+            }
+
+            // The action runs only for an uncancelled decision that has a selection.
+            if (!selectCardDecision.WasCancelled && selectCardDecision.SelectedCard != null)
+            {
+                IEnumerator actionE = actionWithCard(selectCardDecision);
+                if (UseUnityCoroutines)
+                {
+                    yield return StartCoroutine(actionE);
+                }
+                else
+                {
+                    ExhaustCoroutine(actionE);
+                    yield return null;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Each hero that matches heroCriteria gets the card decision makeDecision builds for it, and all
+        /// of them are asked together. Then actionWithCard runs for each selected card, in turn order.
+        /// </summary>
+        public IEnumerator SelectCardAndDoAction_ManyPlayers(Func<HeroTurnTakerController, bool> heroCriteria, Func<HeroTurnTakerController, SelectCardDecision> makeDecision, Func<SelectCardDecision, IEnumerator> actionWithCard, List<SelectCardDecision> storedResults = null)
+        {
+            List<IDecision> decisions = AllHeroControllers.Where(heroCriteria).Select(hero => (IDecision)makeDecision(hero)).ToList();
+            IEnumerator makeDecisionsE = MakeDecisions(decisions, null, null);
+            if (UseUnityCoroutines)
+            {
+                yield return StartCoroutine(makeDecisionsE);
+            }
+            else
+            {
+                ExhaustCoroutine(makeDecisionsE);
+                yield return null;
+            }
+
+            foreach (SelectCardDecision decision in decisions)
+            {
+                if (storedResults != null)
+                {
+                    storedResults.Add(decision);
+                }
+                if (!decision.WasCancelled && decision.SelectedCard != null)
+                {
+                    IEnumerator actionE = actionWithCard(decision);
+                    if (UseUnityCoroutines)
+                    {
+                        yield return StartCoroutine(actionE);
+                    }
+                    else
+                    {
+                        ExhaustCoroutine(actionE);
+                        yield return null;
+                    }
+                }
+            }
+        }
+
+        /// <summary>
         /// The checks are exclusive and in a fixed order, and the first one that fails stops the
         /// loop. A cancellation takes effect before the game-over check is even made.
         /// </summary>
@@ -353,7 +439,7 @@ namespace Handelabra.Sentinels.Engine.Controller
                         // When every destination is a play area and playing is intended, cards
                         // that cannot legally be played are removed from the choices. They are
                         // reported below rather than offered to the player.
-                        fullCriteria = (Card c) => CanPlayCard(FindCardController(c), isPutIntoPlay) == CanPlayCardOption.CanPlay && c.IsInLocation(location) && criteria.Criteria(c);
+                        fullCriteria = (Card c) => CanPlayCard(FindCardController(c), isPutIntoPlay) == CanPlayCardResult.CanPlay && c.IsInLocation(location) && criteria.Criteria(c);
                     }
 
                     // Find the cards that fit those criteria that can be played
@@ -555,7 +641,7 @@ namespace Handelabra.Sentinels.Engine.Controller
             // A card that is not already active in play, and cannot be played, loses every in-play
             // destination. It can still go elsewhere if any destination remains, and stays where
             // it is if none does.
-            if (!cardToMove.IsInPlayAndHasGameText && pickMeUpDestin != null && CanPlayCard(FindCardController(cardToMove), isPutIntoPlay) != CanPlayCardOption.CanPlay && playIfMovingToPlayArea)
+            if (!cardToMove.IsInPlayAndHasGameText && pickMeUpDestin != null && CanPlayCard(FindCardController(cardToMove), isPutIntoPlay) != CanPlayCardResult.CanPlay && playIfMovingToPlayArea)
             {
                 destinations.RemoveAll(d => d.Location.IsInPlay);
 
@@ -566,7 +652,7 @@ namespace Handelabra.Sentinels.Engine.Controller
                     description = ", so it is moved to " + destinations.First().Location.GetFriendlyName() + ".";
                 }
 
-                IEnumerator messageE = SendMessageAction(cardToMove.Title + " cannot be played " + description, Priority.High, cardSource: cardSource, relatedCards: new Card[] { cardToMove });
+                IEnumerator messageE = SendMessageAction(cardToMove.Title + " cannot be played " + description, Priority.High, cardSource: cardSource, associatedCards: new Card[] { cardToMove });
                 if (UseUnityCoroutines)
                 {
                     yield return StartCoroutine(messageE);
@@ -693,7 +779,7 @@ namespace Handelabra.Sentinels.Engine.Controller
                 {
                     putInTrash = true;
                 }
-                IEnumerator moveCardEnumerator = MoveCard(hero, cardToMove, destination, toBottom, isPutIntoPlay, playIfMovingToPlayArea, offset, showOutput, decisionSources, responsibleTurnTaker, storedResults, wasDestroyed: false, flipFaceDown: flipFaceDown, envFaceUp: null, isDiscard: putInTrash, ignoreBattleZone: false, cardSource: cardSource);
+                IEnumerator moveCardEnumerator = MoveCard(hero, cardToMove, destination, toBottom, isPutIntoPlay, playIfMovingToPlayArea, offset, showOutput, decisionSources, responsibleTurnTaker, storedResults, flipFaceDown: flipFaceDown, isDiscard: putInTrash, cardSource: cardSource);
                 if (UseUnityCoroutines)
                 {
                     yield return StartCoroutine(moveCardEnumerator);

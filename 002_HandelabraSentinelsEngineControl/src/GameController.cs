@@ -2,8 +2,6 @@ using System;
 using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
-using Handelabra.Sentinels.Engine.Controller.Flow;
-using Handelabra.Sentinels.Engine.Controller.SetupEncounter;
 using Handelabra.Sentinels.Engine.Model;
 using Handelabra.Sentinels.Engine.Controller.Achievements;
 using System.Dynamic;
@@ -716,7 +714,7 @@ namespace Handelabra.Sentinels.Engine.Controller
             return this.CanPerformAction<UsePowerAction>(httc, cardSource, canBeCancelled);
         }
 
-        public bool CanPerformAction<T>(TurnTakerController ttc, CardSource cardSource, bool canBeCancelled = true) where T : GameAction
+        public bool CanPerformAction<T>(TurnTakerController ttc, CardSource cardSource = null, bool canBeCancelled = true) where T : GameAction
         {
             // An incapacitated or out-of-game hero or villain team can never play, use powers or
             // draw, whatever any card says. Other action types still go through the preventer
@@ -893,7 +891,7 @@ namespace Handelabra.Sentinels.Engine.Controller
         public IEnumerable<string> GetAdditionalKeywords(Card card)
         {
             List<string> result = new List<string>();
-            foreach (var cardController in GetCardControllersInListAndInPlay(CardControllerListType.ModifiesKeywords))
+            foreach (var cardController in GetCardControllersInListAndInPlay(CardControllerListType.ModifiesKeywords, false))
             {
                 result.AddRange(cardController.AskForCardAdditionalKeywords(card));
             }

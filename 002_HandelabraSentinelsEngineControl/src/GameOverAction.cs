@@ -43,14 +43,14 @@ namespace Handelabra.Sentinels.Engine.Controller
         public string EndingText { get; set; }
 
         /// <summary>
-        /// The ending counts as a victory only if this action succeeded. Victory, alternate victory
+        /// The ending counts as a victory only if this action succeeded. Villain-destroyed victory, alternate victory
         /// and premature victory all count.
         /// </summary>
         public bool ResultIsVictory
         {
             get
             {
-                return IsSuccessful && (EndingResult == EndingResult.Victory || EndingResult == EndingResult.AlternateVictory || EndingResult == EndingResult.PrematureVictory);
+                return IsSuccessful && (EndingResult == EndingResult.VillainDestroyedVictory || EndingResult == EndingResult.AlternateVictory || EndingResult == EndingResult.PrematureVictory);
             }
         }
 

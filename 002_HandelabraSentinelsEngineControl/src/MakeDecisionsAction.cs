@@ -13,14 +13,15 @@ namespace Handelabra.Sentinels.Engine.Controller
     {
         #region Constructors
 
-        public MakeDecisionsAction(GameController gameController, List<IDecision> decisions)
+        public MakeDecisionsAction(GameController gameController, List<IDecision> decisions, SelectionType? groupSelectionType = null)
             : base(gameController)
         {
             this.Decisions = decisions;
+            this.GroupSelectionType = groupSelectionType;
         }
 
-        public MakeDecisionsAction(CardSource cardSource, List<IDecision> decisions)
-            : this(cardSource.GameController, decisions)
+        public MakeDecisionsAction(CardSource cardSource, List<IDecision> decisions, SelectionType? groupSelectionType = null)
+            : this(cardSource.GameController, decisions, groupSelectionType)
         {
             this.CardSource = cardSource;
         }
@@ -30,6 +31,12 @@ namespace Handelabra.Sentinels.Engine.Controller
         #region Properties
 
         public List<IDecision> Decisions { get; set; }
+
+        /// <summary>
+        /// The selection type of the choice of which hero decides next; when null it comes from the
+        /// decisions.
+        /// </summary>
+        public SelectionType? GroupSelectionType { get; set; }
 
         #endregion
 
@@ -52,10 +59,10 @@ namespace Handelabra.Sentinels.Engine.Controller
 
         protected override IEnumerator DoActionOnSuccess()
         {
-            SelectionType selectionType = SelectionType.MakeDecision;
-            // The decisions share one selection type only if all of them use the same type. Mixed
-            // types fall back to MakeDecision.
-            if (Decisions.Select(d => d.SelectionType).Distinct().Count() == 1) {
+            SelectionType selectionType = GroupSelectionType ?? SelectionType.MakeDecision;
+            // Without a group selection type, the decisions share one selection type only if all
+            // of them use the same type. Mixed types fall back to MakeDecision.
+            if (GroupSelectionType == null && Decisions.Select(d => d.SelectionType).Distinct().Count() == 1) {
                 selectionType = Decisions.Select(d => d.SelectionType).FirstOrDefault();
             }
 

@@ -157,7 +157,7 @@ namespace Handelabra.Sentinels.Engine.Controller
                 // For a move out of game, destruction triggers are ignored and triggers that
                 // existed before are also removed.
                 bool ignoreDestructionTriggers = Destination.IsOutOfGame;
-                cardController.RemoveAllTriggersAndRemoveFromLists(ignoreDestructionTriggers, removeKeywords: true, includePreviouslyExistingTo: ignoreDestructionTriggers);
+                cardController.RemoveAllTriggersAndRemoveFromLists(ignoreDestructionTriggers, true, ignoreDestructionTriggers);
 
                 // After-leaves-play actions run once the card's triggers are gone, and they use
                 // the same inhibitor exception as the before-leaves-play actions.
@@ -181,7 +181,7 @@ namespace Handelabra.Sentinels.Engine.Controller
                 // after it leaves play.
                 if (CardToMove.HitPoints != null && CardToMove.MaximumHitPoints != null)
                 {
-                    CardToMove.SetMaximumHP(CardToMove.MaximumHitPoints.Value, preserveDamage: true);
+                    CardToMove.SetMaximumHP(CardToMove.MaximumHitPoints.Value, false);
                 }
             }
 
@@ -196,7 +196,7 @@ namespace Handelabra.Sentinels.Engine.Controller
             if (FlipFaceDown && !CardToMove.IsFaceDownNonCharacter)
             {
                 CardController cc = GameController.FindCardController(CardToMove);
-                IEnumerator coroutine = GameController.FlipCard(cc, playIfPossible: false);
+                IEnumerator coroutine = GameController.FlipCard(cc);
                 if (base.UseUnityCoroutines)
                 {
                     yield return GameController.StartCoroutine(coroutine);

@@ -1,7 +1,9 @@
 using Handelabra.Sentinels.Engine.Controller;
 using Handelabra.Sentinels.Engine.Model;
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Handelabra.Sentinels.Engine.Controller
 {
@@ -21,6 +23,19 @@ namespace Handelabra.Sentinels.Engine.Controller
         private List<Func<PhaseChangeAction, bool>> AdditionalExternalCriteria;
 
         private List<Func<PhaseChangeAction, bool>> AlternativeExternalCriteria;
+
+        public PhaseChangeTrigger(GameController gameController, Func<TurnTaker, bool> turnTakerCriteria, Func<Phase, bool> phaseCriteria, Func<PhaseChangeAction, bool> additionalCriteria, Func<PhaseChangeAction, IEnumerator> response, IEnumerable<TriggerType> types, TriggerTiming timing, CardSource cardSource)
+            : base(gameController, null, response, types, timing, cardSource)
+        {
+            TurnTakerCriteria = turnTakerCriteria;
+            PhaseCriteria = phaseCriteria;
+            AdditionalCriteria = additionalCriteria;
+            AdditionalExternalCriteria = new List<Func<PhaseChangeAction, bool>>();
+            AlternativeExternalCriteria = new List<Func<PhaseChangeAction, bool>>();
+            // The phase entered must pass the turn taker, phase and additional criteria and every
+            // added criterion, unless one of the alternative criteria accepts it.
+            Criteria = (PhaseChangeAction p) => (TurnTakerCriteria(p.ToPhase.TurnTaker) && PhaseCriteria(p.ToPhase.Phase) && AdditionalCriteria(p) && AdditionalExternalCriteria.All(c => c(p))) || AlternativeExternalCriteria.Any(c => c(p));
+        }
 
         /// <summary>
         /// The criteria lists hold a delegate at most once, so a repeated add is ignored and

@@ -156,7 +156,7 @@ namespace Handelabra.Sentinels.Engine.Controller
                     Log.Silent = true;
                     // Every revealed card goes to the first card owner's Revealed area, not to
                     // SearchLocation's owner.
-                    IEnumerator bulkMove = GameController.BulkMoveCards(sourceTurnTakerController: null, cards: this._revealedCards, destination: this._revealedCards.First().Owner.Revealed, showMessage: true, cardSource: CardSource);
+                    IEnumerator bulkMove = GameController.BulkMoveCards(null, this._revealedCards, this._revealedCards.First().Owner.Revealed, cardSource: CardSource);
                     if (UseUnityCoroutines)
                     {
                         yield return GameController.StartCoroutine(bulkMove);

@@ -137,7 +137,7 @@ namespace Handelabra.Sentinels.Engine.Controller
 
             string decisionIdentifier = GetNextSubDecisionIdentifier();
 
-            SelectCardDecision d = new SelectCardDecision(GameController, this.HeroTurnTakerController, this.SelectionType, choices, optional, allowAutoDecide: this.AllowAutoDecide, ignoreIsAllowedToPlayCards: true, identifier: decisionIdentifier, extraInfo: ExtraInfo, associateWithCardLocationHighlights: false, cardSource: this.CardSource);
+            SelectCardDecision d = new SelectCardDecision(GameController, this.HeroTurnTakerController, this.SelectionType, choices, optional, allowAutoDecide: this.AllowAutoDecide, overrideIdentifier: decisionIdentifier, extraInfo: ExtraInfo, cardSource: this.CardSource);
 
             //if it hasn't been set by a parent, set the sequence based on the current index of Select Cards Decision
             if ((((this.DynamicNumberOfCards == null) || (this.DynamicNumberOfCards() > 1))  && ((!this.NumberOfCards.HasValue) || (this.NumberOfCards.HasValue && this.NumberOfCards.Value > 1))) || this.OverrideSequenceIndex.HasValue)

@@ -130,7 +130,7 @@ namespace Handelabra.Sentinels.Engine.Controller
             {
                 list = enumerable.ToList();
             }
-            return cardCriteria.GetDescription(isPlural: true).Capitalize() + where + ": " + list.ToCommaList() + ".";
+            return cardCriteria.GetDescription(plural: true).Capitalize() + where + ": " + list.ToCommaList() + ".";
         }
 
         private string StringForLocationOfCard(Card card)
@@ -225,7 +225,7 @@ namespace Handelabra.Sentinels.Engine.Controller
                 func = delegate
                 {
                     int num = _cardController.GameController.FindCardsWhere((Card c) => c.IsInPlay && cardCriteria.Criteria(c)).Count();
-                    return owners.Select((TurnTaker t) => t.Name).ToCommaList() + " have " + num.ToString_NumberOrNo() + " " + cardCriteria.GetDescription(isPlural: true) + " in play.";
+                    return owners.Select((TurnTaker t) => t.Name).ToCommaList() + " have " + num.ToString_NumberOrNo() + " " + cardCriteria.GetDescription(plural: true) + " in play.";
                 };
             }
             return AddSpecialString(func, showInEffectsList);

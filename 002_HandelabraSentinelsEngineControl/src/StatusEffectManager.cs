@@ -117,7 +117,7 @@ namespace Handelabra.Sentinels.Engine.Controller
                         cards = new List<Card>();
                         cards.Add(cardSource.Card);
                     }
-                    var messageE = GameController.DoAction(new StatusEffectMessageAction(cardSource, effect, StatusEffectMessageAction.StatusEffectState.Adding, Priority.Medium, cards));
+                    var messageE = GameController.DoAction(new StatusEffectMessageAction(cardSource, effect, StatusEffectMessageAction.StatusEffectState.Adding, Priority.Medium, cards, false));
                     // This branch repeats throughout the class. Under Unity, the nested coroutine
                     // is started and yielded. Otherwise it is run to completion synchronously,
                     // followed by a single yield.
@@ -367,7 +367,7 @@ namespace Handelabra.Sentinels.Engine.Controller
             }
             else if (effect is CannotGainHPStatusEffect)
             {
-                actionResponse = (GainHPAction hp) => GameController.CancelAction(hp, dealDamageInsteadIfRequired: true, isPreventEffect: true);
+                actionResponse = (GainHPAction hp) => GameController.CancelAction(hp);
                 types.Add(TriggerType.CancelAction);
             }
             
@@ -596,7 +596,7 @@ namespace Handelabra.Sentinels.Engine.Controller
                 // A target selection that must be made even when the action cannot happen is let
                 // through. Every other matching selection is cancelled.
                 System.Func<MakeDecisionAction, IEnumerator> cancelCharacterSelection =
-                    (MakeDecisionAction makeDecision) => (makeDecision.Decision is SelectTargetDecision) && ((SelectTargetDecision)makeDecision.Decision).SelectEvenIfCannotPerformAction ? DoNothing() : GameController.CancelAction(makeDecision, dealDamageInsteadIfRequired: true, isPreventEffect: true, cardSource: cardSource);
+                    (MakeDecisionAction makeDecision) => (makeDecision.Decision is SelectTargetDecision) && ((SelectTargetDecision)makeDecision.Decision).SelectEvenIfCannotPerformAction ? DoNothing() : GameController.CancelAction(makeDecision, cardSource: cardSource);
 
                 TriggerTiming when = effect.BeforeOrAfter == BeforeOrAfter.Before ? TriggerTiming.Before : TriggerTiming.After;
                 Trigger<MakeDecisionAction> goofColonThree = new Trigger<MakeDecisionAction>(
@@ -730,7 +730,7 @@ namespace Handelabra.Sentinels.Engine.Controller
 
             if (effect is CannotPlayCardsStatusEffect)
             {
-                actionResponse = (PlayCardAction playCard) => GameController.CancelAction(playCard, dealDamageInsteadIfRequired: true, isPreventEffect: true, cardSource: cardSource);
+                actionResponse = (PlayCardAction playCard) => GameController.CancelAction(playCard, cardSource: cardSource);
                 types.Add(TriggerType.CancelAction);
             }
             else
@@ -776,7 +776,7 @@ namespace Handelabra.Sentinels.Engine.Controller
             }
             else if (effect is CannotUsePowersStatusEffect)
             {
-                actionResponse = (UsePowerAction usePower) => GameController.CancelAction(usePower, dealDamageInsteadIfRequired: true, isPreventEffect: true, cardSource: cardSource);
+                actionResponse = (UsePowerAction usePower) => GameController.CancelAction(usePower, cardSource: cardSource);
                 types.Add(TriggerType.CancelAction);
             }
             else
@@ -943,7 +943,7 @@ namespace Handelabra.Sentinels.Engine.Controller
                         types,
                         when,
                         cardSource,
-                        isOptional: effect.IsOptional,
+                        isActionOptional: effect.IsOptional,
                         priority: priority);
             cardDrawTrigger.StatusEffect = effect;
             GameController.AddTrigger(cardDrawTrigger);
@@ -1404,7 +1404,7 @@ namespace Handelabra.Sentinels.Engine.Controller
             }
             else if (effect is CannotDealDamageStatusEffect)
             {
-                actionResponse = (dealDamage) => GameController.CancelAction(dealDamage, dealDamageInsteadIfRequired: true, isPreventEffect: true, cardSource: cardSource);
+                actionResponse = (dealDamage) => GameController.CancelAction(dealDamage, cardSource: cardSource);
                 types.Add(TriggerType.CancelAction);
             }
             else if (effect is ImmuneToDamageStatusEffect)
@@ -1425,7 +1425,7 @@ namespace Handelabra.Sentinels.Engine.Controller
                     {
                         // The damage's own decision maker chooses the new target. The current
                         // target is excluded.
-                        return GameController.SelectTargetAndRedirectDamage(dd.CardSource.CardController.DecisionMaker, c => c != dd.Target && redirect.RedirectableTargets.GetExpression()(c), dd, isOptional: redirect.IsOptional, cardSource: cardSource);
+                        return GameController.SelectTargetAndRedirectDamage(dd.CardSource.CardController.DecisionMaker, c => c != dd.Target && redirect.RedirectableTargets.GetExpression()(c), dd, optional: redirect.IsOptional, cardSource: cardSource);
                     }
                     else
                     {
@@ -1583,7 +1583,7 @@ namespace Handelabra.Sentinels.Engine.Controller
             {
                 var response = GameController.SelectTargetsAndDealDamage(
                     hero,
-                    damageSource: new DamageSource(GameController, source),
+                    source: new DamageSource(GameController, source),
                     amount: ddEffect.Amount,
                     damageType: ddEffect.DamageType,
                     numberOfTargets: (int)ddEffect.NumberOfTargets,

@@ -104,7 +104,7 @@ namespace Handelabra.Sentinels.Engine.Controller
             {
                 var most = MostFewestCardsValue == MostFewestCards.MostCardsInPlay;
                 // A caller-supplied selection type overrides the default shown to the player.
-                SelectionType selType = most ? SelectionType.TargetBiggestDeck : SelectionType.TargetSmallestDeck;
+                SelectionType selType = most ? SelectionType.MostCardsInPlay : SelectionType.FewestCardsInPlay;
                 if (mostFewestSelectionType != null)
                 {
                     selType = mostFewestSelectionType.Value;

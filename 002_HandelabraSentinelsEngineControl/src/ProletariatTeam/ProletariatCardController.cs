@@ -2,7 +2,6 @@ using Handelabra.Sentinels.Engine.Controller;
 using System.Linq;
 using Handelabra.Sentinels.Engine.Model;
 using Handelabra;
-using Handelabra.Sentinels.Utilities;
 
 namespace Handelabra.Sentinels.Engine.Controller.ProletariatTeam
 {

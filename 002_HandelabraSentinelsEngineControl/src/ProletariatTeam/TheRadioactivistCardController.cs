@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Handelabra.Sentinels.Engine.Model;
 using Handelabra;
-using Handelabra.Sentinels.Utilities;
 
 namespace Handelabra.Sentinels.Engine.Controller.ProletariatTeam
 {

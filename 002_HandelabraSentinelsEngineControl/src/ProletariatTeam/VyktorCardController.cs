@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Handelabra.Sentinels.Engine.Model;
 using Handelabra;
-using Handelabra.Sentinels.Utilities;
 
 namespace Handelabra.Sentinels.Engine.Controller.ProletariatTeam
 {

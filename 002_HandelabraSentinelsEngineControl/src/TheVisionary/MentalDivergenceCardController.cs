@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Handelabra.Sentinels.Engine.Controller;
 using Handelabra.Sentinels.Engine.Model;
-using Handelabra.Sentinels.Utilities;
 
 
 namespace Handelabra.Sentinels.Engine.Controller.TheVisionary

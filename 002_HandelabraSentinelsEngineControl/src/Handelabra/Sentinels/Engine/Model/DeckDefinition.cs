@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Assets.Script.Json;
 using Boomlagoon.JSON;
 using System.Reflection;
 using System.Linq;

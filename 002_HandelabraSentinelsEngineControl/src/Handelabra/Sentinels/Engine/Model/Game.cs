@@ -413,7 +413,7 @@ namespace Handelabra.Sentinels.Engine.Model
             this.ActiveTurnPhase = turnPhase;
 
             // increment the round if necessary.
-            if ((!turnPhase.IsEphemeral && turnPhase.Phase == Phase.StartOfTurn && turnPhase.TurnTaker.Equals(this._turnTakers.First())) || newRound)
+            if ((!turnPhase.IsEphemeral && turnPhase.Phase == Phase.Start && turnPhase.TurnTaker.Equals(this._turnTakers.First())) || newRound)
             {
                 ++this.Round;
             }

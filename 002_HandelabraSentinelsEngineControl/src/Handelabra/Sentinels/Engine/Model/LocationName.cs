@@ -20,6 +20,7 @@ namespace Handelabra.Sentinels.Engine.Model
         SubPlayArea,
         OffToTheSide,
         Below,
-        InPlayShuffle
+        InPlayShuffle,
+        BattleZone
     }
 }

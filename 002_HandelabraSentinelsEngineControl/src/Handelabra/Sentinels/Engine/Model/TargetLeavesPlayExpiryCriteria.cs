@@ -52,8 +52,7 @@ namespace Handelabra.Sentinels.Engine.Model
         }
 
         /// <summary>
-        /// Throws if either list is null, since AreSame is called on this list with the other's
-        /// list.
+        /// Two null lists count as the same.
         /// </summary>
         public bool IsSameAs(TargetLeavesPlayExpiryCriteria other)
         {

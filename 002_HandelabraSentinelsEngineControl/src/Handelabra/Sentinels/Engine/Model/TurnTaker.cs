@@ -661,7 +661,7 @@ namespace Handelabra.Sentinels.Engine.Model
             List<Card> allCardsInPlayArea = playAreaCards.ToList();
             foreach (Card card in playAreaCards)
             {
-                allCardsInPlayArea.AddRange(card.GetAllNextToCards());
+                allCardsInPlayArea.AddRange(card.GetAllNextToCards(true));
                 allCardsInPlayArea.AddRange(card.UnderLocation.Cards);
                 allCardsInPlayArea.AddRange(card.BelowLocation.Cards);
             }
@@ -702,7 +702,7 @@ namespace Handelabra.Sentinels.Engine.Model
                 // Recording is turned on for this entry only, then set back to its old value.
                 bool originalRecordingBool = Game.Journal.Recording;
                 Game.Journal.Recording = true;
-                Game.Journal.RecordPlayCard(card, this);
+                Game.Journal.RecordPlayCard(card, this, true, true, null);
                 Game.Journal.Recording = originalRecordingBool;
                 if (CharacterCard == null)
                 {
