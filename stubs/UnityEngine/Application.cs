@@ -18,9 +18,7 @@ namespace UnityEngine
     public enum ThreadPriority
     {
         Low = 0,
-        BelowNormal = 1,
-        Normal = 2,
-        High = 4
+        BelowNormal = 1
     }
 
     public static class Application
@@ -72,10 +70,6 @@ namespace UnityEngine
         public int width { get; set; }
 
         public int height { get; set; }
-
-        public int refreshRate { get; set; }
-
-        public override string ToString() { return this.width + " x " + this.height + " @ " + this.refreshRate + "Hz"; }
     }
 
     public static class SleepTimeout
@@ -95,7 +89,7 @@ namespace UnityEngine
 
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
 
-        public static Resolution[] resolutions { get { return new[] { new Resolution { width = width, height = height, refreshRate = 60 } }; } }
+        public static Resolution[] resolutions { get { return new[] { new Resolution { width = width, height = height } }; } }
     }
 
     /// <summary>This machine; there is no graphics device, so the graphics values are empty.</summary>

@@ -10,10 +10,8 @@ namespace UnityEngine
 {
     public enum TextureFormat
     {
-        Alpha8 = 1,
         RGB24 = 3,
-        RGBA32 = 4,
-        ARGB32 = 5
+        RGBA32 = 4
     }
 
     public class Texture : Object
@@ -41,10 +39,6 @@ namespace UnityEngine
 
         /// <summary>Uploads to the graphics card in Unity; nothing to upload here.</summary>
         public void Apply() { }
-
-        public Color GetPixel(int x, int y) { return this.pixels[y * this.width + x]; }
-
-        public void SetPixel(int x, int y, Color color) { this.pixels[y * this.width + x] = color; }
 
         /// <summary>Copies the given rectangle of the active render texture to (destX, destY), rows from the bottom.</summary>
         public void ReadPixels(Rect source, int destX, int destY)
@@ -163,8 +157,6 @@ namespace UnityEngine
         private static readonly Dictionary<string, Vector4> globalVectors = new Dictionary<string, Vector4>();
 
         public static void SetGlobalVector(string name, Vector4 value) { globalVectors[name] = value; }
-
-        public static Vector4 GetGlobalVector(string name) { return globalVectors.TryGetValue(name, out Vector4 v) ? v : Vector4.zero; }
     }
 
     public class Material : Object
@@ -173,24 +165,16 @@ namespace UnityEngine
         private readonly Dictionary<string, Vector2> offsets = new Dictionary<string, Vector2>();
         private readonly Dictionary<string, Vector2> scales = new Dictionary<string, Vector2>();
 
-        public Material(Shader shader) { this.shader = shader; }
-
         public Material(Material source)
         {
-            this.shader = source.shader;
             this.name = source.name;
             this.renderQueue = source.renderQueue;
-            this.color = source.color;
             this.textures = new Dictionary<string, Texture>(source.textures);
             this.offsets = new Dictionary<string, Vector2>(source.offsets);
             this.scales = new Dictionary<string, Vector2>(source.scales);
         }
 
-        public Shader shader { get; set; }
-
         public int renderQueue { get; set; }
-
-        public Color color { get; set; } = Color.white;
 
         public Texture mainTexture { get { return this.GetTexture("_MainTex"); } set { this.SetTexture("_MainTex", value); } }
 
@@ -198,11 +182,7 @@ namespace UnityEngine
 
         public void SetTexture(string name, Texture value) { this.textures[name] = value; }
 
-        public Vector2 GetTextureOffset(string name) { return this.offsets.TryGetValue(name, out Vector2 v) ? v : Vector2.zero; }
-
         public void SetTextureOffset(string name, Vector2 value) { this.offsets[name] = value; }
-
-        public Vector2 GetTextureScale(string name) { return this.scales.TryGetValue(name, out Vector2 v) ? v : Vector2.one; }
 
         public void SetTextureScale(string name, Vector2 value) { this.scales[name] = value; }
     }
@@ -217,20 +197,15 @@ namespace UnityEngine
 
     public class TextAsset : Object
     {
-        public TextAsset() : this("") { }
-
         public TextAsset(string text) { this.text = text; }
 
         public string text { get; }
-
-        public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(this.text); } }
     }
 
     public enum CameraClearFlags
     {
         Skybox = 1,
         SolidColor = 2,
-        Depth = 3,
         Nothing = 4
     }
 
@@ -283,11 +258,9 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
     }
 
+
     public class BoxCollider : Collider
     {
-        public Vector3 center { get; set; }
-
-        public Vector3 size { get; set; } = Vector3.one;
     }
 
     public class Collider2D : Behaviour
@@ -296,11 +269,7 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        public bool enabled { get; set; } = true;
-
         public Material[] materials { get; set; } = new Material[0];
-
-        public Material material { get { return this.materials.FirstOrDefault(); } set { this.materials = new[] { value }; } }
     }
 
     public class MeshRenderer : Renderer

@@ -41,7 +41,8 @@ namespace UnityEngine
 
         public override string ToString() { return this.name + " (" + this.GetType().FullName + ")"; }
 
-        public static void Destroy(Object obj, float t = 0f)
+        /// <summary>Gone at once: the object and its children compare equal to null from now on.</summary>
+        public static void Destroy(Object obj)
         {
             if (!Alive(obj))
             {
@@ -71,9 +72,7 @@ namespace UnityEngine
             obj.destroyed = true;
         }
 
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets = false) { Destroy(obj); }
-
-        public static void DestroyObject(Object obj, float t = 0f) { Destroy(obj, t); }
+        public static void DestroyObject(Object obj) { Destroy(obj); }
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -109,25 +108,13 @@ namespace UnityEngine
             return found.ToArray();
         }
 
-        public static T Instantiate<T>(T original) where T : Object { return (T)Copy(original, null, false); }
+        public static T Instantiate<T>(T original) where T : Object { return (T)Copy(original, null); }
 
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Copy(original, parent, false); }
+        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Copy(original, parent); }
 
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Copy(original, parent, worldPositionStays); }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return Instantiate(original, position, rotation, null); }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            T copy = (T)Copy(original, parent, false);
-            Transform t = copy is GameObject g ? g.transform : ((Component)(Object)copy).transform;
-            t.position = position;
-            t.rotation = rotation;
-            return copy;
-        }
-
-        /// <summary>A GameObject is copied with its components and children; references inside the copied tree are pointed at the copies.</summary>
-        private static Object Copy(Object original, Transform parent, bool worldPositionStays)
+        /// <summary>A GameObject is copied with its components and children (kept local to the new parent); lists and arrays
+        /// in the components are copied, and references inside the copied tree are pointed at the copies.</summary>
+        private static Object Copy(Object original, Transform parent)
         {
             if (!Alive(original))
             {
@@ -144,7 +131,7 @@ namespace UnityEngine
             GameObject copy = CloneTree(source, map);
             copy.name = source.name + "(Clone)";
             copy.keepOnLoad = false;
-            copy.transform.SetParent(parent, worldPositionStays);
+            copy.transform.SetParent(parent, false);
             foreach (Object o in map.Values.ToList())
             {
                 if (o is Component c)
@@ -200,9 +187,22 @@ namespace UnityEngine
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (typeof(Object).IsAssignableFrom(f.FieldType) && f.GetValue(c) is Object value && map.TryGetValue(value, out Object mapped) && f.FieldType.IsInstanceOfType(mapped))
+                    object value = f.GetValue(c);
+                    if (value is Object o && map.TryGetValue(o, out Object mapped) && f.FieldType.IsInstanceOfType(mapped))
                     {
                         f.SetValue(c, mapped);
+                    }
+                    else if (value is Array || (value != null && value.GetType().IsGenericType && value.GetType().GetGenericTypeDefinition() == typeof(List<>)))
+                    {
+                        IList list = value is Array a ? (IList)a.Clone() : (IList)Activator.CreateInstance(value.GetType(), value);
+                        for (int i = 0; i < list.Count; i++)
+                        {
+                            if (list[i] is Object item && map.TryGetValue(item, out Object mappedItem) && mappedItem.GetType() == item.GetType())
+                            {
+                                list[i] = mappedItem;
+                            }
+                        }
+                        f.SetValue(c, list);
                     }
                 }
             }
@@ -214,21 +214,11 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         internal bool activeSelfValue = true;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name)
         {
             this.name = name;
             this.components.Add(new Transform { gameObjectValue = this });
             AllGameObjects.Add(this);
-        }
-
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (Type t in components)
-            {
-                this.AddComponent(t);
-            }
         }
 
         public Transform transform { get { return (Transform)this.components[0]; } }
@@ -239,8 +229,6 @@ namespace UnityEngine
 
         public string tag { get; set; } = "Untagged";
 
-        public bool CompareTag(string tag) { return this.tag == tag; }
-
         public bool activeSelf { get { return this.activeSelfValue; } }
 
         public bool activeInHierarchy
@@ -248,6 +236,7 @@ namespace UnityEngine
             get { return this.activeSelfValue && (this.transform.parent == null || this.transform.parent.gameObject.activeInHierarchy); }
         }
 
+        /// <summary>Only the flag: OnEnable/OnDisable are not sent.</summary>
         public void SetActive(bool value) { this.activeSelfValue = value; }
 
         public T AddComponent<T>() where T : Component { return (T)this.AddComponent(typeof(T)); }
@@ -266,8 +255,6 @@ namespace UnityEngine
 
         public Component GetComponent(Type type) { return this.components.FirstOrDefault(c => type.IsInstanceOfType(c)); }
 
-        public Component GetComponent(string type) { return this.components.FirstOrDefault(c => c.GetType().Name == type); }
-
         public T[] GetComponents<T>() { return this.components.OfType<T>().ToArray(); }
 
         public T GetComponentInChildren<T>(bool includeInactive = false) { return this.GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
@@ -277,13 +264,6 @@ namespace UnityEngine
             var found = new List<T>();
             this.Collect(found, includeInactive);
             return found.ToArray();
-        }
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive, List<T> result)
-        {
-            result.Clear();
-            this.Collect(result, includeInactive);
-            return result.ToArray();
         }
 
         private void Collect<T>(List<T> found, bool includeInactive)
@@ -311,33 +291,17 @@ namespace UnityEngine
             return default(T);
         }
 
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            var found = new List<T>();
-            for (Transform t = this.transform; t != null; t = t.parent)
-            {
-                if (includeInactive || t.gameObject.activeInHierarchy)
-                {
-                    found.AddRange(t.gameObject.GetComponents<T>());
-                }
-            }
-            return found.ToArray();
-        }
-
-        /// <summary>Calls the method of that name on every component that has one.</summary>
+        /// <summary>Calls the method of that name on every component that has one; with RequireReceiver, no such method is an error.</summary>
         public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
+            bool received = false;
             foreach (Component c in this.components.ToList())
             {
-                c.CallMessage(methodName, value);
+                received |= c.CallMessage(methodName, value, out _);
             }
-        }
-
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            foreach (Component c in this.GetComponentsInChildren<Component>())
+            if (!received && options == SendMessageOptions.RequireReceiver)
             {
-                c.CallMessage(methodName, value);
+                Debug.LogError("SendMessage " + methodName + " has no receiver!", this);
             }
         }
 
@@ -359,10 +323,6 @@ namespace UnityEngine
             return null;
         }
 
-        public static GameObject FindWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
-
-        public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
-
         public static GameObject[] FindGameObjectsWithTag(string tag) { return AllGameObjects.Where(g => g.tag == tag && g.activeInHierarchy).ToArray(); }
     }
 
@@ -382,15 +342,7 @@ namespace UnityEngine
 
         public override string name { get { return this.gameObjectValue.name; } set { this.gameObjectValue.name = value; } }
 
-        public string tag { get { return this.gameObjectValue.tag; } set { this.gameObjectValue.tag = value; } }
-
-        public bool CompareTag(string tag) { return this.gameObjectValue.tag == tag; }
-
         public T GetComponent<T>() { return this.gameObjectValue.GetComponent<T>(); }
-
-        public Component GetComponent(Type type) { return this.gameObjectValue.GetComponent(type); }
-
-        public Component GetComponent(string type) { return this.gameObjectValue.GetComponent(type); }
 
         public T[] GetComponents<T>() { return this.gameObjectValue.GetComponents<T>(); }
 
@@ -398,30 +350,24 @@ namespace UnityEngine
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return this.gameObjectValue.GetComponentsInChildren<T>(includeInactive); }
 
-        public T[] GetComponentsInChildren<T>(bool includeInactive, List<T> result) { return this.gameObjectValue.GetComponentsInChildren<T>(includeInactive, result); }
-
         public T GetComponentInParent<T>() { return this.gameObjectValue.GetComponentInParent<T>(); }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) { return this.gameObjectValue.GetComponentsInParent<T>(includeInactive); }
-
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { this.gameObjectValue.SendMessage(methodName, value, options); }
-
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { this.gameObjectValue.BroadcastMessage(methodName, value, options); }
 
         internal virtual Component Clone() { return (Component)this.MemberwiseClone(); }
 
         internal void SendAwake()
         {
-            this.CallMessage("Awake", null);
+            this.CallMessage("Awake", null, out _);
             if (this.gameObjectValue.activeInHierarchy && (!(this is Behaviour b) || b.enabled))
             {
-                this.CallMessage("OnEnable", null);
+                this.CallMessage("OnEnable", null, out _);
             }
         }
 
-        /// <summary>Calls a message method (any access, inherited too) taking no or one argument; what it throws is logged, as Unity does.</summary>
-        internal object CallMessage(string methodName, object value)
+        /// <summary>Calls a message method (any access, inherited too) taking no or one argument; false when there is none.
+        /// What it throws is logged, as Unity does.</summary>
+        internal bool CallMessage(string methodName, object value, out object result)
         {
+            result = null;
             for (Type t = this.GetType(); t != null && t != typeof(Component); t = t.BaseType)
             {
                 foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -430,17 +376,17 @@ namespace UnityEngine
                     {
                         try
                         {
-                            return m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value });
+                            result = m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value });
                         }
                         catch (TargetInvocationException e)
                         {
                             Debug.LogException(e.InnerException, this);
-                            return null;
                         }
+                        return true;
                     }
                 }
             }
-            return null;
+            return false;
         }
     }
 
@@ -451,7 +397,7 @@ namespace UnityEngine
         public bool isActiveAndEnabled { get { return this.enabled && this.gameObject.activeInHierarchy; } }
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal readonly List<Transform> children = new List<Transform>();
         private Transform parentValue;
@@ -481,10 +427,6 @@ namespace UnityEngine
         }
 
         public Vector3 lossyScale { get { return this.parentValue == null ? this.localScale : Vector3.Scale(this.parentValue.lossyScale, this.localScale); } }
-
-        public Vector3 eulerAngles { get { return this.rotation.eulerAngles; } set { this.rotation = Quaternion.Euler(value); } }
-
-        public Vector3 localEulerAngles { get { return this.localRotation.eulerAngles; } set { this.localRotation = Quaternion.Euler(value); } }
 
         public Vector3 TransformPoint(Vector3 p) { return this.position + this.rotation * Vector3.Scale(this.lossyScale, p); }
 
@@ -535,22 +477,7 @@ namespace UnityEngine
             return current;
         }
 
-        public Transform FindChild(string name) { return this.Find(name); }
-
         public int GetSiblingIndex() { return this.parentValue == null ? 0 : this.parentValue.children.IndexOf(this); }
-
-        public void SetSiblingIndex(int index)
-        {
-            if (this.parentValue != null)
-            {
-                this.parentValue.children.Remove(this);
-                this.parentValue.children.Insert(Math.Min(Math.Max(index, 0), this.parentValue.children.Count), this);
-            }
-        }
-
-        public void SetAsFirstSibling() { this.SetSiblingIndex(0); }
-
-        public void SetAsLastSibling() { this.SetSiblingIndex(int.MaxValue); }
 
         public bool IsChildOf(Transform parent)
         {
@@ -564,51 +491,33 @@ namespace UnityEngine
             return false;
         }
 
-        public void DetachChildren()
-        {
-            foreach (Transform child in this.children.ToList())
-            {
-                child.SetParent(null);
-            }
-        }
-
-        public IEnumerator GetEnumerator() { return this.children.ToList().GetEnumerator(); }
     }
 
     /// <summary>Base of the view's scripts. Coroutines run synchronously to their end when started.</summary>
     public class MonoBehaviour : Behaviour
     {
         private List<Coroutine> running = new List<Coroutine>();
-        private HashSet<string> invoking = new HashSet<string>();
 
         internal override Component Clone()
         {
             var copy = (MonoBehaviour)base.Clone();
             copy.running = new List<Coroutine>();
-            copy.invoking = new HashSet<string>();
             return copy;
         }
-
-        public bool useGUILayout { get; set; } = true;
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             var co = new Coroutine(routine);
             this.running.Add(co);
-            try
-            {
-                co.Run(() => this.destroyed);
-            }
-            finally
-            {
-                this.running.Remove(co);
-            }
+            co.Run(() => this.destroyed);
+            this.running.Remove(co);
             return co;
         }
 
         public Coroutine StartCoroutine(string methodName, object value = null)
         {
-            return this.StartCoroutine((IEnumerator)this.CallMessage(methodName, value));
+            this.CallMessage(methodName, value, out object routine);
+            return this.StartCoroutine((IEnumerator)routine);
         }
 
         public void StopCoroutine(Coroutine routine)
@@ -642,26 +551,6 @@ namespace UnityEngine
                 co.stopped = true;
             }
         }
-
-        /// <summary>No clock runs here: the method is called at once.</summary>
-        public void Invoke(string methodName, float time) { this.CallMessage(methodName, null); }
-
-        /// <summary>Calls the method once at once and keeps it marked as repeating until CancelInvoke.</summary>
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-        {
-            this.invoking.Add(methodName);
-            this.CallMessage(methodName, null);
-        }
-
-        public void CancelInvoke() { this.invoking.Clear(); }
-
-        public void CancelInvoke(string methodName) { this.invoking.Remove(methodName); }
-
-        public bool IsInvoking(string methodName) { return this.invoking.Contains(methodName); }
-
-        public bool IsInvoking() { return this.invoking.Count > 0; }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class YieldInstruction

@@ -9,8 +9,6 @@ namespace UnityEngine
     /// <summary>Loads done at once: every operation is already finished.</summary>
     public class AsyncOperation : YieldInstruction
     {
-        public bool isDone { get { return true; } }
-
         public float progress { get { return 1f; } }
     }
 
@@ -56,7 +54,7 @@ namespace UnityEngine
     }
 
     /// <summary>Connects to nothing: done at once with an error and no data.</summary>
-    public class WWW : IDisposable
+    public class WWW
     {
         public WWW(string url) { this.url = url; }
 
@@ -71,8 +69,6 @@ namespace UnityEngine
         public int bytesDownloaded { get { return 0; } }
 
         public Texture2D textureNonReadable { get { return null; } }
-
-        public void Dispose() { }
     }
 
     /// <summary>There is no Java VM here: making a Java object fails, as it does in Unity off Android.</summary>
@@ -85,8 +81,6 @@ namespace UnityEngine
         public void Call(string methodName, params object[] args) { throw NoJava(); }
 
         public T Call<T>(string methodName, params object[] args) { throw NoJava(); }
-
-        public void CallStatic(string methodName, params object[] args) { throw NoJava(); }
 
         public T CallStatic<T>(string methodName, params object[] args) { throw NoJava(); }
 
@@ -128,8 +122,7 @@ namespace UnityEngine.SocialPlatforms
         Online,
         OnlineAndAway,
         OnlineAndBusy,
-        Offline,
-        Playing
+        Offline
     }
 
     public interface IUserProfile
@@ -248,13 +241,7 @@ namespace UnityEngine.Analytics
     public enum AnalyticsResult
     {
         Ok,
-        NotInitialized,
-        AnalyticsDisabled,
-        TooManyItems,
-        SizeLimitReached,
-        TooManyRequests,
-        InvalidData,
-        UnsupportedPlatform
+        NotInitialized
     }
 
     /// <summary>No analytics service is set up: nothing is sent.</summary>

@@ -20,8 +20,6 @@ namespace UnityEngine
 
     public class AudioSource : Behaviour
     {
-        public AudioClip clip { get; set; }
-
         public bool isPlaying { get; private set; }
 
         public void Play() { this.isPlaying = true; }
