@@ -336,7 +336,7 @@ namespace Handelabra.Sentinels.Engine.Controller
         /// then lets the hero choose cards to move. If both or neither of searchDeck and
         /// searchTrash are set, the player chooses between deck and trash.
         /// </summary>
-        protected IEnumerator SearchForCards(HeroTurnTakerController hero, bool searchDeck, bool searchTrash, int? minNumberOfCards, int maxNumberOfCards, LinqCardCriteria cardCriteria, bool putIntoPlay, bool putInHand, bool putOnDeck, bool optional = false, List<SelectCardDecision> storedResults = null, bool autoDecideCard = false, bool? shuffleAfterwards = null)
+        protected IEnumerator SearchForCards(HeroTurnTakerController hero, bool searchDeck, bool searchTrash, int? minNumberOfCards, int maxNumberOfCards, LinqCardCriteria cardCriteria, bool putIntoPlay = false, bool putInHand = true, bool putOnDeck = false, bool optional = false, List<SelectCardDecision> storedResults = null, bool autoDecideCard = false, bool? shuffleAfterwards = null)
         {
             List<MoveCardDestination> possibleDestinations = new List<MoveCardDestination>();
             // Putting into play always uses the hero's own play area, whichever turn taker owns

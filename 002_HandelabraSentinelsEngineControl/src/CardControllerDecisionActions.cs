@@ -542,14 +542,14 @@ namespace Handelabra.Sentinels.Engine.Controller {
 		/// If you need that, then use the other version.<para/>
 		/// Try to use the most specific version of this that you can.
 		/// </summary>
-		public IEnumerator SelectTargetAndDealDamage(Card source, int amount, DamageType damageType, bool optional = false, bool isIrreducible = false, Func<Card, bool> additionalCriteria = null, List<SelectCardDecision> storedResultsDecision = null, List<DealDamageAction> storedResultsAction = null,
+		public IEnumerator SelectTargetAndDealDamage(Card source, int amount, DamageType damageType, bool optional = false, bool isIrreducible = false, Func<Card, bool> additionalCriteria = null, List<SelectCardDecision> storedResultsDecision = null, List<DealDamageAction> storedResults = null,
 			bool allowAutoDecide = false, bool autoDecide = false, IEnumerable<DealDamageAction> followUpDamageInformation = null, Func<DealDamageAction, IEnumerator> addStatusEffect = null, bool selectEvenIfCannotDealDamage = false, int? sequenceIndex = null, StatusEffect statusEffectSource = null)
 		{
 			// A single target: optional means zero targets are required, otherwise exactly one.
 			// For example optional false gives requiredTargets 1 with the count fixed at 1, and
 			// the count is not changeable by the caller.
 			int? requiredTargets = optional ? 0 : 1;
-			IEnumerator e = this.SelectTargetsAndDealDamage(source, amount, damageType, 1, false, requiredTargets, isIrreducible, allowAutoDecide, autoDecide, additionalCriteria, storedResultsDecision, storedResultsAction, followUpDamageInformation, addStatusEffect, selectEvenIfCannotDealDamage, sequenceIndex, statusEffectSource: statusEffectSource);
+			IEnumerator e = this.SelectTargetsAndDealDamage(source, amount, damageType, 1, false, requiredTargets, isIrreducible, allowAutoDecide, autoDecide, additionalCriteria, storedResultsDecision, storedResults, followUpDamageInformation, addStatusEffect, selectEvenIfCannotDealDamage, sequenceIndex, statusEffectSource: statusEffectSource);
 			if (UseUnityCoroutines)
 				yield return this.GameController.StartCoroutine(e);
 			else

@@ -23,7 +23,7 @@ namespace Handelabra.Sentinels.Engine.Controller.AbsoluteZero
             // The amount is read when the power is used. For example, fire hits of 2 and 3 since
             // the last turn give 5 cold damage, and with no fire damage it deals 0.
             var amount = GetFireDamageToAbsoluteZeroSinceLastTurn();
-            IEnumerator dealDamageE = this.SelectTargetAndDealDamage(this.CharacterCard, amount, DamageType.Cold, targetCriteria: c => !c.IsHero);
+            IEnumerator dealDamageE = this.SelectTargetAndDealDamage(this.CharacterCard, amount, DamageType.Cold, additionalCriteria: c => !c.IsHero);
             if (base.UseUnityCoroutines)
             {
                 yield return base.GameController.StartCoroutine(dealDamageE);

@@ -19,7 +19,7 @@ namespace Handelabra.Sentinels.Engine.Controller.AbsoluteZero
         {
             // Collects the first choice so the fire hit must pick a different target.
             var targets = new List<SelectCardDecision>();
-            IEnumerator dealDamageE = this.SelectTargetAndDealDamage(this.CharacterCard, 2, DamageType.Cold, targets: targets);
+            IEnumerator dealDamageE = this.SelectTargetAndDealDamage(this.CharacterCard, 2, DamageType.Cold, storedResultsDecision: targets);
 
             if (base.UseUnityCoroutines)
             {
@@ -30,7 +30,7 @@ namespace Handelabra.Sentinels.Engine.Controller.AbsoluteZero
                 base.GameController.ExhaustCoroutine(dealDamageE);
             }
             // A hero target could be chosen here, because no non-hero filter is used.
-            IEnumerator dealDamageE2 = this.SelectTargetAndDealDamage(this.CharacterCard, 2, DamageType.Fire, targetCriteria: (Card card) => !targets.Select((SelectCardDecision d) => d.SelectedCard).Contains(card));
+            IEnumerator dealDamageE2 = this.SelectTargetAndDealDamage(this.CharacterCard, 2, DamageType.Fire, additionalCriteria: (Card card) => !targets.Select((SelectCardDecision d) => d.SelectedCard).Contains(card));
             if (base.UseUnityCoroutines)
             {
                 yield return base.GameController.StartCoroutine(dealDamageE2);

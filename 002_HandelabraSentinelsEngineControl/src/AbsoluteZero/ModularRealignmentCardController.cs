@@ -20,7 +20,7 @@ namespace Handelabra.Sentinels.Engine.Controller.AbsoluteZero
         {
             // Picks one equipment from the trash, and the player chooses whether it goes into play
             // or into hand.
-            IEnumerator e = base.SelectCardFromLocationAndMoveIt((TurnTakerController)this.HeroTurnTakerController, this.HeroTurnTakerController.HeroTurnTaker.Trash, new LinqCardCriteria((Card c) => this.IsEquipment(c), "equipment"), (IEnumerable<MoveCardDestination>)new MoveCardDestination[2]
+            IEnumerator e = base.SelectCardFromLocationAndMoveIt(this.HeroTurnTakerController, this.HeroTurnTakerController.HeroTurnTaker.Trash, new LinqCardCriteria((Card c) => this.IsEquipment(c), "equipment"), (IEnumerable<MoveCardDestination>)new MoveCardDestination[2]
             {
                 new MoveCardDestination(this.HeroTurnTakerController.HeroTurnTaker.PlayArea, false, false, false),
                 new MoveCardDestination(this.HeroTurnTakerController.HeroTurnTaker.Hand, false, false, false)

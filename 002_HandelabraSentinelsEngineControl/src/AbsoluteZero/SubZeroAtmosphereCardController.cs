@@ -123,7 +123,7 @@ namespace Handelabra.Sentinels.Engine.Controller.AbsoluteZero
                                        where phase.IsEnd
                                        select phase).First<TurnPhase>();
                 PhaseChangeAction endOfVillainTurn = new PhaseChangeAction(GetCardSource(null), null, turnPhase, turnPhase.IsEphemeral);
-                IEnumerable<ITrigger> changeMe = FindTriggersWhere((ITrigger t) => t is PhaseChangeTrigger && this.IsVillain(t.CardSource.Card.Owner) && t.DoesMatchTypeAndCriteria(endOfVillainTurn), null);
+                IEnumerable<ITrigger> changeMe = FindTriggersWhere((ITrigger t) => t is PhaseChangeTrigger && this.IsVillain(t.CardSource.Card.Owner) && t.DoesMatchTypeAndCriteria(endOfVillainTurn));
                 changeMe.ForEach(delegate (ITrigger t)
                 {
                     this.ApplyChangeTo((PhaseChangeTrigger)t);
@@ -183,7 +183,7 @@ namespace Handelabra.Sentinels.Engine.Controller.AbsoluteZero
                     PhaseChangeAction phase = new PhaseChangeAction(GetCardSource(null), null, turnPhase, turnPhase.IsEphemeral);
                     bool flag = trigger.CardSource.CardController.CardWithoutReplacements.IsInPlayAndHasGameText;
                     bool flag2 = trigger.DoesMatchTypeAndCriteria(phase);
-                    bool flag3 = FindTriggersWhere((ITrigger t) => t != trigger && t.CardSource.CardController.CardWithoutReplacements == trigger.CardSource.CardController.CardWithoutReplacements, null).FirstOrDefault<ITrigger>() != null;
+                    bool flag3 = FindTriggersWhere((ITrigger t) => t != trigger && t.CardSource.CardController.CardWithoutReplacements == trigger.CardSource.CardController.CardWithoutReplacements).FirstOrDefault<ITrigger>() != null;
                     if (flag && !flag2 && !flag3)
                     {
                         this.GameController.AddTemporaryInhibitor<PhaseChangeAction>(trigger.CardSource.CardController, (PhaseChangeAction phaseChange) => true, this.GetCardSource(null));

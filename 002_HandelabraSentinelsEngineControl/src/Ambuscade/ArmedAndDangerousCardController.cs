@@ -18,7 +18,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Ambuscade
         public override IEnumerator Play()
         {
             // Reveal cards from the top of the villain deck until you reveal a Device, then put it into play and return the other cards.
-            IEnumerator coroutine = RevealCards_PutSomeIntoPlay_ReturnNonMatchingCards(TurnTaker.Deck, new LinqCardCriteria((Card c) => c.IsDevice, "device"), numberOfCardsToPut: 1);
+            IEnumerator coroutine = RevealCards_PutSomeIntoPlay_ReturnNonMatchingCards(TurnTaker.Deck, new LinqCardCriteria((Card c) => c.IsDevice, "device"), numberOfMatches: 1);
             if (UseUnityCoroutines)
             {
                 yield return base.GameController.StartCoroutine(coroutine);

@@ -45,9 +45,8 @@ namespace Handelabra.Sentinels.Engine.Controller.AmbuscadeTeam
                 //filter, making sure anything that shouldn't move isn't moved
                 cards = cards.Where((Card c) => !c.IsCharacter && !(c.IsNemesis && c.Location.IsInPlay) && !c.Location.IsOffToTheSide);
 
-                // overrideIndestructible makes indestructible cards go out of game too instead of
-                // staying put.
-                IEnumerator moveCards = BulkMoveCards(cards, base.TurnTakerControllerWithoutReplacements.TurnTaker.OutOfGame, overrideIndestructible: true);
+                // A bulk move does not stop at indestructible cards, so they go out of game too.
+                IEnumerator moveCards = BulkMoveCards(cards, base.TurnTakerControllerWithoutReplacements.TurnTaker.OutOfGame);
                 Log.Debug("All of " + base.TurnTakerControllerWithoutReplacements.Name + "'s cards are removed from the game except in play Nemesis cards.");
                 if (UseUnityCoroutines)
                 {
@@ -208,7 +207,7 @@ namespace Handelabra.Sentinels.Engine.Controller.AmbuscadeTeam
                 IEnumerator cancelCoroutine = CancelAction(d, showOutput : false);
 
                 //move the card out of the game
-                IEnumerator moveCoroutine = MoveCard(d.CardToDestroy.Card, d.CardToDestroy.TurnTaker.OutOfGame, showOutput: false);
+                IEnumerator moveCoroutine = MoveCard(d.CardToDestroy.Card, d.CardToDestroy.TurnTaker.OutOfGame, showMessage: false);
 
                 //say what happened
                 IEnumerator messageCoroutine = SendMessage(Card.Title + " removes " + d.CardToDestroy.Card.Title + " from the game!", Priority.Medium, new Card[] { d.CardToDestroy.Card });

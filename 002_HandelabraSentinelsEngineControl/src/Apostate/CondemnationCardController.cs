@@ -10,7 +10,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Apostate
         public CondemnationCardController(Card card, TurnTakerController turnTakerController)
             : base(card, turnTakerController)
         {
-            SpecialStringMaker.ShowHeroTargetWithHighestHP(numberOfTargets: 1, numberOfHighest: 1);
+            SpecialStringMaker.ShowHeroTargetWithHighestHP(numberOfTargets: 1, ranking: 1);
         }
 
         public override void AddTriggers()

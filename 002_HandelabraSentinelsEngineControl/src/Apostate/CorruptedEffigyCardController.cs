@@ -24,7 +24,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Apostate
         {
             // Searches both deck and trash for the Runes and plays them at the end of each villain
             // turn.
-            IEnumerator e = PlayCardFromLocations(new Location[] { this.TurnTaker.Deck, this.TurnTaker.Trash }, RUNES_OF_MALEDICTION, true, responsibleTurnTaker: null);
+            IEnumerator e = PlayCardFromLocations(new Location[] { this.TurnTaker.Deck, this.TurnTaker.Trash }, RUNES_OF_MALEDICTION, true);
             if (base.UseUnityCoroutines)
             {
                 yield return this.GameController.StartCoroutine(e);

@@ -11,7 +11,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Apostate
     {
         public RemorselessProvocationCardController(Card card, TurnTakerController turnTakerController) : base(card, turnTakerController)
         {
-            SpecialStringMaker.ShowHeroTargetWithHighestHP(numberOfTargets: 1, numberOfHighest: 1);
+            SpecialStringMaker.ShowHeroTargetWithHighestHP(numberOfTargets: 1, ranking: 1);
         }
 
         public override IEnumerator Play()

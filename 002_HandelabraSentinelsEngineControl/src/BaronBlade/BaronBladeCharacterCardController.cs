@@ -154,7 +154,7 @@ namespace Handelabra.Sentinels.Engine.Controller.BaronBlade
 				List<Card> cardsList = new List<Card>(TurnTaker.Trash.Cards);
 				foreach (Card card in cardsList)
 				{
-					IEnumerator move = MoveCard(card, TurnTaker.Deck, isPutIntoPlay: false, shuffledTrashIntoDeck: false, doesNotEnterPlay: false, showMessage: true);
+					IEnumerator move = MoveCard(card, TurnTaker.Deck, isPutIntoPlay: false, showMessage: true);
 					if (UseUnityCoroutines)
 					{
 						yield return GameController.StartCoroutine(move);
@@ -181,7 +181,7 @@ namespace Handelabra.Sentinels.Engine.Controller.BaronBlade
 				// trash.
 				if (!mdp.IsUnderCard)
 				{
-					IEnumerator move = MoveCard(mdp, TurnTaker.Trash, isPutIntoPlay: false, shuffledTrashIntoDeck: false, doesNotEnterPlay: false, showMessage: true);
+					IEnumerator move = MoveCard(mdp, TurnTaker.Trash, isPutIntoPlay: false, showMessage: true);
 					if (UseUnityCoroutines)
 					{
 						yield return GameController.StartCoroutine(move);

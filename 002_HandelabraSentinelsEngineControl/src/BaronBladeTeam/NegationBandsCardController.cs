@@ -35,7 +35,7 @@ namespace Handelabra.Sentinels.Engine.Controller.BaronBladeTeam
         {
             // The trigger is stored so the reduction can be credited to it; it fires only once per
             // turn and only on damage that can be dealt.
-            this._reduceTrigger = AddReduceDamageTrigger((dd) => !this.HasBeenSetToTrueThisTurn(FirstTimeWouldBeDealtDamage) && dd.CanDealDamage, ReduceDamageResponse, (Card c) => c == this.CharacterCard, showOutput: true);
+            this._reduceTrigger = AddReduceDamageTrigger((dd) => !this.HasBeenSetToTrueThisTurn(FirstTimeWouldBeDealtDamage) && dd.CanDealDamage, ReduceDamageResponse, (Card c) => c == this.CharacterCard, oncePerTurn: true);
         }
 
         private IEnumerator ReduceDamageResponse(DealDamageAction dd)
@@ -47,7 +47,7 @@ namespace Handelabra.Sentinels.Engine.Controller.BaronBladeTeam
             // Reducing by the full amount stops the damage completely, for example 5 becomes 0;
             // the character then gains 2 HP.
             IEnumerator coroutine = base.ReduceDamage(dd, dd.Amount, this._reduceTrigger);
-            IEnumerator coroutine2 = this.GainHP(this.CharacterCard, 2, null);
+            IEnumerator coroutine2 = this.GainHP(this.CharacterCard, 2);
 
             if (base.UseUnityCoroutines)
             {

@@ -26,10 +26,10 @@ namespace Handelabra.Sentinels.Engine.Controller.BaronBladeTeam
         {
             // Checks only visible in-play cards first, so the selection is never started with
             // nothing to choose from.
-            if (GameController.FindCardsWhere(c => c.IsInPlay && c.IsHero && (this.IsEquipment(c) || c.IsOngoing), visibleOnly: true).Any())
+            if (GameController.FindCardsWhere(c => c.IsInPlay && c.IsHero && (this.IsEquipment(c) || c.IsOngoing), true).Any())
             {            
                 var storedResults = new List<DestroyCardAction>();
-                IEnumerator coroutine = this.SelectAndDestroyCards(this.DecisionMaker, new LinqCardCriteria((Card c) => c.IsHero && (this.IsEquipment(c) || c.IsOngoing), "hero ongoing or equipment"), 2, false, storedResults: storedResults);
+                IEnumerator coroutine = this.SelectAndDestroyCards(this.DecisionMaker, new LinqCardCriteria((Card c) => c.IsHero && (this.IsEquipment(c) || c.IsOngoing), "hero ongoing or equipment"), 2, false, storedResultsAction: storedResults);
                 if(base.UseUnityCoroutines)
                 {
                     yield return this.GameController.StartCoroutine(coroutine);

@@ -21,8 +21,7 @@ namespace Handelabra.Sentinels.Engine.Controller.BaronBladeTeam
             IEnumerator coroutine = this.PlayTopCardOfEachDeckInTurnOrder(ttc => 
                 ttc.IsVillainTeam && ttc != this.TurnTakerController && !ttc.TurnTaker.IsIncapacitatedOrOutOfGame,
                 this.TurnTaker,
-                isPutIntoPlay: false,
-                showMessage: false);
+                isPutIntoPlay: false);
             
             if (this.UseUnityCoroutines)
             {

@@ -3,7 +3,7 @@ using Handelabra.Sentinels.Engine.Model;
 using System.Collections;
 using System.Linq;
 
-namespace Handelabra.Sentinels.Engine.Controller.Bloodsworn
+namespace Handelabra.Sentinels.Engine.Controller.KaargraWarfang
 {
     /// <summary>
     /// One-shot that revives Gladiators from the trash and can flip an untargetable character card

@@ -4,7 +4,7 @@ using System.Linq;
 using Handelabra.Sentinels.Engine.Model;
 using System.Collections;
 
-namespace Handelabra.Sentinels.Engine.Controller.Bloodsworn
+namespace Handelabra.Sentinels.Engine.Controller.KaargraWarfang
 {
     /// <summary>
     /// Minion that chips every hero target each turn and feeds the favour pool when it hits more

@@ -1,6 +1,6 @@
 using Handelabra.Sentinels.Engine.Model;
 
-namespace Handelabra.Sentinels.Engine.Controller.Bloodsworn
+namespace Handelabra.Sentinels.Engine.Controller.KaargraWarfang
 {
     /// <summary>
     /// Durable minion that punishes the hero with the biggest board.

@@ -4,7 +4,7 @@ using System.Linq;
 using Handelabra.Sentinels.Engine.Model;
 using System.Collections;
 
-namespace Handelabra.Sentinels.Engine.Controller.Bloodsworn
+namespace Handelabra.Sentinels.Engine.Controller.KaargraWarfang
 {
     /// <summary>
     /// Minion that hits the strongest hero and converts environment cards into favour tokens.

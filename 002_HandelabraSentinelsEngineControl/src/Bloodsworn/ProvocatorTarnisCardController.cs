@@ -1,6 +1,6 @@
 using Handelabra.Sentinels.Engine.Model;
 
-namespace Handelabra.Sentinels.Engine.Controller.Bloodsworn
+namespace Handelabra.Sentinels.Engine.Controller.KaargraWarfang
 {
     /// <summary>
     /// Minion that protects other villains by drawing the first hit each turn, and strikes the

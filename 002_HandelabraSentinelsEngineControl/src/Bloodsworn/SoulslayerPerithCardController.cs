@@ -1,6 +1,6 @@
 using Handelabra.Sentinels.Engine.Model;
 
-namespace Handelabra.Sentinels.Engine.Controller.Bloodsworn
+namespace Handelabra.Sentinels.Engine.Controller.KaargraWarfang
 {
     /// <summary>
     /// Minion that picks off weak non-villain targets and chains extra damage when it destroys one.

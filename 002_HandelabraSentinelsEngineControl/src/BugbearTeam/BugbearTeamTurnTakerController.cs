@@ -394,7 +394,7 @@ namespace Handelabra.Sentinels.Engine.Controller.BugbearTeam
             List<Card> lowestTarget = new List<Card>();
             // Targets are told apart from Bugbear by identifier, so no card sharing Bugbear's
             // identifier can be picked.
-            IEnumerator coroutine = FindTargetWithLowestHitPoints(1, (Card c) =>  c.IsVillain && c.Identifier != CharacterCard.Identifier, lowestTarget,cardSource: null);
+            IEnumerator coroutine = GameController.FindTargetWithLowestHitPoints(1, (Card c) =>  c.IsVillain && c.Identifier != CharacterCard.Identifier, lowestTarget,cardSource: null);
             if (UseUnityCoroutines)
             {
                 yield return GameController.StartCoroutine(coroutine);
@@ -484,7 +484,7 @@ namespace Handelabra.Sentinels.Engine.Controller.BugbearTeam
         public override IEnumerator Play()
         {
             List<DealDamageAction> storedResults = new List<DealDamageAction>();
-            IEnumerator coroutine = DealDamageToHighestHP(CharacterCard, 1, c => !c.IsVillain, 4, DamageType.Melee, decisionSources: null, storedResults: storedResults);
+            IEnumerator coroutine = DealDamageToHighestHP(CharacterCard, 1, c => !c.IsVillain, 4, DamageType.Melee, storedResults: storedResults);
             if (UseUnityCoroutines)
             {
                 yield return GameController.StartCoroutine(coroutine);

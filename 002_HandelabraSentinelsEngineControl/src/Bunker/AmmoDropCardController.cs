@@ -41,7 +41,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Bunker
         {
             // The draw is optional, so the player may decline it. The message is sent first so the
             // log explains the draw.
-            IEnumerator drawCard = DrawCard(null, optional: true);
+            IEnumerator drawCard = DrawCard((HeroTurnTaker)null, optional: true);
             string description = string.Format("{0} allows {1} to draw a card.", Card.Title, TurnTaker.Name);
             IEnumerator message = GameController.SendMessageAction(description, Priority.Medium, GetCardSource());
             if (UseUnityCoroutines)

@@ -109,7 +109,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Bunker
         {
             if (allowExtraPower)
             {
-                IEnumerator additional = AdditionalPhaseActionThisTurn(toWhom, Phase.UsePower);
+                IEnumerator additional = AdditionalPhaseActionThisTurn(toWhom, Phase.UsePower, 1);
                 if (UseUnityCoroutines)
                 {
                     yield return GameController.StartCoroutine(additional);

@@ -22,7 +22,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Bunker
                 case 0:
                     {
                         // Incap 0 has one hero play a card, and this hero can be chosen too.
-                        IEnumerator playCardE = SelectHeroToPlayCard(HeroTurnTakerController, canBeDeclined: false, canTargetSelf: true, shouldBeActiveTurnTaker: false, null, null, null, canTargetUndecidedTurnTakers: false, cardIsPhysical: true);
+                        IEnumerator playCardE = SelectHeroToPlayCard(HeroTurnTakerController, false, true, false, null, null, null, false, true);
                         if (UseUnityCoroutines)
                         {
                             yield return GameController.StartCoroutine(playCardE);

@@ -24,7 +24,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Bunker
 					{
 						// The chosen hero draws one card, with players allowed to be picked as the
 						// drawing hero.
-						IEnumerator draw = SelectHeroToDrawCard(DecisionMaker, arePlayersAllowed: true);
+						IEnumerator draw = SelectHeroToDrawCard(DecisionMaker);
 						if (base.UseUnityCoroutines)
 						{
 							yield return base.GameController.StartCoroutine(draw);
@@ -123,7 +123,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Bunker
 			 * and replace the cards that do not match.
 			 */
 			IEnumerator e = RevealTopCardOfEachDeck_PlaySome_ReplaceNonMatching(DecisionMaker, new LinqCardCriteria((Card c) => c.IsMode, "mode"), 
-				1, 1, new LinqTurnTakerCriteria((TurnTaker tt) => tt.IsHero && !tt.IsIncapacitatedOrOutOfGame, "hero"), allowAnyNumberOfReplacements: false);
+				1, 1, new LinqTurnTakerCriteria((TurnTaker tt) => tt.IsHero && !tt.IsIncapacitatedOrOutOfGame, "hero"));
 			if (base.UseUnityCoroutines)
 			{
 				yield return base.GameController.StartCoroutine(e);

@@ -24,7 +24,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Bunker
                 case 0:
                     {
                         // Incap 0 has one hero use a power, and this hero can be chosen.
-                        IEnumerator usePowerE = SelectHeroToUsePower(HeroTurnTakerController, canBeDeclined: false, canTargetSelf: true, shouldBeActiveTurnTaker: false, null, null, activateAbility: true);
+                        IEnumerator usePowerE = SelectHeroToUsePower(HeroTurnTakerController, false, true, false, null, null, true);
                         if (UseUnityCoroutines)
                         {
                             yield return GameController.StartCoroutine(usePowerE);

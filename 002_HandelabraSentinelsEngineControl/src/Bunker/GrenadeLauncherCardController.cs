@@ -23,13 +23,13 @@ namespace Handelabra.Sentinels.Engine.Controller.Bunker
             // Every damage result is collected here, so the second and third picks can leave out
             // targets that were already hit.
             List<DealDamageAction> targets = new List<DealDamageAction>();
-            IEnumerator firstDamage = SelectTargetAndDealDamage(CharacterCard, 2, DamageType.Projectile, isIndependent: false, optional: false, null, null, targets);
+            IEnumerator firstDamage = SelectTargetAndDealDamage(CharacterCard, 2, DamageType.Projectile, false, false, null, null, targets);
             // The filter is read when this step runs, not when it is built, so it sees the first
             // hit. Three distinct targets are needed for all three hits.
-            IEnumerator secondDamage = SelectTargetAndDealDamage(CharacterCard, 2, DamageType.Projectile, isIndependent: true, optional: false, (Card c) => !targets.Select((DealDamageAction d) => d.Target).Contains(c), null, targets);
+            IEnumerator secondDamage = SelectTargetAndDealDamage(CharacterCard, 2, DamageType.Projectile, false, false, (Card c) => !targets.Select((DealDamageAction d) => d.Target).Contains(c), null, targets);
             // This excludes both earlier targets. With two targets in play, only two hits can
             // land.
-            IEnumerator thirdDamage = SelectTargetAndDealDamage(CharacterCard, 1, DamageType.Projectile, isIndependent: true, optional: false, (Card c) => !targets.Select((DealDamageAction d) => d.Target).Contains(c), null, targets);
+            IEnumerator thirdDamage = SelectTargetAndDealDamage(CharacterCard, 1, DamageType.Projectile, false, false, (Card c) => !targets.Select((DealDamageAction d) => d.Target).Contains(c), null, targets);
             if (UseUnityCoroutines)
             {
                 yield return GameController.StartCoroutine(firstDamage);

@@ -59,7 +59,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Bunker
         private IEnumerator MoveCardsUnderThisCardToTrash()
         {
             // All stored cards move as one single move.
-            IEnumerator move = MoveCards(Card.UnderLocation.Cards, TurnTaker.Trash, treatAsOneMove: true);
+            IEnumerator move = BulkMoveCards(Card.UnderLocation.Cards, TurnTaker.Trash);
             if (UseUnityCoroutines)
             {
                 yield return GameController.StartCoroutine(move);

@@ -41,7 +41,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Bunker
 						SelectTurnTakerDecision selectResult = storedResults.FirstOrDefault();
 						if(selectResult != null)
 						{
-							e = BulkMoveCards(selectResult.SelectedTurnTaker.Deck.Cards, selectResult.SelectedTurnTaker.Trash, evenIfIndestructible: true, responsibleTurnTaker: DecisionMaker.TurnTaker, playSoundAfterCardMoved: false);
+							e = BulkMoveCards(selectResult.SelectedTurnTaker.Deck.Cards, selectResult.SelectedTurnTaker.Trash, responsibleTurnTaker: DecisionMaker.TurnTaker);
 							if (base.UseUnityCoroutines)
 							{
 								yield return base.GameController.StartCoroutine(e);
@@ -60,7 +60,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Bunker
 						List<DiscardCardAction> discardCardActions = new List<DiscardCardAction>();
 						// The discard is optional; the draw below needs exactly two cards actually
 						// discarded, so discarding only one draws nothing.
-						IEnumerator discard = SelectHeroToDiscardCards(DecisionMaker, numberOfCards: 2, isOptional: true, isPutIntoPlay: false, storedTurnTaker: selectTurnTakerDecisions, storedResultsDiscard: discardCardActions);
+						IEnumerator discard = SelectHeroToDiscardCards(DecisionMaker, 2, 2, optionalDiscardCard: true, storedResultsTurnTaker: selectTurnTakerDecisions, storedResultsDiscard: discardCardActions);
 						if (base.UseUnityCoroutines)
 						{
 							yield return base.GameController.StartCoroutine(discard);
@@ -95,7 +95,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Bunker
 						List<DestroyCardAction> destroyCardActions = new List<DestroyCardAction>();
 						// Only hero cards that are ongoing or equipment qualify.
 						IEnumerator e = SelectAndDestroyCard(DecisionMaker, new LinqCardCriteria((Card c) => c.IsHero && (c.IsOngoing || IsEquipment(c))
-						, "hero ongoing or equipment", haveCardSpecificFlavour: true), storedDestroyActions: destroyCardActions);
+						, "hero ongoing or equipment"), storedResultsAction: destroyCardActions);
 						if (base.UseUnityCoroutines)
 						{
 							yield return base.GameController.StartCoroutine(e);
@@ -144,7 +144,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Bunker
 			List<DestroyCardAction> storedResults = new List<DestroyCardAction>();
 			// Only this hero's own ongoing or equipment cards can be destroyed as the cost.
 			IEnumerator eDestroy = SelectAndDestroyCard(HeroTurnTakerController, new LinqCardCriteria((Card c) => c.Owner == Card.Owner && (c.IsOngoing || IsEquipment(c)),
-				"of your ongoing or equipment", haveCardSpecificFlavour: true), storedDestroyActions: storedResults);
+				"of your ongoing or equipment"), storedResultsAction: storedResults);
 			if (base.UseUnityCoroutines)
 			{
 				yield return base.GameController.StartCoroutine(eDestroy);
@@ -188,7 +188,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Bunker
 							new Function(DecisionMaker, "Use a Power", SelectionType.UsePower,
                                 () => SelectAndUsePower(DecisionMaker, false), !usedPower && GameController.CanUsePowers(DecisionMaker, GetCardSource(), true) && GameController.GetUsablePowersThisTurn(HeroTurnTakerController, true, false, true, true,null).Count() > 0)
 						};
-					IEnumerator eFunction = SelectAndPerformFunction(DecisionMaker, list, false, storedFunction, noFunctionMessage: getNoFunctionString());
+					IEnumerator eFunction = SelectAndPerformFunction(DecisionMaker, list, false, storedFunction, noSelectableFunctionMessage: getNoFunctionString());
                     if (base.UseUnityCoroutines)
                     {
                         yield return base.GameController.StartCoroutine(eFunction);

@@ -46,7 +46,7 @@ namespace Handelabra.Sentinels.Engine.Controller.CaptainCosmic
 
 			// Revealed cards go to the trash only after the damage, so the count above is taken
 			// while they are still revealed.
-			coroutine = MoveCards(storedResults, TurnTaker.Trash, autoDecide:true, showMessage: true);
+			coroutine = MoveCards(storedResults, TurnTaker.Trash, showIndividualMessages: true);
 			if (UseUnityCoroutines)
 			{
 				yield return GameController.StartCoroutine(coroutine);

@@ -108,7 +108,7 @@ namespace Handelabra.Sentinels.Engine.Controller.CaptainCosmic
 				{
 					List<DiscardCardAction> storedResults = new List<DiscardCardAction>();
 					//One hero may discard a card. If they do, they may draw 3 cards.
-					IEnumerator coroutine = SelectHeroToDiscardCard(HeroTurnTakerController, selectionType: SelectionType.DiscardCard, storedResults: storedResults);
+					IEnumerator coroutine = SelectHeroToDiscardCard(HeroTurnTakerController, selectionType: SelectionType.DiscardCard, storedResultsDiscard: storedResults);
 					if (UseUnityCoroutines)
 					{
 						yield return GameController.StartCoroutine(coroutine);
@@ -196,7 +196,7 @@ namespace Handelabra.Sentinels.Engine.Controller.CaptainCosmic
 			{
 				GameController.ExhaustCoroutine(coroutine);
 			}
-			coroutine = DrawACardOrPlayACard(decisionMaker);
+			coroutine = DrawACardOrPlayACard(decisionMaker, false);
 			if (UseUnityCoroutines)
 			{
 				yield return GameController.StartCoroutine(coroutine);

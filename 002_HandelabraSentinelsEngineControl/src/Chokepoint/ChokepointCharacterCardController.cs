@@ -245,7 +245,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Chokepoint
         {
             // Heals before dealing damage, so the 2 HP lands even if the damage is later
             // prevented.
-            IEnumerator coroutine = GainHP(CharacterCard, 2, null, null, null);
+            IEnumerator coroutine = GainHP(CharacterCard, 2);
             if (UseUnityCoroutines)
             {
                 yield return GameController.StartCoroutine(coroutine);

@@ -19,7 +19,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Chokepoint
 
         public override IEnumerator Play()
         {
-            IEnumerator gainHp = GainHP(CharacterCard, 5, null, null, null);
+            IEnumerator gainHp = GainHP(CharacterCard, 5);
             if (UseUnityCoroutines)
             {
                 yield return GameController.StartCoroutine(gainHp);

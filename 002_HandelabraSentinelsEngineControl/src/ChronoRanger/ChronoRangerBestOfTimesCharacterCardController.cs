@@ -18,7 +18,7 @@ namespace Handelabra.Sentinels.Engine.Controller.ChronoRanger
         public ChronoRangerBestOfTimesCharacterCardController(Card card, TurnTakerController turnTakerController) : base(card, turnTakerController)
         {
             // Lists the bounty cards in play so players can see which targets are marked.
-            base.SpecialStringMaker.ShowListOfCards(new LinqCardCriteria((Card c) => c.IsInPlay && c.IsBounty, "bounty"), null as Func<string>);
+            base.SpecialStringMaker.ShowListOfCards(new LinqCardCriteria((Card c) => c.IsInPlay && c.IsBounty, "bounty"), null as Func<bool>);
         }
 
         public override IEnumerator UsePower(int index = 0)

@@ -21,7 +21,7 @@ namespace Handelabra.Sentinels.Engine.Controller.ChronoRanger
             // Extra source flagged with an unknown damage type so target selection accounts for
             // the later chosen-type hit.
             List<DealDamageAction> damageSources = new List<DealDamageAction>() { new DealDamageAction(GetCardSource(), new DamageSource(base.GameController, base.CharacterCard), null, 1, DamageType.Cold) { UnknownDamageType = true } };
-            IEnumerator coroutine = this.SelectTargetAndDealDamage(this.CharacterCard, 1, DamageType.Projectile, targetAdditionalDamageSources: damageSources, storedResults: storedResults);
+            IEnumerator coroutine = this.SelectTargetAndDealDamage(this.CharacterCard, 1, DamageType.Projectile, followUpDamageInformation: damageSources, storedResultsDecision: storedResults);
             if (base.UseUnityCoroutines)
             {
                 yield return base.GameController.StartCoroutine(coroutine);

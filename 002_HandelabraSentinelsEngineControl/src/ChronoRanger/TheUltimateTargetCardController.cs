@@ -40,7 +40,7 @@ namespace Handelabra.Sentinels.Engine.Controller.ChronoRanger
                                               TriggerTiming.After);
             // Unlike the other bounties, this card survives its target leaving play by moving to
             // the target's owner's play area.
-            AddIfTheCardThatThisCardIsNextToLeavesPlayMoveItToTheirPlayAreaTrigger();
+            AddIfTheCardThatThisCardIsNextToLeavesPlayMoveItToTheirPlayAreaTrigger(false);
         }
 
         private IEnumerator UsePowerResponse(DealDamageAction dd)

@@ -52,7 +52,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Deadline
 					// Discarding is offered only while the hero has cards in hand. With an empty
 					// hand, only the shuffle option is shown, and its message explains why.
 					options.Add(new Function(hero, "Discard 1 card", SelectionType.DiscardCard, () => SelectAndDiscardCard(hero), hero.HasCardsInHand));
-					options.Add(new Function(hero, "Shuffle trash into deck", SelectionType.ShuffleTrashIntoDeck, () => ShuffleTrashIntoDeck(hero.TurnTaker), onlyDisplayIfFalse: hero.Name + " has no cards to discard, and must shuffle their trash into their deck."));
+					options.Add(new Function(hero, "Shuffle trash into deck", SelectionType.ShuffleTrashIntoDeck, () => ShuffleTrashIntoDeck(hero.TurnTaker), forcedActionMessage: hero.Name + " has no cards to discard, and must shuffle their trash into their deck."));
 					
 					coroutine = SelectAndPerformFunction(hero, options);
 					if (this.UseUnityCoroutines)

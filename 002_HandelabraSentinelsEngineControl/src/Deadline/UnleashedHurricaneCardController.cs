@@ -28,7 +28,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Deadline
 		private IEnumerator PutCardsOnDeckAndDealDamageResponse(PhaseChangeAction p)
 		{
 			//"... each player puts 1 card from their hand on their deck."
-			IEnumerator coroutine = EachPlayerMovesCards(1, 1, SelectionType.PutOnDeck, new LinqCardCriteria((Card card) => true, "cards in hand"), (HeroTurnTaker htt) => htt.Hand, (HeroTurnTaker htt) => new MoveCardDestination[1] { new MoveCardDestination(htt.Deck) }, H - 2);
+			IEnumerator coroutine = EachPlayerMovesCards(1, 1, SelectionType.MoveCardOnDeck, new LinqCardCriteria((Card card) => true, "cards in hand"), (HeroTurnTaker htt) => htt.Hand, (HeroTurnTaker htt) => new MoveCardDestination[1] { new MoveCardDestination(htt.Deck) }, H - 2);
 			if (this.UseUnityCoroutines)
 			{
 				yield return GameController.StartCoroutine(coroutine);

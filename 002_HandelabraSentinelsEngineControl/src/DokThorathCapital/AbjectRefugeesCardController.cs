@@ -19,7 +19,7 @@ namespace Handelabra.Sentinels.Engine.Controller.DokThorathCapital
 
         public override void AddTriggers()
         {
-            AddStartOfTurnTrigger(tt => tt == TurnTaker, p => EachPlayerDrawsACard(drawOptional: true), TriggerType.DrawCard);
+            AddStartOfTurnTrigger(tt => tt == TurnTaker, p => EachPlayerDrawsACard(optional: true), TriggerType.DrawCard);
 
             // The trigger runs before damage and only when the damage can actually be dealt.
             base.AddTrigger<DealDamageAction>(dd => dd.Target == Card && dd.CanDealDamage,
@@ -41,7 +41,7 @@ namespace Handelabra.Sentinels.Engine.Controller.DokThorathCapital
                 {
                     type = SelectionType.DiscardCardsNoRedirect;
                 }
-                IEnumerator coroutine = SelectHeroToDiscardCard(DecisionMaker, true, true, false, storedResults: storedResults, responsibleCard: dd, selectionType: type);
+                IEnumerator coroutine = SelectHeroToDiscardCard(DecisionMaker, true, true, false, storedResultsDiscard: storedResults, gameAction: dd, selectionType: type);
                 if (UseUnityCoroutines)
                 {
                     yield return GameController.StartCoroutine(coroutine);

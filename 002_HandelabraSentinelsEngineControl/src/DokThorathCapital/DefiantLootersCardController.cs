@@ -42,7 +42,7 @@ namespace Handelabra.Sentinels.Engine.Controller.DokThorathCapital
 
             // Incapacitated or out-of-game heroes are skipped. Villain and environment decks are
             // always included.
-            IEnumerator coroutine = base.DiscardTopCards(DecisionMaker, new LinqTurnTakerCriteria(tt => !tt.IsHero || !tt.ToHero().IsIncapacitatedOrOutOfGame, "villain, heroes, or environment"), (tt => tt.Deck), 1, storedResults: storedResults, sourceCriteria: c => !IsEquipment(c), optionalDiscardCardSource: TurnTaker);
+            IEnumerator coroutine = base.DiscardTopCards(DecisionMaker, new LinqTurnTakerCriteria(tt => !tt.IsHero || !tt.ToHero().IsIncapacitatedOrOutOfGame, "villain, heroes, or environment"), (tt => tt.Deck), 1, storedResultsMove: storedResults, showCards: c => !IsEquipment(c), responsibleTurnTaker: TurnTaker);
             if (base.UseUnityCoroutines)
             {
                 yield return base.GameController.StartCoroutine(coroutine);
@@ -74,7 +74,7 @@ namespace Handelabra.Sentinels.Engine.Controller.DokThorathCapital
             }
             // The card goes from trash to hand and never enters play, so play effects are not
             // triggered.
-            coroutine = MoveCard(m.CardToMove, m.CardToMove.Owner.ToHero().Hand, doesNotEnterPlay: true); //The card is in neither play, so we can use doesNotEnterPlay safely.
+            coroutine = MoveCard(m.CardToMove, m.CardToMove.Owner.ToHero().Hand);
             if (base.UseUnityCoroutines)
             {
                 yield return base.GameController.StartCoroutine(coroutine);

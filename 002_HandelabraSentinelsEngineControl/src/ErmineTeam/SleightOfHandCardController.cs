@@ -16,7 +16,7 @@ namespace Handelabra.Sentinels.Engine.Controller.ErmineTeam
         {
             // Each player moves 1 card from hand onto the top of their own deck; the criteria
             // accept any card in hand.
-            IEnumerator coroutine = EachPlayerMovesCards(new int?(1), 1, SelectionType.MoveCardToOtherHeroDeck, 
+            IEnumerator coroutine = EachPlayerMovesCards(new int?(1), 1, SelectionType.MoveCardOnDeck, 
                 new LinqCardCriteria(delegate(Card c)
                 {
                     return true;

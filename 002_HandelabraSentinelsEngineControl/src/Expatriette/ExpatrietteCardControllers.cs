@@ -367,7 +367,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Expatriette
         {
             //Destroy an Environment or Ongoing
             List<DestroyCardAction> storedResults = new List<DestroyCardAction>();
-            IEnumerator destroyCoroutine = this.SelectAndDestroyCard(this.HeroTurnTakerController, new LinqCardCriteria((Card c) => c.IsOngoing || c.IsEnvironment, "ongoing or environment"), storedResults: storedResults);
+            IEnumerator destroyCoroutine = this.SelectAndDestroyCard(this.HeroTurnTakerController, new LinqCardCriteria((Card c) => c.IsOngoing || c.IsEnvironment, "ongoing or environment"), storedResultsAction: storedResults);
             if (UseUnityCoroutines)
             {
                 yield return this.GameController.StartCoroutine(destroyCoroutine);

@@ -82,7 +82,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Fanatic
                         // The selection is stored so it can be read after the coroutine finishes;
                         // an empty list means no target was chosen, and then no effect is added.
                         List<SelectCardDecision> storedSelection = new List<SelectCardDecision>();
-                        IEnumerator coroutine = base.SelectCard(base.DecisionMaker, SelectionType.RedirectDamage, new LinqCardCriteria((Card c) => c.IsTarget && c.IsInPlay, null), storedSelection, false, null);
+                        IEnumerator coroutine = base.SelectCard(base.DecisionMaker, SelectionType.RedirectDamage, new LinqCardCriteria((Card c) => c.IsTarget && c.IsInPlay, (string)null), storedSelection, false, null);
                         if (base.UseUnityCoroutines)
                         {
                             yield return GameController.StartCoroutine(coroutine);

@@ -193,7 +193,7 @@ namespace Handelabra.Sentinels.Engine.Controller.FrightTrainTeam
 
 			// This is null when the environment deck is empty and nothing was revealed; in that
 			// case only the cleanup runs.
-			Card revealedCard = base.GetRevealedCard(storedResults);
+			Card revealedCard = base.GetRevealedCard(storedResults, false);
 
 			//If it is a target
 			if (revealedCard != null)

@@ -52,7 +52,7 @@ namespace Handelabra.Sentinels.Engine.Controller.FrightTrainTeam
                         1,
                         false,
                         storedResults,
-                        otherCards: new Card[] { action.OriginalTarget }
+                        associatedCards: new Card[] { action.OriginalTarget }
                     );
                     if (UseUnityCoroutines)
                     {

@@ -39,7 +39,7 @@ namespace Handelabra.Sentinels.Engine.Controller.GrandWarlordVoss
         {
             // When any minion enters play, unless Voss has played an extra minion this turn:
             AddTargetEntersPlayTrigger((Card c) => c.IsMinion &&
-                !HasBeenSetToTrueThisTurn(HasPlayedExtraMinion), PlayTopCardResponse, TriggerType.PlayCard, TriggerTiming.After, isActionOptional: false, requireActualHero: false);
+                !HasBeenSetToTrueThisTurn(HasPlayedExtraMinion), PlayTopCardResponse, TriggerType.PlayCard, TriggerTiming.After);
         }
 
         /// <summary>
@@ -51,7 +51,7 @@ namespace Handelabra.Sentinels.Engine.Controller.GrandWarlordVoss
             SetCardPropertyToTrueIfRealAction(HasPlayedExtraMinion);
 
             // "{VossName} plays the top card of the villain deck."
-            IEnumerator playTopCard = PlayTheTopCardOfTheVillainDeckWithMessageResponse();
+            IEnumerator playTopCard = PlayTheTopCardOfTheVillainDeckWithMessageResponse(null);
             if (UseUnityCoroutines)
             {
                 yield return GameController.StartCoroutine(playTopCard);

@@ -62,7 +62,7 @@ namespace Handelabra.Sentinels.Engine.Controller.GreazerTeam
             {
                 // Goes to the owner of the chosen character card, so all of that hero's cards end
                 // up sharing this card's area.
-                destination.Add(new MoveCardDestination(target.Owner.PlayArea, toBottom: false, showInMessage: true, playIfMoved: false));
+                destination.Add(new MoveCardDestination(target.Owner.PlayArea, toBottom: false, showMessage: true));
             }
 
             yield break;

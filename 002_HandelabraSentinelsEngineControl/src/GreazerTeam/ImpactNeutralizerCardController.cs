@@ -44,7 +44,7 @@ namespace Handelabra.Sentinels.Engine.Controller.GreazerTeam
                     }
 
                     //make show action
-                    this.SpecialStringMaker.ShowHighestHP(1, null, criteria: new LinqCardCriteria((c) => c.IsHero && c.IsTarget && c.Location.IsPlayAreaOf(contractTurnTaker), targetText, false));
+                    this.SpecialStringMaker.ShowHighestHP(1, null, cardCriteria: new LinqCardCriteria((c) => c.IsHero && c.IsTarget && c.Location.IsPlayAreaOf(contractTurnTaker), targetText, false));
                 }
             }
         }

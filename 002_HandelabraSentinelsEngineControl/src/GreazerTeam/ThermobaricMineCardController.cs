@@ -21,7 +21,7 @@ namespace Handelabra.Sentinels.Engine.Controller.GreazerTeam
                 Card, new LinqCardCriteria(c => c.IsTarget, "target", false), null)
                 .Condition = () => Card.IsInPlay;
             //for card not in play
-            SpecialStringMaker.ShowHeroWithMostCards()
+            SpecialStringMaker.ShowHeroWithMostCards(false)
                 .Condition = () => !Card.IsInPlay;
         }
 
@@ -52,7 +52,7 @@ namespace Handelabra.Sentinels.Engine.Controller.GreazerTeam
             // kept.
             if (target != null && destination != null)
             {
-                destination.Add(new MoveCardDestination(target.PlayArea, toBottom: false, showInMessage: true, playIfMoved: false));
+                destination.Add(new MoveCardDestination(target.PlayArea, toBottom: false, showMessage: true));
             }
 
             yield break;

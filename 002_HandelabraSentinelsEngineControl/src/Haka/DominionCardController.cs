@@ -33,7 +33,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Haka
         {
             string message = string.Format("{0} allows {1} to draw a card.", this.Card.Title, this.TurnTaker.Name);
             IEnumerator messageCoroutine = GameController.SendMessageAction(message, Priority.Medium, this.GetCardSource());
-            IEnumerator drawCoroutine = DrawCard(null, true);
+            IEnumerator drawCoroutine = DrawCard((HeroTurnTaker)null, true);
 
             // Each step either runs inside the Unity coroutine scheduler or is exhausted
             // synchronously; both branches must run the same steps in the same order.

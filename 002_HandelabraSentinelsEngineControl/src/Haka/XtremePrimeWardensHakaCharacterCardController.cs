@@ -89,7 +89,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Haka
 				case 0:
 					{
 						// Any target in play may be chosen, whether hero, villain or environment.
-						IEnumerator coroutine = GainHP(DecisionMaker, (Card c) => c.IsTarget && c.IsInPlay);
+						IEnumerator coroutine = GainHP(DecisionMaker, (Card c) => c.IsTarget && c.IsInPlay, 1, 1);
 
 						if (base.UseUnityCoroutines)
 						{

@@ -54,7 +54,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Infinitor
 				    (DealDamageAction dd) => this.MoveCard(dd.Target, this.CharacterCard.UnderLocation), Handelabra.Sentinels.Engine.Model.TriggerType.MoveCard, TriggerTiming.After, ActionDescription.Unspecified, false, true, default(bool?), false, default(bool?), default(TriggerPriority?)));
 
 				//At the end of your turn, select a manifestation and deal it 2 lightning damage.
-				this.AddSideTrigger(this.AddEndOfTurnTrigger((Handelabra.Sentinels.Engine.Model.TurnTaker tt) => tt == this.TurnTaker, (PhaseChangeAction p) => this.SelectTargetAndDealDamage(this.CharacterCard, 2, Handelabra.Sentinels.Engine.Model.DamageType.Lightning, false, false, c => c.IsManifestation, null, null, false, false, null, null, false, null, null), Handelabra.Sentinels.Engine.Model.TriggerType.DealDamage, (System.Func<Handelabra.Sentinels.Engine.Model.PhaseChangeAction, bool>) null));
+				this.AddSideTrigger(this.AddEndOfTurnTrigger((Handelabra.Sentinels.Engine.Model.TurnTaker tt) => tt == this.TurnTaker, (PhaseChangeAction p) => this.SelectTargetAndDealDamage(this.CharacterCard, 2, Handelabra.Sentinels.Engine.Model.DamageType.Lightning, false, false, c => c.IsManifestation, null, null, false, false, null, null, false, null, null), Handelabra.Sentinels.Engine.Model.TriggerType.DealDamage, (System.Func<PhaseChangeAction, bool>) null));
 
 				//If Infinitor is moved out of the game, he is defeated.
 				this.AddDefeatedIfMovedOutOfGameTriggers();
@@ -76,12 +76,12 @@ namespace Handelabra.Sentinels.Engine.Controller.Infinitor
 				// While flipped, a manifestation entering play first makes Infinitor gain 4 HP
 				// (Before timing) and is then destroyed (After timing); the two triggers rely on
 				// that order.
-				AddSideTriggers(AddTargetEntersPlayTrigger(c => c.IsManifestation, GainHPResponse, new Handelabra.Sentinels.Engine.Model.TriggerType[] { Handelabra.Sentinels.Engine.Model.TriggerType.GainHP }, TriggerTiming.Before, isActualEffect: false));
+				AddSideTriggers(AddTargetEntersPlayTrigger(c => c.IsManifestation, GainHPResponse, new Handelabra.Sentinels.Engine.Model.TriggerType[] { Handelabra.Sentinels.Engine.Model.TriggerType.GainHP }, TriggerTiming.Before));
 
-				AddSideTriggers(AddTargetEntersPlayTrigger(c => c.IsManifestation, (Card c) => DestroyCard(c), new Handelabra.Sentinels.Engine.Model.TriggerType[] { Handelabra.Sentinels.Engine.Model.TriggerType.DestroyCard }, TriggerTiming.After, isActualEffect: false));
+				AddSideTriggers(AddTargetEntersPlayTrigger(c => c.IsManifestation, (Card c) => DestroyCard(c), new Handelabra.Sentinels.Engine.Model.TriggerType[] { Handelabra.Sentinels.Engine.Model.TriggerType.DestroyCard }, TriggerTiming.After));
 
 				//At the end of your turn, Infinitor deals 2 energy damage to each non-villain target.
-				this.AddSideTrigger(this.AddEndOfTurnTrigger((Handelabra.Sentinels.Engine.Model.TurnTaker tt) => tt == this.TurnTaker, (PhaseChangeAction p) => this.DealDamageResponse(p), Handelabra.Sentinels.Engine.Model.TriggerType.DealDamage, (System.Func<Handelabra.Sentinels.Engine.Model.PhaseChangeAction, bool>) null));
+				this.AddSideTrigger(this.AddEndOfTurnTrigger((Handelabra.Sentinels.Engine.Model.TurnTaker tt) => tt == this.TurnTaker, (PhaseChangeAction p) => this.DealDamageResponse(p), Handelabra.Sentinels.Engine.Model.TriggerType.DealDamage, (System.Func<PhaseChangeAction, bool>) null));
 
 				//If Infinitor is destroyed, he and the heroes lose the game. 
 				this.AddDefeatedIfDestroyedTriggers(false);
@@ -291,7 +291,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Infinitor
 				}
 				else
 				{
-					coroutine = ShuffleCardIntoLocation(DecisionMaker, revealed, TurnTaker.Deck);
+					coroutine = ShuffleCardIntoLocation(DecisionMaker, revealed, TurnTaker.Deck, false);
 					if (UseUnityCoroutines)
 					{
 						yield return base.GameController.StartCoroutine(coroutine);

@@ -69,7 +69,7 @@ namespace Handelabra.Sentinels.Engine.Controller.InsulaPrimalis
             Func<HeroTurnTakerController, bool> heroes = (HeroTurnTakerController hero) => !hero.IsIncapacitatedOrOutOfGame;
             // Only active heroes vote and only active heroes discard, so both steps use the same
             // filter; each hero's discard size is 3.
-            IEnumerator yesNoE = base.MakeUnanimousDecision(new Func<HeroTurnTakerController, bool>(heroes), new SelectionType?(SelectionType.DiscardFromDeck), new int?(3), false, storedResults, null);
+            IEnumerator yesNoE = base.MakeUnanimousDecision(new Func<HeroTurnTakerController, bool>(heroes), SelectionType.DiscardFromDeck, new int?(3), false, storedResults, null);
             if (base.UseUnityCoroutines)
             {
                 yield return base.GameController.StartCoroutine(yesNoE);

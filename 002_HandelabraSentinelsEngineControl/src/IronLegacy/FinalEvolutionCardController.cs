@@ -43,7 +43,7 @@ namespace Handelabra.Sentinels.Engine.Controller.IronLegacy
         private IEnumerator GainHPResponse(UsePowerAction usePower)
         {
             // A fixed 2 HP per power use, so three powers in a turn give 6 HP.
-            var coroutine = this.GainHP(this.CharacterCard, 2, false, null);
+            var coroutine = this.GainHP(this.CharacterCard, 2);
             if (base.UseUnityCoroutines)
             {
                 yield return base.GameController.StartCoroutine(coroutine);

@@ -42,7 +42,7 @@ namespace Handelabra.Sentinels.Engine.Controller.KaargraWarfang
         {
             // Example: a hit leaving a target at 3 HP or less destroys it. The WillBeDestroyed
             // check avoids a second destroy on a target already being destroyed.
-            AddTrigger((DealDamageAction dd) => dd.DidDealDamage && dd.DamageSource.IsSameCard(GetCardThisCardIsBelow()) && dd.Target.HitPoints.HasValue && dd.Target.HitPoints.Value <= 3 && !WillBeDestroyed(dd.Target), dd => DestroyCard(dd.Target, false, damageSource: GetCardThisCardIsBelow()), TriggerType.DestroyCard, TriggerTiming.After);
+            AddTrigger((DealDamageAction dd) => dd.DidDealDamage && dd.DamageSource.IsSameCard(GetCardThisCardIsBelow()) && dd.Target.HitPoints.HasValue && dd.Target.HitPoints.Value <= 3 && !WillBeDestroyed(dd.Target), dd => DestroyCard(dd.Target, false, responsibleCard: GetCardThisCardIsBelow()), TriggerType.DestroyCard, TriggerTiming.After);
         }
 
 	}

@@ -55,7 +55,7 @@ namespace Handelabra.Sentinels.Engine.Controller.KaargraWarfang
                         int sourceCount = entries1.Where(e => e.SourceCard != null && TargetEqualityComparer.AreCardsTheSameTarget(e.TargetCard, target)).Select(e => e.SourceCard).Distinct(comparer).Count();
                         targetDescriptions.Add($"{target.Title}: {sourceCount} {sourceCount.ToString_SingularOrPlural("source", "sources")}");
                     }
-                    resultString = targetDescriptions.ToCommaList(useAnd: false);
+                    resultString = targetDescriptions.ToCommaList(useWordAnd: false);
                 }
                 else
                 {

@@ -52,7 +52,7 @@ namespace Handelabra.Sentinels.Engine.Controller.KaargraWarfang
         protected override void AddTitleGrantedTriggers()
         {
             // When the holder's HP drops to 0 or below, its HP is restored to 6.
-            this.AddWhenHPDropsToZeroOrBelowRestoreHPTriggers(() => GetCardThisCardIsBelow(), () => UNTIL_THIS_CARD_REACHES);
+            this.AddWhenHPDropsToZeroOrBelowRestoreHPTriggers(() => GetCardThisCardIsBelow(), () => UNTIL_THIS_CARD_REACHES, false);
         }
 
         /// <summary>

@@ -49,7 +49,7 @@ namespace Handelabra.Sentinels.Engine.Controller.LaCapitan
             {
                 // With H = 4, the chosen villain target deals 3 melee damage to the lowest HP hero
                 // target.
-                coroutine = base.DealDamageToLowestHP(card, 1, (Card c) => c.IsHero, this.H - 1, DamageType.Melee, false, false, null, new int?(1), null, null);
+                coroutine = base.DealDamageToLowestHP(card, 1, (Card c) => c.IsHero, this.H - 1, DamageType.Melee, false, false, null, 1, null, null);
                 if (base.UseUnityCoroutines)
                 {
                     yield return base.GameController.StartCoroutine(coroutine);

@@ -29,7 +29,7 @@ namespace Handelabra.Sentinels.Engine.Controller.LaCapitan
         {
             // The true argument makes the damage irreducible; with H = 3 each of the 2 highest HP
             // hero targets takes 1 fire damage, and with H = 2 they take 0.
-            var coroutine = base.DealDamageToHighestHP(base.Card, 1, (Card card) => card.IsHero, this.H - 2, DamageType.Fire, true, false, null, new int?(2), null, null, false);
+            var coroutine = base.DealDamageToHighestHP(base.Card, 1, (Card card) => card.IsHero, this.H - 2, DamageType.Fire, true, false, null, 2, null, null, false);
             if (base.UseUnityCoroutines)
             {
                 yield return base.GameController.StartCoroutine(coroutine);

@@ -29,7 +29,7 @@ namespace Handelabra.Sentinels.Engine.Controller.LaCapitan
         {
             // Passes the callback so the follow-up runs per damage action with its result known;
             // exactly 1 hero character card is chosen.
-            var coroutine = this.DealDamageToHighestHP(base.CharacterCard, 1, (Card card) => card.IsHeroCharacterCard, 3, DamageType.Projectile, false, false, null, new int?(1), new Func<DealDamageAction, IEnumerator>(this.HeroCannotDealDamageStatusEffect), null, true);
+            var coroutine = this.DealDamageToHighestHP(base.CharacterCard, 1, (Card card) => card.IsHeroCharacterCard, 3, DamageType.Projectile, false, false, null, 1, new Func<DealDamageAction, IEnumerator>(this.HeroCannotDealDamageStatusEffect), null, true);
 
             if (base.UseUnityCoroutines)
             {

@@ -21,7 +21,7 @@ namespace Handelabra.Sentinels.Engine.Controller.LaCapitanTeam
 			// most cards otherwise, matching the two branches below.
 			System.Func<bool> isChiquitoInPlay = () => this.FindCardsWhere(c => c.IsInPlay && c.Identifier == "Chiquito").Count() > 0;
 			SpecialStringMaker.ShowHeroTargetWithHighestHP().Condition = isChiquitoInPlay;
-			SpecialStringMaker.ShowHeroWithMostCards().Condition = () => !isChiquitoInPlay();
+			SpecialStringMaker.ShowHeroWithMostCards(true).Condition = () => !isChiquitoInPlay();
 		}
 		
         public override void AddSideTriggers()

@@ -22,7 +22,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Legacy
                 case 0:
                     {
                         // Choose a hero. That hero may use a power. 
-                        var usePowerE = this.SelectHeroToUsePower(this.HeroTurnTakerController, optional: false, heroMustBeActive: true);
+                        var usePowerE = this.SelectHeroToUsePower(this.HeroTurnTakerController);
                         if (base.UseUnityCoroutines)
                         {
                             yield return base.GameController.StartCoroutine(usePowerE);

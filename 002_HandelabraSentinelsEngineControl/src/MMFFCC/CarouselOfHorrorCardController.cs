@@ -29,15 +29,15 @@ namespace Handelabra.Sentinels.Engine.Controller.MMFFCC
 
             IEnumerator cDiscard = DiscardTopCards(
                 decisionMaker: DecisionMaker,
-                playerCriteria: new LinqTurnTakerCriteria(
+                turnTakerCriteria: new LinqTurnTakerCriteria(
                     (TurnTaker tt) => !tt.IsHero || !tt.ToHero().IsIncapacitatedOrOutOfGame,
                     "villain, heroes, or environment"),
-                deckToUse: (TurnTaker tt) => tt.Deck,
-                number: 1,
-                storedResultsTurnTaker: null,
-                storedResultsDiscard: storedResults,
-                discardCardCriteria: (Card c) => c.IsTarget,
-                discardedFrom: TurnTaker
+                turnTakerLocationToDiscard: (TurnTaker tt) => tt.Deck,
+                amount: 1,
+                storedResultsTurnTakers: null,
+                storedResultsMove: storedResults,
+                showCards: (Card c) => c.IsTarget,
+                responsibleTurnTaker: TurnTaker
             );
 
             if (UseUnityCoroutines)

@@ -38,8 +38,8 @@ namespace Handelabra.Sentinels.Engine.Controller.MMFFCC
             // once-per-turn redirect.
             SetCardPropertyToTrueIfRealAction(GeneratePerTargetKey(MazeOfMirrorsCardController.FirstDamageRedirectedToSelf, dd.DamageSource));
             var e = RedirectDamage(
-                redirect: dd.DamageSource.Card,
-                damageAction: dd
+                newTarget: dd.DamageSource.Card,
+                dealDamage: dd
             );
 
             if(UseUnityCoroutines)

@@ -45,8 +45,8 @@ namespace Handelabra.Sentinels.Engine.Controller.MMFFCC
             );
 
             IEnumerator cDeal = DealMultipleInstancesOfDamage(
-                dda: damageActions,
-                cardCriteria: (Card c) => c.IsTarget
+                damageInfo: damageActions,
+                targetCriteria: (Card c) => c.IsTarget
             );
             // Shuffle the trash into the deck.
             IEnumerator cShuffle = ShuffleTrashIntoDeck(TurnTaker);
@@ -54,8 +54,7 @@ namespace Handelabra.Sentinels.Engine.Controller.MMFFCC
             // Play the top card of the deck. If it is an Attraction, destroy Unstable Midway.
             List<Card> botMostPlayed = new List<Card>();
             IEnumerator cPlayMidAttraction = PlayTopCardOfDeck(TurnTakerController, 
-                index: 1, 
-                storedResults: botMostPlayed);
+                playedCards: botMostPlayed);
 
             if (UseUnityCoroutines)
             {

@@ -25,12 +25,10 @@ namespace Handelabra.Sentinels.Engine.Controller.MMFFCC
             // Cards are revealed until an Attraction appears. That card is put into play and the
             // other revealed cards are discarded.
             IEnumerator x = RevealCard_PlayItOrDiscardIt(
-                storedResultsMove: storedResults,
+                storedResults: storedResults,
                 deck: TurnTaker.Deck,
-                strCriteria: new LinqCardCriteria((Card c) => c.IsAttraction, "attraction"),
-                isPutIntoPlay: true,
-                optional: false,
-                playedCardDestination: TurnTaker
+                autoPlayCriteria: new LinqCardCriteria((Card c) => c.IsAttraction, "attraction"),
+                isPutIntoPlay: true
             );
 
             if (UseUnityCoroutines)

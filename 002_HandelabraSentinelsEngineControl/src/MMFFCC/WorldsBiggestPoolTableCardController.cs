@@ -27,32 +27,30 @@ namespace Handelabra.Sentinels.Engine.Controller.MMFFCC
             // target with the highest HP is therefore chosen only after the hero damage has
             // resolved.
             IEnumerator deal1 = DealDamageToHighestHP(
-                card: Card,
-                cardIndex: 1,
-                cardCriteria: (Card c) => c.IsHero,
+                source: Card,
+                ranking: 1,
+                targetCriteria: (Card c) => c.IsHero,
                 amount: 2,
-                damageType: DamageType.Projectile,
+                type: DamageType.Projectile,
                 isIrreducible: false,
-                isOptional: false,
+                optional: false,
                 storedResults: null,
                 numberOfTargets: 1,
-                additionalDamageMakeGoAction: null,
-                damageSourceInfo: null,
-                isCounterDamage: false
+                addStatusEffect: null,
+                damageSourceInfo: null
             );
             IEnumerator deal2 = DealDamageToHighestHP(
-                card: Card,
-                cardIndex: 1,
-                cardCriteria: (Card c) => c.IsVillain,
+                source: Card,
+                ranking: 1,
+                targetCriteria: (Card c) => c.IsVillain,
                 amount: 2,
-                damageType: DamageType.Projectile,
+                type: DamageType.Projectile,
                 isIrreducible: false,
-                isOptional: false,
+                optional: false,
                 storedResults: null,
                 numberOfTargets: 1,
-                additionalDamageMakeGoAction: null,
-                damageSourceInfo: null,
-                isCounterDamage: false
+                addStatusEffect: null,
+                damageSourceInfo: null
             );
             if(UseUnityCoroutines)
             {

@@ -50,7 +50,7 @@ namespace Handelabra.Sentinels.Engine.Controller.MMFFCC
                 d = DestroyCard(
                     Card, 
                     false, 
-                    overkillMessageSuffix: $"Fewer than 5 targets took damage from {Card.Title}, so it is destroyed!"
+                    overrideOutput: $"Fewer than 5 targets took damage from {Card.Title}, so it is destroyed!"
                 );
                 if (UseUnityCoroutines)
                 {

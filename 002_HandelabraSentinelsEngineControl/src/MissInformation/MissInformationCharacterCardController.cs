@@ -137,7 +137,7 @@ namespace Handelabra.Sentinels.Engine.Controller.MissInformation
             if (this.FindCardsWhere((Card c) => c.IsInPlayAndHasGameText && c.IsClue, false).Count() > 0)
             {
                 List<DestroyCardAction> storedResults = new List<DestroyCardAction>();
-                IEnumerator coroutineDestroy = this.SelectAndDestroyCard(base.DecisionMaker, new LinqCardCriteria((Card c) => c.IsClue, "clue"), false, storedResults, null, null, null);
+                IEnumerator coroutineDestroy = this.SelectAndDestroyCard(base.DecisionMaker, new LinqCardCriteria((Card c) => c.IsClue, "clue"), false, storedResults);
                 if (base.UseUnityCoroutines)
                 {
                     yield return base.GameController.StartCoroutine(coroutineDestroy);

@@ -44,7 +44,7 @@ namespace Handelabra.Sentinels.Engine.Controller.MissInformationTeam
             yield return this.GameController.StartCoroutine(base.EachPlayerMovesCards(
                 new int?(0), 
                 1, 
-                SelectionType.Trash,
+                SelectionType.MoveCardToHandFromTrash,
                 new LinqCardCriteria((Card c) => true), 
                 (HeroTurnTaker htt) => htt.Trash, 
                 (HeroTurnTaker htt) => 

@@ -51,7 +51,7 @@ namespace Handelabra.Sentinels.Engine.Controller.MrFixer
         {
             SetCardPropertyToTrueIfRealAction(REDIRECTED_KEY);
 
-            IEnumerator coroutine = SelectTargetAndRedirectDamage(dd, (Card c) => true, isOptional: true);
+            IEnumerator coroutine = SelectTargetAndRedirectDamage(dd, (Card c) => true, optional: true);
             if (UseUnityCoroutines)
             {
                 yield return GameController.StartCoroutine(coroutine);

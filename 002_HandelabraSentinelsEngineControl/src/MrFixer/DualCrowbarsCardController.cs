@@ -60,7 +60,7 @@ namespace Handelabra.Sentinels.Engine.Controller.MrFixer
             // The flag stops the two copies from calling each other in turn without end.
             if (!_sentDamageToSecondDualCrowbars && _storedResults != null)
             {
-                Card card = FindCardsWhere((Card c) => c.Identifier == Card.Identifier && c != Card && c.IsInPlayAndHasGameText, ignoreBattleZone: false).FirstOrDefault();
+                Card card = FindCardsWhere((Card c) => c.Identifier == Card.Identifier && c != Card && c.IsInPlayAndHasGameText).FirstOrDefault();
                 var dd = _storedResults.FirstOrDefault();
                 if (card != null && dd != null)
                 {

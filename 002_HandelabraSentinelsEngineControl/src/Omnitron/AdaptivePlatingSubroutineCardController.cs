@@ -48,7 +48,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Omnitron
                     this.GameController.ExhaustCoroutine(message);
                     yield return null;
                 }
-                this.Log.Debug("Omnitron used Adaptive Plating Subroutine to become immune to " + dealDamage.DamageType + " damage. ");
+                Log.Debug("Omnitron used Adaptive Plating Subroutine to become immune to " + dealDamage.DamageType + " damage. ");
             }
             yield return null;
             yield break;

@@ -97,7 +97,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Omnitron
                 base.GameController.ExhaustCoroutine(coroutine);
                 yield return null;
             }
-            this.Log.Debug($"Omnitron has been dealt 7 or more damage this round. Destroying {this.Card.Title}.");
+            Log.Debug($"Omnitron has been dealt 7 or more damage this round. Destroying {this.Card.Title}.");
 
 
             coroutine = this.DestroyCard(this.Card, false, null, null, null, null, null, null);

@@ -155,7 +155,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Omnitron
             //if it has not been flipped yet this turn
             if (!GameController.Game.Journal.WasCardFlippedThisTurn(this.Card))
             {
-                IEnumerator flipcardE = FlipCard();
+                IEnumerator flipcardE = FlipCard(this);
                 if (UseUnityCoroutines)
                 {
                     yield return GameController.StartCoroutine(flipcardE);
@@ -365,7 +365,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Omnitron
             //flip back when component cards are in play
             if (GameController.FindCardsWhere((Card c) => c.IsComponent && c.IsInPlay, true).Count() > 0)
             {
-                IEnumerator flipCardE = FlipCard();
+                IEnumerator flipCardE = FlipCard(this);
                 if (UseUnityCoroutines)
                 {
                     yield return GameController.StartCoroutine(flipCardE);
@@ -382,7 +382,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Omnitron
         {
             if (GameController.FindCardsWhere((Card c) => c.IsComponent && c.IsInPlay, true).Count() == 0)
             {
-                IEnumerator flipCardE = FlipCard();
+                IEnumerator flipCardE = FlipCard(this);
                 if (UseUnityCoroutines)
                 {
                     yield return GameController.StartCoroutine(flipCardE);

@@ -34,7 +34,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Omnitron
                 {
                     // Before destruction, the character is sent out of game instead of the trash,
                     // so it stays findable after defeat.
-                    Trigger<DestroyCardAction> gameoverTrigger = new Trigger<DestroyCardAction>(this.GameController, (DestroyCardAction destroyCard) => destroyCard.CardToDestroy.Card == CharacterCard, OmnitronBeingDestroyed, TriggerType.GameOver, TriggerTiming.Before, this.CharacterCardController.GetCardSource());
+                    Trigger<DestroyCardAction> gameoverTrigger = new Trigger<DestroyCardAction>(this.GameController, (DestroyCardAction destroyCard) => destroyCard.CardToDestroy.Card == CharacterCard, OmnitronBeingDestroyed, new TriggerType[] { TriggerType.GameOver }, TriggerTiming.Before, this.CharacterCardController.GetCardSource());
                     GameController.AddTrigger<DestroyCardAction>(gameoverTrigger);
 
                     Trigger<DestroyCardAction> responseTrigger = new Trigger<DestroyCardAction>(this.GameController, (DestroyCardAction destroyCard) => destroyCard.CardToDestroy.Card == CharacterCard, OmnitronDestroyedResponse, new TriggerType[] { TriggerType.GameOver, TriggerType.Hidden }, TriggerTiming.After, this.CharacterCardController.GetCardSource());
@@ -59,7 +59,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Omnitron
         {
             if (this.CharacterCardController is CosmicOmnitronCharacterCardController)
             {
-                this.Log.Debug("Cosmic Omnitron starts the game by putting H - 2 component cards into play.");
+                Log.Debug("Cosmic Omnitron starts the game by putting H - 2 component cards into play.");
 
                 // Cosmic Omnitron starts with H minus 2 components, e.g. 4 heroes give 2
                 // components.
@@ -141,7 +141,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Omnitron
                         this.GameController.ExhaustCoroutine(e);
                         yield return null;
                     }
-                    Trigger<GameAction> gameoverTriggerStragglers = new Trigger<GameAction>(this.GameController, (GameAction da) => ShouldBeGameOver(da), OmnitronGameOver, TriggerType.Hidden, TriggerTiming.After, this.CharacterCardController.GetCardSource());
+                    Trigger<GameAction> gameoverTriggerStragglers = new Trigger<GameAction>(this.GameController, (GameAction da) => ShouldBeGameOver(da), OmnitronGameOver, new TriggerType[] { TriggerType.Hidden }, TriggerTiming.After, this.CharacterCardController.GetCardSource());
                     this.GameController.AddTrigger<GameAction>(gameoverTriggerStragglers);
                     this._destroyedMessageShown = true;
                 }

@@ -41,7 +41,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Omnitron
                     this.GameController.ExhaustCoroutine(message);
                     yield return null;
                 }
-                this.Log.Debug("Omnitron is not in play, so no damage was dealt.");
+                Log.Debug("Omnitron is not in play, so no damage was dealt.");
             }
             else if (destroyedCards.Count() == 0)
             {
@@ -55,7 +55,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Omnitron
                     this.GameController.ExhaustCoroutine(message);
                     yield return null;
                 }
-                this.Log.Debug("There were no equipment cards destroyed, so no damage was dealt.");
+                Log.Debug("There were no equipment cards destroyed, so no damage was dealt.");
             }
             else
             {

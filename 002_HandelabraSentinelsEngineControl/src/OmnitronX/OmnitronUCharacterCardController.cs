@@ -94,7 +94,7 @@ namespace Handelabra.Sentinels.Engine.Controller.OmnitronX
             {
                 toDealDamage = hero.CharacterCard;
             }
-            IEnumerator coroutine = this.SelectTargetAndDealDamage(toDealDamage, 2, DamageType.Fire, sourceCard: effect);
+            IEnumerator coroutine = this.SelectTargetAndDealDamage(toDealDamage, 2, DamageType.Fire, statusEffectSource: effect);
             if (base.UseUnityCoroutines)
             {
                 yield return base.GameController.StartCoroutine(coroutine);

@@ -351,7 +351,7 @@ namespace Handelabra.Sentinels.Engine.Controller.OmnitronX
         public override void AddTriggers()
         {
             // Up to 3 hero targets gain 1 HP each. Zero are required.
-            AddStartOfTurnTrigger((TurnTaker tt) => tt == this.TurnTaker, p => SelectAndGainHP(DecisionMaker, 1, false, c => c.IsHero, 3, requiredTargets: 0), TriggerType.GainHP);
+            AddStartOfTurnTrigger((TurnTaker tt) => tt == this.TurnTaker, p => SelectAndGainHP(DecisionMaker, 1, false, c => c.IsHero, 3, requiredDecisions: 0), TriggerType.GainHP);
 
             base.AddTriggers();
         }

@@ -84,7 +84,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Parse
                         {
                             // One card is revealed, and the cleanup then moves whatever was
                             // revealed back to that villain's deck.
-                            IEnumerator revealCards = RevealCards(villain.TurnTaker.Deck, 1);
+                            IEnumerator revealCards = RevealCards(villain.TurnTaker.Deck, 1, null);
                             if (UseUnityCoroutines)
                             {
                                 yield return GameController.StartCoroutine(revealCards);

@@ -77,7 +77,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Parse
                         // Optional, so the player may decline; then selected stays null, nothing
                         // is played, drawn or discarded, and all revealed cards go back to the
                         // deck.
-                        coroutine = SelectCard(heroTTC, SelectionType.PlayDrawOrDiscard, revealedCards, store, optional: true, isPutIntoPlay: false);
+                        coroutine = SelectCard(heroTTC, SelectionType.PlayDrawOrDiscard, revealedCards, store, optional: true);
                         if (UseUnityCoroutines)
                         {
                             yield return GameController.StartCoroutine(coroutine);
@@ -102,7 +102,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Parse
                             new Function(heroTTC, "Discard it", SelectionType.DiscardCard, () => GameController.MoveCard(TurnTakerController, selected, hero.Trash, responsibleTurnTaker: hero))
                         });
                         List<SelectFunctionDecision> functionDecision = new List<SelectFunctionDecision>();
-                        coroutine = SelectAndPerformFunction(heroTTC, options, true, functionDecision, associatedCards: selected);
+                        coroutine = SelectAndPerformFunction(heroTTC, options, true, functionDecision, associatedCards: selected.ToEnumerable());
                         if (UseUnityCoroutines)
                         {
                             yield return GameController.StartCoroutine(coroutine);
@@ -139,7 +139,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Parse
                 // need an order chosen.
                 if (revealedCards.Count() == 1)
                 {
-                    coroutine = MoveCard(hero, revealedCards.First(), hero.Deck, showMessage: true);
+                    coroutine = MoveCard(revealedCards.First(), hero.Deck, showMessage: true, responsibleTurnTaker: hero);
                     if (UseUnityCoroutines)
                     {
                         yield return GameController.StartCoroutine(coroutine);
@@ -198,7 +198,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Parse
                 // there, is returned to the deck.
                 List<Location> list = new List<Location>();
                 list.Add(hero.Revealed);
-                coroutine = CleanupCardsAtLocations(list, hero.Deck, cleanupRevealed: false);
+                coroutine = CleanupCardsAtLocations(list, hero.Deck);
                 if (UseUnityCoroutines)
                 {
                     yield return GameController.StartCoroutine(coroutine);

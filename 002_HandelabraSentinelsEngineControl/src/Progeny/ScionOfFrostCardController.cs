@@ -40,7 +40,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Progeny
         {
             // Set before healing so the response cannot run a second time in the same turn.
             base.SetCardPropertyToTrueIfRealAction("FirstTimeDealtDamage", null);
-            IEnumerator coroutine = base.GainHP(this.CharacterCard, 2, null, null, null);
+            IEnumerator coroutine = base.GainHP(this.CharacterCard, 2);
             if (this.UseUnityCoroutines)
             {
                 yield return base.GameController.StartCoroutine(coroutine);

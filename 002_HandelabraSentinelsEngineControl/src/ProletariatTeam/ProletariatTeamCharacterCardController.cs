@@ -61,7 +61,7 @@ namespace Handelabra.Sentinels.Engine.Controller.ProletariatTeam
 		{
 			// Lowest HP is found before any yield, so the candidate set reflects the board at the
 			// moment the damage is about to land.
-			IEnumerable<Card> lowest = FindAllTargetsWithLowestHitPoints((Card c) => c.IsClone);
+			IEnumerable<Card> lowest = FindAllTargetsWithLowestHitPoints((Card c) => c.IsClone, 1);
 			yield return null;
 			// With no clone left the damage is not redirected and hits the leader normally.
 			if (lowest.Count() > 0)

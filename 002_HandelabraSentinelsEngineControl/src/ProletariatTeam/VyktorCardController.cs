@@ -30,7 +30,7 @@ namespace Handelabra.Sentinels.Engine.Controller.ProletariatTeam
 		{
 			// The same criteria feed both the preview list and the destroy call; a target at
 			// exactly 2 HP is included.
-			var criteria = new LinqCardCriteria((Card c) => c.IsHero && c.IsTarget && c.IsInPlay && c.HitPoints.Value <= 2, null, true);
+			var criteria = new LinqCardCriteria((Card c) => c.IsHero && c.IsTarget && c.IsInPlay && c.HitPoints.Value <= 2, (string)null, true);
 			IEnumerable<Card> cards = FindCardsWhere(criteria);
 
 			// Without a matching target, neither the message nor the destroy runs.

@@ -15,7 +15,7 @@ namespace Handelabra.Sentinels.Engine.Controller.PromoCardUnlockControllers
             if (DidJustFlip(action, "RaCharacter"))
             {
                 // All six listed cards must have gone from play to out of game this turn.
-                if (DidDealFinalDamage((Card c) => c.IsVillain && c.IsTarget, "RaCharacter") && WereCardsMovedFromInPlayToOutOfGameThisTurn("TheStaffOfRa", "FlameBarrier", "FleshOfTheSunGod", "LivingConflagration", "SolarFlare", "WrathfulGaze"))
+                if (DidDealFinalDamage((Card c) => c.IsVillain && c.IsTarget, "RaCharacter") && WereCardsMovedFromInPlayToOutOfGameThisTurn(new string[] { "TheStaffOfRa", "FlameBarrier", "FleshOfTheSunGod", "LivingConflagration", "SolarFlare", "WrathfulGaze" }))
                 {
                     IsUnlocked = true;
                 }

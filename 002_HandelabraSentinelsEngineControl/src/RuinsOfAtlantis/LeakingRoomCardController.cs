@@ -21,7 +21,7 @@ namespace Handelabra.Sentinels.Engine.Controller.RuinsOfAtlantis
             this.CannotPlayCards((TurnTakerController turnTaker) => turnTaker.IsHero, (Card c) => c.IsHero);
 
             // Lightning damage deals 2 extra damage
-            IncreaseDamageTrigger dealExtraDamage = this.AddIncreaseDamageTrigger((DealDamageAction dealDamage) => dealDamage.DamageType == DamageType.Lightning, 2, null);
+            ITrigger dealExtraDamage = this.AddIncreaseDamageTrigger((DealDamageAction dealDamage) => dealDamage.DamageType == DamageType.Lightning, 2, null);
 
             // At the start of Environment Turn destroy this card 
             this.AddStartOfTurnTrigger((TurnTaker tt) => tt == this.TurnTaker, this.DestroyThisCardResponse, TriggerType.DestroyCard);

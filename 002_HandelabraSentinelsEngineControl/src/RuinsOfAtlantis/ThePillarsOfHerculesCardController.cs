@@ -99,7 +99,7 @@ namespace Handelabra.Sentinels.Engine.Controller.RuinsOfAtlantis
                         base.GameController.ExhaustCoroutine(destroyThisCard);
                         yield return null;
                     }
-                    IEnumerator finishTurn = this.SkipToNextTurn();
+                    IEnumerator finishTurn = this.SkipToNextTurn(null);
                     if (base.UseUnityCoroutines)
                     {
                         yield return base.GameController.StartCoroutine(finishTurn);

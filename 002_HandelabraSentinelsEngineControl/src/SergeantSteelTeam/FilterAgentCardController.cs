@@ -44,9 +44,7 @@ namespace Handelabra.Sentinels.Engine.Controller.SergeantSteelTeam
             // even when the commander did not pick it.
             this.SetCardPropertyToTrueIfRealAction(HasBeenActivated);
 
-            // oncePerTurn is false so this play is not stopped by another play already made this
-            // turn.
-            IEnumerator coroutine = PlayTopCardOfDeck(TurnTakerController, oncePerTurn: false);
+            IEnumerator coroutine = PlayTopCardOfDeck(TurnTakerController);
 
             if (UseUnityCoroutines)
             {
@@ -334,7 +332,7 @@ namespace Handelabra.Sentinels.Engine.Controller.SergeantSteelTeam
 
         public override void AddTriggers()
         {
-            this.AddIncreaseDamageTrigger((DealDamageAction dd) => dd.DamageSource.IsCard && (dd.DamageSource.Card == this.CharacterCard || dd.DamageSource.Card.IsAgent), only: 1);
+            this.AddIncreaseDamageTrigger((DealDamageAction dd) => dd.DamageSource.IsCard && (dd.DamageSource.Card == this.CharacterCard || dd.DamageSource.Card.IsAgent), 1);
         }
 
         public override IEnumerator FilterAbility()
@@ -344,7 +342,7 @@ namespace Handelabra.Sentinels.Engine.Controller.SergeantSteelTeam
             var storedResults = new List<MoveCardAction>();
             // Discards the top 2 cards of a villain deck. The moves are collected in storedResults
             // so the card types can be checked below.
-            IEnumerator coroutine = this.DiscardTopCards(this.DecisionMaker, new LinqTurnTakerCriteria((TurnTaker tt) => tt.IsVillain, "villain"), (TurnTaker tt) => tt.Deck, 2, storedResults: storedResults, toTheBottomOfTheDeck: TurnTaker);
+            IEnumerator coroutine = this.DiscardTopCards(this.DecisionMaker, new LinqTurnTakerCriteria((TurnTaker tt) => tt.IsVillain, "villain"), (TurnTaker tt) => tt.Deck, 2, storedResultsMove: storedResults, responsibleTurnTaker: TurnTaker);
             if (UseUnityCoroutines)
             {
                 yield return GameController.StartCoroutine(coroutine);

@@ -19,7 +19,7 @@ namespace Handelabra.Sentinels.Engine.Controller.SergeantSteelTeam
         {
             // These lines only show the current choices in the UI. The targets themselves are
             // picked again when each effect resolves.
-            SpecialStringMaker.ShowHighestHP(1, each: new LinqCardCriteria(c => c.IsVillain && c.IsAgent, "villain agent"));
+            SpecialStringMaker.ShowHighestHP(1, cardCriteria: new LinqCardCriteria(c => c.IsVillain && c.IsAgent, "villain agent"));
             SpecialStringMaker.ShowHeroTargetWithHighestHP(1, 1);
         }
 
@@ -34,7 +34,7 @@ namespace Handelabra.Sentinels.Engine.Controller.SergeantSteelTeam
                 {
                     // Advanced mode adds +1 damage to the commander and to every agent. The source
                     // must be a card because the check reads DamageSource.Card.
-                    this.AddSideTrigger(this.AddIncreaseDamageTrigger((DealDamageAction dd) => dd.DamageSource.IsCard && (dd.DamageSource.Card == this.Card || dd.DamageSource.Card.IsAgent), only: 1));
+                    this.AddSideTrigger(this.AddIncreaseDamageTrigger((DealDamageAction dd) => dd.DamageSource.IsCard && (dd.DamageSource.Card == this.Card || dd.DamageSource.Card.IsAgent), 1));
                 }
             }
             else

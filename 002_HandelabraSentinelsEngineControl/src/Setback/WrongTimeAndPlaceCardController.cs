@@ -70,7 +70,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Setback
 						"Redirect " + dd.Amount + " " + dd.DamageType + " damage to " + CharacterCard.Title,
 						SelectionType.RedirectDamage,
 						() => RedirectDamage(dd, CharacterCard, false),
-						message: TurnTaker.Name + " does not have enough tokens in his unlucky pool to redirect the damage to a target other than himself."));
+						forcedActionMessage: TurnTaker.Name + " does not have enough tokens in his unlucky pool to redirect the damage to a target other than himself."));
 					// Removing tokens costs one per point of damage; for 3 damage the pool must
 					// hold at least 3, else this option is disabled.
 					functions.Add(new Function(DecisionMaker,

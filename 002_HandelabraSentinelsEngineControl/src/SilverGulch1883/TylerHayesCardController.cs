@@ -8,5 +8,12 @@ namespace Handelabra.Sentinels.Engine.Controller.SilverGulch1883
     /// </summary>
     public class TylerHayesCardController : GunmanAndTheLawCardController
     {
+        /// <summary>
+        /// No number of targets: shoots every non-environment target for 2 projectile.
+        /// </summary>
+        public TylerHayesCardController(Card card, TurnTakerController turnTakerController)
+            : base(card, turnTakerController, c => !c.IsEnvironment, 2, null)
+        {
+        }
     }
 }

@@ -82,7 +82,7 @@ namespace Handelabra.Sentinels.Engine.Controller.SkyScraper
                     break;
                 case 2:
                     //Until the start of your next turn, this card is a target.
-                    MakeTargetStatusEffect effect = new MakeTargetStatusEffect(1, true);
+                    Model.MakeTargetStatusEffect effect = new Model.MakeTargetStatusEffect(1, true);
                     effect.CardsToMakeTargets.IsSpecificCard = Card;
                     effect.UntilStartOfNextTurn(TurnTaker);
                     IEnumerator addStatus = AddStatusEffect(effect, true);

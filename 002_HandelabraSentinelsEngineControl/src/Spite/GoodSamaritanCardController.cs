@@ -34,7 +34,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Spite
                 List<bool> optionalAnswerWasYes = new List<bool>();
                 // The play is optional; the lists record whether a card was played and whether the
                 // player said yes.
-                IEnumerator coroutine = PlayTopCardOfDeck(this.TurnTakerController, optionalPlayCard: true, storedPlayedCards: playedCard, storedOptionalAnswerAnswers: optionalAnswerWasYes);
+                IEnumerator coroutine = PlayTopCardOfDeck(this.TurnTakerController, optional: true, playedCards: playedCard, optionalAnswerWasYes: optionalAnswerWasYes);
                 if (UseUnityCoroutines)
                 {
                     yield return GameController.StartCoroutine(coroutine);

@@ -62,7 +62,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Spite
                         DealDamageAction dd = new DealDamageAction(GameController, new DamageSource(GameController, CharacterCard), null, H-1, DamageType.Melee);
                         //Ask if the player wants to use Lost Child
                         List<YesNoDecision> yesnoResults = new List<YesNoDecision>();
-                        IEnumerator yesnoRoutine = MakeYesNoDecision(httc, SelectionType.DealDamage, false, storedResults: yesnoResults, gameAction: dd, associatedCards: new Card[] { Card });
+                        IEnumerator yesnoRoutine = MakeYesNoDecision(httc, SelectionType.DealDamage, false, storedResults: yesnoResults, action: dd, associatedCards: new Card[] { Card });
                         if (UseUnityCoroutines)
                         {
                             yield return GameController.StartCoroutine(yesnoRoutine);
@@ -104,7 +104,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Spite
 
                         //optional if hero uses a single character card.
                         bool isOptional = !httc.HasMultipleCharacterCards;
-                        IEnumerator routine = DealDamage(CharacterCard, targetCharacter, H - 1, DamageType.Melee, isOptional: isOptional, storedResults: storedResults);
+                        IEnumerator routine = DealDamage(CharacterCard, targetCharacter, H - 1, DamageType.Melee, optional: isOptional, storedResults: storedResults);
                         if (UseUnityCoroutines)
                         {
                             yield return GameController.StartCoroutine(routine);

@@ -27,7 +27,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Spite
         {
             // X is the number of environment cards actually destroyed, so 2 destroyed means 2
             // psychic damage to each hero target, and none destroyed means 0.
-            IEnumerator routine = DestroyCardsAndDoActionBasedOnNumberOfCardsDestroyed(DecisionMaker, new LinqCardCriteria((Card c) => c.IsEnvironment, singular: true), (int X) => DealDamage(CharacterCard, (Card c) => c.IsHero, X, DamageType.Psychic));
+            IEnumerator routine = DestroyCardsAndDoActionBasedOnNumberOfCardsDestroyed(DecisionMaker, new LinqCardCriteria((Card c) => c.IsEnvironment), (int X) => DealDamage(CharacterCard, (Card c) => c.IsHero, X, DamageType.Psychic));
             if (UseUnityCoroutines)
             {
                 yield return GameController.StartCoroutine(routine);

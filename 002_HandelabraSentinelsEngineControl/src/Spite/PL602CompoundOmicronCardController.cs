@@ -34,7 +34,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Spite
         public override void AddTriggers()
         {
             //The first time Spite is damaged each turn, reduce that damage by H - 2.
-            _reduceTrigger = AddReduceDamageTrigger((DealDamageAction dd) => !HasBeenSetToTrueThisTurn(FirstTimeWouldBeDealtDamage) && dd.CanDealDamage, ReduceDamageResponse, (Card c) => c == CharacterCard, isOptional: true);
+            _reduceTrigger = AddReduceDamageTrigger((DealDamageAction dd) => !HasBeenSetToTrueThisTurn(FirstTimeWouldBeDealtDamage) && dd.CanDealDamage, ReduceDamageResponse, (Card c) => c == CharacterCard, oncePerTurn: true);
         }
 
         private IEnumerator ReduceDamageResponse(DealDamageAction dd)

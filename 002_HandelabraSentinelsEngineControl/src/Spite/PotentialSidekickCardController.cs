@@ -114,7 +114,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Spite
                 }
             }
             //Each player draws 2 cards
-            IEnumerator routine2 = EachPlayerDrawsCards(new LinqTurnTakerCriteria((TurnTaker tt) => true), amountToDraw: 2, showMessage: true);
+            IEnumerator routine2 = EachPlayerDrawsCards(new LinqTurnTakerCriteria((TurnTaker tt) => true), numberOfCards: 2);
             if (UseUnityCoroutines)
             {
                 yield return GameController.StartCoroutine(routine2);

@@ -22,7 +22,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Spite
         public override IEnumerator Play()
         {
             //Reveal cards from the deck until a victim card is revealed and put it into play.
-            IEnumerator routine = RevealCards_PutSomeIntoPlay_ReturnNonMatchingCards(this.TurnTaker.Deck, new LinqCardCriteria((Card c) => c.IsVictim, "victim", singular: true), 1);
+            IEnumerator routine = RevealCards_PutSomeIntoPlay_ReturnNonMatchingCards(this.TurnTaker.Deck, new LinqCardCriteria((Card c) => c.IsVictim, "victim"), 1);
             if (UseUnityCoroutines)
             {
                 yield return GameController.StartCoroutine(routine);

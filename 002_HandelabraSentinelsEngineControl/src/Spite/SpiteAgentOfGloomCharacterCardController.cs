@@ -274,9 +274,9 @@ namespace Handelabra.Sentinels.Engine.Controller.Spite
 
                     if (DidPlayerAnswerYes(storedResults))
                     {
-                        // optional and playIfCancelled let the hero back out yet keep the
+                        // optional lets the hero back out yet keep the
                         // follow-up play from hand.
-                        e = SelectAndPlayCard(httc, (Card c) => safeHouse.UnderLocation.Cards.Contains(c), optional: true, playIfCancelled: true, noValidCardsMessage: "There are no cards under Safe House to put into play.");
+                        e = SelectAndPlayCard(httc, (Card c) => safeHouse.UnderLocation.Cards.Contains(c), optional: true, noValidCardsMessage: "There are no cards under Safe House to put into play.");
                         if (UseUnityCoroutines)
                             yield return GameController.StartCoroutine(e);
                         else

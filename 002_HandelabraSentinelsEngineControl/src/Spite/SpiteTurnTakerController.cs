@@ -38,7 +38,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Spite
                     this,
                     list,
                     base.TurnTaker.PlayArea,
-                    toBottom: false, doesNotEnterPlay: false, isDiscard: false, responsibleTurnTaker: null, showMessage: false, playIfMoving: false,
+                    toBottom: false, isDiscard: false, responsibleTurnTaker: null, showIndividualMessages: false, playIfMovingToPlayArea: false,
                     cardSource: new CardSource(CharacterCardController));
                 if (base.UseUnityCoroutines)
                 {

@@ -111,7 +111,7 @@ namespace Handelabra.Sentinels.Engine.Controller.TheCelestialTribunal
 				// entries in it while the power resolves.
 				this._cardSources = new Dictionary<Power, CardSource>();
 				List<SelectCardDecision> storedResults = new List<SelectCardDecision>();
-				IEnumerator e = this.SelectCard(this.DecisionMaker, SelectionType.UsePower, new LinqCardCriteria((Card c) => c.IsInPlayAndHasGameText && c.IsHeroCharacterCard && c.Location.IsHeroPlayAreaRecursive && !c.IsIncapacitatedOrOutOfGame, null, true, false, null, null), storedResults, false, null);
+				IEnumerator e = this.SelectCard(this.DecisionMaker, SelectionType.UsePower, new LinqCardCriteria((Card c) => c.IsInPlayAndHasGameText && c.IsHeroCharacterCard && c.Location.IsHeroPlayAreaRecursive && !c.IsIncapacitatedOrOutOfGame, (string)null, true, false, null, null), storedResults, false, null);
 				if (this.UseUnityCoroutines)
 				{
 					yield return this.GameController.StartCoroutine(e);

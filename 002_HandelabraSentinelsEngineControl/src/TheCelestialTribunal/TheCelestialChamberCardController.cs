@@ -31,7 +31,7 @@ namespace Handelabra.Sentinels.Engine.Controller.TheCelestialTribunal
 			// Without this check an empty selection from the trash would be offered.
 			if (FindCardsWhere((Card c) => c.IsEnvironment && c.IsInTrash && c.IsTribunalAI).Count() > 0)
 			{
-				IEnumerator e = SelectCardFromLocationAndMoveIt(DecisionMaker, TurnTaker.Trash, new LinqCardCriteria((Card c) => c.IsTribunalAI, "tribunal a.i.", true), TurnTaker.PlayArea, true, true, false, false, false, null, false, true, null, false, false, null, false);
+				IEnumerator e = SelectCardFromLocationAndMoveIt(DecisionMaker, TurnTaker.Trash, new LinqCardCriteria((Card c) => c.IsTribunalAI, "tribunal a.i.", true), TurnTaker.PlayArea, true, true, false, false, false, null, false, true, null, false, false, null);
 				if (UseUnityCoroutines)
 				{
 					yield return GameController.StartCoroutine(e);

@@ -20,7 +20,7 @@ namespace Handelabra.Sentinels.Engine.Controller.TheChairman
 		public override IEnumerator Play()
 		{
 			// Put the underbosses from the trash into play
-			IEnumerator coroutine = PlayCardsFromLocation(base.TurnTaker.Trash, new LinqCardCriteria((Card c) => c.IsUnderboss, "underboss", useCardsSuffix: true, useCardKeyword: false), isPutIntoPlay: true);
+			IEnumerator coroutine = PlayCardsFromLocation(base.TurnTaker.Trash, new LinqCardCriteria((Card c) => c.IsUnderboss, "underboss", useCardsSuffix: true), isPutIntoPlay: true);
 			if (base.UseUnityCoroutines)
 			{
 				yield return base.GameController.StartCoroutine(coroutine);

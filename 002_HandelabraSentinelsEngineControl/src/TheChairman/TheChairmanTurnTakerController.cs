@@ -115,7 +115,7 @@ namespace Handelabra.Sentinels.Engine.Controller.TheChairman
 			// removal alone does not end it.
 			if(!CharacterCard.IsInPlayAndHasGameText)
             {
-				IEnumerator coroutine = GameController.GameOver(Model.EndingResult.AlternateVictory, "The Chairman and The Operative have both been defeated!");
+				IEnumerator coroutine = GameController.GameOver(EndingResult.AlternateVictory, "The Chairman and The Operative have both been defeated!");
 				if(UseUnityCoroutines)
                 {
 					yield return GameController.StartCoroutine(coroutine);

@@ -43,7 +43,7 @@ namespace Handelabra.Sentinels.Engine.Controller.TheCourtOfBlood
 			        List<DealDamageAction> results = new List<DealDamageAction>();
 					// The result is stored so the follow-up can tell whether the hit landed and on
 					// what.
-					coroutine = DealDamageToLowestHP(vampireTarget, 1, (Card c) => !c.IsVampire, 2, DamageType.Melee, storedDamageResults: results);
+					coroutine = DealDamageToLowestHP(vampireTarget, 1, (Card c) => !c.IsVampire, 2, DamageType.Melee, storedResults: results);
 					if (UseUnityCoroutines) { yield return GameController.StartCoroutine(coroutine); } else { GameController.ExhaustCoroutine(coroutine); yield return null; }
 
 					DealDamageAction checkDamage = results.FirstOrDefault();

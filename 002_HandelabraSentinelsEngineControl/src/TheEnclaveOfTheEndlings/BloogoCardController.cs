@@ -63,7 +63,7 @@ namespace Handelabra.Sentinels.Engine.Controller.TheEnclaveOfTheEndlings
 				if (!(Card.GetAllNextToCards(true).Contains(heroCard)))
 				{
 					SetCompanion(null);
-					coroutine = base.MoveCard(this.Card, heroCard.NextToLocation, overrideIsNextTo: true);
+					coroutine = base.MoveCard(this.Card, heroCard.NextToLocation);
 				}
 				else
 				{

@@ -137,7 +137,7 @@ namespace Handelabra.Sentinels.Engine.Controller.TheEnnead
         {
             // The flip keeps the destroyer as the responsible card, so
             // BeforeFlipCardImmediateResponse can find it.
-            FlipCardAction flip = new FlipCardAction(GameController, this, showOutput: false, responsibleCard: destroyCard.ActionSource);
+            FlipCardAction flip = new FlipCardAction(GameController, this, false, false, destroyCard.ActionSource) { ShowOutput = false };
 
             IEnumerator doActionRoutine = base.DoAction(flip);
             if (UseUnityCoroutines)

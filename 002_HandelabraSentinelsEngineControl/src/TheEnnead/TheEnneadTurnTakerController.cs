@@ -23,7 +23,7 @@ namespace Handelabra.Sentinels.Engine.Controller.TheEnnead
             List<Card> chosenVillains = villains.TakeRandom(this.GameController.Game.H, this.GameController.Game.RNG).ToList();
             foreach (Card item in chosenVillains)
             {
-                IEnumerator coroutine = GameController.PlayCard(this, item, true, showMessage: false);
+                IEnumerator coroutine = GameController.PlayCard(this, item, true);
                 if (UseUnityCoroutines)
                 {
                     yield return GameController.StartCoroutine(coroutine);
@@ -42,7 +42,7 @@ namespace Handelabra.Sentinels.Engine.Controller.TheEnnead
 
             // The cards go under the shrine without entering play, so none of their play effects
             // fire.
-            IEnumerator coroutine2 = GameController.BulkMoveCards(this, villains, shrine.UnderLocation, useTurnTakerOverride: false, doesNotEnterPlay: true);
+            IEnumerator coroutine2 = GameController.BulkMoveCards(this, villains, shrine.UnderLocation);
             // The shuffle follows the move so that the card order under the shrine is random.
             IEnumerator coroutine3 = GameController.ShuffleCards(shrine.UnderLocation);
             if (UseUnityCoroutines)

@@ -18,7 +18,7 @@ namespace Handelabra.Sentinels.Engine.Controller.TheEnnead
         public override void AddTriggers()
         {
             // Only allow moves which put this card into play
-            AddTrigger<MoveCardAction>((MoveCardAction m) => m.CardToMove == Card || (m.Origin == Card.UnderLocation && m.Destination != TurnTaker.PlayArea), (MoveCardAction m) => CancelAction(m, isPreventEffect: true), TriggerType.CancelAction, TriggerTiming.Before);
+            AddTrigger<MoveCardAction>((MoveCardAction m) => m.CardToMove == Card || (m.Origin == Card.UnderLocation && m.Destination != TurnTaker.PlayArea), (MoveCardAction m) => CancelAction(m), TriggerType.CancelAction, TriggerTiming.Before);
         }
 
         #region Indestructibility

@@ -10,7 +10,7 @@ namespace Handelabra.Sentinels.Engine.Controller.TheMatriarch
             : base(card, turnTakerController)
         {
             // Shows which hero target will be hit so players can see it before the trigger.
-            SpecialStringMaker.ShowHeroTargetWithHighestHP(numberOfTargets: 1, numberOfDamageTypes: 1);
+            SpecialStringMaker.ShowHeroTargetWithHighestHP(numberOfTargets: 1);
         }
 
         public override void AddTriggers()
@@ -18,12 +18,12 @@ namespace Handelabra.Sentinels.Engine.Controller.TheMatriarch
             // Start of the villain turn: 2 projectile to the single hero target with the highest
             // HP.
             AddDealDamageAtStartOfTurnTrigger(
-                TurnTaker: TurnTaker,
-                storedCard: Card,
-                cardSource: (Card card) => card.IsHero,
+                turnTaker: TurnTaker,
+                damageSource: Card,
+                targetCriteria: (Card card) => card.IsHero,
                 targetType: TargetType.HighestHP,
                 amount: 2,
-                type: DamageType.Projectile
+                damageType: DamageType.Projectile
             );
         }
     }

@@ -17,12 +17,12 @@ namespace Handelabra.Sentinels.Engine.Controller.TheMatriarch
         public override void AddTriggers()
         {
             AddDealDamageAtStartOfTurnTrigger(
-                TurnTaker: TurnTaker,
-                storedCard: Card,
-                cardSource: (Card card) => card.IsHero,
+                turnTaker: TurnTaker,
+                damageSource: Card,
+                targetCriteria: (Card card) => card.IsHero,
                 targetType: TargetType.All,
                 amount: 1,
-                type: DamageType.Projectile
+                damageType: DamageType.Projectile
             );
         }
     }

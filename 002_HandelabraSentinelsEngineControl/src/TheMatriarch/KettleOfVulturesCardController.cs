@@ -17,12 +17,12 @@ namespace Handelabra.Sentinels.Engine.Controller.TheMatriarch
         {
             // Start of villain turn: 2 projectile to the single hero target with the lowest HP.
             AddDealDamageAtStartOfTurnTrigger(
-                TurnTaker: TurnTaker,
-                storedCard: Card,
-                cardSource: (Card card) => card.IsHero,
+                turnTaker: TurnTaker,
+                damageSource: Card,
+                targetCriteria: (Card card) => card.IsHero,
                 targetType: TargetType.LowestHP,
                 amount: 2,
-                type: DamageType.Projectile
+                damageType: DamageType.Projectile
             );
         }
     }

@@ -17,7 +17,7 @@ namespace Handelabra.Sentinels.Engine.Controller.TheNaturalist
 			// Up to 3 targets take 2 melee each; selection is not optional, so the full number
 			// must be chosen when available.
 			IEnumerator coroutine = SelectTargetsAndDealDamage(CharacterCard, 2, DamageType.Melee, 3,
-				false, 0, optionalDealDamage: false, optionalSelectTargets: false);
+				false, 0);
 
 			if (base.UseUnityCoroutines)
 			{
@@ -52,8 +52,8 @@ namespace Handelabra.Sentinels.Engine.Controller.TheNaturalist
 					// Zero to two ongoing cards may be chosen; any ongoing counts, this hero's own
 					// included.
 					coroutine = SelectAndDestroyCards(DecisionMaker, new LinqCardCriteria((Card c) => c.IsOngoing, "ongoing"),
-						maximumDestroyCards: 2, optional: false, minimumDestroyCards: 0,
-						destroySourceCardDescriptor: null, gameAction: null, requiredCondition: destroyConditional);
+						numberOfCards: 2, optional: false, requiredDecisions: 0,
+						cancelDecisionsIfTrue: destroyConditional);
 
 					if (base.UseUnityCoroutines)
 					{

@@ -29,7 +29,7 @@ namespace Handelabra.Sentinels.Engine.Controller.TheNaturalist
             List<bool> storedResults = new List<bool>();
             // The first stored result is checked before healing, so an empty list means no HP is
             // gained.
-            IEnumerator e = base.ShouldActivateEffect(this.RHINOCEROS, storedResults);
+            IEnumerator e = base.ShouldActivateEffect(RHINOCEROS, storedResults);
             if (base.UseUnityCoroutines)
             {
                 yield return this.GameController.StartCoroutine(e);

@@ -35,7 +35,7 @@ namespace Handelabra.Sentinels.Engine.Controller.TheNaturalist
             if (this.IsRhinoceros)
             {
                 List<bool> storedResults = new List<bool>();
-                IEnumerator e = base.ShouldActivateEffect(this.RHINOCEROS, storedResults);
+                IEnumerator e = base.ShouldActivateEffect(RHINOCEROS, storedResults);
                 if (base.UseUnityCoroutines)
                 {
                     yield return this.GameController.StartCoroutine(e);

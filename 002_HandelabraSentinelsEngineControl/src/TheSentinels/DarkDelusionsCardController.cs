@@ -21,7 +21,7 @@ namespace Handelabra.Sentinels.Engine.Controller.TheSentinels
 			{
 				//If only one is active that one deals damage.
 
-				IEnumerator coroutine = SendMessage("Neither " + Writhe.Title + " nor " + TheIdealist.Title + " are active, so no damage will be dealt.", Priority.High, cardSource: null, showCardSource: true);
+				IEnumerator coroutine = SendMessage("Neither " + Writhe.Title + " nor " + TheIdealist.Title + " are active, so no damage will be dealt.", Priority.High, showCardSource: true);
 
 				if(UseUnityCoroutines)
 				{

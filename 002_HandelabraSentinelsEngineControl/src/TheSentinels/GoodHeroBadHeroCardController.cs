@@ -16,7 +16,7 @@ namespace Handelabra.Sentinels.Engine.Controller.TheSentinels
 			: base(card, turnTakerController)
 		{
 			base.SpecialStringMaker.ShowIfElseSpecialString(() => Mainstay.IsActive, () => Mainstay.Title + " is active.", () => Mainstay.Title + " is not active.");
-			base.SpecialStringMaker.ShowLowestHP(1, null, new LinqCardCriteria((Card c) => c.Owner == TurnTaker, "your hero", useCardsSuffix: true, useArticle: false, "target", "targets"));
+			base.SpecialStringMaker.ShowLowestHP(1, null, new LinqCardCriteria((Card c) => c.Owner == TurnTaker, "your hero", useCardsSuffix: true, useCardsPrefix: false, "target", "targets"));
 		}
 
 		public override IEnumerator Play()
@@ -49,8 +49,8 @@ namespace Handelabra.Sentinels.Engine.Controller.TheSentinels
 			// after healing.
 			if (Mainstay.IsActive)
 			{
-				// requiredTargets is true here, so a target must be picked if one is available.
-				coroutine = SelectTargetAndDealDamage(Mainstay, 3, DamageType.Melee, requiredTargets: true, allowRedirectables: false, null, null, null, storeDamageInfo: false, ignoreBattleZone: false, null, null, isCounterDamage: false, null, null);
+				// optional is false here, so a target must be picked if one is available.
+				coroutine = SelectTargetAndDealDamage(Mainstay, 3, DamageType.Melee, optional: false, isIrreducible: false, null, null, null, allowAutoDecide: false, autoDecide: false, null, null, selectEvenIfCannotDealDamage: false, null, null);
 				if (this.UseUnityCoroutines)
 				{
 					yield return base.GameController.StartCoroutine(coroutine);

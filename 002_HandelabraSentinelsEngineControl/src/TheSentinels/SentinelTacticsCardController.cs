@@ -33,7 +33,7 @@ namespace Handelabra.Sentinels.Engine.Controller.TheSentinels
 			string text = string.Format("{0} allows {1} to use a power.", Card.Title, TurnTaker.Name);
 			IEnumerator messageE = base.GameController.SendMessageAction(text, Priority.Medium, GetCardSource());
 			// allowOutOfPhase lets the power be used during another player's turn.
-			IEnumerator coroutine = base.SelectAndUsePower(DecisionMaker, optional: true, null, null, allowAutoDecide: false, false, allowOutOfPhase: true);
+			IEnumerator coroutine = base.SelectAndUsePower(DecisionMaker, optional: true, null, null, showMessage: false, false, allowReplacements: true);
 			if (this.UseUnityCoroutines)
 			{
 				yield return base.GameController.StartCoroutine(messageE);

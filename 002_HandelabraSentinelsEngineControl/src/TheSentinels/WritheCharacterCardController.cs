@@ -35,7 +35,7 @@ namespace Handelabra.Sentinels.Engine.Controller.TheSentinels
             // Null when no deck was chosen; the reveal step is then skipped.
             if (selectedDeck != null)
             {
-                coroutine = RevealCard_DiscardItOrPutItOnDeck(DecisionMaker, selectedDeck);
+                coroutine = RevealCard_DiscardItOrPutItOnDeck(DecisionMaker, selectedDeck, false);
 
                 if (UseUnityCoroutines)
                 {

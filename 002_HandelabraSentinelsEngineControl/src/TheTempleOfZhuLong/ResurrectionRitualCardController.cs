@@ -33,7 +33,7 @@ namespace Handelabra.Sentinels.Engine.Controller.TheTempleOfZhuLong
         {
             if (destroyCard.PostDestroyDestinationCanBeChanged)
             {
-                IEnumerator message = SendMessage(destroyCard.CardToDestroy.Card.Title + " moves under " + Card.Title + ".", cards: new Card[] { destroyCard.CardToDestroy.Card });
+                IEnumerator message = SendMessage(destroyCard.CardToDestroy.Card.Title + " moves under " + Card.Title + ".", associatedCards: new Card[] { destroyCard.CardToDestroy.Card });
                 // Log
                 {
                     if (UseUnityCoroutines)

@@ -61,7 +61,7 @@ namespace Handelabra.Sentinels.Engine.Controller.TheVisionary
             {
                 // The trash is passed in reverse, presumably to keep its order when the cards go
                 // to the deck.
-                e = this.BulkMoveCards(villain.Trash.Cards.Reverse(), villain.Deck, true, cardsMoved, false, true, default(int?), false);
+                e = this.BulkMoveCards(villain.Trash.Cards.Reverse(), villain.Deck, true, cardsMoved, false, true, null, false);
                 if (base.UseUnityCoroutines)
                 {
                     yield return base.GameController.StartCoroutine(e);

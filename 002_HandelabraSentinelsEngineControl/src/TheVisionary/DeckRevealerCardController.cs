@@ -24,9 +24,9 @@ namespace Handelabra.Sentinels.Engine.Controller.TheVisionary
 
         public override IEnumerator Play()
         {
-            // The deck serves as both the reveal source and the destination, and putting all three
-            // cards back is optional.
-            IEnumerator e = base.RevealThreeCardsFromTopOfDeck_DetermineTheirLocation(HeroTurnTakerController, TurnTakerControllerDeckToReveal, TurnTakerControllerDeckToReveal.TurnTaker.Deck, TurnTakerControllerDeckToReveal.TurnTaker.Deck, tossingAllCardsIsOptional:true);
+            // The deck serves as both the reveal source and the destination; the cards go back on
+            // top in the order the player picks.
+            IEnumerator e = base.RevealThreeCardsFromTopOfDeck_DetermineTheirLocation(HeroTurnTakerController, TurnTakerControllerDeckToReveal, TurnTakerControllerDeckToReveal.TurnTaker.Deck, TurnTakerControllerDeckToReveal.TurnTaker.Deck, false, false);
             if (UseUnityCoroutines)
             {
                 yield return GameController.StartCoroutine(e);

@@ -175,7 +175,7 @@ namespace Handelabra.Sentinels.Engine.Controller.TheVisionary
             cardsLeftInRevealed.Add(base.TurnTaker.Revealed);
             // This catches anything still in the Revealed location, such as cards left unmoved
             // when a selection produced no card. It runs even when nothing was revealed.
-            IEnumerator returnToDeckE = this.CleanupCardsAtLocations(cardsLeftInRevealed, base.TurnTaker.Deck, cardsAlreadyMoved: true);
+            IEnumerator returnToDeckE = this.CleanupCardsAtLocations(cardsLeftInRevealed, base.TurnTaker.Deck);
             if (base.UseUnityCoroutines)
             {
                 yield return base.GameController.StartCoroutine(returnToDeckE);

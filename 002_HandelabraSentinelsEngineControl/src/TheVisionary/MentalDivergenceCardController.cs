@@ -63,7 +63,7 @@ namespace Handelabra.Sentinels.Engine.Controller.TheVisionary
             List<SelectTurnTakerDecision> selectHero = new List<SelectTurnTakerDecision>();
             // Only heroes that are not incapacitated or out of the game can be chosen. Their trash
             // is searched next.
-            IEnumerator selectHeroE = this.SelectHeroTurnTaker(HeroTurnTakerController, SelectionType.MoveCard, selectHero, criteria: new LinqTurnTakerCriteria((TurnTaker tt) => tt.IsHero && !tt.ToHero().IsIncapacitatedOrOutOfGame, "active heroes"));
+            IEnumerator selectHeroE = this.SelectHeroTurnTaker(HeroTurnTakerController, SelectionType.MoveCard, selectHero, heroCriteria: new LinqTurnTakerCriteria((TurnTaker tt) => tt.IsHero && !tt.ToHero().IsIncapacitatedOrOutOfGame, "active heroes"));
             if (base.UseUnityCoroutines)
             {
                 yield return base.GameController.StartCoroutine(selectHeroE);

@@ -18,7 +18,7 @@ namespace Handelabra.Sentinels.Engine.Controller.TheVisionary
 		{
             // The display shows the same count the power uses: this hero's own ongoing cards in
             // play.
-            SpecialStringMaker.ShowNumberOfCardsInPlay(new LinqCardCriteria(c => c.IsInPlay && c.IsOngoing && c.Owner==base.TurnTaker, "ongoing", useCardsSuffix: true), turnTaker: new List<TurnTaker>() { base.TurnTaker });
+            SpecialStringMaker.ShowNumberOfCardsInPlay(new LinqCardCriteria(c => c.IsInPlay && c.IsOngoing && c.Owner==base.TurnTaker, "ongoing", useCardsSuffix: true), owners: new List<TurnTaker>() { base.TurnTaker });
 		}
 
 		public override IEnumerator UsePower(int index = 0)
@@ -93,7 +93,7 @@ namespace Handelabra.Sentinels.Engine.Controller.TheVisionary
                         var results = new List<DiscardCardAction>();                        
 
                         // Each player may discard none or one card.
-                        IEnumerator e = base.EachPlayerDiscardsCards(0, 1, results, draws: true);
+                        IEnumerator e = base.EachPlayerDiscardsCards(0, 1, results);
                         
                         if (UseUnityCoroutines)
                         {

@@ -33,9 +33,9 @@ namespace Handelabra.Sentinels.Engine.Controller.TheVisionary
 
         public override void AddTriggers()
         {
-            // This trigger is registered with isPretend true, so it also fires during preview
-            // simulations and the damage type is chosen there as well.
-            AddTrigger(new ChangeDamageTypeTrigger(GameController, (DealDamageAction dd) => IsThisCardNextToCard(dd.DamageSource), SelectDamageTypeForDealDamageAction, new TriggerType[] { TriggerType.ChangeDamageType }, cardSource: GetCardSource(), isPretend: true));
+            // Like every Before trigger it also fires during the pretend passes of damage
+            // previews, and the damage type is chosen there as well.
+            AddTrigger(new ChangeDamageTypeTrigger(GameController, (DealDamageAction dd) => IsThisCardNextToCard(dd.DamageSource), SelectDamageTypeForDealDamageAction, new TriggerType[] { TriggerType.ChangeDamageType }, null, cardSource: GetCardSource()));
             // The handle is kept so ReduceFunction can pass it to ReduceDamage as the reducing
             // trigger.
             _modifyDamageAmount = AddTrigger((DealDamageAction dealDamage) => IsThisCardNextToCard(dealDamage.DamageSource), ModifyDamageAmountResponse, TriggerType.ModifyDamageAmount, TriggerTiming.Before);

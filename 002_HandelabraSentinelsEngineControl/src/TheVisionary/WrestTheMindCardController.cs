@@ -56,7 +56,7 @@ namespace Handelabra.Sentinels.Engine.Controller.TheVisionary
         {
             //"Whenever damage would be dealt by this card's target,
             //  redirect that damage to one other target"
-            base.AddTrigger<DealDamageAction>((DealDamageAction dealDamage) => base.IsThisCardNextToCard(dealDamage.DamageSource), new Func<DealDamageAction, IEnumerator>(this.RedirectDamageResponse), TriggerType.RedirectDamage, TriggerTiming.Before, isPretend: true);
+            base.AddTrigger<DealDamageAction>((DealDamageAction dealDamage) => base.IsThisCardNextToCard(dealDamage.DamageSource), new Func<DealDamageAction, IEnumerator>(this.RedirectDamageResponse), TriggerType.RedirectDamage, TriggerTiming.Before);
             //"Whenever damage is redirected, that target and Obscura take 3 Psychic damage"
             base.AddTrigger<DealDamageAction>((DealDamageAction dealDamage) => base.IsThisCardNextToCard(dealDamage.DamageSource) && this.RedirectedDamage > 0, new Func<DealDamageAction, IEnumerator>(this.TakeDamageResponse), TriggerType.DealDamage, TriggerTiming.After);
 

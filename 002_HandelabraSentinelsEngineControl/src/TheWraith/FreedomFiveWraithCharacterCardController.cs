@@ -28,7 +28,7 @@ namespace Handelabra.Sentinels.Engine.Controller.TheWraith
                         List<SelectTurnTakerDecision> storedTurnTaker = new List<SelectTurnTakerDecision>();
                         List<DrawCardAction> storedDraws = new List<DrawCardAction>();
                         //select a hero to draw 2 cards
-                        IEnumerator coroutine = SelectHeroToDrawCards(DecisionMaker, 2, false, true, null, false, storedTurnTaker, storedDraws: storedDraws);
+                        IEnumerator coroutine = SelectHeroToDrawCards(DecisionMaker, 2, false, true, null, false, storedTurnTaker, storedDrawResults: storedDraws);
                         // Every coroutine is either started through Unity or run to completion
                         // here, so each step finishes before the next one reads its stored
                         // results.

@@ -21,7 +21,7 @@ namespace Handelabra.Sentinels.Engine.Controller.TheWraith
 			// destroy.
 			IEnumerator destroy = SelectAndDestroyCard(HeroTurnTakerController, new LinqCardCriteria((Card c) => c.IsOngoing || c.IsEnvironment, "ongoing or environment"));
 			// The draw is optional.
-			IEnumerator drawCard = base.DrawCard(null, true);
+			IEnumerator drawCard = base.DrawCard((HeroTurnTaker)null, true);
 			if (base.UseUnityCoroutines)
 			{
 				yield return base.GameController.StartCoroutine(destroy);

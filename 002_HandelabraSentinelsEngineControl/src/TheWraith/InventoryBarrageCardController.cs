@@ -14,7 +14,7 @@ namespace Handelabra.Sentinels.Engine.Controller.TheWraith
 		public InventoryBarrageCardController(Card card, TurnTakerController turnTakerController) : base(card, turnTakerController)
         {
 			// Shows how many of this hero's equipment cards are in play, which bounds the damage.
-			SpecialStringMaker.ShowNumberOfCardsInPlay(new LinqCardCriteria((Card c) => c.Owner == TurnTaker && IsEquipment(c), "equipment", true), turnTaker: TurnTaker);
+			SpecialStringMaker.ShowNumberOfCardsInPlay(new LinqCardCriteria((Card c) => c.Owner == TurnTaker && IsEquipment(c), "equipment", true), owners: TurnTaker.ToEnumerable());
 		}
 
 		public override IEnumerator Play()

@@ -29,9 +29,9 @@ namespace Handelabra.Sentinels.Engine.Controller.TimeCataclysm
         {
             // Each player moves exactly one card from hand to the bottom of their deck; a player
             // with an empty hand moves nothing.
-            IEnumerator coroutine = this.EachPlayerMovesCards(new int?(1), 1, Handelabra.Sentinels.Engine.Controller.SelectionType.MoveCardToDeckBottom, new LinqCardCriteria((Card c) => c.IsInHand, "in hand", true, false, null, null), (HeroTurnTaker htt) => htt.Hand, (HeroTurnTaker htt) => new List<MoveCardDestination>
+            IEnumerator coroutine = this.EachPlayerMovesCards(new int?(1), 1, Handelabra.Sentinels.Engine.Controller.SelectionType.MoveCardOnBottomOfDeck, new LinqCardCriteria((Card c) => c.IsInHand, "in hand", true, false, null, null), (HeroTurnTaker htt) => htt.Hand, (HeroTurnTaker htt) => new List<MoveCardDestination>
             {
-                new MoveCardDestination(htt.Deck, false, false, false)
+                new MoveCardDestination(htt.Deck, true, false, false)
             }, null, null);
             if (base.UseUnityCoroutines)
             {

@@ -29,7 +29,7 @@ namespace Handelabra.Sentinels.Engine.Controller.TombOfAnubis
         private IEnumerator DestroyEquipmentResponse(PhaseChangeAction phaseChange)
         {
             List<DestroyCardAction> storedResults = new List<DestroyCardAction>();
-            IEnumerator coroutine = SelectHeroToDestroyTheirCard(DecisionMaker, new LinqCardCriteria((Card c) => IsEquipment(c), "equipment", true, false), true, true, storedResults, novelCategory: null);
+            IEnumerator coroutine = SelectHeroToDestroyTheirCard(DecisionMaker, new LinqCardCriteria((Card c) => IsEquipment(c), "equipment", true, false), true, true, storedResults);
             // Every coroutine here follows the same pattern: run it through Unity when enabled,
             // otherwise exhaust it synchronously before continuing.
             if (base.UseUnityCoroutines)

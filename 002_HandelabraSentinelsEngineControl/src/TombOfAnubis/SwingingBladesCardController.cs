@@ -25,7 +25,7 @@ namespace Handelabra.Sentinels.Engine.Controller.TombOfAnubis
             ITrigger temp = this.AddTrigger<DealDamageAction>((DealDamageAction dd) => dd.CardSource.Card == base.Card && dd.DidDealDamage && 
             dd.OriginalTarget == dd.Target, (DealDamageAction dd) => this.DestroyCard(Card), TriggerType.DestroyCard, TriggerTiming.After);
             //Deal a hero target {H - 2} melee damage.
-            IEnumerator e = SelectTargetAndDealDamage(base.Card, H - 2, DamageType.Melee, true, false, criteria: ((Card card) => card.IsHero));
+            IEnumerator e = SelectTargetAndDealDamage(base.Card, H - 2, DamageType.Melee, true, false, additionalCriteria: ((Card card) => card.IsHero));
             if (base.UseUnityCoroutines)
             {
                 yield return base.GameController.StartCoroutine(e);

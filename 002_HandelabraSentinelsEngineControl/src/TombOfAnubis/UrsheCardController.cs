@@ -29,8 +29,8 @@ namespace Handelabra.Sentinels.Engine.Controller.TombOfAnubis
             if (TurnTaker.Deck.Cards.Count() > 0)
             {
                 // Reveals until {H} trials are found, playing those and discarding every other
-                // revealed card without displaying them.
-                IEnumerator coroutine = RevealCards_PutSomeIntoPlay_DiscardRemaining(TurnTaker.Deck, H, new LinqCardCriteria((Card c) => c.IsTrial, "trial"), showRemainingCards: false);
+                // revealed card.
+                IEnumerator coroutine = RevealCards_PutSomeIntoPlay_DiscardRemaining(TurnTaker.Deck, H, new LinqCardCriteria((Card c) => c.IsTrial, "trial"));
                 if (base.UseUnityCoroutines)
                 {
                     yield return base.GameController.StartCoroutine(coroutine);

@@ -12,7 +12,7 @@ namespace Handelabra.Sentinels.Engine.Controller.WagerMaster
     {
         public ABurningSenseOfFailureCardController(Card card, TurnTakerController turnTakerController) : base(card, turnTakerController)
         {
-            base.SpecialStringMaker.ShowHeroTargetWithHighestHP(new int?(1), new int?(1));
+            base.SpecialStringMaker.ShowHeroTargetWithHighestHP(1, 1);
         }
 
         public override void AddTriggers()

@@ -50,7 +50,7 @@ namespace Handelabra.Sentinels.Engine.Controller.WagerMaster
         {
 			_endingGame = true;
             Location emptyHeroDeck = FindEmptyHeroDeck();
-            IEnumerator coroutine = SendMessage(emptyHeroDeck.GetFriendlyName() + " is empty, and " + Card.Title + " causes the heroes to lose the game!", Priority.Critical, showCardView: true);
+            IEnumerator coroutine = SendMessage(emptyHeroDeck.GetFriendlyName() + " is empty, and " + Card.Title + " causes the heroes to lose the game!", Priority.Critical, showCardSource: true);
             if (UseUnityCoroutines)
             {
                 yield return GameController.StartCoroutine(coroutine);

@@ -21,7 +21,7 @@ namespace Handelabra.Sentinels.Engine.Controller.WagerMaster
         {
             // The amount is worked out per target, so conditions flipped between hits change later
             // amounts; with 3 face-up conditions each hero takes 3.
-            IEnumerator damage = this.DealDamageToSelf((Card c) => c.IsHero, (Card target) => this.GameController.FindCardsWhere((Card c) => c.IsInPlayAndHasGameText && !c.IsFlipped && c.IsCondition, true).Count(), new DamageType?(DamageType.Psychic));
+            IEnumerator damage = this.DealDamageToSelf((Card c) => c.IsHero, (Card target) => this.GameController.FindCardsWhere((Card c) => c.IsInPlayAndHasGameText && !c.IsFlipped && c.IsCondition, true).Count(), DamageType.Psychic);
             IEnumerator flip = this.FlipFaceDownVillainCard();
 
             if (this.UseUnityCoroutines)

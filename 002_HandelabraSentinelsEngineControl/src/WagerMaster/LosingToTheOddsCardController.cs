@@ -29,7 +29,7 @@ namespace Handelabra.Sentinels.Engine.Controller.WagerMaster
             // passes; 12 of 12 or 9 of 12 fails.
             if (FindCardsWhere((c) => c.IsInPlayAndHasGameText && c.IsHero && c.IsTarget).All((c) => { return c.HitPoints.Value.IsEven() && !(c.HitPoints.Value == c.MaximumHitPoints.Value); }))
             {
-                IEnumerator coroutine = SendMessage("All hero targets have an even amount of HP which is less than their maximum HP. " + Card.Title + " causes the heroes to win!", Priority.Critical, showCardView: true);
+                IEnumerator coroutine = SendMessage("All hero targets have an even amount of HP which is less than their maximum HP. " + Card.Title + " causes the heroes to win!", Priority.Critical, showCardSource: true);
                 if (UseUnityCoroutines)
                 {
                     yield return GameController.StartCoroutine(coroutine);

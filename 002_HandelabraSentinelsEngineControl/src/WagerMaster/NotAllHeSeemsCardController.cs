@@ -35,7 +35,7 @@ namespace Handelabra.Sentinels.Engine.Controller.WagerMaster
         private IEnumerator WinTheGameResponse(GameAction ga)
         {
 			_endingGame = true;
-            IEnumerator coroutine = SendMessage("The villain deck is empty, and " + Card.Title + " causes the heroes to win the game!", Priority.Critical, showCardView: true);
+            IEnumerator coroutine = SendMessage("The villain deck is empty, and " + Card.Title + " causes the heroes to win the game!", Priority.Critical, showCardSource: true);
             if (UseUnityCoroutines)
             {
                 yield return GameController.StartCoroutine(coroutine);

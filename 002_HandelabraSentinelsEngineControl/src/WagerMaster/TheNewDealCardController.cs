@@ -24,7 +24,7 @@ namespace Handelabra.Sentinels.Engine.Controller.WagerMaster
             base.AddEndOfTurnTrigger((TurnTaker tt) => tt == this.TurnTaker, new Func<PhaseChangeAction, IEnumerator>(this.DealSelfDamageResponse), TriggerType.DealDamage, null);
             // Heals by H, so more heroes means more healing per flip; this card flipping itself
             // does not count.
-            base.AddTrigger<FlipCardAction>((FlipCardAction f) => f.CardToFlip.Card.IsVillain && !f.CardToFlip.Card.IsCharacter && f.CardToFlip.Card != this.Card && f.ToFaceDown, (FlipCardAction f) => this.GainHP(this.CharacterCard, this.H, null, null, null), TriggerType.GainHP, TriggerTiming.After, ActionDescription.Unspecified, false, true, null, false, null, null);
+            base.AddTrigger<FlipCardAction>((FlipCardAction f) => f.CardToFlip.Card.IsVillain && !f.CardToFlip.Card.IsCharacter && f.CardToFlip.Card != this.Card && f.ToFaceDown, (FlipCardAction f) => this.GainHP(this.CharacterCard, this.H), TriggerType.GainHP, TriggerTiming.After, ActionDescription.Unspecified, false, true, null, false, null, null);
         }
 
         private IEnumerator DealSelfDamageResponse(PhaseChangeAction a)

@@ -31,7 +31,7 @@ namespace Handelabra.Sentinels.Engine.Controller.WagerMaster
             // flip more likely.
             if (this.GetNumberOfCardsDestroyed(storedResults) < this.H)
             {
-                coroutine = this.FlipCard(base.Card, false, false, null, false);
+                coroutine = this.FlipCard(base.Card, false, false);
                 if (this.UseUnityCoroutines)
                 {
                     yield return this.GameController.StartCoroutine(coroutine);

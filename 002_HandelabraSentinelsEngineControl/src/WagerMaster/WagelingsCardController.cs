@@ -21,7 +21,7 @@ namespace Handelabra.Sentinels.Engine.Controller.WagerMaster
         public override void AddTriggers()
         {
             // At end of the villain turn it deals 1 melee damage to one hero target.
-            base.AddDealDamageAtEndOfTurnTrigger(this.TurnTaker, base.Card, (Card c) => c.IsHero, TargetType.All, 1, DamageType.Melee, false, false, new int?(1), new int?(1), null, null);
+            base.AddDealDamageAtEndOfTurnTrigger(this.TurnTaker, base.Card, (Card c) => c.IsHero, TargetType.All, 1, DamageType.Melee, false, false, 1, 1, null, null);
             // At 0 HP or less it flips face down rather than simply being destroyed, which is why
             // the trigger also lists DestroyCard.
             base.AddTrigger<DealDamageAction>((DealDamageAction dd) => dd.Target == base.Card && (base.Card.HitPoints != null && base.Card.HitPoints <= 0), new Func<DealDamageAction, IEnumerator>(this.FlipFaceDownResponse), new TriggerType[]
@@ -34,12 +34,12 @@ namespace Handelabra.Sentinels.Engine.Controller.WagerMaster
             base.AddStartOfTurnTrigger((TurnTaker tt) => tt == this.TurnTaker, new Func<PhaseChangeAction, IEnumerator>(this.LoseTheGameResponse), new TriggerType[]
             {
                 TriggerType.GameOver
-            }, (PhaseChangeAction p) => p.GameController.FindTargetsInPlay((Card c) => c.IsVillain).Count<Card>() > p.GameController.FindTargetsInPlay((Card c) => c.IsHero).Count<Card>(), null, null);
+            }, (PhaseChangeAction p) => p.GameController.FindTargetsInPlay((Card c) => c.IsVillain).Count<Card>() > p.GameController.FindTargetsInPlay((Card c) => c.IsHero).Count<Card>());
         }
 
         private IEnumerator FlipFaceDownResponse(DealDamageAction action)
         {
-            IEnumerator coroutine = this.FlipCard(base.Card, false, false, null, false);
+            IEnumerator coroutine = this.FlipCard(base.Card, false, false);
             if (this.UseUnityCoroutines)
             {
                 yield return this.GameController.StartCoroutine(coroutine);

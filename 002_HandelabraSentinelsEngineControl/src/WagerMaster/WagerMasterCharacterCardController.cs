@@ -82,8 +82,7 @@ namespace Handelabra.Sentinels.Engine.Controller.WagerMaster
                     }, TriggerType.GainHP));
                 }
             }
-            // The character card itself stays in play when destroyed; only defeat is applied.
-            AddDefeatedIfDestroyedTriggers(destroyCharacterCardAsWell: false);
+            AddDefeatedIfDestroyedTriggers(false);
         }
 
         public override bool AskIfCardIsIndestructible(Card card)

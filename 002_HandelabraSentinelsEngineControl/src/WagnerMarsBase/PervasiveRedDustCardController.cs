@@ -75,7 +75,7 @@ namespace Handelabra.Sentinels.Engine.Controller.WagnerMarsBase
         {
             // Each player may move 0 or 1 equipment card from their own trash into their own play
             // area.
-            IEnumerator e = EachPlayerMovesCards(0, 1, SelectionType.MoveCardToPlayAreaFromTrash, new LinqCardCriteria((Card c) => IsEquipment(c), "equipment", true), (HeroTurnTaker htt) => htt.Trash, (HeroTurnTaker htt) => new List<MoveCardDestination>()
+            IEnumerator e = EachPlayerMovesCards(0, 1, SelectionType.MoveCardToPlayArea, new LinqCardCriteria((Card c) => IsEquipment(c), "equipment", true), (HeroTurnTaker htt) => htt.Trash, (HeroTurnTaker htt) => new List<MoveCardDestination>()
             {
                 new MoveCardDestination(htt.PlayArea)
             }, null, 0, null, null, true, false, true, false, null, false);

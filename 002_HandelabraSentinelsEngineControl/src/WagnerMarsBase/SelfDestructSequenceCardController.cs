@@ -281,7 +281,7 @@ namespace Handelabra.Sentinels.Engine.Controller.WagnerMarsBase
 
             // "When your countdown is reached, you lose the game."
             string reasonForGameOver = "The " + this.Card.Title + " has reached zero. The explosion of the Wagner Mars Base can be seen from Earth. Our heroes are no more.";
-            IEnumerator gameOverE = GameOver(EndingResult.EnvironmentDefeat, reasonForGameOver, showOutput: true);
+            IEnumerator gameOverE = GameOver(EndingResult.EnvironmentDefeat, reasonForGameOver, showEndingTextAsMessage: true);
             // act out the game over event
             if (UseUnityCoroutines)
             {
@@ -299,7 +299,7 @@ namespace Handelabra.Sentinels.Engine.Controller.WagnerMarsBase
         {
             List<YesNoDecision> yesNoDecision = new List<YesNoDecision>();
             // "...a hero may skip their turn to put the next card of the environment deck beneath this one."
-            IEnumerator askE = this.MakeYesNoAmountDecision(this.GameController.FindTurnTakerController(phaseChange.ToPhase.TurnTaker).ToHero(), SelectionType.SkipTurn, 1, results: yesNoDecision);
+            IEnumerator askE = this.MakeYesNoAmountDecision(this.GameController.FindTurnTakerController(phaseChange.ToPhase.TurnTaker).ToHero(), SelectionType.SkipTurn, 1, storedResults: yesNoDecision);
             if (UseUnityCoroutines)
             {
                 yield return GameController.StartCoroutine(askE);
