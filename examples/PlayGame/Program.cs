@@ -18,7 +18,7 @@ namespace PlayGame
         private readonly TextWriter output;
         private readonly Random random;
         private readonly Dictionary<string, object> persistentValues = new Dictionary<string, object>();
-        private GameController gameController;
+        private readonly GameController gameController;
 
         public static int Main(string[] args)
         {
@@ -51,7 +51,12 @@ namespace PlayGame
                 return 1;
             }
             output.WriteLine("Seed " + seed + ": " + string.Join(", ", identifiers));
-            new ConsoleGame(output, seed).Play(identifiers, seed);
+            var consoleGame = new ConsoleGame(identifiers, seed, output);
+            while (!consoleGame.GameController.IsGameOver)
+            {
+                consoleGame.PlayNextPhase();
+            }
+            output.WriteLine("Result: " + consoleGame.GameController.GameOverEndingResult);
             return 0;
         }
 
@@ -97,14 +102,13 @@ namespace PlayGame
             return null;
         }
 
-        private ConsoleGame(TextWriter output, int seed)
+        /// <summary>
+        /// Builds the game and its controller, hooks up this host, and starts the game.
+        /// </summary>
+        public ConsoleGame(IEnumerable<string> identifiers, int seed, TextWriter output)
         {
             this.output = output;
             this.random = new Random(seed);
-        }
-
-        private void Play(List<string> identifiers, int seed)
-        {
             var game = new Game(identifiers, false, null, seed, false, null, null, null, false, null);
             gameController = new GameController(game);
             gameController.StartCoroutine = e => { Drain(e); return null; };
@@ -114,18 +118,25 @@ namespace PlayGame
             gameController.OnSendMessage += m => { output.WriteLine("  » " + m.Message); return Done(); };
             gameController.OnGetPersistentValueFromView += (key, type) => persistentValues.ContainsKey(key) ? persistentValues[key] : null;
             gameController.OnSetPersistentValueInView += (key, value) => persistentValues[key] = value;
-
             Drain(gameController.StartGame(true));
-            while (!gameController.IsGameOver)
+        }
+
+        public GameController GameController
+        {
+            get { return gameController; }
+        }
+
+        /// <summary>
+        /// Enters the next turn phase and performs its actions.
+        /// </summary>
+        public void PlayNextPhase()
+        {
+            Drain(gameController.EnterNextTurnPhase());
+            var phase = gameController.ActiveTurnPhase;
+            if (phase != null && !phase.IsEphemeral && !gameController.IsGameOver)
             {
-                Drain(gameController.EnterNextTurnPhase());
-                var phase = gameController.ActiveTurnPhase;
-                if (phase != null && !phase.IsEphemeral && !gameController.IsGameOver)
-                {
-                    RunTurnPhase(phase);
-                }
+                RunTurnPhase(phase);
             }
-            output.WriteLine("Result: " + gameController.GameOverEndingResult);
         }
 
         /// <summary>
@@ -178,6 +189,10 @@ namespace PlayGame
             {
                 var damage = (DealDamageAction)action;
                 output.WriteLine("  " + damage.DamageSource.TitleOrName + " deals " + damage.Amount + " " + damage.DamageType + " damage to " + damage.Target.Title + " (" + damage.Target.HitPoints + " HP left)");
+            }
+            else if (action is DrawCardAction && ((DrawCardAction)action).DidDrawCard)
+            {
+                output.WriteLine("  " + ((DrawCardAction)action).HeroTurnTaker.Name + " draws a card");
             }
             else if (action is DestroyCardAction)
             {
