@@ -304,6 +304,10 @@ namespace PlayGame
             {
                 return ((IChoosableText)choice).Description;
             }
+            if (choice is IncapacitatedAbility)
+            {
+                return ((IncapacitatedAbility)choice).Description;
+            }
             return choice.ToString();
         }
 

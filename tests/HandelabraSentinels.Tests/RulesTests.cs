@@ -1,0 +1,62 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Handelabra.Sentinels.Engine.Controller;
+using Handelabra.Sentinels.Engine.Model;
+using PlayGame;
+using Xunit;
+
+namespace HandelabraSentinels.Tests
+{
+    public class RulesTests
+    {
+        private static void KnockOut(GameController gameController, string identifier)
+        {
+            Card card = gameController.FindCardController(identifier).Card;
+            gameController.ExhaustCoroutine(gameController.DealDamage(new DamageSource(gameController, gameController.FindTurnTakerController("BaronBlade").CharacterCard), card, 99, DamageType.Infernal, true));
+        }
+
+        [Fact]
+        public void HeroWithoutItsOwnCharacterClassIsIncapacitatedNotDestroyed()
+        {
+            var game = new ConsoleGame(new[] { "BaronBlade", "ChronoRanger", "Legacy", "Ra", "Megalopolis" }, 1, TextWriter.Null);
+            var controller = game.GameController.FindCardController("ChronoRangerCharacter");
+
+            KnockOut(game.GameController, "ChronoRangerCharacter");
+
+            Assert.IsType<HeroCharacterCardController>(controller);
+            Assert.True(controller.Card.IsIncapacitated);
+            Assert.True(controller.Card.IsFlipped);
+            Assert.False(game.GameController.IsGameOver);
+        }
+
+        [Fact]
+        public void IncapacitatedHeroUsesAnIncapacitatedAbilityOnItsTurn()
+        {
+            var output = new StringWriter();
+            var game = new ConsoleGame(new[] { "BaronBlade", "Legacy", "Ra", "Tachyon", "Megalopolis" }, 2, output);
+            KnockOut(game.GameController, "LegacyCharacter");
+            var abilities = game.GameController.FindCardController("LegacyCharacter").Card.IncapacitatedAbilities.Select(a => a.Text).ToList();
+
+            while (game.GameController.ActiveTurnPhase == null || !game.GameController.ActiveTurnPhase.IsUseIncapacitatedAbility)
+            {
+                game.PlayNextPhase();
+            }
+
+            Assert.Equal(3, abilities.Count);
+            Assert.Contains("? Legacy - " + SelectionType.UseIncapacitatedAbility + ": " + string.Join(" | ", abilities), output.ToString());
+        }
+
+        [Fact]
+        public void VariantReplacesTheBaseCharacterCard()
+        {
+            var game = new Game(new[] { "BaronBlade", "Legacy", "Ra", "Tachyon", "Megalopolis" }, false, new Dictionary<string, string> { { "Legacy", "YoungLegacyCharacter" } }, 1);
+            var gameController = new GameController(game);
+
+            var legacy = gameController.FindTurnTakerController("Legacy").CharacterCardController;
+
+            Assert.Equal("YoungLegacyCharacterCardController", legacy.GetType().Name);
+            Assert.Equal("YoungLegacyCharacter", legacy.Card.PromoIdentifierOrIdentifier);
+        }
+    }
+}
