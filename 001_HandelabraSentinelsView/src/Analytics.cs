@@ -520,7 +520,7 @@ namespace Handelabra.Sentinels.View
 				string eventName = "Game Decision Answered";
 				// Both play-card selection types are reported under one "Game Card Played" event.
 				// Any type not listed falls back to the generic name.
-				if (decision.SelectionType == SelectionType.PlayCard || decision.SelectionType == SelectionType.PlayCardNowOptional)
+				if (decision.SelectionType == SelectionType.PlayCard || decision.SelectionType == SelectionType.PutIntoPlay)
 				{
 					eventName = "Game Card Played";
 				}
@@ -553,7 +553,7 @@ namespace Handelabra.Sentinels.View
 				string eventName = "Game Show Cards Window";
 				// Trash piles and under-card locations get their own event names. All other
 				// locations share the generic one.
-				if (location.Name == LocationName.ObsoleteTrashPile)
+				if (location.Name == LocationName.Trash)
 				{
 					eventName = "Game Show Trash";
 				}

@@ -2,7 +2,6 @@
 #define DEBUG_CODE
 
 using Holoville.HOTween;
-using Holoville.HOTween.Core;
 
 using UnityEngine;
 

@@ -3,20 +3,8 @@ using System.Linq;
 using System;
 using Handelabra.Sentinels.Engine.Controller;
 using Handelabra.Sentinels.Engine.Model;
-using Handelabra.Sentinels.UnityClient.Online;
-using Handelabra.Sentinels.UnityClient.Model;
-using Handelabra.Sentinels.UnityClient.Presentation;
-using Handelabra.Sentinels.UnityClient.Client.ServerClient;
 using UnityEngine;
-using P31RestKit;
-using Handelabra.Sentinels.Engine.ShadowGame;
-using com.ootii.Messages;
-using EngineCommon;
 using Handelabra.Sentinels;
-using Handelabra.Sentinels.UnityClient.MatchMaking;
-using Handelabra.Sentinels.UnityClient;
-using LoadingBar;
-using Handelabra.Sentinels.UnityClient.Presentation.PlayerAgents;
 
 namespace Handelabra.Sentinels.View
 {
@@ -67,8 +55,8 @@ namespace Handelabra.Sentinels.View
 		void Start () {
             var allnames = DeckDefinition.AvailableHeroes.Union(DeckDefinition.AvailableVillains).Union(DeckDefinition.AvailableEnvironments).Union(DeckDefinition.AvailableVillainTeamMembers);
 
-            // A game containing every deck, promos included, so any identifier can be looked up.
-            Game game = new Game(allnames, promos: true);
+            // A game containing every deck, so any identifier can be looked up.
+            Game game = new Game(allnames);
 			GameController = new GameController(game);
 
 		    if (PlayerPrefsX.HasKey("CardTestingScale") && scaleSlider != null)
@@ -160,7 +148,7 @@ namespace Handelabra.Sentinels.View
 					{
 				        // Promo cards are not in the game's card list, so one is built and placed
 				        // in the turn taker's play area.
-				        model = new Card(promo, turnTaker);
+				        model = new Card(promo, turnTaker, 0);
 						model.Location = turnTaker.PlayArea;
 						break;
 					}

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using Handelabra.Sentinels.Engine;
 using Handelabra.Sentinels.Engine.Model;
 using Holoville.HOTween;
-using Holoville.HOTween.Core;
 using Parse;
 using UnityEngine;
 
@@ -281,7 +280,7 @@ namespace Handelabra.Sentinels.View
 			if (deckDefinition.IsEnvironment)
 			{
 				BackgroundSprite.alpha = 0f;
-				ResourceHelper.LoadEnvironmentEndingTexture(EnvironmentTexture, DeckIdentifier, loadAlphaChannelTexture: false);
+				ResourceHelper.LoadEnvironmentEndingTexture(EnvironmentTexture, DeckIdentifier, isEffects: false);
 				MemoryHelper.UnloadTexture(ImageTexture);
 				MemoryHelper.UnloadTexture(EffectsTexture);
 				songIdentifier = deckDefinition.Identifier;
@@ -304,7 +303,7 @@ namespace Handelabra.Sentinels.View
 					if (DeckIdentifier != "Guise" || characterCard.PromoIdentifier != null)
 					{
 						ResourceHelper.LoadHeroStartOfGameTexture(ImageTexture, DeckIdentifier, cutoutSetIdentifier);
-						ResourceHelper.LoadHeroStartOfGameTexture(EffectsTexture, DeckIdentifier, cutoutSetIdentifier, loadAlphaChannelTexture: true);
+						ResourceHelper.LoadHeroStartOfGameTexture(EffectsTexture, DeckIdentifier, cutoutSetIdentifier, isEffects: true);
 					}
 					else
 					{
@@ -330,12 +329,13 @@ namespace Handelabra.Sentinels.View
 							select c).TakeRandom(1, new System.Random()).First();
 						_multiCharacterCard = characterCard;
 					}
-					DeckDefinition.DeckKind orientation = DeckDefinition.DeckKind.Horizontal;
+					DeckDefinition.DeckKind orientation = DeckDefinition.DeckKind.Villain;
 					// Portrait art is used only in portrait mode and only for decks that have
-					// villain portrait art.
-					if (GameConstants.IsPortrait && (characterCard.ParentDeck.Kind == DeckDefinition.DeckKind.BothPortrait || characterCard.ParentDeck.Kind == DeckDefinition.DeckKind.VillainPortrait))
+					// villain portrait art. The villain turn kind is passed either way: the cutout
+					// path gets its portrait suffix from ResourceHelper in portrait mode.
+					if (GameConstants.IsPortrait && (characterCard.ParentDeck.Kind == DeckDefinition.DeckKind.VillainTeam || characterCard.ParentDeck.Kind == DeckDefinition.DeckKind.Villain))
 					{
-						orientation = DeckDefinition.DeckKind.VillainPortrait;
+						orientation = DeckDefinition.DeckKind.Villain;
 					}
 					if (DeckIdentifier == "CitizensHammerAndAnvilTeam")
 					{
@@ -347,7 +347,7 @@ namespace Handelabra.Sentinels.View
 					else
 					{
 						ResourceHelper.LoadCutoutTexture(ImageTexture, characterCard, deckDefinition, orientation);
-						ResourceHelper.LoadCutoutTexture(EffectsTexture, characterCard, deckDefinition, orientation, loadAlphaChannelTexture: true);
+						ResourceHelper.LoadCutoutTexture(EffectsTexture, characterCard, deckDefinition, orientation, isEffects: true);
 					}
 				}
 			}
@@ -420,13 +420,13 @@ namespace Handelabra.Sentinels.View
 			// after the new texture loads.
 			Vector3 offscreen = onscreen + Vector3.right * ImageTexture.width;
 			yield return StartCoroutine(HOTween.To(ImageTexture.transform, GameConstants.FadeOutDuration, "localPosition", offscreen, false, EaseType.EaseInCubic, 0f).WaitForCompletion());
-			DeckDefinition.DeckKind orientation = DeckDefinition.DeckKind.Horizontal;
-			if (GameConstants.IsPortrait && _multiCharacterCard.ParentDeck.Kind == DeckDefinition.DeckKind.VillainPortrait)
+			DeckDefinition.DeckKind orientation = DeckDefinition.DeckKind.Villain;
+			if (GameConstants.IsPortrait && _multiCharacterCard.ParentDeck.Kind == DeckDefinition.DeckKind.Villain)
 			{
-				orientation = DeckDefinition.DeckKind.VillainPortrait;
+				orientation = DeckDefinition.DeckKind.Villain;
 			}
 			ResourceHelper.LoadCutoutTexture(ImageTexture, _multiCharacterCard, definition, orientation);
-			ResourceHelper.LoadCutoutTexture(EffectsTexture, _multiCharacterCard, definition, orientation, loadAlphaChannelTexture: true);
+			ResourceHelper.LoadCutoutTexture(EffectsTexture, _multiCharacterCard, definition, orientation, isEffects: true);
 			// The short pause gives the newly loaded cutout time to appear before it slides back
 			// in.
 			yield return new WaitForSeconds(0.1f);
@@ -475,7 +475,7 @@ namespace Handelabra.Sentinels.View
 				HashSet<string> preferredFoils = new HashSet<string>(FoilHelper.GetPreferredFoilIdentifiers(DeckIdentifier));
 				// A one-deck Game is built only to produce card instances. The selected promos and
 				// preferred foils make the list match the chosen variant.
-				Game game = new Game(new string[1] { DeckIdentifier }, isPractice: false, _selectedPromoIdentifiers, null, noCheating: false, null, preferredFoils);
+				Game game = new Game(new string[1] { DeckIdentifier }, isAdvanced: false, _selectedPromoIdentifiers, null, isMultiplayer: false, null, preferredFoils);
 				IEnumerable<Card> cards = from c in game.TurnTakers.First().GetAllCards()
 					orderby !c.IsRealCard descending, c.IsCharacter descending, c.Identifier
 					select c;
@@ -486,7 +486,7 @@ namespace Handelabra.Sentinels.View
 
 		private IEnumerator AddCards(IEnumerable<Card> cards)
 		{
-			yield return StartCoroutine(CardLocation.AddCardViewsCoroutine(cards, withAnimations: false, addToScrollView: false, hideDeckCount: true));
+			yield return StartCoroutine(CardLocation.AddCardViewsCoroutine(cards, false));
 			// This is set only after every view has been added. An interrupted load therefore
 			// leaves LoadedCards false, and the cards are rebuilt on the next ShowCards.
 			LoadedCards = true;

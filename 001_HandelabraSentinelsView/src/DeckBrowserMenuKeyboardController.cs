@@ -23,7 +23,7 @@ namespace Handelabra.Sentinels.View
 				MakeNavigatable(button.gameObject, KeyboardContext.DeckBrowserMenu);
 			}
 			
-			MakeNavigatable(BackButton.gameObject, KeyboardContext.DeckBrowserMenu, showHighlight:false, boolCallback: SetBackButtonOverride);
+			MakeNavigatable(BackButton.gameObject, KeyboardContext.DeckBrowserMenu, onFocus: SetBackButtonOverride);
 			
 			FocusOnFirstItem(DeckBrowserMenuViewController.Grid.gameObject);
 		}
@@ -40,8 +40,10 @@ namespace Handelabra.Sentinels.View
 		{
 			if(selected)
 			{
-				// When Back is selected, backing out goes to the last entry in NavigationHistory.
-				SetNavigationOverrides(BackButton.gameObject, backOverride: NavigationHistory.LastOrDefault());
+				// When Back is selected, backing out of it in any direction goes to the last entry in
+				// NavigationHistory, the item focus came from.
+				var last = NavigationHistory.LastOrDefault();
+				SetNavigationOverrides(BackButton.gameObject, last, last, last, last);
 			}
 		}
 	}	

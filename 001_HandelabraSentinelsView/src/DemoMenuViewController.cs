@@ -3,9 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 using Handelabra.Sentinels.Engine.Model;
-using Handelabra.Sentinels.EaseFunction;
-
-using UILabel = UILabel;
 
 
 namespace Handelabra.Sentinels.View

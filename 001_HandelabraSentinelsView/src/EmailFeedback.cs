@@ -3,7 +3,6 @@ using UnityEngine;
 
 using Handelabra.Sentinels.Engine.Controller;
 using Handelabra.Sentinels.Engine.Model;
-using Handelabra.Sentinels.Multiplayer;
 
 
 namespace Handelabra.Sentinels.View

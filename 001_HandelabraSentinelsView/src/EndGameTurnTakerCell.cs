@@ -107,7 +107,7 @@ namespace Handelabra.Sentinels.View
                     GuiseSprite.gameObject.SetActive(true);
                     // For example, with no promo the atlas path is "Atlas/GuiseCharacterEnding".
                     ResourceHelper.LoadSpriteAtlas(this.GuiseSprite, "Atlas/" + text + "Ending", card.Owner.DeckDefinition.ExpansionIdentifier, false);
-                    string text2 = ResourceHelper.PathForCutoutTexture(card, DeckDefinition.DeckKind.HeroCharacter, false, null);
+                    string text2 = ResourceHelper.PathForCutoutTexture(card, DeckDefinition.DeckKind.Hero, false, null);
                     this.GuiseSprite.spriteName = Path.GetFileName(text2);
                 }
                 if (MultiplayerManager.IsInRoom)

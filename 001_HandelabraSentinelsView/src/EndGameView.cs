@@ -129,7 +129,7 @@ namespace Handelabra.Sentinels.View
                 var teamHeroes = teamHeroVillains;
 
                 var gc = new GameController(new Game(heroes, isPro, startingConditions, randomSeed, useRandomSeed, null, inPlayCards, teamVillains, false, teamHeroes) { PeriodicalObjectID = "fUCTNl3zON" });
-                goa = new GameOverAction(gc, EndingResult.HeroesDestroyedDefeat, string.Empty);
+                goa = new GameOverAction(gc, EndingResult.HeroesDestroyedDefeat, string.Empty, null);
             }
             _wasVictory = goa.ResultIsVictory;
             Game = goa.GameController.Game;

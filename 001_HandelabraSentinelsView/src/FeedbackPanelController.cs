@@ -2,10 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
-using ArabicSupport;
-
-using SimpleJSON;
-
 using Parse;
 
 using Handelabra;

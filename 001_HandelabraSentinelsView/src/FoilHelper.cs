@@ -4,7 +4,6 @@ using System.Linq;
 
 using Handelabra.Sentinels.Engine.Controller;
 using Handelabra.Sentinels.Engine.Model;
-using Handelabra.Sentinels.Multiplayer;
 
 namespace Handelabra.Sentinels.View
 {

@@ -1,6 +1,5 @@
 namespace Handelabra.Sentinels.View
 {
-	using SentinelsEngine;
 	using UnityEngine;
 
 	/// <summary>

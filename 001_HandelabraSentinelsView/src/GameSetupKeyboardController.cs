@@ -1,5 +1,4 @@
 using System;
-using Handelabra.Sentinels.UI;
 using System.Linq;
 using UnityEngine;
 

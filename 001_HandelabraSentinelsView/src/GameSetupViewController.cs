@@ -2315,7 +2315,7 @@ namespace Handelabra.Sentinels.View
                     UIAnimatedWidget widget = obj.GetComponent<UIAnimatedWidget>();
                     if (widget != null)
                     {
-                        widget.UpdateToTargetWidget(target, animate: animated);
+                        widget.UpdateToTargetWidget(target, animated: animated);
                     }
                 }
                 else

@@ -2,7 +2,6 @@ using System.Collections;
 
 namespace Handelabra.Sentinels.View
 {
-	using SentinelsEngine;
 	using UnityEngine;
 
 	/// <summary>

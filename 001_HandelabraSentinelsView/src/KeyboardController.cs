@@ -280,11 +280,11 @@ namespace Handelabra.Sentinels.View
         /// bring up the UICustomKeyNavigation component for A and here use SetNavigationOverrides(A, right: B).
         /// </summary>
         /// <param name="go">The object whose navigation you want to override.</param>
-        /// <param name="left">Optional, if the focus should go somewhere else when pressing left.</param>
-        /// <param name="right">Optional, if the focus should go somewhere else when pressing right.</param>
         /// <param name="up">Optional, if the focus should go somewhere else when pressing up.</param>
         /// <param name="down">Optional, if the focus should go somewhere else when pressing down.</param>
-        public void SetNavigationOverrides(GameObject go, GameObject left = null, GameObject right = null, GameObject up = null, GameObject down = null)
+        /// <param name="left">Optional, if the focus should go somewhere else when pressing left.</param>
+        /// <param name="right">Optional, if the focus should go somewhere else when pressing right.</param>
+        public void SetNavigationOverrides(GameObject go, GameObject up = null, GameObject down = null, GameObject left = null, GameObject right = null)
         {
             // All four directions are overwritten, so any direction left out is reset to null
             // rather than kept.
@@ -467,7 +467,7 @@ namespace Handelabra.Sentinels.View
             }
         }
 
-        protected void MakeNavigatable(GameObject go, KeyboardContext context, bool centerIfNeeded, bool stealFocusOnHover, UICustomKeyNavigation.NavigatorFocusRequestHandler overrideHandler = null, UIEventListener.BoolDelegate onFocus = null)
+        protected void MakeNavigatable(GameObject go, KeyboardContext context, bool centerIfNeeded = false, bool stealFocusOnHover = false, UICustomKeyNavigation.NavigatorFocusRequestHandler overrideHandler = null, UIEventListener.BoolDelegate onFocus = null)
         {
             // Each call adds a new component, so calling this twice on one object gives it two
             // navigation components.

@@ -76,7 +76,7 @@ namespace Handelabra.Sentinels.View
             c = MainMenuViewController.MultiverseButton.gameObject;
             SetNavigationOverrides(a, b, left : c);
 
-            // Each slider points up, down and left back at itself, so those directions stay on the
+            // Each slider points up and down back at itself, so those directions stay on the
             // slider rather than moving focus away.
             foreach (var s in OptionsPanel.GetComponentsInChildren<UISlider>(true))
             {
@@ -126,7 +126,7 @@ namespace Handelabra.Sentinels.View
             SetNavigationOverrides(a, c, right: b);
 
             // Continue is hidden when there is no saved game, so focus falls through to New Game.
-            SetFocusToFirstAvailable(MainMenuViewController.ContinueButton.gameObject, MainMenuViewController.NewGameButton.gameObject);
+            SetFocusToFirstAvailable(new GameObject[] { MainMenuViewController.ContinueButton.gameObject, MainMenuViewController.NewGameButton.gameObject });
         }
         
         // Update is called once per frame

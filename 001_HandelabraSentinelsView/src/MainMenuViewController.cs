@@ -459,7 +459,7 @@ namespace Handelabra.Sentinels.View
             {
                 var game = new Game(heroes, mods, playerNames, seed, false, null, null, null, downArrow);
                 var gc = new GameController(game);
-                gc.PushFastCoroutines();
+                gc.PushFastCoroutines(true);
                 gc.StartCoroutine = StartCoroutine;
                 gc.ExhaustCoroutine = ExhaustCoroutine;
                 ExhaustCoroutine(gc.StartGame(true));

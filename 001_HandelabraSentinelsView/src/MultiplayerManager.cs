@@ -480,9 +480,9 @@ namespace Handelabra.Sentinels.View
             return Instance.Client.OpJoinRoom(name);
         }
         
-        public static bool CreateRoom(string name = null, Hashtable customProperties = null, byte? maxPlayers = null)
+        public static bool CreateRoom(string name = null, Hashtable roomCustomProperties = null, byte? expectedMaxPlayers = null)
         {
-            return Instance.Client.CreateRoom(name, customProperties, maxPlayers);
+            return Instance.Client.CreateRoom(name, roomCustomProperties, expectedMaxPlayers);
         }
 
         /// <summary>
@@ -1203,7 +1203,7 @@ namespace Handelabra.Sentinels.View
 
         // ----------------------------------------------- UNDO
 
-        public static bool SendUndo(string key, bool isVote)
+        public static bool SendUndo(string key, bool isVote = true)
         {
             if (IsInRoom)
             {

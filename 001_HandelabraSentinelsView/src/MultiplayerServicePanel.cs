@@ -1,5 +1,4 @@
 using UnityEngine;
-using EngineCommon;
 
 namespace Handelabra.Sentinels.View
 {

@@ -1,10 +1,8 @@
-using Sentinels.SaveData;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Handelabra.Sentinels.Engine.Model;
-using Sentinels.Scenario;
 using Handelabra;
 
 namespace Handelabra.Sentinels.View
@@ -462,11 +460,11 @@ namespace Handelabra.Sentinels.View
                         }
                         else if (!MultiplayerManager.IsInRoom || MultiplayerManager.IsRoomMaster)
                         {
-                            if (!PromoHelper.IsPromoUnlocked("SpiteAgentOfGloomCharacter", unlock: true))
+                            if (!PromoHelper.IsPromoUnlocked("SpiteAgentOfGloomCharacter", true))
                             {
                                 errorMessage = "Spite: Agent of Gloom must be unlocked to play Challenge Mode with this villain.";
                             }
-                            else if (!PromoHelper.IsPromoUnlocked("GloomWeaverSkinWalkerCharacter", unlock: true))
+                            else if (!PromoHelper.IsPromoUnlocked("GloomWeaverSkinWalkerCharacter", true))
                             {
                                 errorMessage = "Skinwalker GloomWeaver must be unlocked to play Challenge Mode with this villain.";
                             }
@@ -508,7 +506,7 @@ namespace Handelabra.Sentinels.View
                 if (card.IsPromoCard)
                 {
                     // don't allow undesired promo cards, but let any form be set for periodicals
-                    if (PromoHelper.IsPromoUnlocked(card, unlock: true) || PeriodicalObjectID != null)
+                    if (PromoHelper.IsPromoUnlocked(card, true) || PeriodicalObjectID != null)
                     {
                         PromoIdentifiers[Identifier] = card.Definition.PromoIdentifier;
                     }
@@ -593,7 +591,7 @@ namespace Handelabra.Sentinels.View
 		        {
                     // Don't allow locked or unused promos,
                     // but let any form be set for periodicals
-                    if ( PromoHelper.IsPromoUnlocked( card, unlock:true ) || PeriodicalObjectID != null )
+                    if ( PromoHelper.IsPromoUnlocked( card, true ) || PeriodicalObjectID != null )
                     {
                         SetPromoCard(card);
                     }

@@ -1,6 +1,7 @@
 using System.Linq;
 using UnityEngine;
 using System.Collections;
+using System.Collections.Generic;
 using System;
 using Holoville.HOTween;
 

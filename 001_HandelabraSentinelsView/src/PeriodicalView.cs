@@ -86,7 +86,7 @@ namespace Handelabra.Sentinels.View
         /// Passing null only stores it, which blanks TimeLabel on the next Update but leaves the
         /// other widgets showing the previous issue.
         /// </summary>
-        public void ConfigureWithPeriodical(Periodical periodical, bool multiplayer, bool multiplayerMenu)
+        public void ConfigureWithPeriodical(Periodical periodical, bool multiplayer = false, bool multiplayerMenu = false)
         {
             Periodical = periodical;
 

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using Boomlagoon.JSON;
 using Handelabra.Sentinels.Engine.Model;
-using Unibiller = global::Unibiller;
 using IO = global::System.IO;
 
 namespace Handelabra.Sentinels.View

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
 using Handelabra.Sentinels.Engine.Model;
-using Control;
 using Handelabra.Sentinels.Engine.Controller;
 using JetBrains.Annotations;
 

@@ -158,7 +158,7 @@ namespace Handelabra.Sentinels.View
 			{
 				// Maps the coarse win flag onto one of the two ending results every villain is
 				// expected to have art for.
-				EndingResult result = action.ResultIsVictory ? EndingResult.VictoryVillain : EndingResult.HeroesWin;
+				EndingResult result = action.ResultIsVictory ? EndingResult.VillainDestroyedVictory : EndingResult.HeroesDestroyedDefeat;
 				didLoad = LoadVillainEndingTexture(texture, villain, result, isEffects, GameConstants.IsPortrait);
 				
 				// Landscape art is the last resort for portrait screens; in landscape only one
@@ -172,7 +172,7 @@ namespace Handelabra.Sentinels.View
 			return didLoad;
 		}
 		
-		public static bool LoadVillainEndingTexture(UITexture texture, TurnTaker villain, EndingResult endingResult, bool isEffects, bool isPortrait)
+		public static bool LoadVillainEndingTexture(UITexture texture, TurnTaker villain, EndingResult endingResult, bool isEffects = false, bool isPortrait = false)
 		{			
 			string path = PathForVillainEndingTexture(villain, endingResult, isEffects, isPortrait);
 			return LoadTexture(texture, path, villain.DeckDefinition.ExpansionIdentifier ?? CoreAssetBundleIdentifier, false);
@@ -202,28 +202,28 @@ namespace Handelabra.Sentinels.View
             yield return runner.StartCoroutine(LoadTextureAsync(runner, texture, path, definition.ExpansionIdentifier ?? CoreAssetBundleIdentifier));
 		}
 
-		public static bool LoadHeroStartOfGameTexture (UITexture texture, string deckIdentifier, string characterIdentifier, bool isEffects)
+		public static bool LoadHeroStartOfGameTexture (UITexture texture, string deckIdentifier, string characterIdentifier, bool isEffects = false)
 		{
 			string path = PathForHeroStartOfGameCutoutTexture (characterIdentifier, isEffects);
             DeckDefinition definition = DeckDefinitionCache.GetDeckDefinition(deckIdentifier);
             return LoadTexture (texture, path, definition.ExpansionIdentifier ?? CoreAssetBundleIdentifier, false);
 		}
 
-        public static IEnumerator LoadHeroStartOfGameTextureAsync(MonoBehaviour runner, UITexture texture, string deckIdentifier, string characterIdentifier, bool isEffects)
+        public static IEnumerator LoadHeroStartOfGameTextureAsync(MonoBehaviour runner, UITexture texture, string deckIdentifier, string characterIdentifier, bool isEffects = false)
         {
             string path = PathForHeroStartOfGameCutoutTexture(characterIdentifier, isEffects);
             DeckDefinition definition = DeckDefinitionCache.GetDeckDefinition(deckIdentifier);
             yield return runner.StartCoroutine(LoadTextureAsync(runner, texture, path, definition.ExpansionIdentifier ?? CoreAssetBundleIdentifier));
         }
 
-        public static bool LoadVillainStartOfGameTexture (UITexture texture, string deckIdentifier, string characterIdentifier, bool isEffects)
+        public static bool LoadVillainStartOfGameTexture (UITexture texture, string deckIdentifier, string characterIdentifier, bool isEffects = false)
 		{
 			string path = PathForVillainStartOfGameCutoutTexture (characterIdentifier, deckIdentifier, isEffects);
             DeckDefinition definition = DeckDefinitionCache.GetDeckDefinition(deckIdentifier);
             return LoadTexture (texture, path, definition.ExpansionIdentifier ?? CoreAssetBundleIdentifier, false);
 		}
 
-        public static IEnumerator LoadVillainStartOfGameTextureAsync(MonoBehaviour runner, UITexture texture, string deckIdentifier, string characterIdentifier, bool isEffects)
+        public static IEnumerator LoadVillainStartOfGameTextureAsync(MonoBehaviour runner, UITexture texture, string deckIdentifier, string characterIdentifier, bool isEffects = false)
         {
             string path = PathForVillainStartOfGameCutoutTexture(characterIdentifier, deckIdentifier, isEffects);
             DeckDefinition definition = DeckDefinitionCache.GetDeckDefinition(deckIdentifier);
@@ -311,10 +311,10 @@ namespace Handelabra.Sentinels.View
         #endregion
 
         #region Sprite atlases
-        public static bool LoadSpriteAtlas(UISprite sprite, Card card, bool useFoilEffect = false)
+        public static bool LoadSpriteAtlas(UISprite sprite, Card card, bool useFoil = false)
         {
-            string path = PathForSpriteAtlas(card, useFoilEffect);
-            return LoadSpriteAtlas(sprite, path, card.ParentDeck.ExpansionIdentifier ?? CoreAssetBundleIdentifier, useFoilEffect);
+            string path = PathForSpriteAtlas(card, useFoil);
+            return LoadSpriteAtlas(sprite, path, card.ParentDeck.ExpansionIdentifier ?? CoreAssetBundleIdentifier, useFoil);
         }
 
         public static bool LoadSpriteAtlas(UISprite sprite, string path, string expansionIdentifier, bool useFoilEffect = false)

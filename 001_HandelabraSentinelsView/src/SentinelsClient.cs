@@ -336,7 +336,7 @@ namespace Handelabra.Sentinels.View
                 case PlayerKickedEventCode:
                     UnityEngine.Debug.Log("You've been kicked!");
 
-                    MultiplayerManager.LeaveRoom(shouldRemember: false);
+                    MultiplayerManager.LeaveRoom(false);
                     MultiplayerManager.ClearLastRoom();
 
                     if (OnKickedFromRoom != null) OnKickedFromRoom(0, "You've been kicked from this game by the team leader.");
@@ -416,7 +416,7 @@ namespace Handelabra.Sentinels.View
                 case PlayerMissingExpansionsLeftEventCode:
                     UnityEngine.Debug.Log("You are missing expansions!");
                     UnityEngine.Debug.Log("==============MASTER: " + MultiplayerManager.IsRoomMaster);
-                    MultiplayerManager.LeaveRoom(shouldRemember: false);
+                    MultiplayerManager.LeaveRoom(false);
                     MultiplayerManager.ClearLastRoom();
 
                     if (OnMissingExpansions != null) OnMissingExpansions(0, "The team leader is enforcing expansion packs that you do not have.");

@@ -1,18 +1,9 @@
-using EngineCommon;
 using Handelabra.Sentinels;
 using Handelabra.Sentinels.Engine.Controller;
 using Handelabra.Sentinels.Engine.Model;
-using Handelabra.Sentinels.Engine.ShadowGame;
-using Handelabra.Sentinels.UnityClient;
-using Handelabra.Sentinels.UnityClient.MatchMaking;
-using Handelabra.Sentinels.UnityClient.Model;
-using Handelabra.Sentinels.UnityClient.Online;
-using Handelabra.Sentinels.UnityClient.Presentation;
-using com.ootii.Messages;
 using UnityEngine;
 using Steamworks;
 using UnityEngine.SocialPlatforms;
-using UnityEngine.SocialPlatforms.Impl;
 
 /// <summary>
 /// Adapts a Steam user to Unity's IUserProfile, so each property queries SteamFriends live and

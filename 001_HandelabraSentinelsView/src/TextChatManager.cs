@@ -16,7 +16,7 @@ namespace Handelabra.Sentinels.View
         #endregion
         
         #region Events Delegates
-        public event global::SentinelsClient.TextChatMessageHandler OnTextChatMessage;
+        public event SentinelsClient.TextChatMessageHandler OnTextChatMessage;
         #endregion
         
         #region Properties

@@ -101,7 +101,7 @@ namespace Handelabra.Sentinels.View
                 //Only show the AFK button if in game view (since it clears the turn taker controllers).
                 bool showAFKButton = UIGameView.Instance != null;
                 AFKButton.gameObject.SetActive(showAFKButton);
-                AFKButton.image.color = MultiplayerManager.IsAfk(null) ? Color.green : Color.white;
+                AFKButton.image.color = MultiplayerManager.IsAfk() ? Color.green : Color.white;
 
                 if (GameConstants.IsPortrait)
                 {
@@ -290,7 +290,7 @@ namespace Handelabra.Sentinels.View
         {
             Analytics.LogEvent("Multiplayer Toggle AFK", false, false);
 
-			bool isAfk = MultiplayerManager.IsAfk(null);
+			bool isAfk = MultiplayerManager.IsAfk();
             MultiplayerManager.SetAfk(!isAfk, null);
         }
 

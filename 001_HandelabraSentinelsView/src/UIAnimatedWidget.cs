@@ -25,7 +25,7 @@ public class UIAnimatedWidget : MonoBehaviour
 	//===========================================================
 	// METHODS
 	//===========================================================
-	public void UpdateToTargetWidget(UIWidget target, bool doReparent, bool animated, bool fadeInAtTarget)
+	public void UpdateToTargetWidget(UIWidget target, bool doReparent = false, bool animated = false, bool fadeInAtTarget = false)
 	{
 		if(animated)
 		{

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Handelabra.Sentinels.Engine.Model;
 using System.Linq;
-using Handelabra.Sentinels.Assets;
 
 namespace Handelabra.Sentinels.View
 {

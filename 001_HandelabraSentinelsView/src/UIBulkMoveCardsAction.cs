@@ -33,7 +33,7 @@ namespace Handelabra.Sentinels.View
             // "cards under" later.
             foreach (var card in action.CardsToMove)
             {
-                if (card.Location.Name == LocationName.CardsUnder)
+                if (card.Location.Name == LocationName.UnderCard)
                 {
                     // The set removes duplicates when several cards leave the same owner.
                     cardsToUpdateCardsUnder.Add(card.Location.OwnerCard);
@@ -41,7 +41,7 @@ namespace Handelabra.Sentinels.View
             }
 
             // The destination also needs to be added
-            if(action.Destination.Name == LocationName.CardsUnder)
+            if(action.Destination.Name == LocationName.UnderCard)
             {
                 cardsToUpdateCardsUnder.Add(action.Destination.OwnerCard);
             }

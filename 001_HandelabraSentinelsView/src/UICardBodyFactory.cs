@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Handelabra.Sentinels.AI;
 using Handelabra.Sentinels.Engine.Controller;
 using Handelabra.Sentinels.Engine.Model;
 using UnityEngine;
@@ -15,7 +14,7 @@ namespace Handelabra.Sentinels.View
 		/// overrideShowAdvanced and overrideShowChallenge replace the states taken from the card.
 		/// Existing items are destroyed first.
 		/// </summary>
-		public static void CreateCardBody(UICardBodyArea cardBodyArea, Card card, bool resolveH, bool? overrideFlipped = null, IEnumerable<Power> additionalPowers = null, bool useFoilEffect = false, bool leftSide = false, bool forceNormalCardShape = false, bool showCardBody = true, bool? overrideShowAdvanced = null, bool? overrideShowChallenge = null)
+		public static void CreateCardBody(UICardBodyArea cardBodyArea, Card card, bool resolveH, bool? overrideFlipped = null, IEnumerable<Power> additionalPowers = null, bool useFoilEffect = false, bool isWideCard = false, bool forceNormalCardShape = false, bool showBodyText = true, bool? overrideShowAdvanced = null, bool? overrideShowChallenge = null)
 		{
 			cardBodyArea.DespawnCardBodyItems();
 
@@ -36,8 +35,8 @@ namespace Handelabra.Sentinels.View
 				}
 			}
 
-			// Skipped only for character cards when showCardBody is false.
-			if (!(!showCardBody && card.IsCharacter))
+			// Skipped only for character cards when showBodyText is false.
+			if (!(!showBodyText && card.IsCharacter))
 			{
 				if (card.IsHero && card.Owner.IsHero && characterNotTalismanCard)
 				{
@@ -234,8 +233,8 @@ namespace Handelabra.Sentinels.View
 					{
 						// For a villain team pair, the challenge, advanced, gameplay and setup
 						// boxes appear only on the right side. The keyword box is shown on the
-						// left.
-						if (!card.IsVillainTeam || !leftSide)
+						// wide-card side (the left side, or a team card forced to the normal shape).
+						if (!card.IsVillainTeam || !isWideCard)
 						{
 							string challengeTitle = "Challenge - " + card.Definition.ChallengeTitle;
 							string frontChallengeText = card.Definition.ChallengeText.ToRecursiveString("\n\n");
@@ -291,7 +290,7 @@ namespace Handelabra.Sentinels.View
 							}
 						}
 
-						if (!card.IsVillainTeam || leftSide)
+						if (!card.IsVillainTeam || isWideCard)
 						{
 							if(card.IsVillainTeam && forceNormalCardShape && displayingFlippedFace)
 							{

@@ -3,7 +3,6 @@ using Holoville.HOTween;
 using System;
 using Handelabra.Sentinels.Engine.Controller;
 using Handelabra.Sentinels.Engine;
-using Handelabra.Sentinels.Assets;
 using Handelabra.Sentinels.Engine.Model;
 
 namespace Handelabra.Sentinels.View

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Handelabra.Sentinels.Assets;
 using Handelabra.Sentinels.Engine.Model;
 using Handelabra.Sentinels.Engine.Controller;
 

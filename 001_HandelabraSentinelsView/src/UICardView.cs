@@ -155,7 +155,7 @@ namespace Handelabra.Sentinels.View
             //this is a workaround for some staggering between NGUI versions 2.5.4-> 3.x
             //basically the front side would be disabled for about 50% of cards when highlighting.
             //That's why we always enable it in every frame
-            if (CardType == UICardViewFactory.CardType.SideA)
+            if (CardType == UICardViewFactory.CardType.SmallCard)
             {
                 if (CardFrontSide != null && !CardFrontSide.activeSelf)
                 {
@@ -246,7 +246,7 @@ namespace Handelabra.Sentinels.View
             }
         }
 
-        public UICardView RefreshDisplay(bool animated)
+        public UICardView RefreshDisplay(bool animated = false)
         {
             UICardView replacementCardView = UICardViewFactory.ReplaceCardViewPrefabIfNecessary(this);
             if (replacementCardView == this)

@@ -457,15 +457,15 @@ namespace Handelabra.Sentinels.View
                 {
                     if(cardView.Location != null && cardView.Location.scrollView != null)
                     {
-                        IEnumerable<Handelabra.Sentinels.Engine.Model.Card> cardsNextTo = cardView.Card.GetAllNextToCards(includeSubCards: true);
-                        cardView.NextToCardLocation.AddCardViews(cardsNextTo, updateContainerPosition:true, resolveH:resolveH);
+                        IEnumerable<Handelabra.Sentinels.Engine.Model.Card> cardsNextTo = cardView.Card.GetAllNextToCards(recursive: true);
+                        cardView.NextToCardLocation.AddCardViews(cardsNextTo, false, resolveH:resolveH);
                     }
                 }
 
                 // Populate the parent card if specified to and this card is actually next to another card
                 else if(showParent && cardView.Card.Location.OwnerCard != null)
                 {
-                    UICardView parentView = cardView.NextToCardLocation.AddCardViewForCard(cardView.Card.Location.OwnerCard, UICardLocation.DepthLocation.BOTTOM, updateContainerPosition: true, showExtraInfo: false, isBeingPlayed: true);
+                    UICardView parentView = cardView.NextToCardLocation.AddCardViewForCard(cardView.Card.Location.OwnerCard, UICardLocation.DepthLocation.BOTTOM, showNextToCards: false);
                     // The parent preview does not show its own stacked cards.
                     parentView.AllowShowCardsUnder = false;
                     parentView.UpdateCardsUnder();
@@ -508,7 +508,7 @@ namespace Handelabra.Sentinels.View
             {
                 // Load villain team character textures where the image and gradient are stamped on one texture
                 string textureName = string.Format("VillainTeamBackground_{0}", card.Definition.ParentDeck.ExpansionIdentifier);
-                ResourceHelper.LoadTexture(cardView.TeamVillainRightSideTexture, textureName);
+                ResourceHelper.LoadTexture(cardView.TeamVillainRightSideTexture, textureName, card.Definition.ParentDeck.ExpansionIdentifier ?? ResourceHelper.CoreAssetBundleIdentifier);
             }
 
             // HP and the cards underneath are updated last so they use the final prefab layout.
@@ -1043,7 +1043,7 @@ namespace Handelabra.Sentinels.View
 
                     // The joined keywords are passed through the template expander so icon and
                     // name tokens render. The colour stays black.
-                    string keywordsAsText = keywords.ToCommaList(includeAnd: false, useSerialComma: false); // Default black shows fine on all cards. Hard to tell with environment cards due to the pop art colors
+                    string keywordsAsText = keywords.ToCommaList(useWordAnd: false, useSerialComma: false); // Default black shows fine on all cards. Hard to tell with environment cards due to the pop art colors
                     keywordsAsText = ReplaceTemplates(cardView.Card, keywordsAsText, true, true, "000000");
                     
                     if(cardView.CardType == CardType.FullCard)

@@ -3,8 +3,6 @@ namespace Handelabra.Sentinels.View
     using System.Collections;
     using System.Collections.Generic;
 
-    using Handelabra.Utils;
-
     using UnityEngine;
     using Engine.Controller;
 

@@ -270,7 +270,7 @@ namespace Handelabra.Sentinels.View
         /// <summary>
         /// Only the two base textures fade. Effect alphas are left as they are.
         /// </summary>
-        public void MakeVisible(bool visible, bool animated)
+        public void MakeVisible(bool visible, bool animated = false)
         {
             _targetVisibility = visible;
             float to = visible ? 1.0f : 0.0f;
@@ -292,14 +292,14 @@ namespace Handelabra.Sentinels.View
         {
             if (_card != null)
             {
-                string heroTurnTexturePath = GetTexturePath(DeckDefinition.DeckKind.HeroCharacter);
-                string villainTurnTexturePath = GetTexturePath(DeckDefinition.DeckKind.VillainCharacter);
+                string heroTurnTexturePath = GetTexturePath(DeckDefinition.DeckKind.Hero);
+                string villainTurnTexturePath = GetTexturePath(DeckDefinition.DeckKind.Villain);
                 // Textures reload only when the path changes, so calling this again with the same
                 // card does no work.
                 if (heroTurnTexturePath != _loadedHeroTurnTexturePath)
                 {
                     _loadedHeroTurnTexturePath = heroTurnTexturePath;
-                    LoadTextures(heroTurnTexture, _heroTurnEffectsTextures, DeckDefinition.DeckKind.HeroCharacter);
+                    LoadTextures(heroTurnTexture, _heroTurnEffectsTextures, DeckDefinition.DeckKind.Hero);
 
                     if (SpeechBubbleSprite.atlas != null)
                     {
@@ -309,7 +309,7 @@ namespace Handelabra.Sentinels.View
                 if (villainTurnTexturePath != _loadedVillainTurnTexturePath)
                 {
                     _loadedVillainTurnTexturePath = villainTurnTexturePath;
-                    LoadTextures(villainTurnTexture, _villainTurnEffectsTextures, DeckDefinition.DeckKind.VillainCharacter);
+                    LoadTextures(villainTurnTexture, _villainTurnEffectsTextures, DeckDefinition.DeckKind.Villain);
                 }
             }
             else
@@ -375,17 +375,17 @@ namespace Handelabra.Sentinels.View
         {
             if (_card != null)
             {
-                string heroTurnTexturePath = GetTexturePath(DeckDefinition.DeckKind.HeroCharacter);
-                string villainTurnTexturePath = GetTexturePath(DeckDefinition.DeckKind.VillainCharacter);
+                string heroTurnTexturePath = GetTexturePath(DeckDefinition.DeckKind.Hero);
+                string villainTurnTexturePath = GetTexturePath(DeckDefinition.DeckKind.Villain);
                 if (heroTurnTexturePath != _loadedHeroTurnTexturePath)
                 {
                     // The path is recorded before the load finishes, so a second call made in
                     // between sees the new path and skips it.
                     _loadedHeroTurnTexturePath = heroTurnTexturePath;
-                    yield return StartCoroutine(ResourceHelper.LoadCutoutTextureAsync(this, heroTurnTexture, _card, DeckDefinition.DeckKind.HeroCharacter));
+                    yield return StartCoroutine(ResourceHelper.LoadCutoutTextureAsync(this, heroTurnTexture, _card, DeckDefinition.DeckKind.Hero));
                     foreach (var tex in _heroTurnEffectsTextures)
                     {
-                        yield return StartCoroutine(ResourceHelper.LoadCutoutTextureAsync(this, tex, _card, DeckDefinition.DeckKind.HeroCharacter, true, tex.name));
+                        yield return StartCoroutine(ResourceHelper.LoadCutoutTextureAsync(this, tex, _card, DeckDefinition.DeckKind.Hero, true, tex.name));
                     }
                     if (SpeechBubbleSprite.atlas != null)
                     {
@@ -395,10 +395,10 @@ namespace Handelabra.Sentinels.View
                 if (villainTurnTexturePath != _loadedVillainTurnTexturePath)
                 {
                     _loadedVillainTurnTexturePath = villainTurnTexturePath;
-                    yield return StartCoroutine(ResourceHelper.LoadCutoutTextureAsync(this, villainTurnTexture, _card, DeckDefinition.DeckKind.VillainCharacter));
+                    yield return StartCoroutine(ResourceHelper.LoadCutoutTextureAsync(this, villainTurnTexture, _card, DeckDefinition.DeckKind.Villain));
                     foreach (var tex in _villainTurnEffectsTextures)
                     {
-                        yield return StartCoroutine(ResourceHelper.LoadCutoutTextureAsync(this, tex, _card, DeckDefinition.DeckKind.VillainCharacter, true, tex.name));
+                        yield return StartCoroutine(ResourceHelper.LoadCutoutTextureAsync(this, tex, _card, DeckDefinition.DeckKind.Villain, true, tex.name));
                     }
                 }
             }
@@ -417,10 +417,10 @@ namespace Handelabra.Sentinels.View
                 // count is short, so applying it early does nothing.
                 _preloadedCutouts = cutoutTextures;
 
-                string heroTurnTexturePath = GetTexturePath(DeckDefinition.DeckKind.HeroCharacter);
-                var heroTurnEffectsTexturePaths = _heroTurnEffectsTextures.Select(tex => GetTexturePath(DeckDefinition.DeckKind.HeroCharacter, true, tex.name));
-                string villainTurnTexturePath = GetTexturePath(DeckDefinition.DeckKind.VillainCharacter);
-                var villainTurnEffectsTexturePaths = _villainTurnEffectsTextures.Select(tex => GetTexturePath(DeckDefinition.DeckKind.VillainCharacter, true, tex.name));
+                string heroTurnTexturePath = GetTexturePath(DeckDefinition.DeckKind.Hero);
+                var heroTurnEffectsTexturePaths = _heroTurnEffectsTextures.Select(tex => GetTexturePath(DeckDefinition.DeckKind.Hero, true, tex.name));
+                string villainTurnTexturePath = GetTexturePath(DeckDefinition.DeckKind.Villain);
+                var villainTurnEffectsTexturePaths = _villainTurnEffectsTextures.Select(tex => GetTexturePath(DeckDefinition.DeckKind.Villain, true, tex.name));
                 List<string> paths = new List<string>();
                 paths.Add(heroTurnTexturePath);
                 paths.AddRange(heroTurnEffectsTexturePaths);

@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections;
 using Handelabra.Sentinels.Engine.Model;
-using Handelabra.Sentinels.UnityClient;
 using System.Diagnostics;
 
 namespace Handelabra.Sentinels.View

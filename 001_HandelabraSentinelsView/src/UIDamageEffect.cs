@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using Smooth.Pools;
 using UnityEngine;
 
 namespace Handelabra.Sentinels.View

@@ -321,11 +321,11 @@ namespace Handelabra.Sentinels.View
             for (int i = 0; i < choices.Count; i++)
             {
                 Function function = choices.ElementAt(i);
-                if (function.SelectionType == SelectionType.YesNoIncrease)
+                if (function.SelectionType == SelectionType.IncreaseDamage)
                 {
                     text += "+";
                 }
-                else if (function.SelectionType == SelectionType.YesNoReduce)
+                else if (function.SelectionType == SelectionType.ReduceDamageTaken)
                 {
                     text += "-";
                 }

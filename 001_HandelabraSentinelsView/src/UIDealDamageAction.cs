@@ -5,8 +5,6 @@ namespace Handelabra.Sentinels.View
     using System.Collections.Generic;
     using System.Linq;
 
-    using Handelabra.Utils;
-
     using UnityEngine;
 
     using Card = Engine.Model.Card;

@@ -5,7 +5,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.Events;
 
 namespace Handelabra.Sentinels.View
 {
@@ -231,8 +230,7 @@ namespace Handelabra.Sentinels.View
 		{
 			if (container != null && panel != null)
 			{
-				// Full card layout follows orientation: landscape or portrait card prefab.
-				UICardViewFactory.CardType cardType = (GameConstants.IsLandscape) ? UICardViewFactory.CardType.FullCard : UICardViewFactory.CardType.FullCardPortrait;
+				UICardViewFactory.CardType cardType = UICardViewFactory.CardType.FullCard;
 
                 GameObject cardGO = UICardViewFactory.CreateCard(card, cardType, panel.gameObject, true, true, false, false, true, overrideFlipped, null, true, true, true);
 				UICardView cardView = cardGO.GetComponent<UICardView>();

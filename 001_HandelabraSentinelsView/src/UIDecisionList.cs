@@ -5,7 +5,6 @@ using System.Linq;
 using UnityEngine;
 using Handelabra;
 using Handelabra.Sentinels;
-using Handelabra.Sentinels.UI;
 using Handelabra.Sentinels.Engine.Controller;
 using System.Linq.Expressions;
 
@@ -53,8 +52,7 @@ namespace Handelabra.Sentinels.View
             {SelectionType.DiscardCard, "discard"},
             {SelectionType.MoveCard, "move"},
             {SelectionType.DrawCard, "draw"},
-            {SelectionType.PlayCard, "play"},
-            {SelectionType.PlayCardFromHand, "play"}
+            {SelectionType.PlayCard, "play"}
         };
 
         /// <summary>
@@ -450,7 +448,7 @@ namespace Handelabra.Sentinels.View
             {
                 // Text is colored with FEFE00 either through the card's template replacement or by
                 // wrapping it in an NGUI color tag; the tags count toward HeightForItem's length.
-                buttonText = this._presentation.Decision.CardSource.Card.ReplaceTemplates(buttonText, true, true, "FEFE00");
+                buttonText = UICardViewFactory.ReplaceTemplates(this._presentation.Decision.CardSource.Card, buttonText, true, true, "FEFE00");
             }
             else
             {

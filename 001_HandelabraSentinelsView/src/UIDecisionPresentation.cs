@@ -166,7 +166,7 @@ namespace Handelabra.Sentinels.View
                 this.Question = string.Format("Select a {0}", locationTerm);
                 switch (decision.SelectionType)
                 {
-                    case SelectionType.DiscardFromOwnDeck:
+                    case SelectionType.DiscardFromDeck:
                         this.Question = string.Format("Select a {0} whose top card will be discarded", locationTerm);
                         break;
                     case SelectionType.RevealCardsFromDeck:
@@ -186,7 +186,7 @@ namespace Handelabra.Sentinels.View
                     this.TextForVotingPlayers = string.Format("vote for which {0}", locationTerm);
                     switch (decision.SelectionType)
                     {
-                        case SelectionType.DiscardFromOwnDeck:
+                        case SelectionType.DiscardFromDeck:
                             this.TextForOtherPlayers = string.Format("{0} {1} selecting a {2} whose top card will be discarded...", pn, isOrAre, locationTerm);
                             this.TextForVotingPlayers = string.Format("vote for which {0} whose top card will be discarded", locationTerm);
                             break;
@@ -239,9 +239,9 @@ namespace Handelabra.Sentinels.View
                     string itsDecisionVotingDescription = null;
                     switch (selectCardDecision.SelectionType)
                     {
-                        // A SelectionType of None orders several simultaneous effects. The
+                        // An AmbiguousDecision orders several simultaneous effects. The
                         // secondary type says what kind of effect is being ordered.
-                        case SelectionType.None:
+                        case SelectionType.AmbiguousDecision:
                             if (selectCardDecision.SecondarySelectionType == SelectionType.DestroyCard)
                             {
                                 this.Question = "Which card should be destroyed first?";
@@ -260,25 +260,25 @@ namespace Handelabra.Sentinels.View
                                 theirDecisionOtherDescription = "deciding which card should modify damage amount first";
                                 itsDecisionVotingDescription = "which should modify damage amount first";
                             }
-                            else if (selectCardDecision.SecondarySelectionType == SelectionType.ChangeDamageType)
+                            else if (selectCardDecision.SecondarySelectionType == SelectionType.DamageType)
                             {
                                 this.Question = "Which should change damage type first?";
                                 theirDecisionOtherDescription = "deciding which card should change damage type first";
                                 itsDecisionVotingDescription = "which should change damage type first";
                             }
-                            else if (selectCardDecision.SecondarySelectionType == SelectionType.RedirectMetaFuture ||
-                                selectCardDecision.SecondarySelectionType == SelectionType.RedirectMetaPast ||
-                                selectCardDecision.SecondarySelectionType == SelectionType.RedirectMetaPresent)
+                            else if (selectCardDecision.SecondarySelectionType == SelectionType.EnneadAnkhEffect ||
+                                selectCardDecision.SecondarySelectionType == SelectionType.EnneadElementsEffect ||
+                                selectCardDecision.SecondarySelectionType == SelectionType.EnneadSunEffect)
                             {
                                 // "[FFFFFF]" and "[-]" are colour markup around a single symbol
                                 // character from the game font. The same wrapping is used for
                                 // every inline glyph in this file.
                                 string arrows = "[FFFFFF]";
-                                if (selectCardDecision.SecondarySelectionType == SelectionType.RedirectMetaFuture)
+                                if (selectCardDecision.SecondarySelectionType == SelectionType.EnneadAnkhEffect)
                                 {
                                     arrows += char.ConvertFromUtf32(206);
                                 }
-                                else if (selectCardDecision.SecondarySelectionType == SelectionType.RedirectMetaPast)
+                                else if (selectCardDecision.SecondarySelectionType == SelectionType.EnneadElementsEffect)
                                 {
                                     arrows += char.ConvertFromUtf32(180);
                                 }
@@ -304,12 +304,12 @@ namespace Handelabra.Sentinels.View
                             theirDecisionOtherDescription = string.Format("selecting {0} card with a {1} ability to activate", countSuffix, activatesGraphic);
                             itsDecisionVotingDescription = string.Format("{0} card with a {2} ability for {1} to activate", countSuffix, pn, activatesGraphic);
                             break;
-                        case SelectionType.DealDamageCard:
+                        case SelectionType.CardToDealDamage:
                             this.Question = string.Format("Select {0} card to deal damage", countSuffix);
                             theirDecisionOtherDescription = string.Format("selecting {0} card to deal damage", countSuffix);
                             itsDecisionVotingDescription = string.Format("{0} card for {1} to select to deal damage", countSuffix, pn);
                             break;
-                        case SelectionType.DealDamageHero:
+                        case SelectionType.CharacterCard:
                             this.Question = string.Format("Select {0} hero", countSuffix);
                             theirDecisionOtherDescription = string.Format("selecting {0} hero", countSuffix);
                             itsDecisionVotingDescription = string.Format("{0} hero for {1} to select", countSuffix, pn);
@@ -319,13 +319,13 @@ namespace Handelabra.Sentinels.View
                             theirDecisionOtherDescription = string.Format("selecting {0} card to deal damage", countSuffix);
                             itsDecisionVotingDescription = string.Format("{0} card to deal damage", countSuffix);
                             break;
-                        case SelectionType.DealDamageToHighestHP:
+                        case SelectionType.DealDamageAllMagicNumber:
                             string damageGraphic = "[FFFFFF]"+char.ConvertFromUtf32(194)+"[-]";
                             this.Question = "select the card whose "+damageGraphic+" damage will be dealt to each target";
                             theirDecisionOtherDescription = "selecting the card whose "+damageGraphic+" damage will be dealt to each target";
                             itsDecisionVotingDescription = "which card's "+damageGraphic+" damage will be dealt to each target";
                             break;
-                        case SelectionType.SelfDamage:
+                        case SelectionType.DealDamageSelf:
                             this.Question = "Select " + countSuffix + " target to deal itself damage";
                             theirDecisionOtherDescription = "selecting " + countSuffix + " target to deal itself damage";
                             itsDecisionVotingDescription = string.Format("{0} target to deal itself damage", countSuffix);
@@ -337,17 +337,17 @@ namespace Handelabra.Sentinels.View
                             itsDecisionVotingDescription = string.Format("{0} card for {1} to destroy", countSuffix, pn);
                             break;
                         case SelectionType.DiscardCard:
-                        case SelectionType.DiscardCardNoEffect:
-                        case SelectionType.DiscardCardNotRedirected:
-                        case SelectionType.DiscardCardSelfOrRedirected:
+                        case SelectionType.DiscardCardsToNoEffect:
+                        case SelectionType.DiscardCardsNoRedirect:
+                        case SelectionType.DiscardCardToRedirectToCardSource:
                             // The note is appended straight after "card", so it starts with a
                             // space. For example: "Discard a card to no effect".
                             string discardEffectNote = string.Empty;
-                            if(decision.SelectionType == SelectionType.DiscardCardNotRedirected || decision.SelectionType == SelectionType.DiscardCardNoEffect)
+                            if(decision.SelectionType == SelectionType.DiscardCardsNoRedirect || decision.SelectionType == SelectionType.DiscardCardsToNoEffect)
                             {
                                 discardEffectNote = " to no effect";
                             }
-                            else if(decision.SelectionType == SelectionType.DiscardCardSelfOrRedirected)
+                            else if(decision.SelectionType == SelectionType.DiscardCardToRedirectToCardSource)
                             {
                                 discardEffectNote = " to redirect damage to " + selectCardDecision.CardSource.Card.Title;
                             }
@@ -410,7 +410,7 @@ namespace Handelabra.Sentinels.View
                             theirDecisionOtherDescription = "selecting " + countSuffix + " target to gain hp";
                             itsDecisionVotingDescription = string.Format("{0} target to gain hp", countSuffix);
                             break;
-                        case SelectionType.GainHPHero:
+                        case SelectionType.GainHPAndUsePower:
                             this.Question = string.Format("Select {0} hero to regain hp and use a power", countSuffix);
                             theirDecisionOtherDescription = string.Format("selecting {0} hero to regain hp and use a power", countSuffix);
                             itsDecisionVotingDescription = string.Format("{0} hero to regain hp and use a power", countSuffix);
@@ -434,7 +434,7 @@ namespace Handelabra.Sentinels.View
                             theirDecisionOtherDescription = "deciding which target is considered to have the " + filter + "highest hp";
                             itsDecisionVotingDescription = "which target is considered to have the " + filter + "highest hp";
                             break;
-                        case SelectionType.IncreaseNextDamageAmount:
+                        case SelectionType.IncreaseDamage:
                             this.Question = string.Format("Select {0} hero to increase their next damage", countSuffix);
                             theirDecisionOtherDescription = string.Format("selecting {0} hero to increase their next damage", countSuffix);
                             itsDecisionVotingDescription = string.Format("{0} hero for {1} to select to increase their next damage", countSuffix, pn);
@@ -461,12 +461,12 @@ namespace Handelabra.Sentinels.View
                             theirDecisionOtherDescription = "selecting " + countSuffix + " card to move";
                             itsDecisionVotingDescription = string.Format("{0} card for {1} to move", countSuffix, pn);
                             break;
-                        case SelectionType.MoveCardAbove:
+                        case SelectionType.MoveCardAboveCard:
                             this.Question = "Select " + countSuffix + " card to move above";
                             theirDecisionOtherDescription = "selecting " + countSuffix + " card to move above";
                             itsDecisionVotingDescription = string.Format("{0} card to move above", countSuffix);
                             break;
-                        case SelectionType.MoveCardBelow:
+                        case SelectionType.MoveCardBelowCard:
                             this.Question = "Select " + countSuffix + " card to move below";
                             theirDecisionOtherDescription = "selecting " + countSuffix + " card to move below";
                             itsDecisionVotingDescription = string.Format("{0} card to move below", countSuffix);
@@ -476,7 +476,7 @@ namespace Handelabra.Sentinels.View
                             theirDecisionOtherDescription = "selecting " + countSuffix + " card to move next to";
                             itsDecisionVotingDescription = string.Format("{0} card to move next to", countSuffix);
                             break;
-                        case SelectionType.MoveCardUnderCard:
+                        case SelectionType.MoveCardToUnderCard:
                             this.Question = "Select " + countSuffix + " card to move under";
                             theirDecisionOtherDescription = "selecting " + countSuffix + " card to move under";
                             itsDecisionVotingDescription = string.Format("{0} card to move under", countSuffix);
@@ -513,7 +513,7 @@ namespace Handelabra.Sentinels.View
                             itsDecisionVotingDescription = string.Format("{0} card to put on on the very bottom of the deck", countSuffix);
                             break;
                         case SelectionType.MoveCardToHand:
-                        case SelectionType.MoveCardFromTrashToHand:
+                        case SelectionType.MoveCardToHandFromTrash:
                             this.Question = "Select " + countSuffix + " card to put in hand";
                             theirDecisionOtherDescription = "selecting " + countSuffix + " card to put in hand";
                             itsDecisionVotingDescription = string.Format("{0} card for {1} to put in hand", countSuffix, pn);
@@ -534,7 +534,7 @@ namespace Handelabra.Sentinels.View
                             theirDecisionOtherDescription = "selecting " + countSuffix + " card to put in the trash";
                             itsDecisionVotingDescription = string.Format("{0} card for {1} to put in the trash", countSuffix, pn);
                             break;
-                        case SelectionType.PlayCard:
+                        case SelectionType.PlayDrawOrDiscard:
                             this.Question = "Select " + countSuffix + " card to play, draw, or discard";
                             theirDecisionOtherDescription = "selecting " + countSuffix + " card to play, draw, or discard";
                             itsDecisionVotingDescription = string.Format("{0} card for {1} to play, draw, or discard", countSuffix, pn);
@@ -560,7 +560,7 @@ namespace Handelabra.Sentinels.View
                             }
 
                             break;
-                        case SelectionType.PlayCardFromHand:
+                        case SelectionType.PlayCard:
                             this.Question = "Play " + countSuffix + " card";
                             this.FullCardPrimaryAction = GetActionString("Play\ncard");
                             theirDecisionOtherDescription = "choosing " + countSuffix + " card to play";
@@ -590,13 +590,13 @@ namespace Handelabra.Sentinels.View
                             theirDecisionOtherDescription = "selecting " + countSuffix + " target to redirect damage to";
                             itsDecisionVotingDescription = string.Format("{0} target to redirect damage to", countSuffix);
                             break;
-                        case SelectionType.RedirectDamageTakenNotDealt:
+                        case SelectionType.RedirectNextDamage:
                             this.Question = "Select " + countSuffix + " target and redirect the next damage they deal";
                             this.FullCardPrimaryAction = GetActionString("Select\nTarget");
                             theirDecisionOtherDescription = "selecting " + countSuffix + " target and redirect the next damage they deal";
                             itsDecisionVotingDescription = string.Format("{0} target and redirect the next damage they deal", countSuffix);
                             break;
-                        case SelectionType.RedirectDamageToCard:
+                        case SelectionType.RedirectDamageDirectedAtTarget:
                             // Hero character cards are named by their owner's name and other cards
                             // by their title, keeping the question short.
                             Card redirectTo = decision.CardSource.Card;
@@ -606,7 +606,7 @@ namespace Handelabra.Sentinels.View
                             theirDecisionOtherDescription = string.Format("selecting {0} target to redirect damage that will be dealt to them to {1} instead", countSuffix, shortened);
                             itsDecisionVotingDescription = string.Format("{0} target to redirect damage that will be dealt to them to {1} instead", countSuffix, shortened);
                             break;
-                        case SelectionType.ReduceNextDamageTaken:
+                        case SelectionType.ReduceDamageTaken:
                             string targetType = "target";
                             // This says "hero" only when every choice is a hero character card;
                             // any other mix says "target".
@@ -618,7 +618,7 @@ namespace Handelabra.Sentinels.View
                             theirDecisionOtherDescription = string.Format("selecting {0} {1} to reduce the next damage they take", countSuffix, targetType);
                             itsDecisionVotingDescription = string.Format("{0} {2} for {1} to select to reduce the next damage they take", countSuffix, pn, targetType);
                             break;
-                        case SelectionType.ReturnToTopOfDeckCardInTrash:
+                        case SelectionType.ReturnToDeck:
                             this.Question = string.Format("Select {0} card to move to the top of its deck", countSuffix);
                             this.FullCardPrimaryAction = GetActionString("Move\nCard");
                             theirDecisionOtherDescription = string.Format("selecting {0} card to move to the top of its deck", countSuffix);
@@ -630,18 +630,18 @@ namespace Handelabra.Sentinels.View
                             theirDecisionOtherDescription = "selecting " + countSuffix + " card to return to hand";
                             itsDecisionVotingDescription = string.Format("{0} card for {1} to return to hand", countSuffix, pn);
                             break;
-                        case SelectionType.RevealCardFromDeck:
+                        case SelectionType.SearchDeck:
                             this.Question = "Select " + countSuffix + " card from the deck";
                             theirDecisionOtherDescription = "selecting " + countSuffix + " card from the deck";
                             itsDecisionVotingDescription = string.Format("{0} card from deck", countSuffix);
                             CombineMultipleCardCopies = true;
                             break;
-                        case SelectionType.RolePlayOption:
+                        case SelectionType.SelectFunction:
                             this.Question = string.Format("Select {0} hero to choose what to do", countSuffix);
                             theirDecisionOtherDescription = string.Format("selecting {0} hero to choose what to do", countSuffix);
                             itsDecisionVotingDescription = string.Format("{0} hero to choose what to do", countSuffix);
                             break;
-                        case SelectionType.SearchForCardInTrash:
+                        case SelectionType.SearchTrash:
                             this.Question = "Select " + countSuffix + " card from the trash";
                             theirDecisionOtherDescription = "selecting " + countSuffix + " card from the trash";
                             itsDecisionVotingDescription = string.Format("{0} card from the trash", countSuffix);
@@ -669,18 +669,18 @@ namespace Handelabra.Sentinels.View
                             }
                             break;
                         case SelectionType.SelectTargetNoDamage:
-                        case SelectionType.SelectTargetNoGraphics:
+                        case SelectionType.SelectTargetFriendly:
                             this.Question = "Select " + countSuffix + " target";
                             this.FullCardPrimaryAction = GetActionString("Select\nTarget");
                             theirDecisionOtherDescription = "selecting " + countSuffix + " target";
                             itsDecisionVotingDescription = string.Format("{0} target", countSuffix);
                             break;
-                        case SelectionType.SetHPToLowestHP:
+                        case SelectionType.SwitchSize:
                             this.Question = string.Format("Select {0} size to switch to", countSuffix);
                             theirDecisionOtherDescription = string.Format("selecting {0} size to switch to", countSuffix);
                             itsDecisionVotingDescription = string.Format("{0} size to switch to", countSuffix);
                             break;
-                        case SelectionType.SelectHeroToUseIncapacitatedAbility:
+                        case SelectionType.UnincapacitateHero:
                             this.Question = string.Format("Select {0} hero to revive", countSuffix);
                             theirDecisionOtherDescription = string.Format("selecting {0} hero to revive", countSuffix);
                             itsDecisionVotingDescription = string.Format("{0} hero to revive", countSuffix);
@@ -727,7 +727,7 @@ namespace Handelabra.Sentinels.View
             {
                 var damageTypeDecision = decision as SelectDamageTypeDecision;
                 this.PresentationStyle = DecisionPresentationStyle.DamageTypeDialog;
-                if (decision.SelectionType == SelectionType.SetDamageType)
+                if (decision.SelectionType == SelectionType.FinalDamageType)
                     this.Question = "Multiple cards change the damage type. Choose the final damage type.";
                 else
                     this.Question = "Choose a damage type.";
@@ -739,7 +739,7 @@ namespace Handelabra.Sentinels.View
                 if(heroController != null)
                 {
                     TextForOtherPlayers = string.Format("{0} {1} selecting a damage type...", pn, isOrAre);
-                    if (decision.SelectionType == SelectionType.SetDamageType)
+                    if (decision.SelectionType == SelectionType.FinalDamageType)
                         TextForVotingPlayers = "Multiple cards change the damage type. Vote for the final damage type.";
                     else
                         TextForVotingPlayers = "Vote for a damage type.";
@@ -849,17 +849,17 @@ namespace Handelabra.Sentinels.View
                 string itsDecisionVotingDescription = null;
                 switch (selectTurnTakerDecision.SelectionType)
                 {
-                    case SelectionType.CannotPlayCardsTurnTaker:
+                    case SelectionType.CannotPlayCards:
                         this.Question = "Select which deck cannot play cards";
                         theirDecisionOtherDescription = "selecting which deck cannot play cards";
                         itsDecisionVotingDescription = "which deck cannot play cards";
                         break;
-                    case SelectionType.DealDamagePowerOption:
+                    case SelectionType.DealDamageAfterUsePower:
                         this.Question = "Select " + aOrThe + " player to deal damage after using a power";
                         theirDecisionOtherDescription = "selecting " + aOrThe + " player to deal damage after using a power";
                         itsDecisionVotingDescription = aOrThe + " player to deal damage after using a power";
                         break;
-                    case SelectionType.SelfDamage:
+                    case SelectionType.DealDamageSelf:
                         this.Question = "Select " + aOrThe + " hero to deal themself damage";
                         theirDecisionOtherDescription = "selecting " + aOrThe + " hero to deal themself damage";
                         itsDecisionVotingDescription = aOrThe + " hero to deal themself damage";
@@ -874,22 +874,22 @@ namespace Handelabra.Sentinels.View
                         theirDecisionOtherDescription = string.Format("selecting {0} player to discard {1}", aOrThe, cardDescription);
                         itsDecisionVotingDescription = string.Format("{0} player to discard {1}", aOrThe, cardDescription);
                         break;
-                    case SelectionType.DiscardCardPowerOptionAndDraw:
+                    case SelectionType.DiscardAndDrawCard:
                         this.Question = string.Format("Select {0} player to discard and draw {1}", aOrThe, cardDescription);
                         theirDecisionOtherDescription = string.Format("selecting {0} player to discard and draw {1}", aOrThe, cardDescription);
                         itsDecisionVotingDescription = string.Format("{0} player to discard and draw {1}", aOrThe, cardDescription);
                         break;
-                    case SelectionType.DiscardCardSelfOrRedirected:
+                    case SelectionType.DiscardCardToRedirectToCardSource:
                         this.Question = string.Format("Select {0} player to discard {1} to redirect damage to {2}", aOrThe, cardDescription, selectTurnTakerDecision.CardSource.Card.Title);
                         theirDecisionOtherDescription = string.Format("selecting {0} player to discard {1} to redirect damage to {2}", aOrThe, cardDescription, selectTurnTakerDecision.CardSource.Card.Title);
                         itsDecisionVotingDescription = string.Format("{0} player to discard {1} to redirect damage to {2}", aOrThe, cardDescription, selectTurnTakerDecision.CardSource.Card.Title);
                         break;
-                    case SelectionType.DiscardCardNotRedirected:
+                    case SelectionType.DiscardCardsNoRedirect:
                         this.Question = string.Format("The damage cannot be redirected. If desired, select {0} player to discard {1} to no effect", aOrThe, cardDescription);
                         theirDecisionOtherDescription = string.Format("selecting {0} player to discard {1} to no effect (the damage cannot be redirected)", aOrThe, cardDescription);
                         itsDecisionVotingDescription = string.Format("{0} player to discard {1} to no effect (the damage cannot be redirected)", aOrThe, cardDescription);
                         break;
-                    case SelectionType.DiscardFromOwnDeck:
+                    case SelectionType.DiscardFromDeck:
                         if(selectTurnTakerDecision.Choices.All(t => t.IsHero))
                         {
                             this.Question = string.Format("Select {0} hero to discard {1} from their deck", aOrThe, cardDescription);
@@ -903,7 +903,7 @@ namespace Handelabra.Sentinels.View
                             itsDecisionVotingDescription = string.Format("{0} deck from which to discard {1}", aOrThe, cardDescription);
                         }
                         break;
-                    case SelectionType.DiscardHandPowerOption:
+                    case SelectionType.DiscardHand:
                         this.Question = "Select " + aOrThe + " player to discard their hand";
                         theirDecisionOtherDescription = "selecting " + aOrThe + " player to discard their hand";
                         itsDecisionVotingDescription = aOrThe + " player to discard their hand";
@@ -913,7 +913,7 @@ namespace Handelabra.Sentinels.View
                         theirDecisionOtherDescription = "selecting " + aOrThe + " player to draw " + cardDescription;
                         itsDecisionVotingDescription = aOrThe + " player to draw " + cardDescription;
                         break;
-                    case SelectionType.DrawCardExtra:
+                    case SelectionType.DrawExtraCard:
                         this.Question = "Select " + aOrThe + " player to draw an extra card during their draw phase";
                         theirDecisionOtherDescription = "selecting " + aOrThe + " player to draw an extra card during their draw phase";
                         itsDecisionVotingDescription = aOrThe + " player to draw an extra card during their draw phase";
@@ -940,7 +940,7 @@ namespace Handelabra.Sentinels.View
                         this.TextForVotingPlayers = string.Format("{0} can't seem to decide who is high-five worthy. Don't leave him hanging!", pn);
                         this.TextForOtherPlayers = string.Format("{0} is activating the Hand-Targeting Computer. Remember to watch the elbow!", pn);
                         break;
-                    case SelectionType.IncreaseNextDamageAmount:
+                    case SelectionType.IncreaseDamage:
                         this.Question = string.Format("Select {0} hero to increase their next damage", aOrThe);
                         theirDecisionOtherDescription = string.Format("selecting {0} hero to increase their next damage", aOrThe);
                         itsDecisionVotingDescription = string.Format("{0} hero to increase their next damage", aOrThe);
@@ -950,7 +950,7 @@ namespace Handelabra.Sentinels.View
                         theirDecisionOtherDescription = "choosing which player is considered to have the " + countFilter + "most cards in hand";
                         itsDecisionVotingDescription = "Which player is considered to have the " + countFilter + "most cards in hand";
                         break;
-                    case SelectionType.MostCardsInPlayArea:
+                    case SelectionType.MostCardsInPlay:
                         this.Question = "Which player is considered to have the " + countFilter + "most cards in play?";
                         theirDecisionOtherDescription = "choosing which player is considered to have the " + countFilter + "most cards in play";
                         itsDecisionVotingDescription = "which player is considered to have the " + countFilter + "most cards in play";
@@ -960,17 +960,17 @@ namespace Handelabra.Sentinels.View
                         theirDecisionOtherDescription = string.Format("choosing which player is considered to have the {0}most cards in their trash", countFilter);
                         itsDecisionVotingDescription = string.Format("which player is considered to have the {0}most cards in their trash", countFilter);
                         break;
-                    case SelectionType.MostOngoingCardsInPlayArea:
+                    case SelectionType.MostOngoingCardsInPlay:
                         this.Question = "Which player is considered to have the " + countFilter + "most ongoing cards in play?";
                         theirDecisionOtherDescription = "choosing which player is considered to have the " + countFilter + "most ongoing cards in play";
                         itsDecisionVotingDescription = "which player is considered to have the " + countFilter + "most ongoing cards in play";
                         break;
-                    case SelectionType.MoveCardToVillain:
+                    case SelectionType.MoveCardFaceDownToVillainPlayArea:
                         this.Question = string.Format("Select {0} hero to put {1} face-down in the villain play area", aOrThe, cardDescription);
                         theirDecisionOtherDescription = string.Format("selecting {0} hero to put {1} face-down in the villain play area", aOrThe, cardDescription);
                         itsDecisionVotingDescription = string.Format("{0} hero to put {1} face-down in the villain play area", aOrThe, cardDescription);
                         break;
-                    case SelectionType.HeroToHeroDiscardArea:
+                    case SelectionType.MoveCardFaceDownToYourPlayArea:
                         this.Question = string.Format("Select {0} hero to put {1} face-down in their play area", aOrThe, cardDescription);
                         theirDecisionOtherDescription = string.Format("selecting {0} hero to put {1} face-down in their play area", aOrThe, cardDescription);
                         itsDecisionVotingDescription = string.Format("{0} hero to put {1} face-down in their play area", aOrThe, cardDescription);
@@ -980,7 +980,7 @@ namespace Handelabra.Sentinels.View
                         theirDecisionOtherDescription = string.Format("selecting {0} {2} to move {1} on their deck", aOrThe, cardDescription, deckDescription);
                         itsDecisionVotingDescription = string.Format("{0} {2} to move {1} on their deck", aOrThe, cardDescription, deckDescription);
                         break;
-                    case SelectionType.MoveCardRandomlyFromDeckToHand:
+                    case SelectionType.MoveCardToHandFromBottomOfDeck:
                         this.Question = string.Format("Select {0} {2} to move {1} to their hand from the bottom of their deck", aOrThe, cardDescription, deckDescription);
                         theirDecisionOtherDescription = string.Format("selecting {0} {2} to move {1} to their hand from the bottom of their deck", aOrThe, cardDescription, deckDescription);
                         itsDecisionVotingDescription = string.Format("{0} {2} to move {1} to their hand from the bottom of their deck", aOrThe, cardDescription, deckDescription);
@@ -990,42 +990,42 @@ namespace Handelabra.Sentinels.View
                         theirDecisionOtherDescription = "selecting whose play area to move this card to";
                         itsDecisionVotingDescription = "whose play area to move this card to";
                         break;
-                    case SelectionType.MoveCardUnderCard:
+                    case SelectionType.MoveCardToUnderCard:
                         this.Question = "Select " + aOrThe + " hero to move " + cardDescription;
                         theirDecisionOtherDescription = "selecting " + aOrThe + " hero to move " + cardDescription;
                         itsDecisionVotingDescription = aOrThe + " hero to move " + cardDescription;
                         break;
-                    case SelectionType.MoveCardToTrashFromHand:
+                    case SelectionType.MoveDeckToTrash:
                         this.Question = string.Format("Select {0} deck to move to its trash", aOrThe);
                         theirDecisionOtherDescription = string.Format("selecting {0} deck to move to its trash", aOrThe);
                         itsDecisionVotingDescription = string.Format("{0} deck to move to its trash", aOrThe);
                         break;
-                    case SelectionType.MoveCardToBottomOfDeckFromTrash:
+                    case SelectionType.MoveTrashToDeck:
                         this.Question = string.Format("Select {0} villain to move their trash to the bottom of their deck", aOrThe);
                         theirDecisionOtherDescription = string.Format("selecting {0} villain to move their trash to the bottom of their deck", aOrThe);
                         itsDecisionVotingDescription = string.Format("{0} villain to move their trash to the bottom of their deck", aOrThe);
                         break;
-                    case SelectionType.PlayCardFromHand:
+                    case SelectionType.PlayCard:
                         this.Question = "Select " + aOrThe + " player to play " + cardDescription;
                         theirDecisionOtherDescription = "selecting " + aOrThe + " player to play " + cardDescription;
                         itsDecisionVotingDescription = aOrThe + " player to player " + cardDescription;
                         break;
-                    case SelectionType.PlayCardExtra:
+                    case SelectionType.PlayExtraCard:
                         this.Question = "Select " + aOrThe + " player to play an extra card during their play phase";
                         theirDecisionOtherDescription = "selecting " + aOrThe + " player to play an extra card during their play phase";
                         itsDecisionVotingDescription = aOrThe + " player to play an extra card during their play phase";
                         break;
-                    case SelectionType.PlayCardFromBottomOfDeck:
+                    case SelectionType.PlayBottomCard:
                         this.Question = string.Format("Select {0} player to play the bottom card of their deck", aOrThe);
                         theirDecisionOtherDescription = string.Format("selecting {0} player to play the bottom card of their deck", aOrThe);
                         itsDecisionVotingDescription = string.Format("{0} player to play the bottom card of their deck", aOrThe);
                         break;
-                    case SelectionType.PlayCardFromOwnDeck:
+                    case SelectionType.PlayTopCard:
                         this.Question = string.Format("Select {0} player to put the top card of their deck into play", aOrThe);
                         theirDecisionOtherDescription = string.Format("selecting {0} player to put the top card of their deck into play", aOrThe);
                         itsDecisionVotingDescription = string.Format("{0} player to put the top card of their deck into play", aOrThe);
                         break;
-                    case SelectionType.PlayCardFromVillainDeck:
+                    case SelectionType.PlayTopCardOfVillainDeck:
                         this.Question = string.Format("Select {0} villain to play the top card of their deck", aOrThe);
                         theirDecisionOtherDescription = string.Format("selecting {0} villain to play the top card of their deck", aOrThe);
                         itsDecisionVotingDescription = string.Format("{0} villain to play the top card of their deck", aOrThe);
@@ -1035,7 +1035,7 @@ namespace Handelabra.Sentinels.View
                         theirDecisionOtherDescription = string.Format("selecting {0} {1} to put {2} into play", aOrThe, deckDescription, cardDescription);
                         itsDecisionVotingDescription = string.Format("{0} {1} to put {2} into play", aOrThe, deckDescription, cardDescription);
                         break;
-                    case SelectionType.ReduceNextDamageTaken:
+                    case SelectionType.ReduceDamageTaken:
                         this.Question = string.Format("Select {0} hero to reduce the next damage they take", aOrThe);
                         theirDecisionOtherDescription = string.Format("selecting {0} hero to reduce the next damage they take", aOrThe);
                         itsDecisionVotingDescription = string.Format("{0} hero to reduce the next damage they take", aOrThe);
@@ -1045,12 +1045,12 @@ namespace Handelabra.Sentinels.View
                         theirDecisionOtherDescription = "selecting " + aOrThe + " deck to reveal cards from";
                         itsDecisionVotingDescription = aOrThe + " deck to reveal cards from";
                         break;
-                    case SelectionType.RolePlayOption:
+                    case SelectionType.SelectFunction:
                         this.Question = string.Format("Select {0} player to choose what to do", aOrThe);
                         theirDecisionOtherDescription = string.Format("selecting {0} player to choose what to do", aOrThe);
                         itsDecisionVotingDescription = string.Format("{0} player to choose what to do", aOrThe);
                         break;
-                    case SelectionType.ShuffleCardIntoDeckFromHand:
+                    case SelectionType.ShuffleTopCardOfDeckIntoVillainDeck:
                         this.Question = string.Format("Select {0} hero to shuffle the top card of their deck into the villain deck", aOrThe);
                         theirDecisionOtherDescription = string.Format("selecting {0} hero to shuffle the top card of their deck into the villain deck", aOrThe);
                         itsDecisionVotingDescription = string.Format("{0} hero to shuffle the top card of their deck into the villain deck", aOrThe);
@@ -1060,7 +1060,7 @@ namespace Handelabra.Sentinels.View
                         theirDecisionOtherDescription = string.Format("selecting {0} hero to shuffle their trash into their deck", aOrThe);
                         itsDecisionVotingDescription = string.Format("{0} hero to shuffle their trash into their deck", aOrThe);
                         break;
-                    case SelectionType.SelectHeroToUseIncapacitatedAbility:
+                    case SelectionType.UnincapacitateHero:
                         this.Question = string.Format("Select {0} hero to revive", aOrThe);
                         theirDecisionOtherDescription = string.Format("selecting {0} hero to revive", aOrThe);
                         itsDecisionVotingDescription = string.Format("{0} hero to revive", aOrThe);
@@ -1105,7 +1105,7 @@ namespace Handelabra.Sentinels.View
                         otherCText = "picking a keyword";
                         this.TextForVotingPlayers = string.Format("Vote for which keyword {0} should pick", pn);
                         break;
-                    case SelectionType.SelectIcon:
+                    case SelectionType.NaturalistForm:
                         this.Question = "Pick an icon";
                         otherCText = "picking an icon";
                         this.TextForVotingPlayers = string.Format("Vote for which icon {0} should pick", pn);
@@ -1247,17 +1247,17 @@ namespace Handelabra.Sentinels.View
                     srcName = yesNoDecision.CardSource.Card.Title;
                 switch (decision.SelectionType)
                 {
-                    case SelectionType.ActivateEffect:
+                    case SelectionType.ActivateCrocodileEffect:
                         string activatesGraphic = "[FFFFFF]" + char.ConvertFromUtf32(223) + "[-]";
                         this.Question = string.Format("Do you want to activate the {0} effect on {1}?", activatesGraphic, srcName);
                         this.TextForVotingPlayers = string.Format("Should {0} activate the {1} effect on {2}?", pn, activatesGraphic, srcName);
                         break;
-                    case SelectionType.ActivateDelayedEffect:
+                    case SelectionType.ActivateGazelleEffect:
                         string delayedEffectGraphic = "[FFFFFF]" + char.ConvertFromUtf32(8721) + "[-]";
                         this.Question = string.Format("Do you want to activate the {0} effect on {1}?", delayedEffectGraphic, srcName);
                         this.TextForVotingPlayers = string.Format("Should {0} activate the {1} effect on {2}?", pn, delayedEffectGraphic, srcName);
                         break;
-                    case SelectionType.ActivatePassiveEffect:
+                    case SelectionType.ActivateRhinocerosEffect:
                         string passiveEffectGraphic = "[FFFFFF]" + char.ConvertFromUtf32(937) + "[-]";
                         this.Question = string.Format("Do you want to activate the {0} effect on {1}?", passiveEffectGraphic, srcName);
                         this.TextForVotingPlayers = string.Format("Should {0} activate the {1} effect on {2}?", pn, passiveEffectGraphic, srcName);
@@ -1337,7 +1337,7 @@ namespace Handelabra.Sentinels.View
                             this.TextForVotingPlayers = string.Format("Should {0} discard {1}?", pn, cName);
                         }
                         break;
-                    case SelectionType.DiscardFromOwnDeck:
+                    case SelectionType.DiscardFromDeck:
                         if (yesNoDecision is YesNoAmountDecision)
                         {
                             YesNoAmountDecision amountDecision = yesNoDecision as YesNoAmountDecision;
@@ -1361,7 +1361,7 @@ namespace Handelabra.Sentinels.View
                         }
 
                         break;
-                    case SelectionType.DiscardCardNotRedirected:
+                    case SelectionType.DiscardCardsNoRedirect:
                         if (yesNoDecision is YesNoAmountDecision)
                         {
                             YesNoAmountDecision amountDecision = yesNoDecision as YesNoAmountDecision;
@@ -1377,7 +1377,7 @@ namespace Handelabra.Sentinels.View
                             }
                         }
                         break;
-                    case SelectionType.DiscardCardNoEffect:
+                    case SelectionType.DiscardCardsToNoEffect:
                         if (yesNoDecision is YesNoAmountDecision)
                         {
                             YesNoAmountDecision amountDecision = yesNoDecision as YesNoAmountDecision;
@@ -1457,7 +1457,7 @@ namespace Handelabra.Sentinels.View
                             this.TextForVotingPlayers = string.Format("Should {0} regain HP?", pn);
                         }
                         break;
-                    case SelectionType.GetWhatYouAreLookingFor:
+                    case SelectionType.GetWhatYouWereLookingFor:
                         this.Question = "Did you get what you were looking for?";
                         this.TextForVotingPlayers = string.Format("Did {0} get what they were looking for?", pn);
                         break;
@@ -1508,7 +1508,7 @@ namespace Handelabra.Sentinels.View
                             this.TextForVotingPlayers = string.Format("Should {0} move {1} to their hand?", pn, cName);
                         }
                         break;
-                    case SelectionType.MoveCardFromTrashToHand:
+                    case SelectionType.MoveCardToHandFromTrash:
                         if(yesNoDecision is YesNoAmountDecision)
                         {
                             YesNoAmountDecision amountDecision = (YesNoAmountDecision)yesNoDecision;
@@ -1516,14 +1516,14 @@ namespace Handelabra.Sentinels.View
                             this.TextForVotingPlayers = string.Format("Should {0} move {1} cards from their trash to their hand?", pn, amountDecision.Amount);
                         }
                         break;
-                    case SelectionType.MoveCardUnderCard:
+                    case SelectionType.MoveCardToUnderCard:
                         if(yesNoDecision is YesNoCardDecision)
                         {
                             this.Question = string.Format("Do you want to put {0} beneath {1}?", cName, srcName);
                             this.TextForVotingPlayers = string.Format("Should {0} put {1} beneath {2}?", pn, cName, srcName);
                         }
                         break;
-                    case SelectionType.MoveCardUnderSelfOptional:
+                    case SelectionType.MoveUnderThisCard:
                         if (yesNoDecision is YesNoAmountDecision)
                         {
                             YesNoAmountDecision amountDecision = yesNoDecision as YesNoAmountDecision;
@@ -1544,7 +1544,7 @@ namespace Handelabra.Sentinels.View
                         this.Question = "Do you want to put a card into play?";
                         this.TextForVotingPlayers = string.Format("Should {0} put a card into play?", pn);
                         break;
-                    case SelectionType.PutIntoPlayUnderCard:
+                    case SelectionType.PutUnderCardIntoPlay:
                         if(yesNoDecision is YesNoCardDecision)
                         {
                             this.Question = "Do you want to put a card under " + cName + " into play?";
@@ -1556,7 +1556,7 @@ namespace Handelabra.Sentinels.View
                             this.TextForVotingPlayers = string.Format("Should {0} put a card into play?", pn);
                         }
                         break;
-                    case SelectionType.PlayCardFromHand:
+                    case SelectionType.PlayCard:
                         if(yesNoDecision is YesNoCardDecision)
                         {
                             this.Question = "Do you want to play " + cName + "?";
@@ -1568,23 +1568,23 @@ namespace Handelabra.Sentinels.View
                             this.TextForVotingPlayers = string.Format("Should {0} play a card?", pn);
                         }
                         break;
-                    case SelectionType.PlayCardFromBottomOfDeck:
+                    case SelectionType.PlayBottomCard:
                         this.Question = "Do you want to play the bottom card of your deck?";
                         this.TextForVotingPlayers = string.Format("Should {0} play the bottom card of their deck?", pn);
                         break;
-                    case SelectionType.PlayCardFromOwnDeck:
+                    case SelectionType.PlayTopCard:
                         this.Question = "Do you want to play the top card?";
                         this.TextForVotingPlayers = string.Format("Should {0} play the top card?", pn);
                         break;
-                    case SelectionType.PlayCardFromVillainDeck:
+                    case SelectionType.PlayTopCardOfVillainDeck:
                         this.Question = "Do you want to play the top card of the villain deck?";
                         this.TextForVotingPlayers = string.Format("Should {0} play the top card of the villain deck?", pn);
                         break;
-                    case SelectionType.PlayCardFromEnvironmentDeck:
+                    case SelectionType.PlayTopCardOfEnvironmentDeck:
                         this.Question = "Do you want to play the top card of the environment deck?";
                         this.TextForVotingPlayers = string.Format("Should {0} play the top card of the environment deck?", pn);
                         break;
-                    case SelectionType.PlayCardFromVillainAndEnvironmentDecks:
+                    case SelectionType.PlayTopCardOfVillainDeckAndEnvironmentDeck:
                         this.Question = "Do you want to play the top card of the villain and environment decks?";
                         this.TextForVotingPlayers = string.Format("Should {0} play the top card of the villain and environment decks?", pn);
                         break;
@@ -1602,7 +1602,7 @@ namespace Handelabra.Sentinels.View
                             this.TextForVotingPlayers = string.Format("Should {0} redirect the damage?", pn);
                         }
                         break;
-                    case SelectionType.RemoveTargetsFromPlay:
+                    case SelectionType.RemoveCardFromGame:
                         if(yesNoDecision is YesNoCardDecision)
                         {
                             this.Question = "Do you want to remove " + cName + " from the game?";
@@ -1624,7 +1624,7 @@ namespace Handelabra.Sentinels.View
                         }
 
                         break;
-                    case SelectionType.RemoveTokensToRedirect:
+                    case SelectionType.RemoveTokensAndRedirectDamage:
                         if(yesNoDecision is YesNoAmountDecision)
                         {
                             YesNoAmountDecision amountDecision = yesNoDecision as YesNoAmountDecision;
@@ -1638,7 +1638,7 @@ namespace Handelabra.Sentinels.View
                             this.TextForVotingPlayers = string.Format("Should {0} remove tokens to redirect the damage?", pn);
                         }
                         break;
-                    case SelectionType.RemoveTokensNoEffect:
+                    case SelectionType.RemoveTokensNoRedirect:
                         if (yesNoDecision is YesNoAmountDecision)
                         {
                             YesNoAmountDecision amountDecision = yesNoDecision as YesNoAmountDecision;
@@ -1652,7 +1652,7 @@ namespace Handelabra.Sentinels.View
                             this.TextForVotingPlayers = string.Format("The damage cannot be redirected. Should {0} remove tokens anyway to no effect?", pn);
                         }
                         break;
-                    case SelectionType.RemoveTokensIfNotEnough:
+                    case SelectionType.RemoveTokensToNoEffect:
                         if (yesNoDecision is YesNoAmountDecision)
                         {
                             YesNoAmountDecision amountDecision = yesNoDecision as YesNoAmountDecision;
@@ -1669,7 +1669,7 @@ namespace Handelabra.Sentinels.View
                         this.Question = "Do you want to select a target?";
                         this.TextForVotingPlayers = string.Format("Should {0} select a target?", pn);
                         break;
-                    case SelectionType.ShuffleCardIntoLibrary:
+                    case SelectionType.ShuffleCardIntoDeck:
                         if(yesNoDecision is YesNoCardDecision)
                         {
                             this.Question = string.Format("Do you want to shuffle {0} into your deck?", cName);
@@ -1693,7 +1693,7 @@ namespace Handelabra.Sentinels.View
                             this.TextForVotingPlayers = string.Format("Should {0} shuffle their trash into their deck?", pn);
                         }
                         break;
-                    case SelectionType.ShuffleVillainTrashIntoVillainDeck:
+                    case SelectionType.ShuffleVillainDeck:
                         this.Question = "Do you want to shuffle the villain deck?";
                         this.TextForVotingPlayers = string.Format("Should {0} shuffle the villain deck?", pn);
                         break;
@@ -1713,7 +1713,7 @@ namespace Handelabra.Sentinels.View
                             this.TextForVotingPlayers = string.Format("Should {0} use a power now?", pn);
                         }
                         break;
-                    case SelectionType.UsePowerTwiceFuture:
+                    case SelectionType.UsePowerTwice:
                         this.Question = "Do you want to use a power twice?";
                         this.TextForVotingPlayers = string.Format("Should {0} use a power twice?", pn);
                         if (yesNoDecision is YesNoCardDecision)
@@ -1730,7 +1730,7 @@ namespace Handelabra.Sentinels.View
                             }
                         }
                         break;
-                    case SelectionType.UsePowerAgainPast:
+                    case SelectionType.UsePowerAgain:
                         this.Question = "Do you want to use a power again?";
                         this.TextForVotingPlayers = string.Format("Should {0} use a power again?", pn);
                         if (yesNoDecision is YesNoCardDecision)
@@ -1920,9 +1920,9 @@ namespace Handelabra.Sentinels.View
             {
                 switch(location.Name)
                 {
-                    case LocationName.NextToLocation:
+                    case LocationName.NextToCard:
                         return "Next to";
-                    case LocationName.RemovedFromGame:
+                    case LocationName.OutOfGame:
                         return "Out of Game";
                     case LocationName.PlayArea:
                         return "In Play";

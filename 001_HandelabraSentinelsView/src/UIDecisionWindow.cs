@@ -361,7 +361,7 @@ namespace Handelabra.Sentinels.View
 				transform.gameObject.SetActive(true);
 				UICardView cardView = transform.GetComponent<UICardView>();
 				cardView.TitleLabel.text = this._presentation.SkipText;
-				this.decisionCardLocation.AddExistingCardView(transform.GetComponent<UICardView>());
+				this.decisionCardLocation.AddExistingCardView(transform.GetComponent<UICardView>(), UICardLocation.DepthLocation.TOP);
 				UIDecisionAnswer uidecisionAnswer = transform.gameObject.AddComponent<UIDecisionAnswer>();
 				uidecisionAnswer.VoteMarker = cardView.VoteMarker;
 				uidecisionAnswer.DecisionPresentation = this._presentation;
@@ -1146,7 +1146,7 @@ namespace Handelabra.Sentinels.View
 			{
 				UICardViewFactory.DestroyCardView(this.cardConfirmView);
 			}
-			UICardViewFactory.CardType cardType = GameConstants.IsLandscape ? UICardViewFactory.CardType.LandscapeCard : UICardViewFactory.CardType.PortraitCard;
+			UICardViewFactory.CardType cardType = UICardViewFactory.CardType.FullCard;
 			GameObject gameObject = UICardViewFactory.CreateCard(card, cardType, this.ConfirmPanel.gameObject, true, true, false, false, false, null, null, true, false, true, true, null, null);
 			this.cardConfirmView = gameObject.GetComponent<UICardView>();
 			if (this.cardConfirmView.resizeWidget != null)

@@ -30,7 +30,7 @@ namespace Handelabra.Sentinels.View
                     owner = topCard.Owner;
                 }
 
-                string atlasPath = ResourceHelper.PathForSpriteAtlas(owner.Identifier, ResourceHelper.CardStyle.Normal);
+                string atlasPath = ResourceHelper.PathForSpriteAtlas(owner.Identifier);
                 // Reloads only when the atlas path no longer contains the loaded atlas name, which
                 // avoids a reload on every update.
                 if (sprite.atlas == null || atlasPath.Contains(sprite.atlas.name) == false)

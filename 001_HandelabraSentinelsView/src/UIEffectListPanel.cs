@@ -213,8 +213,8 @@ namespace Handelabra.Sentinels.View
                 description = GetTitle(card) + description;
             }
 
-            //Replace secrets if needed, and remove any images that were added
-            description = UICardViewFactory.ReplaceTemplates(card, description, showCloakedIdentity: true, removeSpecialIcons: true, iconReplacementColor: "000000");
+            //Replace templates such as names and H
+            description = UICardViewFactory.ReplaceTemplates(card, description, true);
 
             //Update text area with new description
             uiEffectEntry.DescriptionLabel.text = description;

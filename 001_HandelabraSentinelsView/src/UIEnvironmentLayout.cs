@@ -4,7 +4,6 @@ using Handelabra;
 
 using Handelabra.Sentinels.Engine;
 using Handelabra.Sentinels.Engine.Model;
-using Handelabra.Sentinels.Engine.SerializationPOCOs;
 
 namespace Handelabra.Sentinels.View
 {

@@ -1,11 +1,9 @@
-using ArabicSupport;
 using Handelabra;
 using Handelabra.Sentinels;
 using Handelabra.Sentinels.Engine;
 using Handelabra.Sentinels.Engine.Controller;
 using Handelabra.Sentinels.Engine.Model;
 using Holoville.HOTween;
-using Holoville.HOTween.Core;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -38,7 +38,7 @@ namespace Handelabra.Sentinels.View
                         yield return null;
                     }
 
-                    messageCard.UpdateHPView();
+                    messageCard.UpdateHPView(true);
                 }
 
 

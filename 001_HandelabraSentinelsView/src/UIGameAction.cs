@@ -1,7 +1,6 @@
 namespace Handelabra.Sentinels.View
 {
     using Holoville.HOTween;
-    using Holoville.HOTween.Core;
     using Handelabra.Sentinels.Engine.Controller;
     using Handelabra.Sentinels.Engine.Model;
     using System;
@@ -312,9 +311,8 @@ namespace Handelabra.Sentinels.View
                     {
                         Debug.Log("Updating image on card view");
                         view.UpdateHPView(false);
-                        // Only replaces the front image if it is wrong, avoiding a reload when
-                        // nothing changed.
-                        UICardViewFactory.UpdateImageForCardView(view, applyPlaceholders: false, flip: null, onlyIfFrontImageIsIncorrect: true);
+                        // The atlas is only swapped when it does not match the foil setting.
+                        UICardViewFactory.UpdateImageForCardView(view, false, null, true);
                         if (view.CardIconArea != null)
                         {
                             view.CardIconArea.UpdateIcons(view.Card);

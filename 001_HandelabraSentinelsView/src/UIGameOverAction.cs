@@ -6,7 +6,6 @@ using Handelabra.Sentinels.Engine.Controller;
 using Handelabra.Sentinels.Engine.Controller.Achievements;
 using Handelabra.Sentinels.Engine.Model;
 using Holoville.HOTween;
-using Holoville.HOTween.Core;
 using UnityEngine;
 
 namespace Handelabra.Sentinels.View
@@ -56,7 +55,7 @@ namespace Handelabra.Sentinels.View
                         colorHex = action.GameController.AllHeroes.First().BackgroundColor;
                     }
                 }
-                else if(action.EndingResult != EndingResult.DeckEmpty_DefeatedByEnvironment)
+                else if(action.EndingResult != EndingResult.EnvironmentDefeat)
                 {
                     // Any loss other than an environment deck-empty defeat takes the first
                     // villain's color.

@@ -266,7 +266,8 @@ namespace Handelabra.Sentinels.View
 			setupDataContainer.ConfigureForTutorial();
 			// This may set shouldStartGame, but the value is always overwritten with false further
 			// down, so the caller never starts the tutorial game itself.
-			Game game = SetupTutorialGame(setupDataContainer, out shouldStartGame); // provides a basic tutorial setup
+			shouldStartGame = false;
+			Game game = SetupTutorialGame(setupDataContainer, ref shouldStartGame); // provides a basic tutorial setup
 
 			IsTutorialMode = true;
 

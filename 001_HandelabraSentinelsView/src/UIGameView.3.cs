@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Handelabra.Sentinels.Engine;
 using Handelabra.Sentinels.Engine.Model;

@@ -3,10 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Handelabra.Sentinels.Engine.Controller;
-using Handelabra.Sentinels.Engine.Controller.ManaWells;
 using Handelabra.Sentinels.Engine.Model;
-using P31RestKit;
-using SentinelsEngine;
 using UnityEngine;
 
 namespace Handelabra.Sentinels.View
@@ -440,7 +437,7 @@ namespace Handelabra.Sentinels.View
             }
             else if (Environment.UserName == "devuser2" || Environment.UserName == "devuser3")
             {
-                game = SetupTestingGameJeanMarc(ref shouldStartGame);
+                game = SetupTestingGameJeanMarc(out shouldStartGame);
             }
             else if (Environment.UserName == "devuser4")
             {
@@ -448,7 +445,7 @@ namespace Handelabra.Sentinels.View
             }
             else
             {
-                game = SetupTestingGameJennifer(ref shouldStartGame);
+                game = SetupTestingGameJennifer(out shouldStartGame);
             }
 
             // When the developer setup is used in an online room, the chosen turn takers are

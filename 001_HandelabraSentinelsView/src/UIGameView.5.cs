@@ -15,7 +15,7 @@ namespace Handelabra.Sentinels.View
         private void Start()
         {
             MemoryHelper.DebugPrintReport();
-            UIGameView.WriteLogFileOutput("GameView Start");
+            this.WriteLogFileOutput("GameView Start");
 
             Log.DebugDelegate += this.EngineLogDebugHandler;
             Log.WarningDelegate += this.EngineLogWarningHandler;
@@ -119,7 +119,7 @@ namespace Handelabra.Sentinels.View
                 game = GameSerializer.LoadContinue();
                 if (game != null)
                 {
-                    UIGameView.WriteLogFileOutput("***** LOADED CONTINUE FILE *****", true);
+                    this.WriteLogFileOutput("***** LOADED CONTINUE FILE *****", true);
                     Debug.Log("Continue file random seed is " + game.RandomSeed);
 
                     // A loaded game with no active turn taker had not begun, so it is started
@@ -405,7 +405,7 @@ namespace Handelabra.Sentinels.View
             var game = GameSerializer.LoadGame(key);
             if (game != null)
             {
-                UIGameView.WriteLogFileOutput("***** LOADED UNDO FILE: " + key + " *****", true);
+                this.WriteLogFileOutput("***** LOADED UNDO FILE: " + key + " *****", true);
                 Debug.Log("Loaded undo file, active turn phase is: " + game.ActiveTurnPhase);
                 // Keys ending in UsePower or PlayCard mark a save made mid-phase, so after
                 // loading, the engine moves to the next turn phase instead of rerunning the one
@@ -553,7 +553,7 @@ namespace Handelabra.Sentinels.View
             // game is used to lay out the table.
             TurnTaker turnTaker = GameController.ActiveTurnTaker ?? GameController.AllTurnTakers.First();
 
-            this.currentView.TransitionToLayout(turnTaker, instant: false, jumping: true);
+            this.currentView.TransitionToLayout(turnTaker, animated: true);
 
             yield return StartCoroutine(this.currentView.SpawnCardsForLayout(turnTaker, false));
 
@@ -591,8 +591,8 @@ namespace Handelabra.Sentinels.View
             SetUserInteractionEnabled(true);
 
             // A new game is started through StartGame; otherwise an existing or loaded game
-            // resumes through the engine's StartGame followed by either the next phase or the
-            // current phase.
+            // resumes through the engine's StartGame, without running the decks' set-up again,
+            // followed by either the next phase or the current phase.
             if (shouldStartGame)
             {
                 StartCoroutine(StartGame(isDeveloperSetup));
@@ -604,7 +604,7 @@ namespace Handelabra.Sentinels.View
                 {
                     this.TextChatButton.gameObject.SetActive(true);
                 }
-                yield return this.StartCoroutine(this.GameController.StartGame());
+                yield return this.StartCoroutine(this.GameController.StartGame(false));
 
                 if (shouldEnterNextTurnPhase)
                 {

@@ -5,7 +5,6 @@ using Handelabra.Sentinels.Engine.Controller;
 using Handelabra.Sentinels.Engine.Model;
 using UnityEngine;
 using System.Linq;
-using Handelabra.Sentinels.UnityClient;
 
 using GameController = Handelabra.Sentinels.Engine.Controller.GameController;
 
@@ -367,7 +366,7 @@ namespace Handelabra.Sentinels.View
                 StatusEffectMessageAction statusMessage = message as StatusEffectMessageAction;
                 // A removal message is hidden when the effect was tied to a card being destroyed
                 // and that card has already left play.
-                if (statusMessage.State == StatusEffectMessageAction.StatusEffectState.Removed)
+                if (statusMessage.State == StatusEffectMessageAction.StatusEffectState.Removing)
                 {
                     StatusEffect statusEffect = statusMessage.StatusEffect;
                     if (statusEffect.CardDestroyedExpiryCriteria != null && statusEffect.CardDestroyedExpiryCriteria.HasCriteria && !statusEffect.CardDestroyedExpiryCriteria.Card.IsInPlay)
@@ -583,7 +582,7 @@ namespace Handelabra.Sentinels.View
                 }
                 else if (waitingForDecisions.All(d => d is YesNoDecision))
                 {
-                    if (waitingForDecisions.All(d => d.SelectionType == SelectionType.DiscardCardSelf))
+                    if (waitingForDecisions.All(d => d.SelectionType == SelectionType.DiscardFromDeck))
                     {
                         suffix = "decide if they want to discard their top card";
                     }
@@ -621,7 +620,7 @@ namespace Handelabra.Sentinels.View
                 }
                 else if (decision is YesNoDecision)
                 {
-                    if (decision.SelectionType == SelectionType.DiscardCardSelf)
+                    if (decision.SelectionType == SelectionType.DiscardFromDeck)
                     {
                         suffix = "decide if they want to discard their top card";
                     }

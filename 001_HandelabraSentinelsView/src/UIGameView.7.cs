@@ -5,10 +5,7 @@ using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using Handelabra.Sentinels.Engine.Controller.Modifiers;
 using UnityEngine;
-using SmoothMoves;
-using Handelabra.Sentinels.Tutorials;
 using ExitGames.Client.Photon.LoadBalancing;
 
 namespace Handelabra.Sentinels.View
@@ -53,7 +50,7 @@ namespace Handelabra.Sentinels.View
                         // instead of answering.
                         if (presentation.AllowedToMakeDecisionUnilaterally)
                         {
-                            answer.AllowClick = presentation.Interaction == DecisionPresentationInteraction.Click;
+                            answer.AllowClick = presentation.Interaction == DecisionPresentationInteraction.SingleTapCard;
                             answer.AllowDragDrop = presentation.Interaction == DecisionPresentationInteraction.DragDrop;
                             answer.AllowSelect = presentation.Interaction == DecisionPresentationInteraction.SelectAndConfirm;
                         }
@@ -589,7 +586,7 @@ namespace Handelabra.Sentinels.View
 			
 			if (presentation.AllowSkip)
 			{
-				SetSkipButtonEnabled(false);
+				SetSkipButtonEnabled(false, null);
 			}
 			
 			// Reverses the camera move from PresentNaturalDecision, using the same AFK and control
@@ -829,7 +826,7 @@ namespace Handelabra.Sentinels.View
                     SelectCardDecision selectCard = decision as SelectCardDecision;
                     if (GameController.ActiveTurnPhase.IsPlayCard)
                     {
-                        if (selectCard.SelectionType == SelectionType.PlayCard || selectCard.SelectionType == SelectionType.PlayCardOrPlayArea)
+                        if (selectCard.SelectionType == SelectionType.PlayCard || selectCard.SelectionType == SelectionType.PutIntoPlay)
                         {
                             if (selectCard.SelectedCard == null)
                             {

@@ -7,7 +7,6 @@ using Handelabra.Sentinels.Engine.Controller;
 using System;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using ArabicSupport;
 using Random = UnityEngine.Random;
 using Handelabra;
 using ExitGames.Client.Photon.LoadBalancing;
@@ -29,7 +28,7 @@ namespace Handelabra.Sentinels.View
 			this._decisionTimerStart = new float?(30f);
 			// The loop ends when the window runs out, when the timer is cleared, or when the
 			// player is already marked AFK. In every case the player ends up marked AFK.
-			while (this._decisionTimerStart.HasValue && this._decisionTimerStart.Value > 0f && !MultiplayerManager.IsAfk(null))
+			while (this._decisionTimerStart.HasValue && this._decisionTimerStart.Value > 0f && !MultiplayerManager.IsAfk())
 			{
 				UIGameView _decisionTimerStart = this;
 				// Counts the 30-second window down by frame time, so the countdown follows real
@@ -55,7 +54,7 @@ namespace Handelabra.Sentinels.View
 					this._decisionTimerStart = new float?(30f);
 					return;
 				}
-				else if (!MultiplayerManager.IsAfk(null))
+				else if (!MultiplayerManager.IsAfk())
 				{
 					this.StopDecisionTimer();
 					this._decisionTimer = this.StartDecisionTimer();

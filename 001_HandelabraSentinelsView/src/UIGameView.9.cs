@@ -8,10 +8,9 @@ using UnityEngine;
 using Handelabra;
 using Handelabra.Sentinels.Engine;
 using Handelabra.Sentinels.Engine.Controller;
-using Handelabra.Sentinels.Engine.DataAccess;
 using Handelabra.Sentinels.Engine.Model;
 
-using Analytics = Handelabra.Analytics.Analytics;
+using Analytics = Handelabra.Sentinels.View.Analytics;
 
 namespace Handelabra.Sentinels.View
 {
@@ -129,10 +128,10 @@ namespace Handelabra.Sentinels.View
                 SelectionType selectionType = presentation.Decision.SelectionType;
                 // For play-card selections the engine must also confirm that the card can be
                 // played right now, so an unplayable card is not offered.
-                if (selectionType == SelectionType.PlayCard || (presentation.Decision.IsOptional && selectionType == SelectionType.PlayCardOrSkip)) {
+                if (selectionType == SelectionType.PlayCard || (presentation.Decision.IsOptional && selectionType == SelectionType.PutIntoPlay)) {
                     CardController cardController = GameController.FindCardController(card);
                     bool actionCanBeCancelled = (presentation.Decision as SelectCardDecision).ActionCanBeCancelled;
-                    result = GameController.CanPlayCard(cardController, selectionType == SelectionType.PlayCardOrSkip, null, cancellable: actionCanBeCancelled) == CanPlayCardResult.PlayPossible;
+                    result = GameController.CanPlayCard(cardController, selectionType == SelectionType.PutIntoPlay, null, canBeCancelled: actionCanBeCancelled) == CanPlayCardResult.CanPlay;
                 }
             }
 

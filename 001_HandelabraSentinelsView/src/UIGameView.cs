@@ -7,7 +7,6 @@ using Handelabra;
 using Handelabra.Sentinels.Engine.Controller;
 using Handelabra.Sentinels.Engine.Model;
 using Handelabra.Sentinels.View;
-using Handelabra.Tutorials;
 using UnityEngine;
 
 namespace Handelabra.Sentinels.View
@@ -178,7 +177,7 @@ namespace Handelabra.Sentinels.View
 					"Megalopolis",
 				},
 				isAdvanced: false,
-				promos: dictionary
+				promoIdentifiers: dictionary
 			);
 			// Environment and hero cards are put into play before the turn is set, so they are
 			// already on the table when Bunker's turn begins.
@@ -228,11 +227,11 @@ namespace Handelabra.Sentinels.View
 			return new Game(
 				ttIdentifiers,
 				isAdvanced: isAdvanced,
-				promos: promos,
+				promoIdentifiers: promos,
 				randomSeed: randomSeed
 			);
 		}
-		private void PutIntoPlay( Game game, string ttIdentifier, string[] cardIdentifiers )
+		private void PutIntoPlay( Game game, string ttIdentifier, params string[] cardIdentifiers )
 		{
 			game.FindTurnTaker( ttIdentifier ).PutIntoPlay( cardIdentifiers );
 		}
@@ -258,7 +257,7 @@ namespace Handelabra.Sentinels.View
 		{
 			game.FindTurnTaker( ttIdentifier ).PutIntoPlay( new string[] { cardIdentifier } );
 		}
-		private void PutInHand( Game game, string httIdentifier, string[] cardIdentifiers )
+		private void PutInHand( Game game, string httIdentifier, params string[] cardIdentifiers )
 		{
 			game.FindTurnTaker( httIdentifier ).ToHero().PutInHand( cardIdentifiers );
 		}
@@ -296,25 +295,25 @@ namespace Handelabra.Sentinels.View
 		{
 			// Places the given cards on top of the deck, so the next draw or play from that deck
 			// takes them.
-			game.FindTurnTaker( ttIdentifier ).StackDeck( cardIdentifiers, bottom: false, playedCardsOnly: false );
+			game.FindTurnTaker( ttIdentifier ).StackDeck( cardIdentifiers, toBottom: false, takeFromAnywhere: false );
 		}
 		private void StackDeck( Game game, string ttIdentifier, string cardIdentifier )
 		{
-			game.FindTurnTaker( ttIdentifier ).StackDeck( new string[] { cardIdentifier }, bottom: false, playedCardsOnly: false );
+			game.FindTurnTaker( ttIdentifier ).StackDeck( new string[] { cardIdentifier }, toBottom: false, takeFromAnywhere: false );
 		}
 		/// <summary>
 		/// Same as StackDeck but places the cards at the bottom, where they come up last.
 		/// </summary>
 		private void StackBottomOfDeck( Game game, string ttIdentifier, string[] cardIdentifiers )
 		{
-			game.FindTurnTaker( ttIdentifier ).StackDeck( cardIdentifiers, bottom: true, playedCardsOnly: false );
+			game.FindTurnTaker( ttIdentifier ).StackDeck( cardIdentifiers, toBottom: true, takeFromAnywhere: false );
 		}
 		private void SetTurnTaker( Game game, string ttIdentifier )
 		{
 			TurnTaker turnTaker = game.FindTurnTaker( ttIdentifier );
 			// Starts the game at the first phase of the chosen turn taker, so a preset begins at
 			// the start of that turn rather than mid-turn.
-			game.SetActiveTurnPhase( turnTaker.TurnPhases.ElementAt( 0 ), overrideValidationRules: false );
+			game.SetActiveTurnPhase( turnTaker.TurnPhases.ElementAt( 0 ), false );
 		}
 		/// <summary>
 		/// Preset with Absolute Zero at 1 hit point, his setup cards in play and Hoarfire in hand,

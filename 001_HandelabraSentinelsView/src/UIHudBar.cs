@@ -157,7 +157,7 @@ namespace Handelabra.Sentinels.View
                 {
                     // Chooses the help page that matches the active turn taker and phase. Hero
                     // phases other than play and power fall through to the first page.
-                    if(activeTurnPhase.TurnTaker.IsHero && activeTurnPhase.Phase == Phase.Play)
+                    if(activeTurnPhase.TurnTaker.IsHero && activeTurnPhase.Phase == Phase.PlayCard)
                     {
                         UIGameView.Instance.HelpPanel.ShowPage("gameplay", "playing-cards");
                     }

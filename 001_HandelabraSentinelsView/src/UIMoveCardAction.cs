@@ -5,7 +5,6 @@ using System.Linq;
 using Handelabra.Sentinels.Engine.Controller;
 using Handelabra.Sentinels.Engine.Model;
 using Holoville.HOTween;
-using Holoville.HOTween.Core;
 using UnityEngine;
 
 namespace Handelabra.Sentinels.View
@@ -237,7 +236,7 @@ namespace Handelabra.Sentinels.View
 					if (UIGameView.Instance.characterPanels.ContainsKey(characterID))
 					{
 						UICharacterPanel panel = UIGameView.Instance.characterPanels[characterID];
-						panel.HideCutoutsForCard(action.CardToMove);
+						panel.HideCutoutsForCard(action.CardToMove, false);
 					}
 				}
 
@@ -423,7 +422,7 @@ namespace Handelabra.Sentinels.View
 			if (_wasClosedHandView != isClosedHandView)
 			{
 				// init a flip coroutine and return true for convenience
-				StartCoroutine(PerformFlipAnimation(card));
+				StartCoroutine(PerformFlipAnimation(card, null));
 				return true;
 			}
 

@@ -231,7 +231,7 @@ namespace Handelabra.Sentinels.View
 						}
 
 						// transition to new layout
-						newTurnTakerView.TransitionToLayout(toPhaseTurnTaker);
+						newTurnTakerView.TransitionToLayout(toPhaseTurnTaker, animated);
 					}
 				}
 				else

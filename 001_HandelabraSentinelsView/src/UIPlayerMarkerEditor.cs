@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Linq;
-using Handelabra.Sentinels.Data;
 using System;
 
 namespace Handelabra.Sentinels.View

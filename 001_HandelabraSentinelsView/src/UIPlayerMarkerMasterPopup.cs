@@ -1,5 +1,4 @@
 using System;
-using Handelabra.Sentinels.Data;
 using UnityEngine;
 
 namespace Handelabra.Sentinels.View

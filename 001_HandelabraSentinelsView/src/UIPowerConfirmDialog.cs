@@ -269,7 +269,7 @@ namespace Handelabra.Sentinels.View
 
             if (uiLabel != null)
             {
-                uiLabel.text = UICardViewFactory.ReplaceTemplates(choosable.CardController.CardWithoutReplacements ?? choosable.CardController.Card, choosable.Description);
+                uiLabel.text = UICardViewFactory.ReplaceTemplates(choosable.CardController.CardWithoutReplacements ?? choosable.CardController.Card, choosable.Description, true);
             }
 
             int height = HeightForChoosable(choosable);

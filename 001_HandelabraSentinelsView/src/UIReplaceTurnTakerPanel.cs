@@ -23,8 +23,8 @@ namespace Handelabra.Sentinels.View
 		public void Show(ReplaceTurnTakerAction action)
 		{
 			base.gameObject.SetActive(true);
-			ResourceHelper.LoadVillainEndingTexture(oldTexture, action.OldTurnTaker, EndingResult.EliminatedBadGuys);
-			ResourceHelper.LoadVillainEndingTexture(oldEffectsTexture, action.OldTurnTaker, EndingResult.EliminatedBadGuys, isEffects: true);
+			ResourceHelper.LoadVillainEndingTexture(oldTexture, action.OldTurnTaker, EndingResult.VillainDestroyedVictory);
+			ResourceHelper.LoadVillainEndingTexture(oldEffectsTexture, action.OldTurnTaker, EndingResult.VillainDestroyedVictory, isEffects: true);
 			ResourceHelper.LoadVillainStartOfGameTexture(newTexture, action.NewTurnTakerIdentifier, action.NewTurnTakerPromoIdentifier);
 			ResourceHelper.LoadVillainStartOfGameTexture(newEffectsTexture, action.NewTurnTakerIdentifier, action.NewTurnTakerPromoIdentifier, isEffects: true);
 			oldTexture.alpha = 0f;
@@ -85,7 +85,7 @@ namespace Handelabra.Sentinels.View
 			{
 				StartCoroutine(ChangeMusicVolume(originalVolume, 0f, 1f));
 			}
-			EffectsHelper.PlayEffect("ChallengeSpiteGloomWeaverTransition", "Spite", useCastManager: true);
+			EffectsHelper.PlayEffect("ChallengeSpiteGloomWeaverTransition", "Spite");
 			yield return StartCoroutine(HOTween.To(fadeSprite, 2f, new TweenParms().Prop("alpha", 1f)).WaitForCompletion());
 			// After the screen goes black the panel stops blocking and fast-forwarding is switched
 			// on, so the game moves on behind the cinematic.

@@ -39,7 +39,7 @@ namespace Handelabra.Sentinels.View
 					if (view != null)
 					{
 						Debug.Log("updating nemesis icons", view);
-						UICardViewFactory.UpdateNemesisIcons(c, view.NemesisIconSprites, refreshLayout: true, cardView: view);
+						UICardViewFactory.UpdateNemesisIcons(c, view.NemesisIconSprites, false, cardView: view);
 					}
 				}
 			}

@@ -76,7 +76,7 @@ namespace Handelabra.Sentinels.View
 			}
 			HiddenPresentsObject.gameObject.SetActive(cardsToAdd != null);
 			this.cardLocation.table.ForceSortByIdentifier = cardsToAdd != null;
-			this.cardLocation.AddCardsFromLocation(cardLocation, flipIfNecessary: false, includeFakeCopies: true, cardsToAdd, assumeFaceUp);
+			this.cardLocation.AddCardsFromLocation(cardLocation, false, true, cardsToAdd, assumeFaceUp);
 			if (windowTitle != null)
 			{
 				string text = cardLocation.GetFriendlyName();
@@ -84,7 +84,7 @@ namespace Handelabra.Sentinels.View
 				{
 					text += " (top card on the left)";
 				}
-				else if (cardLocation.Name == LocationName.UnderCards)
+				else if (cardLocation.Name == LocationName.UnderCard)
 				{
 					text = "cards " + text;
 					if (cardLocation.IsUnderCard && cardLocation.OwnerCard.Identifier == "ResurrectionRitual")

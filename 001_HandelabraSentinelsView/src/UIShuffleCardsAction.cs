@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using HutongGames.PlayMaker;
 using Handelabra.Sentinels.Engine.Controller;
 using Handelabra.Sentinels.Engine.Model;
 

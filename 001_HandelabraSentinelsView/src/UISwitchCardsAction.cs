@@ -1,9 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using HutongGames.PlayMaker;
 using Holoville.HOTween;
-using Holoville.HOTween.Core;
 using Handelabra.Sentinels.Engine.Controller;
 using Handelabra.Sentinels.Engine.Model;
 
@@ -34,7 +32,7 @@ namespace Handelabra.Sentinels.View
 				if (parent != null)
 				{
 					// Create and position the new card view.
-					UICardView newView = UICardViewFactory.CreateCard(action.SecondCard, oldView.CardType, parent.gameObject, drag: true, scale: true, glow: false, setPersistent: false, setRegistration: true, cardLocation: oldView.Location).GetComponent<UICardView>();
+					UICardView newView = UICardViewFactory.CreateCard(action.SecondCard, oldView.CardType, parent.gameObject, cardLocation: oldView.Location).GetComponent<UICardView>();
 					newView.transform.localPosition = oldView.transform.localPosition;
 
 					// Tween one in and tween the old one out.

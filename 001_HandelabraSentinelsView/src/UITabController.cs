@@ -1,6 +1,4 @@
 using System;
-using HutongGames.PlayMaker;
-using Sprog;
 using UnityEngine;
 using System.Linq;
 

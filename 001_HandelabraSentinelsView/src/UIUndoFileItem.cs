@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using ExitGames.Client.Photon.LoadBalancing;
+using Handelabra.Sentinels.Engine.Model;
 
 namespace Handelabra.Sentinels.View
 {

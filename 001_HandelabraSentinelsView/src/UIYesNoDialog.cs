@@ -126,7 +126,7 @@ namespace Handelabra.Sentinels.View
 			}
 			else
 			{
-				answer.Choose(DecisionAnswerInteraction.Clicked);
+				answer.Choose(DecisionAnswerInteraction.Click);
 			}
 		}
 		
@@ -136,7 +136,7 @@ namespace Handelabra.Sentinels.View
 		private IEnumerator ChooseAnswerAfterDelay(UIDecisionAnswer answer, float delay)
 		{
 			yield return new WaitForSeconds(delay);
-			answer.Choose(DecisionAnswerInteraction.Clicked);
+			answer.Choose(DecisionAnswerInteraction.Click);
 
 			UIGameView.Instance.RemoveTutorialHintArrow();
 		}

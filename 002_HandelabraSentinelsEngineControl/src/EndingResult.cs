@@ -4,6 +4,8 @@ namespace Handelabra.Sentinels.Engine.Controller
 {
     /// <summary>
     /// The first three values are wins, the next three are losses, and DebugEnding is neither.
+    /// OblivAeonVictory is a win and OblivAeonDefeat a loss of the OblivAeon mode, whose endings
+    /// are told by the environment.
     /// </summary>
     public enum EndingResult
     {
@@ -13,6 +15,8 @@ namespace Handelabra.Sentinels.Engine.Controller
         HeroesDestroyedDefeat,
         AlternateDefeat,
         EnvironmentDefeat,
-        DebugEnding
+        DebugEnding,
+        OblivAeonVictory,
+        OblivAeonDefeat
     }
 }

@@ -43,14 +43,14 @@ namespace Handelabra.Sentinels.Engine.Controller
         public string EndingText { get; set; }
 
         /// <summary>
-        /// The ending counts as a victory only if this action succeeded. Villain-destroyed victory, alternate victory
-        /// and premature victory all count.
+        /// The ending counts as a victory only if this action succeeded. Villain-destroyed victory, alternate victory,
+        /// premature victory and OblivAeon victory all count.
         /// </summary>
         public bool ResultIsVictory
         {
             get
             {
-                return IsSuccessful && (EndingResult == EndingResult.VillainDestroyedVictory || EndingResult == EndingResult.AlternateVictory || EndingResult == EndingResult.PrematureVictory);
+                return IsSuccessful && (EndingResult == EndingResult.VillainDestroyedVictory || EndingResult == EndingResult.AlternateVictory || EndingResult == EndingResult.PrematureVictory || EndingResult == EndingResult.OblivAeonVictory);
             }
         }
 
@@ -115,7 +115,7 @@ namespace Handelabra.Sentinels.Engine.Controller
                 TurnTakerController villainTTC = GameController.FindVillainTurnTakerControllers(false).FirstOrDefault();
                 if (villainTTC != null)
                 {
-                    string identifier = villainTTC.CharacterCard.Identifier;
+                    string identifier = villainTTC.TurnTaker.CharacterCard.Identifier;
                     if (identifier == "IronLegacyCharacter")
                     {
                         //IL blitzes these characters and records they did.

@@ -140,6 +140,22 @@ namespace Handelabra.Sentinels.Engine.Controller
         UseIncapacitatedAbility,
         UsePower,
         UsePowerTwice,
-        UsePowerAgain
+        UsePowerAgain,
+        /// <summary>
+        /// Used when the card to destroy is a target.
+        /// </summary>
+        DestroyTarget,
+        /// <summary>
+        /// Used when choosing the target that redirected damage goes to.
+        /// </summary>
+        RedirectTarget,
+        /// <summary>
+        /// Used when choosing a target whose HP is lowered.
+        /// </summary>
+        DecreaseHP,
+        /// <summary>
+        /// Used when moving a card from play to its trash.
+        /// </summary>
+        MoveCardToTrashFromPlay
     }
 }

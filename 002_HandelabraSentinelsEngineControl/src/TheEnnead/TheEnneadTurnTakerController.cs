@@ -18,7 +18,7 @@ namespace Handelabra.Sentinels.Engine.Controller.TheEnnead
         /// </summary>
         public override IEnumerator StartGame()
         {
-            List<Card> villains = TurnTaker.GetAllCards(realCardsOnly: true).Where(c => c.IsVillainCharacterCard).ToList();
+            List<Card> villains = TurnTaker.GetAllCards(realCardsOnly: true).Where(c => c.IsVillainCharacterCard && c != CharacterCard).ToList();
             // H is the hero count, so a three-hero game starts with three gods.
             List<Card> chosenVillains = villains.TakeRandom(this.GameController.Game.H, this.GameController.Game.RNG).ToList();
             foreach (Card item in chosenVillains)

@@ -21,6 +21,10 @@ namespace Handelabra.Sentinels.Engine.Model
         OffToTheSide,
         Below,
         InPlayShuffle,
-        BattleZone
+        BattleZone,
+        /// <summary>
+        /// A turn taker's character cards shown together; they keep no order there.
+        /// </summary>
+        CharacterCards
     }
 }

@@ -71,7 +71,7 @@ namespace Handelabra.Sentinels.Engine.Model
         /// Serializes the fields of each class that has a field able to hold a skipped object,
         /// writing null where the field holds one, and the fields of Random and its parts.
         /// </summary>
-        private class SkippingSurrogateSelector : ISurrogateSelector, ISerializationSurrogate
+        public class SkippingSurrogateSelector : ISurrogateSelector, ISerializationSurrogate
         {
             private readonly Type[] _typesToSkip;
 

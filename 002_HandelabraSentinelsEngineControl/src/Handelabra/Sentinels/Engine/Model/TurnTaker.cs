@@ -513,10 +513,15 @@ namespace Handelabra.Sentinels.Engine.Model
         /// <summary>
         /// Identifiers are placed in reverse so the first listed ends on top; for example,
         /// ["a","b"] puts b on top, then a. Duplicate identifiers take separate copies, because
-        /// each matched card is removed from the list.
+        /// each matched card is removed from the list. With shouldShuffle the deck is shuffled first, so
+        /// only the stacked cards have a known place.
         /// </summary>
-        public void StackDeck(IEnumerable<string> cardIdentifiers, bool toBottom = false, bool takeFromAnywhere = false)
+        public void StackDeck(IEnumerable<string> cardIdentifiers, bool toBottom = false, bool takeFromAnywhere = false, bool shouldShuffle = false)
         {
+            if (shouldShuffle)
+            {
+                Deck.ShuffleCards();
+            }
             List<Card> matchingCardsList = Deck.Cards.Where(c => cardIdentifiers.Contains(c.Identifier)).ToList();
             // With takeFromAnywhere, matching cards can come from any real owned card, not just
             // the deck.
