@@ -33,8 +33,8 @@ namespace Handelabra.Sentinels.Engine.Controller
 			string cardControllerName = $"Handelabra.Sentinels.Engine.Controller.{deckNamespace}.{identifier}CardController";
 			try 
 			{
-				// Get the cardController type
-				Type cardControllerType = Type.GetType(cardControllerName);
+				// Get the cardController type; a variant without a class of its own gets its base card's.
+				Type cardControllerType = Type.GetType(cardControllerName) ?? Type.GetType($"Handelabra.Sentinels.Engine.Controller.{deckNamespace}.{card.Definition.Identifier}CardController");
 				if (cardControllerType != null)
 				{
 					// Make an instance of it

@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -45,6 +46,35 @@ namespace HandelabraSentinels.Tests
 
             Assert.Equal(3, abilities.Count);
             Assert.Contains("? Legacy - " + SelectionType.UseIncapacitatedAbility + ": " + string.Join(" | ", abilities), output.ToString());
+        }
+
+        private static void Drain(IEnumerator coroutine)
+        {
+            while (coroutine.MoveNext())
+            {
+                if (coroutine.Current is IEnumerator)
+                {
+                    Drain((IEnumerator)coroutine.Current);
+                }
+            }
+        }
+
+        [Fact]
+        public void VariantWithoutItsOwnClassPlaysByItsBaseCard()
+        {
+            var game = new Game(new[] { "Kismet", "Legacy", "Ra", "Tachyon", "Megalopolis" }, false, new Dictionary<string, string> { { "Kismet", "TricksterKismetCharacter" } }, 1);
+            var gameController = new GameController(game);
+            gameController.StartCoroutine = e => { Drain(e); return null; };
+            gameController.ExhaustCoroutine = Drain;
+            Drain(gameController.StartGame(true));
+            Card kismet = gameController.FindTurnTakerController("Kismet").CharacterCard;
+
+            Drain(gameController.DestroyCard(gameController.FindCardController(kismet)));
+
+            Assert.Equal("TricksterKismetCharacter", kismet.PromoIdentifierOrIdentifier);
+            Assert.IsType<Handelabra.Sentinels.Engine.Controller.Kismet.KismetCharacterCardController>(gameController.FindCardController(kismet));
+            Assert.True(gameController.IsGameOver);
+            Assert.Equal(EndingResult.VillainDestroyedVictory, gameController.GameOverEndingResult);
         }
 
         [Fact]
