@@ -193,8 +193,8 @@ namespace Handelabra.Sentinels.Engine.Controller
         /// <summary>
         /// Lets the hero choose and use up to numberOfPowers powers, one decision each. Only powers usable
         /// this turn that match powerCriteria are offered; with eliminateUsedPowers, powers already used
-        /// this turn are left out. Declining, or having nothing to choose, ends the choosing; showMessage
-        /// then tells that no usable power is left.
+        /// this turn are left out. Declining, or having nothing to choose, ends the choosing; in the latter
+        /// case showMessage tells that no usable power is left.
         /// </summary>
         public IEnumerator SelectAndUsePower(HeroTurnTakerController hero, bool optional = true, Func<Power, bool> powerCriteria = null, int numberOfPowers = 1, bool eliminateUsedPowers = true, List<UsePowerDecision> storedResults = null, bool showMessage = false, bool allowAnyHeroPower = false, bool allowReplacements = true, bool canBeCancelled = true, CardSource cardSource = null)
         {

@@ -188,7 +188,7 @@ namespace PlayGame
             else if (action is DealDamageAction)
             {
                 var damage = (DealDamageAction)action;
-                output.WriteLine("  " + damage.DamageSource.TitleOrName + " deals " + damage.Amount + " " + damage.DamageType + " damage to " + damage.Target.Title + " (" + damage.Target.HitPoints + " HP left)");
+                output.WriteLine("  " + damage.DamageSource.TitleOrName + " deals " + damage.Amount + " " + damage.DamageType + " damage to " + damage.Target.Title + (damage.Target.HitPoints.HasValue ? " (" + damage.Target.HitPoints + " HP left)" : ""));
             }
             else if (action is DrawCardAction && ((DrawCardAction)action).DidDrawCard)
             {

@@ -1,28 +1,19 @@
-// Stand-in for the Google Analytics V4 plug-in (GoogleAnalyticsV4, EventHitBuilder). Hits are built
-// as asked but go nowhere.
-using System.Collections.Generic;
-
+// Stand-in for the Google Analytics V4 plug-in (GoogleAnalyticsV4, EventHitBuilder). Hits go nowhere.
+/// <summary>Hits go nowhere, so what they would carry is not kept.</summary>
 public class EventHitBuilder
 {
-    public string EventCategory { get; private set; }
-    public string EventAction { get; private set; }
-    public Dictionary<int, string> CustomDimensions { get; } = new Dictionary<int, string>();
-
     public EventHitBuilder SetEventCategory(string eventCategory)
     {
-        this.EventCategory = eventCategory;
         return this;
     }
 
     public EventHitBuilder SetEventAction(string eventAction)
     {
-        this.EventAction = eventAction;
         return this;
     }
 
     public EventHitBuilder SetCustomDimension(int dimensionNumber, string value)
     {
-        this.CustomDimensions[dimensionNumber] = value;
         return this;
     }
 }

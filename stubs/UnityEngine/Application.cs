@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine (Unity's engine runtime): Application, Screen, SystemInfo, PlayerPrefs, Input, Random.
-// Describes this machine; there is no display, no graphics device and no input device.
+// The platform is the operating system it runs on; there is no display, no graphics device and no input device.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -92,19 +92,19 @@ namespace UnityEngine
         public static Resolution[] resolutions { get { return new[] { new Resolution { width = width, height = height } }; } }
     }
 
-    /// <summary>This machine; there is no graphics device, so the graphics values are empty.</summary>
+    /// <summary>No device is described here: the names are empty and the sizes 0.</summary>
     public static class SystemInfo
     {
-        public static string operatingSystem { get { return RuntimeInformation.OSDescription; } }
-        public static string deviceModel { get { return Environment.MachineName; } }
-        public static string processorType { get { return RuntimeInformation.ProcessArchitecture.ToString(); } }
-        public static int processorCount { get { return Environment.ProcessorCount; } }
-        public static int systemMemorySize { get { return (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024)); } }
-        public static string graphicsDeviceName { get { return "Null Device"; } }
+        public static string operatingSystem { get { return ""; } }
+        public static string deviceModel { get { return ""; } }
+        public static string processorType { get { return ""; } }
+        public static int processorCount { get { return 0; } }
+        public static int systemMemorySize { get { return 0; } }
+        public static string graphicsDeviceName { get { return ""; } }
         public static string graphicsDeviceVendor { get { return ""; } }
         public static int graphicsDeviceVendorID { get { return 0; } }
         public static int graphicsDeviceID { get { return 0; } }
-        public static string graphicsDeviceVersion { get { return "NULL"; } }
+        public static string graphicsDeviceVersion { get { return ""; } }
         public static int graphicsMemorySize { get { return 0; } }
         public static int maxTextureSize { get { return 0; } }
     }

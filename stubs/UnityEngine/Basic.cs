@@ -33,11 +33,12 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Simulated: the clock moves only as coroutines wait (a frame per <c>yield return null</c>, at 60 frames a
-    /// second, or a WaitForSeconds' seconds).</summary>
+    /// <summary>Seconds since the program started; frames are taken as 60 a second.</summary>
     public static class Time
     {
-        public static float time { get; internal set; }
+        private static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+
+        public static float time { get { return (float)clock.Elapsed.TotalSeconds; } }
 
         public static float deltaTime { get { return 1f / 60f; } }
     }

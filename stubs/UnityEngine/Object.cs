@@ -108,13 +108,11 @@ namespace UnityEngine
             return found.ToArray();
         }
 
-        public static T Instantiate<T>(T original) where T : Object { return (T)Copy(original, null); }
+        public static T Instantiate<T>(T original) where T : Object { return Instantiate(original, null); }
 
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Copy(original, parent); }
-
-        /// <summary>A GameObject is copied with its components and children (kept local to the new parent); lists and arrays
-        /// in the components are copied, and references inside the copied tree are pointed at the copies.</summary>
-        private static Object Copy(Object original, Transform parent)
+        /// <summary>A GameObject is copied with its components (field for field) and children, kept local to the new parent;
+        /// a component is copied with its GameObject.</summary>
+        public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
             if (!Alive(original))
             {
@@ -125,87 +123,38 @@ namespace UnityEngine
             {
                 Object plain = (Object)original.MemberwiseClone();
                 plain.name = original.name + "(Clone)";
-                return plain;
+                return (T)plain;
             }
-            var map = new Dictionary<Object, Object>();
-            GameObject copy = CloneTree(source, map);
+            GameObject copy = CloneTree(source);
             copy.name = source.name + "(Clone)";
-            copy.keepOnLoad = false;
             copy.transform.SetParent(parent, false);
-            foreach (Object o in map.Values.ToList())
+            foreach (Component c in copy.GetComponentsInChildren<Component>(true))
             {
-                if (o is Component c)
-                {
-                    RemapFields(c, map);
-                }
+                c.SendAwake();
             }
-            foreach (Object o in map.Values.ToList())
-            {
-                if (o is Component c && !(c is Transform))
-                {
-                    c.SendAwake();
-                }
-            }
-            return map[original];
+            return (T)(object)(original is Component ? copy.components[source.components.IndexOf((Component)(object)original)] : copy);
         }
 
-        private static GameObject CloneTree(GameObject source, Dictionary<Object, Object> map)
+        private static GameObject CloneTree(GameObject source)
         {
             var copy = new GameObject(source.name);
             copy.activeSelfValue = source.activeSelfValue;
             copy.layer = source.layer;
             copy.tag = source.tag;
-            map[source] = copy;
-            foreach (Component c in source.components)
+            copy.transform.localPosition = source.transform.localPosition;
+            copy.transform.localRotation = source.transform.localRotation;
+            copy.transform.localScale = source.transform.localScale;
+            foreach (Component c in source.components.Skip(1))
             {
-                Component cc;
-                if (c is Transform ct)
-                {
-                    cc = copy.transform;
-                    copy.transform.localPosition = ct.localPosition;
-                    copy.transform.localRotation = ct.localRotation;
-                    copy.transform.localScale = ct.localScale;
-                }
-                else
-                {
-                    cc = c.Clone();
-                    cc.gameObjectValue = copy;
-                    copy.components.Add(cc);
-                }
-                map[c] = cc;
+                Component cc = c.Clone();
+                cc.gameObjectValue = copy;
+                copy.components.Add(cc);
             }
             foreach (Transform child in source.transform.children)
             {
-                CloneTree(child.gameObject, map).transform.SetParent(copy.transform, false);
+                CloneTree(child.gameObject).transform.SetParent(copy.transform, false);
             }
             return copy;
-        }
-
-        private static void RemapFields(Component c, Dictionary<Object, Object> map)
-        {
-            for (Type t = c.GetType(); t != typeof(Component) && t != null; t = t.BaseType)
-            {
-                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    object value = f.GetValue(c);
-                    if (value is Object o && map.TryGetValue(o, out Object mapped) && f.FieldType.IsInstanceOfType(mapped))
-                    {
-                        f.SetValue(c, mapped);
-                    }
-                    else if (value is Array || (value != null && value.GetType().IsGenericType && value.GetType().GetGenericTypeDefinition() == typeof(List<>)))
-                    {
-                        IList list = value is Array a ? (IList)a.Clone() : (IList)Activator.CreateInstance(value.GetType(), value);
-                        for (int i = 0; i < list.Count; i++)
-                        {
-                            if (list[i] is Object item && map.TryGetValue(item, out Object mappedItem) && mappedItem.GetType() == item.GetType())
-                            {
-                                list[i] = mappedItem;
-                            }
-                        }
-                        f.SetValue(c, list);
-                    }
-                }
-            }
         }
     }
 
@@ -557,9 +506,8 @@ namespace UnityEngine
     {
     }
 
-    /// <summary>A started coroutine; it has already run to its end (or to its stop) when StartCoroutine returns. Each
-    /// <c>yield return null</c> counts as one frame of Time, a WaitForSeconds as its seconds. What it throws is logged and ends
-    /// it, as Unity does.</summary>
+    /// <summary>A started coroutine; it has already run to its end (or to its stop) when StartCoroutine returns: frames and
+    /// waits it yields pass at once. What it throws is logged and ends it, as Unity does.</summary>
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly IEnumerator routine;
@@ -592,23 +540,14 @@ namespace UnityEngine
                 {
                     stack.Push(nested);
                 }
-                else if (top.Current == null)
-                {
-                    Time.time += Time.deltaTime;
-                }
-                else if (top.Current is WaitForSeconds wait)
-                {
-                    Time.time += wait.seconds;
-                }
             }
         }
     }
 
+    /// <summary>Coroutines run at once here, so the seconds pass at once.</summary>
     public sealed class WaitForSeconds : YieldInstruction
     {
-        public WaitForSeconds(float seconds) { this.seconds = seconds; }
-
-        internal readonly float seconds;
+        public WaitForSeconds(float seconds) { }
     }
 
     public sealed class WaitForEndOfFrame : YieldInstruction

@@ -3,6 +3,10 @@ using Boomlagoon.JSON;
 using Handelabra.Sentinels.Engine.Model;
 using Xunit;
 
+// The engine and the view keep static state (the deck definition cache, the Unity stand-in), as code
+// written for Unity's single thread does, so the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace HandelabraSentinels.Tests
 {
     public class DeckDefinitionTests

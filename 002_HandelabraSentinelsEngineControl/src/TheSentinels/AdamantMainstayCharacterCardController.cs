@@ -19,7 +19,7 @@ namespace Handelabra.Sentinels.Engine.Controller.TheSentinels
 		public override IEnumerator UsePower(int index = 0)
 		{
 			// The follow-up passed in here adds the status effect after the damage resolves.
-			IEnumerator coroutine = SelectTargetAndDealDamage(Card, 2, DamageType.Melee, optional: true, isIrreducible: false, null, null, null, allowAutoDecide: false, autoDecide: false, null, (DealDamageAction dd) => NextDamageIsIrreducibleResponse(dd));
+			IEnumerator coroutine = SelectTargetAndDealDamage(Card, 2, DamageType.Melee, optional: true, addStatusEffect: (DealDamageAction dd) => NextDamageIsIrreducibleResponse(dd));
 			if (this.UseUnityCoroutines)
 			{
 				yield return base.GameController.StartCoroutine(coroutine);

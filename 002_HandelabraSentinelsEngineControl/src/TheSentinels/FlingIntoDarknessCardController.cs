@@ -35,7 +35,7 @@ namespace Handelabra.Sentinels.Engine.Controller.TheSentinels
 			if (storedResults.FirstOrDefault() != null)
 			{
 				List<DealDamageAction> storedDD = new List<DealDamageAction>();
-				coroutine = base.SelectTargetAndDealDamage(storedResults.FirstOrDefault(), 3, DamageType.Melee, optional: true, isIrreducible: false, null, null, storedDD);
+				coroutine = base.SelectTargetAndDealDamage(storedResults.FirstOrDefault(), 3, DamageType.Melee, optional: true, storedResults: storedDD);
 				if (this.UseUnityCoroutines)
 				{
 					yield return base.GameController.StartCoroutine(coroutine);

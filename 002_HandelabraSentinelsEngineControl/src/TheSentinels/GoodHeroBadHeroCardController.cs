@@ -50,7 +50,7 @@ namespace Handelabra.Sentinels.Engine.Controller.TheSentinels
 			if (Mainstay.IsActive)
 			{
 				// optional is false here, so a target must be picked if one is available.
-				coroutine = SelectTargetAndDealDamage(Mainstay, 3, DamageType.Melee, optional: false, isIrreducible: false, null, null, null, allowAutoDecide: false, autoDecide: false, null, null, selectEvenIfCannotDealDamage: false, null, null);
+				coroutine = SelectTargetAndDealDamage(Mainstay, 3, DamageType.Melee, optional: false);
 				if (this.UseUnityCoroutines)
 				{
 					yield return base.GameController.StartCoroutine(coroutine);

@@ -32,8 +32,8 @@ namespace Handelabra.Sentinels.Engine.Controller.TheSentinels
 			SetCardPropertyToTrueIfRealAction(FirstTimeDamage);
 			string text = string.Format("{0} allows {1} to use a power.", Card.Title, TurnTaker.Name);
 			IEnumerator messageE = base.GameController.SendMessageAction(text, Priority.Medium, GetCardSource());
-			// allowOutOfPhase lets the power be used during another player's turn.
-			IEnumerator coroutine = base.SelectAndUsePower(DecisionMaker, optional: true, null, null, showMessage: false, false, allowReplacements: true);
+			// The power may be used during another player's turn.
+			IEnumerator coroutine = base.SelectAndUsePower(DecisionMaker, optional: true);
 			if (this.UseUnityCoroutines)
 			{
 				yield return base.GameController.StartCoroutine(messageE);

@@ -37,7 +37,7 @@ namespace Handelabra.Sentinels.Engine.Controller.TheSentinels
 			{
 				base.GameController.ExhaustCoroutine(coroutine);
 			}
-			coroutine = SelectAndPlayCardFromHand(DecisionMaker, optional: true, null, null, isPutIntoPlay: false, false, canBeCancelled: true);
+			coroutine = SelectAndPlayCardFromHand(DecisionMaker, optional: true);
 			if (this.UseUnityCoroutines)
 			{
 				yield return base.GameController.StartCoroutine(coroutine);
