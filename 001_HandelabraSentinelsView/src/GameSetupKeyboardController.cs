@@ -18,7 +18,7 @@ public class GameSetupKeyboardController : KeyboardController {
         [NonSerialized] private UICardView MostRecentFullCard;
 
         void Start() {
-
+            GameSetupViewController.OnFinishedSetup += GameSetupFinishedSetup;
         }
 
         private void GameSetupFinishedSetup() {

@@ -96,9 +96,13 @@ namespace Handelabra.Sentinels.View
         /// Only the highest level input controller can have its enabled set to true, lower level ones must have it set to false.
         /// </summary>
         protected void AssumeInstance() {
-            // Every controller disables itself on Awake. Under the class rule, only the
-            // highest-level one may be enabled after that.
-            enabled = false;
+            // The controller that assumes the instance is the highest-level one: it is enabled and
+            // the one before it disabled.
+            if(_instance != null) {
+                _instance.enabled = false;
+            }
+            _instance = this;
+            enabled = true;
         }
 
         private void Awake() {

@@ -170,6 +170,7 @@ namespace Handelabra.Sentinels.View
 
         void _SetRootViewController(string levelName)
         {
+            RootViewControllerName = levelName;
             ViewControllerStack.Clear();
             ViewControllerStack.Push(levelName);
         }

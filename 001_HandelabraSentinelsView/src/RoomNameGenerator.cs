@@ -32,9 +32,9 @@ namespace Handelabra.Sentinels.View
 			}
 			
 			string result = null;
-			// Loops until a permitted title is drawn; if no title is permitted, or none were
-			// loaded, this never ends.
-			while (result == null)
+			// Loops until a permitted title is drawn (for ever if none is permitted); with no title
+			// loaded there is nothing to draw, and the fallback below names the room.
+			while (result == null && _totalIssueNumbers > 0)
 			{
 				// Range with int arguments excludes the upper bound, so idx runs
 				// 1.._totalIssueNumbers.

@@ -225,7 +225,7 @@ namespace Handelabra.Sentinels.View
 			bool shouldSendMessage = false;
             if (!MessageTextField.wasCanceled && !string.IsNullOrEmpty(text))
             {
-                shouldSendMessage = false;
+                shouldSendMessage = true;
             }
             if (shouldSendMessage)
             {

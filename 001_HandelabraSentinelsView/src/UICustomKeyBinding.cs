@@ -23,14 +23,9 @@ namespace Handelabra.Sentinels.View
         public static string[] VillainTrashHints = new string[] { "v", "b", "n", "j", "k" };
         public static string[] VillainDeckHints = new string[] { "w", "r", "y", "u", "o" };
 		
-		/// <summary>
-		/// Disabled after setup so NGUI's own Update does not run; key handling then depends on
-		/// this Update being called some other way.
-		/// </summary>
 		protected override void Start()
         {
             base.Start();
-            this.enabled = false;
         }
 
         /// <summary>

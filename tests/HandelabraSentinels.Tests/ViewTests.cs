@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Handelabra.Sentinels.Engine.Model;
 using Handelabra.Sentinels.View;
 using PlayGame;
@@ -98,6 +99,29 @@ namespace HandelabraSentinels.Tests
             var game = StartBoard(setUp);
             Assert.Equal(new[] { "Omnitron", "Legacy", "Ra", "Haka", "RookCity" }, game.TurnTakers.Select(t => t.Identifier));
             Assert.Equal("CosmicOmnitronCharacter", game.TurnTakers.First().CharacterCard.PromoIdentifierOrIdentifier);
+        }
+
+        [Fact]
+        public void KeyboardControllerAddedLastIsTheEnabledInstance()
+        {
+            // The main menu's controller, then help's over it, each woken as Unity adds it.
+            var mainMenu = new GameObject("MainMenu").AddComponent<MainMenuKeyboardController>();
+            var help = new GameObject("Help").AddComponent<HelpKeyboardController>();
+
+            Assert.Same(help, KeyboardController.Instance);
+            Assert.True(help.enabled);
+            Assert.False(mainMenu.enabled);
+            UnityEngine.Object.Destroy(mainMenu.gameObject);
+            UnityEngine.Object.Destroy(help.gameObject);
+        }
+
+        [Fact]
+        public void RoomGetsANameWhenNoComicTitleIsLoaded()
+        {
+            // No deck list names a comic, so there is nothing to draw and the fallback name is used.
+            var naming = Task.Run(() => RoomNameGenerator.GetRandomName());
+            Assert.True(naming.Wait(TimeSpan.FromSeconds(30)));
+            Assert.StartsWith("Handelabra Comics #", naming.Result);
         }
     }
 }
