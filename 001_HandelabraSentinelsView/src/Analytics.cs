@@ -520,7 +520,7 @@ namespace Handelabra.Sentinels.View
 				string eventName = "Game Decision Answered";
 				// Both play-card selection types are reported under one "Game Card Played" event.
 				// Any type not listed falls back to the generic name.
-				if (decision.SelectionType == SelectionType.PlayCard || decision.SelectionType == SelectionType.PutIntoPlay)
+				if (decision.SelectionType == SelectionType.PlayCard || decision.SelectionType == SelectionType.PlayCardNowOptional)
 				{
 					eventName = "Game Card Played";
 				}

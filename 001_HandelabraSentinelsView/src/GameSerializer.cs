@@ -15,9 +15,27 @@ namespace Handelabra.Sentinels.View
     /// </summary>
     public static class GameSerializer
     {
+        private static string _folder;
+
+        /// <summary>
+        /// Application.persistentDataPath, kept once read on the main thread, so that paths can be
+        /// built off it (UndoManager deletes undo files from a worker thread).
+        /// </summary>
+        private static string Folder
+        {
+            get
+            {
+                if (_folder == null)
+                {
+                    _folder = Application.persistentDataPath;
+                }
+                return _folder;
+            }
+        }
+
         private static string GetSavePath(string filename)
         {
-            return Path.Combine(Application.persistentDataPath, GameConstants.SaveGameFilenamePrefix + filename + GameConstants.SaveGameSuffix);
+            return Path.Combine(Folder, GameConstants.SaveGameFilenamePrefix + filename + GameConstants.SaveGameSuffix);
         }
 
         /// <summary>
@@ -155,12 +173,12 @@ namespace Handelabra.Sentinels.View
         /// </summary>
         public static bool HasPastGames()
         {
-            return Directory.GetFiles(Application.persistentDataPath, GameConstants.SaveGameFilenamePrefix + GameConstants.EndGameFilenamePrefix + "*" + GameConstants.SaveGameSuffix).Length > 0;
+            return Directory.GetFiles(Folder, GameConstants.SaveGameFilenamePrefix + GameConstants.EndGameFilenamePrefix + "*" + GameConstants.SaveGameSuffix).Length > 0;
         }
 
         public static string GetLogFilePath()
         {
-            return Path.Combine(Application.persistentDataPath, GameConstants.LogFilename);
+            return Path.Combine(Folder, GameConstants.LogFilename);
         }
 
         /// <summary>
@@ -169,7 +187,7 @@ namespace Handelabra.Sentinels.View
         public static void RemoveMultiplayerDebugLogs()
         {
             File.Delete(GetLogFilePath());
-            File.Delete(Path.Combine(Application.persistentDataPath, GameConstants.LogCopyFilename));
+            File.Delete(Path.Combine(Folder, GameConstants.LogCopyFilename));
         }
     }
 }

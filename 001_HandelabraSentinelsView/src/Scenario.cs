@@ -96,11 +96,12 @@ namespace Handelabra.Sentinels.View
         }
 
         /// <summary>
-        /// Whether the player owns every deck of the scenario.
+        /// Whether every deck of the scenario is playable (bought, downloaded and up to date), as
+        /// the set-up screen checks its decks.
         /// </summary>
         public bool HasRequiredDLC()
         {
-            return this.TurnTakerIdentifiers.All(DLCHelper.IsDeckPurchased);
+            return this.TurnTakerIdentifiers.All(DLCHelper.IsDeckPlayable);
         }
     }
 }

@@ -407,11 +407,8 @@ namespace Handelabra.Sentinels.View
             {
                 this.WriteLogFileOutput("***** LOADED UNDO FILE: " + key + " *****", true);
                 Debug.Log("Loaded undo file, active turn phase is: " + game.ActiveTurnPhase);
-                // Keys ending in UsePower or PlayCard mark a save made mid-phase, so after
-                // loading, the engine moves to the next turn phase instead of rerunning the one
-                // that was saved.
-                var enterNextTurnPhase = key.EndsWith(Phase.UsePower.ToString()) || key.EndsWith(Phase.PlayCard.ToString());
-                Debug.Log("enterNextTurnPhase is " + enterNextTurnPhase);
+                // Undo files hold the state at the start of a phase, before any of its actions
+                // (or at the end of the phase before it), so the loaded phase is run again.
 
                 //turn off undo dialog and clean up undo files
                 UndoDialog.gameObject.SetActive(false);
@@ -493,7 +490,7 @@ namespace Handelabra.Sentinels.View
 
                 UpdateFromOptions();
 
-                base.StartCoroutine(this.InitializeView(false, true, false, enterNextTurnPhase));
+                base.StartCoroutine(this.InitializeView(false, true, false));
 
                 Instance.ShowFastForwardingNow();
 

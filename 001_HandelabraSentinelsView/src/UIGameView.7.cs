@@ -826,7 +826,7 @@ namespace Handelabra.Sentinels.View
                     SelectCardDecision selectCard = decision as SelectCardDecision;
                     if (GameController.ActiveTurnPhase.IsPlayCard)
                     {
-                        if (selectCard.SelectionType == SelectionType.PlayCard || selectCard.SelectionType == SelectionType.PutIntoPlay)
+                        if (selectCard.SelectionType == SelectionType.PlayCard || selectCard.SelectionType == SelectionType.PlayCardOrPlayArea)
                         {
                             if (selectCard.SelectedCard == null)
                             {

@@ -3,7 +3,7 @@ using Handelabra.Sentinels.Engine.Model;
 namespace Handelabra.Sentinels.Engine.Controller
 {
     /// <summary>
-    /// The first three values are wins, the next three are losses, and DebugEnding is neither.
+    /// The first three values are wins, the next four are losses, and DebugEnding is neither.
     /// OblivAeonVictory is a win and OblivAeonDefeat a loss of the OblivAeon mode, whose endings
     /// are told by the environment.
     /// </summary>
@@ -14,6 +14,7 @@ namespace Handelabra.Sentinels.Engine.Controller
         PrematureVictory,
         HeroesDestroyedDefeat,
         AlternateDefeat,
+        PrematureDefeat,
         EnvironmentDefeat,
         DebugEnding,
         OblivAeonVictory,

@@ -84,6 +84,14 @@ namespace Handelabra.Sentinels.Engine.Controller
         MoveDeckToTrash,
         MoveTrashToDeck,
         PlayCard,
+        /// <summary>
+        /// Used when a card may be played now or not at all.
+        /// </summary>
+        PlayCardNowOptional,
+        /// <summary>
+        /// Used when choosing a card to play or a play area.
+        /// </summary>
+        PlayCardOrPlayArea,
         PlayBottomCard,
         PlayBottomCardOfVillainDeck,
         PlayBottomCardOfEnvironmentDeck,

@@ -88,5 +88,17 @@ namespace HandelabraSentinels.Tests
             Assert.Equal("YoungLegacyCharacterCardController", legacy.GetType().Name);
             Assert.Equal("YoungLegacyCharacter", legacy.Card.PromoIdentifierOrIdentifier);
         }
+
+        [Fact]
+        public void CrowdsFavorEndsTheGameInPrematureDefeatAtTwentyBloodswornFavor()
+        {
+            var game = new ConsoleGame(new[] { "KaargraWarfang", "Legacy", "Ra", "Tachyon", "Megalopolis" }, 1, TextWriter.Null);
+            TokenPool pool = game.GameController.FindCardController("CrowdsFavor").Card.FindTokenPool(TokenPool.BloodswornFavorPoolIdentifier);
+
+            game.GameController.ExhaustCoroutine(game.GameController.AddTokensToPool(pool, 20, null));
+
+            Assert.True(game.GameController.IsGameOver);
+            Assert.Equal(EndingResult.PrematureDefeat, game.GameController.GameOverEndingResult);
+        }
     }
 }

@@ -141,12 +141,12 @@ namespace Handelabra.Sentinels.Engine.Controller.KaargraWarfang
         }
 
         /// <summary>
-        /// A hero win here is a premature result, and is therefore not cancelled by the
+        /// Both outcomes are premature results. A hero win here is therefore not cancelled by the
         /// flipped villain's block, which lets only PrematureVictory through.
         /// </summary>
         private IEnumerator GameOverResponse(bool didHeroesWin)
         {
-            EndingResult er = didHeroesWin ? EndingResult.PrematureVictory : EndingResult.AlternateDefeat;
+            EndingResult er = didHeroesWin ? EndingResult.PrematureVictory : EndingResult.PrematureDefeat;
             string gameOverMessage = didHeroesWin ?
                 "The heroes have won the favor of the crowd and rise as the champions of the Bloodsworn Colosseum!" :
                 "The crowd cheers on in the Bloodsworn's favor as the heroes hang their heads in shame...";
