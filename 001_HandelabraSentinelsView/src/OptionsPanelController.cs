@@ -106,7 +106,7 @@ namespace Handelabra.Sentinels.View
     /// A saved size takes precedence over the live screen size, so the label shows the choice even
     /// before it is applied.
     /// </summary>
-    private Resolution GetCurrentResolution()
+    public static Resolution GetCurrentResolution()
     {
       Resolution res = new Resolution();
 

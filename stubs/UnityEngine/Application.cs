@@ -78,18 +78,25 @@ namespace UnityEngine
         public const int SystemSetting = -2;
     }
 
-    /// <summary>No display: a window of a fixed size that the program can't change.</summary>
+    /// <summary>No display: a window of 1024 x 768 until the program sets another size.</summary>
     public static class Screen
     {
-        public static int width { get { return 1024; } }
+        public static int width { get; private set; } = 1024;
 
-        public static int height { get { return 768; } }
+        public static int height { get; private set; } = 768;
 
         public static bool fullScreen { get; set; }
 
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
 
         public static Resolution[] resolutions { get { return new[] { new Resolution { width = width, height = height } }; } }
+
+        public static void SetResolution(int width, int height, bool fullscreen)
+        {
+            Screen.width = width;
+            Screen.height = height;
+            Screen.fullScreen = fullscreen;
+        }
     }
 
     /// <summary>No device is described here: the names are empty and the sizes 0.</summary>
@@ -109,17 +116,58 @@ namespace UnityEngine
         public static int maxTextureSize { get { return 0; } }
     }
 
-    /// <summary>Kept in memory for the run.</summary>
+    /// <summary>Kept in memory; Save writes them to a file under persistentDataPath, which the first read loads.</summary>
     public static class PlayerPrefs
     {
-        private static readonly Dictionary<string, object> values = new Dictionary<string, object>();
+        private static Dictionary<string, object> loaded;
+
+        private static string FilePath { get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs"); } }
+
+        private static Dictionary<string, object> values
+        {
+            get
+            {
+                if (loaded == null)
+                {
+                    loaded = new Dictionary<string, object>();
+                    if (File.Exists(FilePath))
+                    {
+                        using (var reader = new BinaryReader(File.OpenRead(FilePath)))
+                        {
+                            for (int count = reader.ReadInt32(); count > 0; count--)
+                            {
+                                string key = reader.ReadString();
+                                char kind = reader.ReadChar();
+                                loaded[key] = kind == 'i' ? reader.ReadInt32() : kind == 'f' ? (object)reader.ReadSingle() : reader.ReadString();
+                            }
+                        }
+                    }
+                }
+                return loaded;
+            }
+        }
 
         public static bool HasKey(string key) { return values.ContainsKey(key); }
         public static void DeleteKey(string key) { values.Remove(key); }
         public static void DeleteAll() { values.Clear(); }
 
-        /// <summary>Unity writes the values to disk; here they stay in memory.</summary>
-        public static void Save() { }
+        public static void Save()
+        {
+            using (var writer = new BinaryWriter(File.Create(FilePath)))
+            {
+                writer.Write(values.Count);
+                foreach (KeyValuePair<string, object> pair in values)
+                {
+                    writer.Write(pair.Key);
+                    switch (pair.Value)
+                    {
+                        case int i: writer.Write('i'); writer.Write(i); break;
+                        case float f: writer.Write('f'); writer.Write(f); break;
+                        default: writer.Write('s'); writer.Write((string)pair.Value ?? ""); break;
+                    }
+                }
+            }
+        }
 
         public static void SetInt(string key, int value) { values[key] = value; }
         public static void SetFloat(string key, float value) { values[key] = value; }

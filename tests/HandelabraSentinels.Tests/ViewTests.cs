@@ -2,10 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Handelabra.Sentinels.Engine.Model;
 using Handelabra.Sentinels.View;
 using PlayGame;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace HandelabraSentinels.Tests
@@ -98,6 +100,31 @@ namespace HandelabraSentinels.Tests
             var game = StartBoard(setUp);
             Assert.Equal(new[] { "Omnitron", "Legacy", "Ra", "Haka", "RookCity" }, game.TurnTakers.Select(t => t.Identifier));
             Assert.Equal("CosmicOmnitronCharacter", game.TurnTakers.First().CharacterCard.PromoIdentifierOrIdentifier);
+        }
+
+        [Fact]
+        public void StartUpReadiesBackendAndAnalyticsAppliesSavedOptionsAndOpensMainMenu()
+        {
+            PlayerPrefsX.SetInt(GameConstants.ScreenResolutionWidthKey, 1280);
+            PlayerPrefsX.SetInt(GameConstants.ScreenResolutionHeightKey, 720);
+            PlayerPrefsX.SetFloat(GameConstants.MusicVolumeKey, 0.25f);
+            PlayerPrefsX.SetFloat(GameConstants.EffectsVolumeKey, 0.5f);
+            var googleAnalytics = new GoogleAnalyticsV4();
+
+            // As Unity starts the first scene: its objects are made (Awake, OnEnable), then sent Start.
+            SceneManager.LoadScene("SplashScreen");
+            new GameObject("AudioController").AddComponent<AudioController>();
+            var splashScreen = new GameObject("SplashScreen").AddComponent<SplashScreenViewController>();
+            splashScreen.GoogleAnalytics = googleAnalytics;
+            splashScreen.gameObject.SendMessage("Start");
+
+            Assert.True(ParseManager.Initialized);
+            Assert.Same(googleAnalytics, typeof(Analytics).GetField("_googleAnalytics", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null));
+            Assert.Equal(new[] { 1280, 720 }, new[] { Screen.width, Screen.height });
+            Assert.Equal(0.25f, AudioController.GetCategoryVolume(GameConstants.MusicCategory));
+            Assert.Equal(0.5f, AudioController.GetCategoryVolume(GameConstants.EffectsCategory));
+            Assert.Equal(0.5f, NGUITools.soundVolume);
+            Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
         }
     }
 }
