@@ -43,17 +43,15 @@ namespace HandelabraSentinels.Tests
         [Fact]
         public void StoreAnswersUnpaidSoAnExpansionStaysLocked()
         {
-            DLCHelper.InitializeProductDataModel(new TextAsset(@"{
-                ""products"": { ""Pack"": { ""available"": true, ""title"": ""Pack"", ""expansionIdentifiers"": [""Expansion""], ""googleProductID"": ""pack"" },
-                    ""DigitalFoilHero"": { ""available"": true, ""title"": ""Foil"", ""googleProductID"": ""foil"" } },
-                ""expansions"": { ""Expansion"": { ""title"": ""Expansion"", ""assetBundleVersion"": 1, ""heroes"": [""Guise""], ""environments"": [""TheFinalWasteland""] } } }"));
+            // The product data the view ships, copied beside the tests by the test project.
+            DLCHelper.InitializeProductDataModel(new TextAsset(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "Products.json"))));
 
             Assert.False(DLCHelper.IsDeckPurchased("Guise"));
             Assert.DoesNotContain("Guise", DLCHelper.AllPlayableHeroIdentifiers);
-            Assert.DoesNotContain("TheFinalWasteland", DLCHelper.AllPlayableEnvironmentIdentifiers);
+            Assert.DoesNotContain("KaargraWarfang", DLCHelper.AllPlayableVillainIdentifiers);
             Assert.True(DLCHelper.IsDeckPurchased("Legacy"));
 
-            Unibiller.MarkOwnedForTest("pack");
+            Unibiller.MarkOwnedForTest("MiniPack3");
             Assert.True(DLCHelper.IsDeckPurchased("Guise"));
         }
 
