@@ -91,11 +91,12 @@ public class UIButton : UIButtonColor
 public class UIToggle : UIWidgetContainer
 {
     private bool? mValue;
+    private bool mStarted;
 
     public bool startsActive;
     public List<EventDelegate> onChange = new List<EventDelegate>();
 
-    /// <summary>Starts as startsActive; a change runs onChange.</summary>
+    /// <summary>Starts as startsActive; once started, a change runs onChange.</summary>
     public bool value
     {
         get { return mValue ?? startsActive; }
@@ -103,8 +104,15 @@ public class UIToggle : UIWidgetContainer
         {
             bool changed = value != this.value;
             mValue = value;
-            if (changed) EventDelegate.Execute(onChange);
+            if (changed && mStarted) EventDelegate.Execute(onChange);
         }
+    }
+
+    /// <summary>Comes up with its value and runs onChange once for it.</summary>
+    protected virtual void Start()
+    {
+        mStarted = true;
+        EventDelegate.Execute(onChange);
     }
 }
 
@@ -159,6 +167,12 @@ public class UIProgressBar : UIWidgetContainer
     /// <summary>Nothing is drawn, so the bar's look has nothing to catch up with.</summary>
     public void ForceUpdate()
     {
+    }
+
+    /// <summary>Comes up with its value and runs onChange once for it.</summary>
+    protected virtual void Start()
+    {
+        EventDelegate.Execute(onChange);
     }
 }
 

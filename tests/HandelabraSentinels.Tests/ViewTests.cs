@@ -148,5 +148,46 @@ namespace HandelabraSentinels.Tests
             Assert.Equal(0.5f, NGUITools.soundVolume);
             Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
         }
+
+        [Fact]
+        public void HelpFindsEveryPageTheCodeAsksFor()
+        {
+            // The shipped help file, set on the panel before it wakes, as the scene sets it.
+            var panel = new GameObject("HelpPanel").AddComponent<HelpPanel>();
+            panel.HelpDataFile = new TextAsset(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "Help.json")));
+            panel.gameObject.SendMessage("Awake");
+            var currentPage = typeof(HelpPanel).GetField("_currentPage", BindingFlags.NonPublic | BindingFlags.Instance);
+
+            foreach (var pageId in new[] { "playing-cards", "using-powers", "turn-villain", "turn-environment", "target-selection" })
+            {
+                panel.ShowPage("gameplay", pageId);
+                Assert.Equal(pageId, ((HelpPage)currentPage.GetValue(panel)).Identifier);
+            }
+            panel.ShowSection("multiplayer");
+            Assert.Equal("multiplayer", ((HelpPage)currentPage.GetValue(panel)).Section.Identifier);
+            UnityEngine.Object.Destroy(panel.gameObject);
+        }
+
+        [Fact]
+        public void OptionsCheckboxStoresTheUsersFirstChange()
+        {
+            PlayerPrefsX.DeleteKey(GameConstants.OpenHandsKey);
+            var options = new GameObject("OpenHands");
+            options.SetActive(false);
+            var toggle = options.AddComponent<UIToggle>();
+            var checkbox = options.AddComponent<OptionsCheckbox>();
+            checkbox.PlayerPrefsKey = GameConstants.OpenHandsKey;
+            checkbox.DefaultValue = GameConstants.OpenHandsDefaultValue;
+
+            // As Unity opens the options panel: enabled, then started; then the user clicks once.
+            options.SetActive(true);
+            options.SendMessage("OnEnable");
+            options.SendMessage("Start");
+            toggle.value = true;
+
+            Assert.True(PlayerPrefsX.HasKey(GameConstants.OpenHandsKey));
+            Assert.True(PlayerPrefsX.GetBool(GameConstants.OpenHandsKey));
+            UnityEngine.Object.Destroy(options);
+        }
     }
 }
