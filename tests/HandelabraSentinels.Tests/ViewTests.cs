@@ -152,7 +152,8 @@ namespace HandelabraSentinels.Tests
         [Fact]
         public void HelpFindsEveryPageTheCodeAsksFor()
         {
-            // The shipped help file, set on the panel before it wakes, as the scene sets it.
+            // The stand-in wakes the panel as it is added, with no file yet; the shipped help file is
+            // then set, as the scene sets it, and the panel woken again to read it.
             var panel = new GameObject("HelpPanel").AddComponent<HelpPanel>();
             panel.HelpDataFile = new TextAsset(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "Help.json")));
             panel.gameObject.SendMessage("Awake");
