@@ -225,7 +225,7 @@ namespace Handelabra.Sentinels.View
             if (fullCardObject != null)
             {
                 // Negative X scale mirrors the card to match its 180° rotation when flipped.
-                float flipVal = flippedToggle.value ? -1 : 1;
+                float flipVal = fullCardObject.transform.localRotation == Quaternion.AngleAxis(180, Vector3.up) ? -1 : 1;
                 fullCardObject.transform.localScale = new Vector3(value * flipVal, value, 1);
             }
 
