@@ -260,7 +260,9 @@ namespace Handelabra.Sentinels.View
             {
                 downloadDataPath = Application.streamingAssetsPath;
 
+#if UNITY_ANDROID
                 downloadDataPath = Application.dataPath + "!assets/";
+#endif
             }
 
             // Build name
