@@ -55,7 +55,11 @@ namespace Handelabra.Sentinels.View
             var firstLineBreaks = Environment.NewLine + Environment.NewLine + "-------------------------" + Environment.NewLine;
             var body = firstLineBreaks + EmailFeedback.SystemInformationText;
 
+#if UNITY_ANDROID
             SendEmail_Android(to, subject, body);
+#else
+            Application.OpenURL("mailto:" + to + "?subject=" + Uri.EscapeDataString(subject) + "&body=" + Uri.EscapeDataString(body));
+#endif
         }
 
         private void SendEmail_Android(string to, string subject, string body)
