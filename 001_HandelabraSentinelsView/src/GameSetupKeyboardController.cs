@@ -52,9 +52,11 @@ public class GameSetupKeyboardController : KeyboardController {
 
             // select the first villain
             var villainChildTransform = GameSetupViewController.AvailableVillainsArea.Table.GetChildList().FirstOrDefault();
-            // If the villain table has no children, FirstOrDefault returns null and this
-            // dereference throws.
-            SetFocus(villainChildTransform.gameObject);
+            // If the villain table has no children, FirstOrDefault returns null and no focus is
+            // set here.
+            if (villainChildTransform != null) {
+                SetFocus(villainChildTransform.gameObject);
+            }
 
             // Gather all map buttons and make them able to be navigated
             // Exclude the deck selection and variants buttons
