@@ -356,9 +356,9 @@ namespace Handelabra.Sentinels.View
 			{
                 UIAtlas prevAtlas = sprite.atlas;
 
-				// The atlas is a prefab looked up with ".prefab" appended, while the foil plate
-				// below is looked up without it.
-				GameObject resource = LoadResource<GameObject>(path + ".prefab", source, bundle);
+				// The atlas is a prefab looked up with ".prefab" appended for bundles (Resources
+				// paths take no extension), while the foil plate below is looked up without it.
+				GameObject resource = LoadResource<GameObject>(source == ResourceHelper.AssetSource.Resources ? path : path + ".prefab", source, bundle);
 
                 UIAtlas atlas = null;
 				if(resource != null)
@@ -379,14 +379,13 @@ namespace Handelabra.Sentinels.View
 				{
 					string foilPath = path.Replace("Foil", "FoilPlate");
                     GameObject foilResource = LoadResource<GameObject>(foilPath, source, bundle);
-					if (foilResource != null)
+					if (foilResource != null && atlas != null)
 					{
 						UIAtlas foilAtlas = foilResource.GetComponent<UIAtlas>();
 
 						Material originalMaterial = Resources.Load<Material>("Materials/" + FoilMaterialName);
 						Material spriteMat = new Material(originalMaterial);
-						// Needs a loaded atlas; if the main atlas failed while the plate loaded,
-						// this dereferences null.
+						// Needs a loaded atlas; the foil is skipped when the main atlas failed.
 						spriteMat.mainTexture = atlas.texture;
 						spriteMat.SetTexture(FoilShaderPropertyName, foilAtlas.texture);
 
@@ -421,10 +420,10 @@ namespace Handelabra.Sentinels.View
 					}
 				}
 
-                if (prevAtlas != null)
+                if (prevAtlas != null && success)
 				{
-                    // The previous atlas is always released, even when the new atlas failed to
-                    // load.
+                    // The previous atlas is released only when the new atlas loaded, since the
+                    // sprite keeps it otherwise.
                     int count = DecrementResourceUsageCount(prevAtlas.texture.name);
 
                     if (count <= 0)
