@@ -2012,7 +2012,8 @@ namespace Handelabra.Sentinels.View
         {
             if (turnTaker.IsHero)
             {
-                return IsAfk(PlayerControllingHero(turnTaker.Identifier));
+                Player controller = PlayerControllingHero(turnTaker.Identifier);
+                return controller != null && IsAfk(controller);
             }
             return false;
         }
