@@ -265,6 +265,19 @@ namespace Handelabra.Sentinels.View
         {
             Debug.Log("OnPeriodicalQueryResults: " + periodicals.Count());
             DisplayPeriodical(ScenarioManager.LatestPeriodical);
+
+            if (PlayerPrefsX.HasKey(GameConstants.MultiplayerQuickPlayPeriodicalIDKey))
+            {
+                if (ScenarioManager.GetPeriodicalByID(PlayerPrefsX.GetString(GameConstants.MultiplayerQuickPlayPeriodicalIDKey)) == null)
+                {
+                    // The fetched periodicals lack it, so the quick-play request is dropped.
+                    PlayerPrefsX.DeleteKey(GameConstants.MultiplayerQuickPlayPeriodicalIDKey);
+                }
+                else if (MultiplayerManager.IsConnected && !MultiplayerManager.IsInRoom)
+                {
+                    StateChanged(ClientState.ConnectedToMaster);
+                }
+            }
         }
 
         private void DisplayPeriodical(Periodical periodical)
@@ -829,20 +842,23 @@ namespace Handelabra.Sentinels.View
                     PlayerMarkerEditor.PlayerIDTextBox.value = MultiplayerManager.GetPlayerServiceID(MultiplayerManager.PlayerName);
 
                     // A pending quick-play periodical key wins over a pending custom-game key. The
-                    // quick-play key is deleted before joining, so it runs at most once, even if
-                    // the join fails.
+                    // quick-play key is kept until its periodical is known, then deleted before
+                    // joining, so it runs at most once, even if the join fails.
                     if (PlayerPrefsX.HasKey(GameConstants.MultiplayerQuickPlayPeriodicalIDKey))
                     {
                         // Quick play the periodical if we can.
                         string id = PlayerPrefsX.GetString(GameConstants.MultiplayerQuickPlayPeriodicalIDKey);
-                        // Clean up.
-                        PlayerPrefsX.DeleteKey(GameConstants.MultiplayerQuickPlayPeriodicalIDKey);
-
                         Periodical periodical = ScenarioManager.GetPeriodicalByID(id);
 
-                        ShowJoining("Joining weekly one-shot...");
-                        Periodical p = periodical;
-                        MultiplayerManager.JoinRandomRoom(periodical: p);
+                        if (periodical != null)
+                        {
+                            // Clean up.
+                            PlayerPrefsX.DeleteKey(GameConstants.MultiplayerQuickPlayPeriodicalIDKey);
+
+                            ShowJoining("Joining weekly one-shot...");
+                            Periodical p = periodical;
+                            MultiplayerManager.JoinRandomRoom(periodical: p);
+                        }
                     }
                     else if (PlayerPrefsX.HasKey(GameConstants.MultiplayerCustomGamePeriodicalIDKey))
                     {
