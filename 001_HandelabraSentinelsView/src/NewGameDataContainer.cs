@@ -903,8 +903,8 @@ namespace Handelabra.Sentinels.View
         }
 
         /// <summary>
-        /// Loads a shared scenario. The scenario's variants dictionary is used directly, not
-        /// copied, so later promo edits here also change the scenario. Foils come from the player's
+        /// Loads a shared scenario. The scenario's variants dictionary is copied, so later promo
+        /// edits here do not change the scenario. Foils come from the player's
         /// preferred settings, not from the scenario.
         /// </summary>
         public void ConfigureWithScenario(Scenario scenario)
@@ -915,7 +915,7 @@ namespace Handelabra.Sentinels.View
             HeroIdentifiers.AddRange(scenario.Heroes);
             EnvironmentIdentifiers.AddRange(scenario.Environments);
             
-            PromoIdentifiers = scenario.Variants;
+            PromoIdentifiers = new Dictionary<string, string>(scenario.Variants);
             IsAdvanced = scenario.Advanced;
             IsChallenge = scenario.Challenge;
             RandomSeed = scenario.RandomSeed;
