@@ -19,11 +19,14 @@ namespace Handelabra.Sentinels.View
     private UIToggle Toggle;
 
     /// <summary>
-    /// Starts true so the first onChange, raised when OnEnable assigns the loaded value, is
-    /// swallowed instead of being saved and logged as a user change.
+    /// Set when OnEnable assigns the loaded value, so the onChange it raises (at once, or from
+    /// the toggle's Start) is swallowed instead of being saved and logged as a user change.
     /// </summary>
     [NonSerialized]
     private bool _ignoreChangeEvent = true;
+
+    [NonSerialized]
+    private bool _loadedValue;
 
     void OnEnable()
     {
@@ -46,6 +49,8 @@ namespace Handelabra.Sentinels.View
             UpdateMultiplayerAccessibility();
         }
 
+        _loadedValue = val;
+        _ignoreChangeEvent = true;
         Toggle.value = val;
     }
 
@@ -64,12 +69,13 @@ namespace Handelabra.Sentinels.View
 
     public void OnCheckboxChange()
     {
-      if (_ignoreChangeEvent)
+      if (_ignoreChangeEvent && Toggle.value == _loadedValue)
         {
           _ignoreChangeEvent = false;
         }
         else
         {
+          _ignoreChangeEvent = false;
           PlayerPrefsX.SetBool (PlayerPrefsKey, Toggle.value);
           PlayerPrefsX.Save ();
 
