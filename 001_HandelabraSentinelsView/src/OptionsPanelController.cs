@@ -163,6 +163,11 @@ namespace Handelabra.Sentinels.View
       if (index.HasValue)
       {
         int indexVal = index.Value + 1;
+        Resolution curRes = res.ElementAt(index.Value);
+        while (indexVal < res.Count() && res.ElementAt(indexVal).width == curRes.width && res.ElementAt(indexVal).height == curRes.height)
+        {
+          indexVal++;
+        }
         if (indexVal >= res.Count())
         {
           indexVal = 0;
