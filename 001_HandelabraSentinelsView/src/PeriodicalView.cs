@@ -187,15 +187,15 @@ namespace Handelabra.Sentinels.View
                     DescriptionLabel.text = periodical.Description;
                 }
 
-                // When the villain is null this concatenates to just "Character", and ContainsKey
-                // on a dictionary throws for a null key.
+                // When the villain is null this concatenates to just "Character", and the variant
+                // lookup and the large art are skipped, since a dictionary throws for a null key.
                 var villainPromoIdentifier = villain + "Character";
-                if (periodical.Scenario.Variants.ContainsKey(villain))
+                if (villain != null && periodical.Scenario.Variants.ContainsKey(villain))
                 {
                     villainPromoIdentifier = periodical.Scenario.Variants[villain];
                 }
                 
-                if (LargeVillainTexture != null)
+                if (LargeVillainTexture != null && villain != null)
                 {
                     ResourceHelper.LoadVillainStartOfGameTexture(LargeVillainTexture, villain, villainPromoIdentifier);
                     // The effects layer is a separate overlay and is hidden when no effects
