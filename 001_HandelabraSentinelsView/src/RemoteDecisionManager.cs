@@ -235,7 +235,7 @@ namespace Handelabra.Sentinels.View
             if (votingStyle == GameConstants.VotingStyle.Unanimous)
             {
                 Debug.Log("Unanimous voting style, currently with " + votes.Count() + " total votes of " + numberOfPlayersThatAreVoting + " players.");
-                if (votes.Count == numberOfPlayersThatAreVoting)
+                if (votes.Keys.Count(id => !MultiplayerManager.IsAfk(id)) == numberOfPlayersThatAreVoting)
                 {
                     // Anonymous types compare by value, so Distinct leaves one entry only when
                     // every vote chose the same option.
