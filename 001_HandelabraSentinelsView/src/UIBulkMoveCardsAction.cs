@@ -55,7 +55,7 @@ namespace Handelabra.Sentinels.View
 
             IEnumerable<UICardView> views = UIGameView.Instance.FindCardViewsForCards(action.CardsToMove);
             // Copied to a list so entries can be removed while the views are walked.
-            var locations = views.Select(v => v.Location).ToList();
+            var locations = views.Select(v => v.Location).Where(l => l != null).ToList();
 
             // Remove any locations that are going to be rebuilt anyway
             foreach (UICardView view in views)
