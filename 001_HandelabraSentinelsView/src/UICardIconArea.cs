@@ -17,6 +17,7 @@ namespace Handelabra.Sentinels.View
 		public void UpdateIcons(Card card, bool? overrideFlipped = null)
 		{
 			ClearCardIcons();
+			gameObject.SetActive(true);
 
             List<string> icons = new List<string>();
             
