@@ -433,7 +433,7 @@ namespace Handelabra.Sentinels.View
                     yield return StartCoroutine(ResourceHelper.LoadTexture2DAsync(this, path, textureResult, _card.ParentDeck.ExpansionIdentifier ?? ResourceHelper.CoreAssetBundleIdentifier));
                     // A failed load stores a null texture under its path.
                     var tex = new KeyValuePair<string, Texture2D>(path, textureResult.FirstOrDefault());
-                    _preloadedCutouts.Add(tex);
+                    cutoutTextures.Add(tex);
                 }
             }
         }
