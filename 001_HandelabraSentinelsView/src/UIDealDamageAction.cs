@@ -87,7 +87,7 @@ namespace Handelabra.Sentinels.View
                     }
                     // The cancelled action never reaches its own DidApplyActionChanges, so its
                     // info is cleared here.
-                    ClearInfoForCurrentAction();
+                    ClearInfoForAction(dealDamageAction);
 
                 }
                 else
@@ -213,7 +213,7 @@ namespace Handelabra.Sentinels.View
                         yield return StartCoroutine(info.DealDamagePanel.ShowDamageAnimation());
                     }
 
-                    if (action.DamageSource.IsHeroCharacterCard && action.DamageSource.Card.Identifier == "GuiseCharacter")
+                    if (action.DamageSource != null && action.DamageSource.IsHeroCharacterCard && action.DamageSource.Card.Identifier == "GuiseCharacter")
                     {
                         string effect = null;
                         float duration = 1;
@@ -249,7 +249,7 @@ namespace Handelabra.Sentinels.View
 
                 if (!GameConstants.AnimatedDealDamage)
                 {
-                    if (action.Amount > 0)
+                    if (action.Amount > 0 && action.DamageSource != null)
                     {
                         string modifiers = string.Empty;
                         // With no modifiers the initiates text is left out, and only the "dealt"
@@ -358,11 +358,16 @@ namespace Handelabra.Sentinels.View
         /// </summary>
         private void ClearInfoForCurrentAction()
         {
-            UIDealDamageInfo info = this.GetInfoForCurrentAction();
+            ClearInfoForAction(gameAction);
+        }
+
+        private void ClearInfoForAction(GameAction action)
+        {
+            UIDealDamageInfo info = this.GetInfoForAction(action);
 
             bool hideImmediately = info.DealDamagePanel != this._reuseDealDamagePanel;
             info.DealDamagePanel.Hide(hideImmediately);
-            this.DealDamageInfos.Remove(gameAction.InstanceIdentifier);
+            this.DealDamageInfos.Remove(action.InstanceIdentifier);
 
             if (hideImmediately)
             {
