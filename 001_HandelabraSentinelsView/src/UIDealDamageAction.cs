@@ -111,7 +111,7 @@ namespace Handelabra.Sentinels.View
             string identifier = action.DamageType.ToString();
             string path = null;
 
-            if (action.CardSource != null)
+            if (action.CardSource != null && action.CardSource.Card != null)
             {
                 if (action.CardSource.Card.Identifier == "LookWhatIFound")
                 {

@@ -457,7 +457,7 @@ namespace Handelabra.Sentinels.View
             // The effect prefab is picked by name, matching the damage type sprite, with per-card
             // overrides below. No match means no effect, only the default ending wait.
             String prefabName = DamageTypeSprite.spriteName;
-            if(DealDamageAction.CardSource != null)
+            if(DealDamageAction.CardSource != null && DealDamageAction.CardSource.Card != null)
             {
                 if(DealDamageAction.CardSource.Card.Identifier == "LookWhatIFound")
                 {
