@@ -62,13 +62,13 @@ namespace Handelabra.Sentinels.View
                 {
                     buttonIndex = presentation.ButtonIndexes.ElementAt(index);
                 }
-                // When one answer is restricted, only the matching button stays enabled, and no
-                // button is wired to the presentation, so none of them can submit a choice.
+                // When one answer is restricted, only the matching button stays enabled, and only
+                // that button is wired to the presentation.
                 if (presentation.RestrictedAnswerIndex.HasValue)
                 {
                     button.Button.isEnabled = (buttonIndex == presentation.RestrictedAnswerIndex.Value);
                 }
-                else
+                if (!presentation.RestrictedAnswerIndex.HasValue || buttonIndex == presentation.RestrictedAnswerIndex.Value)
                 {
                     UIDecisionAnswer answer = button.DecisionAnswer;
                     answer.DecisionPresentation = presentation;

@@ -42,6 +42,9 @@ namespace Handelabra.Sentinels.View
         [System.NonSerialized]
         private int originalHeight;
 
+        [System.NonSerialized]
+        private UIWidget bottomWidget;
+
         /// <summary>
         /// Selection types whose player-choice title can be worded as a verb phrase; any other type
         /// falls back to "make a decision".
@@ -73,6 +76,13 @@ namespace Handelabra.Sentinels.View
 
             buttons.Clear();
             extraButtons.Clear();
+
+            if (bottomWidget != null)
+            {
+                bottomWidget.transform.parent = null;
+                Destroy(bottomWidget.gameObject);
+                bottomWidget = null;
+            }
         }
 
         public override void ShowDecision(UIDecisionPresentation presentation)
@@ -96,13 +106,13 @@ namespace Handelabra.Sentinels.View
                     answerIndex = presentation.ButtonIndexes.ElementAt(i);
                 }
 
-                // A restricted answer leaves only the matching button enabled and attaches no
-                // UIDecisionAnswer, so none of these buttons can answer.
+                // A restricted answer leaves only the matching button enabled, and only that
+                // button gets a UIDecisionAnswer.
                 if(presentation.RestrictedAnswerIndex.HasValue)
                 {
                     button.Button.isEnabled = answerIndex == presentation.RestrictedAnswerIndex.Value;
                 }
-                else
+                if (!presentation.RestrictedAnswerIndex.HasValue || answerIndex == presentation.RestrictedAnswerIndex.Value)
                 {
                     UIDecisionAnswer decisionAnswer = button.gameObject.AddComponent<UIDecisionAnswer>();
                     decisionAnswer.VoteMarker = button.VoteMarker;
@@ -424,7 +434,7 @@ namespace Handelabra.Sentinels.View
                 // Invisible widget anchored under the last button with a padding gap, so the
                 // scroll view's content bounds include the bottom padding; buttons must not be
                 // empty here.
-                UIWidget bottomWidget = NGUITools.AddWidget<UIWidget>(this.ButtonContainer.gameObject, int.MaxValue);
+                bottomWidget = NGUITools.AddWidget<UIWidget>(this.ButtonContainer.gameObject, int.MaxValue);
                 bottomWidget.SetAnchor(this.buttons.Last().transform);
                 bottomWidget.topAnchor.relative = 0f;
                 bottomWidget.bottomAnchor.absolute = -this.ButtonPadding;
