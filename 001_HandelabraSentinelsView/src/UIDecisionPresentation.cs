@@ -2021,7 +2021,7 @@ namespace Handelabra.Sentinels.View
         {
             // The All check reads CardChoices, which the SelectCardDecision branch fills only when
             // there are choices.
-            if (this.Decision is SelectCardDecision && this.CardChoices.All(c => MultiplayerManager.IsClosedHandView(c)) &&  this.Decision.HeroTurnTakerController != null && !MultiplayerManager.IsAfk(this.Decision.HeroTurnTakerController.HeroTurnTaker))
+            if (this.Decision is SelectCardDecision && this.CardChoices != null && this.CardChoices.All(c => MultiplayerManager.IsClosedHandView(c)) &&  this.Decision.HeroTurnTakerController != null && !MultiplayerManager.IsAfk(this.Decision.HeroTurnTakerController.HeroTurnTaker))
             {
                 return false;
             }
