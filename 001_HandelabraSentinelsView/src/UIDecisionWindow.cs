@@ -993,19 +993,21 @@ namespace Handelabra.Sentinels.View
 							if (damagePreviewResult.Amount.HasValue && originalAmount.HasValue)
 							{
 								int previewAmount = damagePreviewResult.Amount.Value;
+								int originalTotal = originalAmount.Value;
 								if (numberOfTimes != null && numberOfTimes(target).HasValue)
 								{
 									// Per-hit preview times the hit count gives the total,
-									// compared against the single original amount.
+									// compared against the original amount times the same count.
 									previewAmount *= numberOfTimes(target).Value;
+									originalTotal *= numberOfTimes(target).Value;
 								}
 
-								if (previewAmount > originalAmount.Value)
+								if (previewAmount > originalTotal)
 								{
 									DamageAmountLabel.gradientTop = GameConstants.DamageIncreaseTopColor;
 									DamageAmountLabel.gradientBottom = GameConstants.DamageIncreaseBottomColor;
 								}
-								else if (previewAmount < originalAmount.Value)
+								else if (previewAmount < originalTotal)
 								{
 									DamageAmountLabel.gradientTop = GameConstants.DamageReduceTopColor;
 									DamageAmountLabel.gradientBottom = GameConstants.DamageReduceBottomColor;
