@@ -56,11 +56,11 @@ namespace Handelabra.Sentinels.View
             var specialStrings = gameController.GetSpecialStringsForEffectsList();
             foreach (SpecialString ss in specialStrings)
             {
-                // CardSource may be null here, yet the visibility check below reads
-                // ss.CardSource.Card unguarded.
+                // CardSource may be null here, so the visibility check below only applies when
+                // it is set.
                 Card card = ss.CardSource != null ? ss.CardSource.CardController.Card : null;
                 // Strings from cards hidden in a closed hand are left out of the overall list.
-                if (!MultiplayerManager.IsClosedHandView(ss.CardSource.Card, null))
+                if (ss.CardSource == null || !MultiplayerManager.IsClosedHandView(ss.CardSource.Card, null))
                 {
                     AddEntry(card, ss.GeneratedString(), true);
                 }
@@ -91,8 +91,9 @@ namespace Handelabra.Sentinels.View
             foreach (SpecialString ss in specialStrings)
             {
                 Card hoverCard = ss.CardSource != null ? ss.CardSource.CardController.Card : null;
-                // The title is omitted only when the string comes from the card being shown.
-                bool includeTitles = card != ss.CardSource.Card;
+                // The title is omitted when the string comes from the card being shown or has no
+                // card source.
+                bool includeTitles = ss.CardSource != null && card != ss.CardSource.Card;
                 AddEntry(hoverCard, ss.GeneratedString(), false, includeTitles);
             }
 
