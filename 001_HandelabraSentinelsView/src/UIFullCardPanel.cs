@@ -1191,13 +1191,13 @@ namespace Handelabra.Sentinels.View
 				{
 					int value = contextSmallCardViews.IndexOf(uICardView).Value;
 					result = contextSmallCardViews.ElementAtOrDefault(value + relativeIndex);
-					// Steps over cards that may not be shown. Adding relativeIndex to itself
-					// doubles the step, so -1 becomes -2, then -4. The loop ends once
-					// ElementAtOrDefault returns null for an index past the end, because
-					// AllowedToShowCardView then fails and the search stops with null.
-					while (!AllowedToShowCardView(result))
+					// Steps over cards that may not be shown, one card at a time in the same
+					// direction. The loop ends once ElementAtOrDefault returns null for an index
+					// past either end, and the search then stops with null.
+					int step = relativeIndex;
+					while (result != null && !AllowedToShowCardView(result))
 					{
-						relativeIndex += relativeIndex;
+						relativeIndex += step;
 						result = contextSmallCardViews.ElementAtOrDefault(value + relativeIndex);
 					}
 				}
