@@ -237,16 +237,15 @@ namespace Handelabra.Sentinels.View
                 }
             }
 
-            float cutoutFlipXOffset = 0f;
+            Dictionary<UICharacterCutout, float> cutoutFlipXOffsets = new Dictionary<UICharacterCutout, float>();
 
             foreach (UICharacterCutout cutout in cutouts)
             {
                 if (cutout != null)
                 {
                     transforms.Add(cutout.transform);
-                    // Only the last cutout's offset is kept, so several cutouts with different
-                    // offsets all move by the same amount.
-                    cutoutFlipXOffset = cutout.GetFlipXOffset();
+                    // Each cutout keeps its own offset.
+                    cutoutFlipXOffsets[cutout] = cutout.GetFlipXOffset();
                 }
             }
 
@@ -266,7 +265,7 @@ namespace Handelabra.Sentinels.View
                 UICharacterCutout characterCutout = cutouts.Where(c => c.transform == transform).FirstOrDefault();
                 if (characterCutout != null)
                 {
-                    parms.Prop("localPosition", Vector3.right * cutoutFlipXOffset, true);
+                    parms.Prop("localPosition", Vector3.right * cutoutFlipXOffsets[characterCutout], true);
                 }
 
                 parms.Ease(EaseType.EaseInCubic);
@@ -330,9 +329,9 @@ namespace Handelabra.Sentinels.View
 
                     // Undoes the old offset and applies the offset of the new art, so the return
                     // tween lands at the new art's position.
-                    cutout.transform.localPosition += Vector3.left * cutoutFlipXOffset;
-                    cutoutFlipXOffset = cutout.GetFlipXOffset();
-                    cutout.transform.localPosition += Vector3.right * cutoutFlipXOffset;
+                    cutout.transform.localPosition += Vector3.left * cutoutFlipXOffsets[cutout];
+                    cutoutFlipXOffsets[cutout] = cutout.GetFlipXOffset();
+                    cutout.transform.localPosition += Vector3.right * cutoutFlipXOffsets[cutout];
                 }
             }
 
@@ -354,7 +353,7 @@ namespace Handelabra.Sentinels.View
                 UICharacterCutout characterCutout = cutouts.Where(c => c.transform == transform).FirstOrDefault();
                 if (characterCutout != null)
                 {
-                    parms.Prop("localPosition", Vector3.left * cutoutFlipXOffset, true);
+                    parms.Prop("localPosition", Vector3.left * cutoutFlipXOffsets[characterCutout], true);
                 }
 
                 parms.Ease(EaseType.EaseOutCubic);
