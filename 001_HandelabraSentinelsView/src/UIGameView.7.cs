@@ -410,8 +410,8 @@ namespace Handelabra.Sentinels.View
 			_allowViewingOtherTurnTakers = true;
 
 			HeroTurnTakerController hero = presentation.Decision.HeroTurnTakerController;
-			// Only the in-room branch below reads hero when it is null. The non-unilateral branch
-			// further down reads hero without a null check.
+			// hero may be null; otherHero is then false, and the non-unilateral branch further
+			// down checks it before reading it.
 			bool otherHero = hero != null && !hero.IsActiveTurnTakerController;
 			ReadOnlyCollection<Card> choices = presentation.CardChoices;
 			if (otherHero) 
@@ -469,7 +469,7 @@ namespace Handelabra.Sentinels.View
 			}
 			else
 			{
-            	if (MultiplayerManager.IsAfk(hero.HeroTurnTaker)) 
+            	if (hero != null && MultiplayerManager.IsAfk(hero.HeroTurnTaker)) 
             	{
             		if (presentation.TextForVotingPlayers != null) 
             		{
@@ -513,9 +513,8 @@ namespace Handelabra.Sentinels.View
 				yield return StartCoroutine(Instance.HandleTutorialDecisionPopups(presentation));
 			}
 
-        	// This assumes hero is not null. A natural decision without a hero controller would
-        	// throw here.
-        	Player player = MultiplayerManager.PlayerControllingHero(hero.TurnTaker.Identifier);
+        	// A natural decision without a hero controller has no controlling player.
+        	Player player = hero != null ? MultiplayerManager.PlayerControllingHero(hero.TurnTaker.Identifier) : null;
 
 			UITurnTakerLayout tempViewChange = null;
 
@@ -551,7 +550,7 @@ namespace Handelabra.Sentinels.View
                         break;
                     }
 
-                    Player newPlayer = MultiplayerManager.PlayerControllingHero(hero.TurnTaker.Identifier);
+                    Player newPlayer = hero != null ? MultiplayerManager.PlayerControllingHero(hero.TurnTaker.Identifier) : null;
                     if (newPlayer != null && newPlayer != player)
                     {
                         player = newPlayer;
@@ -681,7 +680,7 @@ namespace Handelabra.Sentinels.View
 					yield return StartCoroutine(MakeDecision(yesNo, new IDecision[] { yesNo }));
 				}
 				
-				if (select.AllAtOnce)
+				if (select.AllAtOnce && (!select.IsOptional || yesNo.Answer.Value))
 				{
 					if (select.NumberOfCards.HasValue)
 					{
