@@ -19,11 +19,13 @@ namespace Handelabra.Sentinels.View
 				UICardView xCard = x.GetComponent<UICardView>();
 				UICardView yCard = y.GetComponent<UICardView>();
 
-				// A child whose view has no card still reaches the identifier compare when the
-				// other has one.
-				if ((xCard == null && yCard == null) || (xCard.Card == null && yCard.Card == null)) return 0;
+				// A child whose view has no card sorts after one whose view has a card.
+				if (xCard == null && yCard == null) return 0;
 				if (xCard == null) return 1;
 				if (yCard == null) return -1;
+				if (xCard.Card == null && yCard.Card == null) return 0;
+				if (xCard.Card == null) return 1;
+				if (yCard.Card == null) return -1;
 
                 // Equal identifiers mean copies of one card; their index in the owner's cards
                 // keeps the order stable between sorts.
