@@ -11,6 +11,20 @@ namespace Handelabra.Sentinels.View
 		/// </summary>
 		private static bool _switchingPanels = false;
 
+		/// <summary>
+		/// True while this panel holds the shared switching flag.
+		/// </summary>
+		private bool _ownsSwitch = false;
+
+		private void OnDisable()
+		{
+			if (_ownsSwitch)
+			{
+				_switchingPanels = false;
+				_ownsSwitch = false;
+			}
+		}
+
 		private void Start()
 		{
 			if (turnTaker != null && turnTaker.CharacterCard != null)
@@ -42,9 +56,9 @@ namespace Handelabra.Sentinels.View
 				{
 					if (!_switchingPanels)
 				{
-					_switchingPanels = true;
+					_switchingPanels = _ownsSwitch = true;
 					yield return StartCoroutine(UIGameView.Instance.TemporarilyShowTurnTaker(turnTaker));
-					_switchingPanels = false;
+					_switchingPanels = _ownsSwitch = false;
 				}
 				}
 			else
@@ -62,9 +76,9 @@ namespace Handelabra.Sentinels.View
 						if (turnTaker.IsVillain && !_switchingPanels)
 						{
 							Debug.Log("Should toggle focus on this villain: " + turnTaker.Name, this);
-									_switchingPanels = true;
+									_switchingPanels = _ownsSwitch = true;
 									yield return StartCoroutine(UIGameView.Instance.ToggleTeamVillainFocus(turnTaker));
-									_switchingPanels = false;
+									_switchingPanels = _ownsSwitch = false;
 						}
 					}
 				}
