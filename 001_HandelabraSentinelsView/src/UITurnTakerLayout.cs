@@ -256,9 +256,9 @@ namespace Handelabra.Sentinels.View
                 yield return StartCoroutine(this.SpawnCardsCombined(villainCardsInPlayArea, villains.Select(t => t.PlayArea), animated));
             } else
             {
-                // With a null turnTaker, the first villain's play area is shown. A non-null hero
-                // turnTaker shows that hero's own play area here.
-                TurnTaker villain = turnTaker ?? villains.First();
+                // With a null or non-villain turnTaker, the first villain's play area is shown. A
+                // villain turnTaker shows its own play area here.
+                TurnTaker villain = (turnTaker != null && turnTaker.IsVillain) ? turnTaker : villains.First();
                 yield return StartCoroutine(this.SpawnCards(villainCardsInPlayArea, villain.PlayArea, animated));
             }
         }
