@@ -22,6 +22,9 @@ namespace Handelabra.Sentinels.View
 		
 		[System.NonSerialized]
 		protected YesNoDecision yesNoDecision;
+
+		private string yesNormalSpriteName;
+		private string noNormalSpriteName;
 		
 		public override void Clear()
 		{
@@ -43,13 +46,27 @@ namespace Handelabra.Sentinels.View
 				sprite.transform.localScale = Vector3.one;
 			}
 
-			YesButton.spriteName = "YesPressed";
-			NoButton.spriteName = "NoPressed";
+			if (yesNormalSpriteName != null)
+			{
+				YesButton.spriteName = yesNormalSpriteName;
+			}
+			if (noNormalSpriteName != null)
+			{
+				NoButton.spriteName = noNormalSpriteName;
+			}
 		}
 		
 		public override void ShowDecision(UIDecisionPresentation presentation)
 		{
 			base.ShowDecision(presentation);
+			if (yesNormalSpriteName == null)
+			{
+				yesNormalSpriteName = YesButton.spriteName;
+			}
+			if (noNormalSpriteName == null)
+			{
+				noNormalSpriteName = NoButton.spriteName;
+			}
 			yesNoDecision = presentation.Decision as YesNoDecision;
 			UpdateQuestionLabel(presentation);
 
