@@ -161,7 +161,7 @@ namespace Handelabra.Sentinels.Engine.Controller.AbsoluteZero
         }
 
         /// <summary>
-        /// Removes the stored criteria from every changed trigger. It does not clear the list or
+        /// Removes the stored criteria from every changed trigger, then clears the list and
         /// dictionaries.
         /// </summary>
         private IEnumerator RestoreTriggersOnDestroy(GameAction gameAction)
@@ -192,6 +192,9 @@ namespace Handelabra.Sentinels.Engine.Controller.AbsoluteZero
                     }
                 }
             }
+            this._triggersChanged.Clear();
+            this._additions.Clear();
+            this._alternatives.Clear();
             yield return null;
         }
 
