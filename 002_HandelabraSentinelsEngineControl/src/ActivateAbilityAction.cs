@@ -48,9 +48,9 @@ namespace Handelabra.Sentinels.Engine.Controller
                 yield break;
             }
 
-            Log.Debug(LogName.Game, string.Format("{0} activates the text on {1}.", ActivatableAbility.TurnTakerController.Name, ActivatableAbility.CardController.Card.Title));
+            Log.Debug(LogName.Game, string.Format("{0} activates the text on {1}.", ActivatableAbility.TurnTakerController != null ? ActivatableAbility.TurnTakerController.Name : "Null", ActivatableAbility.CardController.Card.Title));
             // CardSource is read without a null check here and in the steps below.
-            GameController.Game.Journal.RecordActivateAbility(ActivatableAbility.CardController.Card, ActivatableAbility.AbilityKey, ActivatableAbility.Index, ActivatableAbility.TurnTakerController.TurnTaker, CardSource.Card);
+            GameController.Game.Journal.RecordActivateAbility(ActivatableAbility.CardController.Card, ActivatableAbility.AbilityKey, ActivatableAbility.Index, ActivatableAbility.TurnTakerController != null ? ActivatableAbility.TurnTakerController.TurnTaker : null, CardSource.Card);
             
             //Carry the ability's card source with the card, as we may want to know its original source when processing its triggers. 
             ActivatableAbility.CardController.AddAssociatedCardSource(CardSource);

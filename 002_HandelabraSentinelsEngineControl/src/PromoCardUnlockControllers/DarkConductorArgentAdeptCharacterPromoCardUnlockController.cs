@@ -43,7 +43,7 @@ namespace Handelabra.Sentinels.Engine.Controller.PromoCardUnlockControllers
         {
             // These are Argent Adept song abilities, used later as the number of uses that needed
             // a matching answer.
-            List<ActivateAbilityJournalEntry> tempEntries = Journal.ActivateAbilityEntries().Where((ActivateAbilityJournalEntry je) => je.ActivatingTurnTaker.Identifier == "TheArgentAdept" && (je.CardWithAbility.IsMelody || je.CardWithAbility.IsHarmony || je.CardWithAbility.IsRhythm)).ToList();
+            List<ActivateAbilityJournalEntry> tempEntries = Journal.ActivateAbilityEntries().Where((ActivateAbilityJournalEntry je) => je.ActivatingTurnTaker != null && je.ActivatingTurnTaker.Identifier == "TheArgentAdept" && (je.CardWithAbility.IsMelody || je.CardWithAbility.IsHarmony || je.CardWithAbility.IsRhythm)).ToList();
             IEnumerable<UsePowerJournalEntry> powerEntries = Journal.UsePowerEntries().Where((UsePowerJournalEntry je) => je.PowerUser != null && je.PowerUser.Identifier == "TheArgentAdept");
             // Talisman answers count here only when the Argent Adept made the decision.
             List<DecisionAnswerJournalEntry> answerEntries = Journal.DecisionAnswerEntries((DecisionAnswerJournalEntry je) => je.CardSource != null && je.CardSource.Owner != null && (je.CardSource.Owner.Identifier == "TheArgentAdept" || je.CardSource.Identifier == "TheTalisman" && je.DecisionMaker != null && je.DecisionMaker.Identifier == "TheArgentAdept")).ToList();
