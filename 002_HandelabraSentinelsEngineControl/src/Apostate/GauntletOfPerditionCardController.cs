@@ -19,10 +19,10 @@ namespace Handelabra.Sentinels.Engine.Controller.Apostate
         public override void AddTriggers()
         {
             // Fires after the hit and only if damage landed, so a melee hit reduced to 0 adds no
-            // infernal damage. The extra damage comes from this card, not the character, so it is
-            // infernal and cannot retrigger this melee check.
+            // infernal damage. The extra damage is dealt by the character and is
+            // infernal, so it cannot retrigger this melee check.
             AddTrigger((DealDamageAction dd) => dd.DidDealDamage && dd.DamageSource.IsSameCard(base.CharacterCard) && dd.DamageType == DamageType.Melee, 
-                (DealDamageAction dd) => base.DealDamage(this.Card, dd.Target, 1, DamageType.Infernal, false, false, false, null, null, null), TriggerType.DealDamage, TriggerTiming.After, ActionDescription.Unspecified, false, true, null, false, null, null);
+                (DealDamageAction dd) => base.DealDamage(base.CharacterCard, dd.Target, 1, DamageType.Infernal, false, false, false, null, null, null), TriggerType.DealDamage, TriggerTiming.After, ActionDescription.Unspecified, false, true, null, false, null, null);
         }
     }
 }
