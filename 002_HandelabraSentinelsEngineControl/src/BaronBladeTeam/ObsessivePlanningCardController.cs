@@ -39,7 +39,7 @@ namespace Handelabra.Sentinels.Engine.Controller.BaronBladeTeam
                 }
                 // With only 1 valid card, or a destruction that was prevented, the card stays in
                 // play.
-                if(storedResults.Count() == 2)
+                if(storedResults.Count((DestroyCardAction d) => d.WasCardDestroyed) == 2)
                 {
                     // Destroy this card
                     coroutine = this.DestroyCard(this.Card, false);
