@@ -42,8 +42,12 @@ namespace Handelabra.Sentinels.Engine.Controller
         protected override IEnumerator DoActionOnSuccess()
         {
             // For each card still in play, let it leave play as a target, then remove its target status
-            foreach (var card in CardsToRemoveTargets)
+            foreach (var card in CardsToRemoveTargets.ToList())
             {
+                if (!_cardsToRemoveTargets.Contains(card))
+                {
+                    continue;
+                }
                 // Only cards in play get the leaves-play step; cards elsewhere just lose target
                 // status.
                 if (card.IsInPlay)
