@@ -92,7 +92,7 @@ namespace Handelabra.Sentinels.Engine.Controller
                     Card cardToPlay = cards.ElementAt(i);
                     // Each card is played one by one on this card's turn taker controller, with no
                     // player decision. Each play finishes before the next one starts.
-                    IEnumerator playCard = GameController.PlayCard(TurnTakerController, cardToPlay, true, null, false, null, null, false, null, null, null, false, false, true, GetCardSource());
+                    IEnumerator playCard = GameController.PlayCard(TurnTakerController, cardToPlay, isPutIntoPlay, null, false, null, null, false, null, null, null, false, false, true, GetCardSource());
                     if (UseUnityCoroutines)
                     {
                         yield return GameController.StartCoroutine(playCard);
