@@ -148,7 +148,7 @@ namespace Handelabra.Sentinels.Engine.Controller
                         reason = $"{Card.Title} cannot {action} because it is limited and already in play.";
                     }
                     IEnumerator message = SendMessage(reason, Priority.Medium, revealedCards);
-                    IEnumerator move = MoveCard(revealedCard, deckOwner.Trash, false, false, false, true, false, null, responsibleTurnTaker, null, false, false, true);
+                    IEnumerator move = MoveCard(revealedCard, deckOwner.Trash, false, false, false, true, false, null, responsibleTurnTaker, storedResults, false, false, true);
                     // The message is sent before the move in both modes, so the reason appears
                     // before the card reaches the trash.
                     if (UseUnityCoroutines)
