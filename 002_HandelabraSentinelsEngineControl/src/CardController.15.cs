@@ -394,6 +394,7 @@ namespace Handelabra.Sentinels.Engine.Controller
             if (revealed != null && revealed.FoundMatchingCards)
             {
                 Card selectedCard = null;
+                List<Card> selectedCards = new List<Card>();
 
                 List<MoveCardDestination> destinations = new List<MoveCardDestination>();
                 // The card goes to this card's owner's play area and hand, not necessarily to the
@@ -449,8 +450,8 @@ namespace Handelabra.Sentinels.Engine.Controller
                         yield return null;
                     }
 
-                    // Only the first stored selection is excluded from the return to the deck,
-                    // even when more than one card was chosen.
+                    // Every stored selection is excluded from the return to the deck.
+                    selectedCards.AddRange(storedResults.Where(d => d.SelectedCard != null).Select(d => d.SelectedCard));
                     SelectCardDecision result = storedResults.FirstOrDefault();
                     if (result != null && result.SelectedCard != null)
                     {
@@ -495,7 +496,7 @@ namespace Handelabra.Sentinels.Engine.Controller
                 }
 
                 // Return all the unselected cards to the deck, then shuffle it.
-                revealE = this.MoveCards(revealed.RevealedCards.Where((Card c) => c != selectedCard), TurnTaker.Deck, false, false, true);
+                revealE = this.MoveCards(revealed.RevealedCards.Where((Card c) => c != selectedCard && !selectedCards.Contains(c)), TurnTaker.Deck, false, false, true);
                 // The shuffle is built before the move runs, but it is always run after the cards
                 // return to the deck.
                 IEnumerator shuffleE = this.ShuffleDeck(DecisionMaker, TurnTaker, false);
