@@ -34,13 +34,16 @@ namespace Handelabra.Sentinels.Engine.Controller
                 SelectNumberDecision d = number.FirstOrDefault();
                 if (d != null)
                 {
-                    // Removal happens only when a number was picked and storedResults is given.
+                    // Removal happens only when a number was picked; it is recorded when storedResults is given.
                     // Picking 0 still records 0 and removes nothing.
-                    if (d.SelectedNumber != null && storedResults != null)
+                    if (d.SelectedNumber != null)
                     {
                         //Store those tokens
                         int result = d.SelectedNumber.Value;
-                        storedResults.Add(result);
+                        if (storedResults != null)
+                        {
+                            storedResults.Add(result);
+                        }
 
                         //Remove the right amount of tokens
                         routine = this.RemoveTokensFromPool(pool, result);
