@@ -206,7 +206,7 @@ namespace Handelabra.Sentinels.Engine.Controller
 				List<Card> resultCards = new List<Card>();
 				DealDamageAction dummyAction = new DealDamageAction(GameController, new DamageSource(GameController, source), null, amount, type, isIrreducible);
 				//Invoke the lowest HP coroutine, setting the Card parameter of the dealdamageaction to resultCard
-				IEnumerator findE = GameController.FindTargetWithLowestHitPoints(ranking, targetCriteria, resultCards, dummyAction, null, false, false, null, GetCardSource());
+				IEnumerator findE = GameController.FindTargetWithLowestHitPoints(ranking, targetCriteria, resultCards, dummyAction, null, evenIfCannotDealDamage, false, null, GetCardSource());
 				if (UseUnityCoroutines)
 				{
 					yield return GameController.StartCoroutine(findE);
@@ -220,7 +220,7 @@ namespace Handelabra.Sentinels.Engine.Controller
 
 				if(lowest != null)
 				{
-					IEnumerator damageE = DealDamage(source, lowest, amount, type, isIrreducible, optional, storedResults, addStatusEffect, damageSourceInfo);
+					IEnumerator damageE = DealDamage(source, (Card c) => c == lowest, amount, type, isIrreducible, optional, storedResults, null, addStatusEffect, evenIfCannotDealDamage, null, damageSourceInfo);
 					if (UseUnityCoroutines)
 					{
 						yield return GameController.StartCoroutine(damageE);
@@ -237,7 +237,7 @@ namespace Handelabra.Sentinels.Engine.Controller
 				List<Card> lowest = new List<Card>();
 				DealDamageAction findMultipleLowestDummyAction = new DealDamageAction(GameController, new DamageSource(GameController, source), null, amount, type, isIrreducible);
 
-				IEnumerator findLowestE = GameController.FindTargetsWithLowestHitPoints(ranking, numberOfTargets, targetCriteria, lowest, findMultipleLowestDummyAction, null, false, false, null, GetCardSource());
+				IEnumerator findLowestE = GameController.FindTargetsWithLowestHitPoints(ranking, numberOfTargets, targetCriteria, lowest, findMultipleLowestDummyAction, null, evenIfCannotDealDamage, false, null, GetCardSource());
 				if (UseUnityCoroutines)
 				{
 					yield return GameController.StartCoroutine(findLowestE);
@@ -250,7 +250,7 @@ namespace Handelabra.Sentinels.Engine.Controller
 
 				// The count is captured in a delegate because the multi-target DealDamage overload
 				// takes its target count as a Func.
-				IEnumerator dealDamageE = DealDamage(source, (Card card) => lowest.Contains(card), amount, type, isIrreducible, optional, storedResults, null, addStatusEffect, false, () => numberOfTargets, damageSourceInfo);
+				IEnumerator dealDamageE = DealDamage(source, (Card card) => lowest.Contains(card), amount, type, isIrreducible, optional, storedResults, null, addStatusEffect, evenIfCannotDealDamage, () => numberOfTargets, damageSourceInfo);
 				if (UseUnityCoroutines)
 				{
 					yield return GameController.StartCoroutine(dealDamageE);
