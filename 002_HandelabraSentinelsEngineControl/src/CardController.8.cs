@@ -210,9 +210,9 @@ namespace Handelabra.Sentinels.Engine.Controller
         /// <param name="shuffleBeforehand">A bool that will auto-shuffle the location passed in before doing its thing.</param>
         public IEnumerator RevealCards_PutSomeIntoPlay_ReturnNonMatchingCards(Location location, LinqCardCriteria cardCriteria, int? numberOfMatches, int? numberOfCards = null, bool shuffleAfterwards = true, bool isPutIntoPlay = true, bool showMessage = false, bool shuffleReturnedCards = false, RevealedCardDisplay revealedCardDisplay = RevealedCardDisplay.None, bool shuffleBeforehand = false, List<Card> storedResults = null, bool moveMatchingCardsToTrash = false, bool showMessageIfPlayed = false)
         {
-            // The two flags are opposites, so a matching card is either played or put into play,
+            // Unless matching cards go to the trash, a matching card is either played or put into play,
             // and it is never moved to the hand.
-            IEnumerator coroutine = RevealCards_MoveMatching_ReturnNonMatchingCards(location, !isPutIntoPlay, isPutIntoPlay, false, cardCriteria, numberOfMatches, numberOfCards, shuffleAfterwards, showMessage, revealedCardDisplay, shuffleReturnedCards, shuffleBeforehand, storedResults, moveMatchingCardsToTrash, showMessageIfPlayed);
+            IEnumerator coroutine = RevealCards_MoveMatching_ReturnNonMatchingCards(location, !isPutIntoPlay && !moveMatchingCardsToTrash, isPutIntoPlay && !moveMatchingCardsToTrash, false, cardCriteria, numberOfMatches, numberOfCards, shuffleAfterwards, showMessage, revealedCardDisplay, shuffleReturnedCards, shuffleBeforehand, storedResults, moveMatchingCardsToTrash, showMessageIfPlayed);
             if (UseUnityCoroutines)
             {
                 yield return GameController.StartCoroutine(coroutine);
