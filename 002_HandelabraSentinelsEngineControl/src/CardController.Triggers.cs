@@ -414,17 +414,17 @@ namespace Handelabra.Sentinels.Engine.Controller
                             // without any check.
                             if (phase == Phase.PlayCard)
                             {
-                                // Actions taken right away go through HeroTurnTakerController, the
-                                // controller for this card, not through the turnTaker argument.
-                                doAction = SelectAndPlayCardFromHand(HeroTurnTakerController, true, null, null, false, false, true);
+                                // Actions taken right away go through the controller of the
+                                // turnTaker argument.
+                                doAction = SelectAndPlayCardFromHand(GameController.FindHeroTurnTakerController(turnTaker.ToHero()), true, null, null, false, false, true);
                             }
                             else if (phase == Phase.UsePower)
                             {
-                                doAction = SelectAndUsePower(HeroTurnTakerController, true, null, null, false, false, true);
+                                doAction = SelectAndUsePower(GameController.FindHeroTurnTakerController(turnTaker.ToHero()), true, null, null, false, false, true);
                             }
                             else if (phase == Phase.DrawCard)
                             {
-                                doAction = DrawCard(HeroTurnTakerController.HeroTurnTaker, true, null, true);
+                                doAction = DrawCard(turnTaker.ToHero(), true, null, true);
                             }
 
                             if (UseUnityCoroutines)
@@ -553,8 +553,8 @@ namespace Handelabra.Sentinels.Engine.Controller
                 }
                 else if (phase == Phase.DrawCard)
                 {
-                    // The draw count includes every draw this turn, by any player.
-                    actionsAlreadyTakenThisTurn = Journal.DrawCardEntriesThisTurn().Where(d => true).Count();
+                    // The draw count includes only this hero's draws this turn.
+                    actionsAlreadyTakenThisTurn = Journal.DrawCardEntriesThisTurn().Where(d => d.Hero == this.HeroTurnTaker).Count();
                     intro = "drawn " + actionsAlreadyTakenThisTurn + " " + actionsAlreadyTakenThisTurn.ToString_CardOrCards();
                 }
 
