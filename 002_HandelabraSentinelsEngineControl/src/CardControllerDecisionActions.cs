@@ -307,7 +307,7 @@ namespace Handelabra.Sentinels.Engine.Controller {
 				(MakeDecisionAction md) => ModifyDamageForTurnTakerResponse(md, addDealDamageTrigger, increaseDamageAmount, makeDamageIrreducible), new TriggerType[] { TriggerType.Hidden }, TriggerTiming.After, orderMatters: false));
 
 			// Choose a hero to use a power
-			IEnumerator coroutine = SelectHeroToUsePower(this.HeroTurnTakerController, optionalSelectHero: false, optionalUsePower: true, allowAutoDecide: false, storedResults: null, additionalCriteria: additionalCriteria, omitHeroesWithNoUsablePowers: true, canBeCancelled: true);
+			IEnumerator coroutine = SelectHeroToUsePower(decisionMaker, optionalSelectHero: false, optionalUsePower: true, allowAutoDecide: false, storedResults: null, additionalCriteria: additionalCriteria, omitHeroesWithNoUsablePowers: true, canBeCancelled: true);
 			// The damage-modifying trigger is registered before this selection so it sees the
 			// UsePowerDecision made within it.
 			if (UseUnityCoroutines)
