@@ -84,6 +84,7 @@ namespace Handelabra.Sentinels.Engine.Controller
         {
             CardController = cardController;
             IsFlipped = isFlipped;
+            CanPerformActionsFromOtherSide = canPerformActionsFromOtherSide;
             PowerSource = powerSource;
             _associatedCardSources = new List<CardSource>();
             // Routed through AddAssociatedCardSources so duplicates in the argument are dropped.
@@ -211,8 +212,7 @@ namespace Handelabra.Sentinels.Engine.Controller
 
         /// <summary>
         /// Gets a new Identifer. Triggers, villain identifiers, action sources and the status
-        /// effect source are not carried over, and CanPerformActionsFromOtherSide is passed to a
-        /// constructor that does not store it.
+        /// effect source are not carried over.
         /// </summary>
         public object Clone()
         {
