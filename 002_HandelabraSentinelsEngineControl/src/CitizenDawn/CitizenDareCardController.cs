@@ -7,8 +7,8 @@ using Handelabra.Sentinels.Engine.Model;
 namespace Handelabra.Sentinels.Engine.Controller.CitizenDawn
 {
     /// <summary>
-    /// Controls the Citizen Dare card: it boosts damage to heroes and responds when Citizen Truth
-    /// enters play.
+    /// Controls the Citizen Dare card: it boosts its own damage to heroes and responds when
+    /// Citizen Truth enters play.
     /// </summary>
     public class CitizenDareCardController : CardController
     {
@@ -24,8 +24,8 @@ namespace Handelabra.Sentinels.Engine.Controller.CitizenDawn
         {
 
             //Increase damage dealt by {Citizen} to hero targets by 1.
-            Func<DealDamageAction, bool> dealHeroDamage = (DealDamageAction dealDamage) => dealDamage.Target.IsHero;
-            // Every damage action against a hero target is increased by 1, whatever its source.
+            Func<DealDamageAction, bool> dealHeroDamage = (DealDamageAction dealDamage) => dealDamage.Target.IsHero && dealDamage.DamageSource.IsSameCard(this.Card);
+            // Only damage dealt by this card to a hero target is increased by 1.
             AddIncreaseDamageTrigger(dealHeroDamage, 1);
 
             //When a {CitizenTruth} enters its play area, { Citizen} deals each hero target 1 psychic damage and destroy this card.
