@@ -192,7 +192,7 @@ namespace Handelabra.Sentinels.Engine.Controller.CitizenDawn
         {
             //challenge:
             //after a citizen is destroyed, deal the 3 hero targets with the highest HP 1 fire damage
-            IEnumerator coroutine = DealDamageToHighestHP(Card, 1, (Card c) => c.IsHero, 3, DamageType.Fire);
+            IEnumerator coroutine = DealDamageToHighestHP(Card, 1, (Card c) => c.IsHero, (Card c) => 1, DamageType.Fire, numberOfTargets: () => 3);
             if (UseUnityCoroutines)
             {
                 yield return GameController.StartCoroutine(coroutine);
