@@ -8,8 +8,8 @@ using Handelabra.Sentinels.Engine.Model;
 namespace Handelabra.Sentinels.Engine.Controller.CitizenDawn
 {
     /// <summary>
-    /// Controls the Citizen Truth card: it protects the other villain cards and responds when
-    /// Citizen Dare enters play.
+    /// Controls the Citizen Truth card: it is immune to damage and responds when Citizen Dare
+    /// enters play.
     /// </summary>
     public class CitizenTruthCardController : CardController
     {
@@ -24,14 +24,14 @@ namespace Handelabra.Sentinels.Engine.Controller.CitizenDawn
         }
 
         /// <summary>
-        /// The immunity trigger covers every villain target except this card, so this card itself
+        /// The immunity trigger covers only this card, so other villain targets
         /// can still be damaged.
         /// </summary>
         public override void AddTriggers()
         {
 
             //‘{CitizenTruth}’ is immune to all damage.
-            AddTrigger((DealDamageAction dealDamage) => dealDamage.Target.IsVillain && dealDamage.Target != Card, ImmuneToDamageResponse, TriggerType.ImmuneToDamage, TriggerTiming.Before);
+            AddTrigger((DealDamageAction dealDamage) => dealDamage.Target == Card, ImmuneToDamageResponse, TriggerType.ImmuneToDamage, TriggerTiming.Before);
 
 
             //Reduce all damage from {CitizenTruth} by 1.
