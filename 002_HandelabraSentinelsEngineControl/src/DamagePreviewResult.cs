@@ -139,8 +139,8 @@ namespace Handelabra.Sentinels.Engine.Controller
             {
                 GameAction potentialDuplicate = OrderedGameActions.ElementAt(i);
                 // A sourceless action matches any listed action of the same kind; a listed action
-                // with no CardSource throws here.
-                if (action.CardSource == null || action.CardSource.Card == potentialDuplicate.CardSource.Card)
+                // with no CardSource matches only sourceless actions.
+                if (action.CardSource == null || (potentialDuplicate.CardSource != null && action.CardSource.Card == potentialDuplicate.CardSource.Card))
                 {
                     // Make sure they are the same type
                     if (action.GetType() == potentialDuplicate.GetType())
