@@ -48,7 +48,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Deadline
             {
                 // The environment card is the damage source, so effects on the environment change
                 // this damage, not the villain's.
-                coroutine = DealDamage(env, (c) => !c.IsVillain, 2, DamageType.Melee);
+                coroutine = GameController.SelectTargetsAndDealDamage(DecisionMaker, new DamageSource(GameController, env), 2, DamageType.Melee, 1, false, 1, additionalCriteria: (Card c) => !c.IsVillain, cardSource: GetCardSource());
                 if (UseUnityCoroutines)
                 {
                     yield return GameController.StartCoroutine(coroutine);
