@@ -39,7 +39,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Deadline
 			}
 
 			//"Unleashed Hurricane deals the non-villain target with the highest HP 1 cold damage."
-			coroutine = DealDamageToHighestHP(this.CharacterCard, 1, (Card c) => !c.IsVillain, 1, DamageType.Cold, numberOfTargets: H - 2);
+			coroutine = DealDamageToHighestHP(this.Card, 1, (Card c) => !c.IsVillain, 1, DamageType.Cold, numberOfTargets: H - 2);
 			if (this.UseUnityCoroutines)
 			{
 				yield return GameController.StartCoroutine(coroutine);
