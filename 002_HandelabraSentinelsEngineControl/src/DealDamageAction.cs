@@ -405,7 +405,7 @@ namespace Handelabra.Sentinels.Engine.Controller
 				string sourceName = this.DamageSource.TitleOrName;
 				string targetName = Target == null ? "UNKNOWN" : Target.Title;
 				Log.Debug(LogName.Debug, "PRETEND: " + sourceName + " deals " + targetName + " " + Amount + " " + DamageType + " damage.");
-				if (Target.HitPoints.Value <= 0)
+				if (Target != null && Target.HitPoints.HasValue && Target.HitPoints.Value <= 0)
 				{
 					Log.Debug(LogName.Debug, "PRETEND: Less than 0 HP, so kill it.");
 				}
