@@ -100,9 +100,9 @@ namespace Handelabra.Sentinels.Engine.Controller
                     yield return null;
                 }
 
-                // This is set after the move coroutine finishes, whatever the move itself
-                // produced.
-                WasCardDiscarded = true;
+                // This is set after the move coroutine finishes, from whether the card was actually
+                // moved.
+                WasCardDiscarded = storedResults.Count > 0 && storedResults[0].WasCardMoved;
             }
         }
 
