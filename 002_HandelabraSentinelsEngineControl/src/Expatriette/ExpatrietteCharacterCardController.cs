@@ -96,6 +96,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Expatriette
                                 // One use: the effect fires on the next power the hero uses and
                                 // then ends.
                                 status.NumberOfUses = 1;
+                                status.UntilThisTurnIsOver(base.Game);
 
                                 IEnumerator effectCo = base.AddStatusEffect(status, true);
                                 if (UseUnityCoroutines)
