@@ -34,7 +34,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Fanatic
                 case 1:
                     {
                         //"One hero character regains 1 HP."
-                        IEnumerator gainHPE = this.GainHP(this.DecisionMaker, (Card c) => c.IsHeroCharacterCard, 1);
+                        IEnumerator gainHPE = this.GameController.SelectAndGainHP(this.DecisionMaker, 1, additionalCriteria: (Card c) => c.IsHeroCharacterCard, cardSource: this.GetCardSource());
                         if (base.UseUnityCoroutines)
                         {
                             yield return this.GameController.StartCoroutine(gainHPE);
