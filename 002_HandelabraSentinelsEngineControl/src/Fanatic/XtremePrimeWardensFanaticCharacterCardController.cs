@@ -43,14 +43,13 @@ namespace Handelabra.Sentinels.Engine.Controller.Fanatic
         {
             // Until the end of your next turn, damage that would be dealt to that target is redirected to {TheFanatic}.
             RedirectDamageStatusEffect effect = new RedirectDamageStatusEffect();
-            // Only damage dealt by this character card is redirected, so the 1 radiant damage of
+            // The effect is added after the power's damage resolves, so the 1 radiant damage of
             // the power is not itself caught by the effect it creates.
-            effect.SourceCriteria.IsSpecificCard = base.Card;
             effect.UntilEndOfNextTurn(TurnTaker);
-            // The effect sends the damage to dd.Target and excludes that same card from being a
-            // target, so damage it already takes is never sent back to itself.
-            effect.RedirectTarget = dd.Target;
-            effect.TargetCriteria.IsNotSpecificCard = dd.Target;
+            // The effect catches damage that would be dealt to dd.Target, from any source, and
+            // sends it to this character card.
+            effect.RedirectTarget = base.Card;
+            effect.TargetCriteria.IsSpecificCard = dd.Target;
             // Several expiry criteria all point at the same card, so the effect ends however that
             // card leaves play, as well as at the end of the next turn.
             effect.CardDestroyedExpiryCriteria.Card = dd.Target;
