@@ -263,13 +263,13 @@ namespace Handelabra.Sentinels.Engine.Controller.FrictionTeam
         public ArgentiumCardController(Card card, TurnTakerController turnTakerController)
             : base(card, turnTakerController)
         {
-            base.SpecialStringMaker.ShowHeroTargetWithLowestHP(2);
+            base.SpecialStringMaker.ShowHeroTargetWithLowestHP(1);
         }
 
         public override void AddTriggers()
         {
             //At the end of the villain turn, Argentium deals the hero target with the lowest HP 1 projectile damage.
-            this.AddDealDamageAtEndOfTurnTrigger(this.TurnTaker, this.Card, (Card c) => c.IsHero, TargetType.LowestHP, 1, DamageType.Projectile, false, false, 2);
+            this.AddDealDamageAtEndOfTurnTrigger(this.TurnTaker, this.Card, (Card c) => c.IsHero, TargetType.LowestHP, 1, DamageType.Projectile, false, false, 1);
 
             //While Guise is active in this game, targets dealt damage by Argentium cannot deal damage until the start of their next turn.
             Func<DealDamageAction, bool> criteria = delegate(DealDamageAction dd)
@@ -418,7 +418,7 @@ namespace Handelabra.Sentinels.Engine.Controller.FrictionTeam
         public override IEnumerator Play()
         {
             //You deal a villain target 2 lightning damage. 
-            IEnumerator coroutine = DealDamage(CharacterCard, card => card.IsVillain, 2, DamageType.Lightning);
+            IEnumerator coroutine = this.GameController.SelectTargetsAndDealDamage(this.DecisionMaker, new DamageSource(this.GameController, this.CharacterCard), 2, DamageType.Lightning, 1, false, 1, additionalCriteria: (Card card) => card.IsVillain, cardSource: GetCardSource());
 
             if (base.UseUnityCoroutines)
             {
