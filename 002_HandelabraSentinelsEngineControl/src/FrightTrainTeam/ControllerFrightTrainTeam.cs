@@ -131,13 +131,13 @@ namespace Handelabra.Sentinels.Engine.Controller.FrightTrainTeam
 		{
 			// The hint's second argument matches the trigger's final argument, so the hint and the
 			// end-of-turn damage describe the same target count.
-			base.SpecialStringMaker.ShowHeroTargetWithHighestHP(1, 2);
+			base.SpecialStringMaker.ShowHeroTargetWithHighestHP(1, 1);
 		}
 
 		public override void AddTriggers()
 		{
 			//At the end of the villain Turn, The Crackjaw Crew deals the hero target with the highest HP 1 energy damage.
-			this.AddDealDamageAtEndOfTurnTrigger(this.TurnTaker, this.Card, (Card c) => c.IsHero, TargetType.HighestHP, 1, DamageType.Energy, false, false, 1, 2);
+			this.AddDealDamageAtEndOfTurnTrigger(this.TurnTaker, this.Card, (Card c) => c.IsHero, TargetType.HighestHP, 1, DamageType.Energy, false, false, 1, 1);
 
 			//While the Sentinels are active in this game, increase damage that The Crackjaw Crew deals by 1 for each active Sentinel character card.
 			if (this.IsTurnTakerActiveInThisGame("TheSentinels"))
