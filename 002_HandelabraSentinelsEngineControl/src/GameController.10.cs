@@ -478,10 +478,11 @@ namespace Handelabra.Sentinels.Engine.Controller
         {
             if (hero.HeroTurnTaker.Hand.Cards.Count() > 0)
             {
-                // The loop repeats until the hand is empty, re-reading the count each pass, since
-                // a discard can change the hand.
+                // The loop repeats until the hand is empty or a pass discards nothing, re-reading
+                // the count each pass, since a discard can change the hand.
                 while (hero.HeroTurnTaker.Hand.Cards.Count() > 0)
                 {
+                    int countBefore = hero.HeroTurnTaker.Hand.Cards.Count();
                     IEnumerator discardHandCoroutine;
                     if (this.ShouldAutoDiscardHand())
                     {
@@ -502,6 +503,11 @@ namespace Handelabra.Sentinels.Engine.Controller
                     {
                         this.ExhaustCoroutine(discardHandCoroutine);
                         yield return null;
+                    }
+                    // Stop when a pass leaves the hand no smaller, since repeating would not change it.
+                    if (hero.HeroTurnTaker.Hand.Cards.Count() >= countBefore)
+                    {
+                        break;
                     }
                 }
             }
