@@ -63,10 +63,10 @@ namespace Handelabra.Sentinels.Engine.Controller
 				{
 					// The source card's flip state is captured now. If the card flips or leaves
 					// play mid-sequence, the remaining damage stops.
-					bool isFlipped = cardSource.Card.IsFlipped;
+					bool isFlipped = source.Card.IsFlipped;
 					undealableDamage = delegate
 					{
-						bool flag5 = !source.IsInPlayAndHasGameText || !(cardSource.Card.IsFlipped == isFlipped);
+						bool flag5 = !source.IsInPlayAndHasGameText || !(source.Card.IsFlipped == isFlipped);
 						// A keeper card that granted the damage from another card, and can enter
 						// play, stops further damage once it leaves play. Damage granted through
 						// status effects is exempt from this.
