@@ -100,11 +100,11 @@ namespace Handelabra.Sentinels.Engine.Controller
         {
             var card = FindCardController(cardIdentifier);
             // powerIndex indexes into CurrentPowers, which is zero-based. An index out of range
-            // throws. The cardSource argument is not passed on; the power's source is always built
-            // from the found card itself.
+            // throws. The power's own source is built from the found card itself; the cardSource
+            // argument is passed on to the action.
             var powerToUse = new Power(card.HeroTurnTakerController, card, card.Card.CurrentPowers.ElementAt(powerIndex), card.UsePower(powerIndex), powerIndex, null, new CardSource(card));
 
-            var usePowerE = UsePower(powerToUse);
+            var usePowerE = UsePower(powerToUse, true, cardSource);
 
             if (UseUnityCoroutines)
             {
