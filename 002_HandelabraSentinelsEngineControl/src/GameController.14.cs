@@ -545,9 +545,9 @@ namespace Handelabra.Sentinels.Engine.Controller
             else
             {
                 string description = (cardSource != null) ? cardSource.Card.Title : "GameController";
-                // Reaching this branch with a null cardCriteria throws here, because no criteria
-                // were given to describe.
-                IEnumerator sendMessage = SendMessageAction("There are no " + cardCriteria.GetDescription() + " for " + description + " to flip.", Priority.Medium, cardSource, showCardSource: true);
+                // With a null cardCriteria there is nothing to describe, so a generic wording is
+                // used.
+                IEnumerator sendMessage = SendMessageAction("There are no " + (cardCriteria != null ? cardCriteria.GetDescription() : "cards in play") + " for " + description + " to flip.", Priority.Medium, cardSource, showCardSource: true);
                 if (UseUnityCoroutines)
                 {
                     yield return StartCoroutine(sendMessage);
