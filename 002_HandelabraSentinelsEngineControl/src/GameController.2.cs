@@ -452,10 +452,11 @@ namespace Handelabra.Sentinels.Engine.Controller
 
             Func<SelectCardDecision, IEnumerator> dealDamage = (SelectCardDecision decision) =>
             {
-                // The per-source call uses only the listed arguments. Follow-up damage, the status
-                // effect callback, the target count and damageSourceInfo are not passed on.
+                // The per-source call passes on follow-up damage, the status effect callback, the
+                // target count and damageSourceInfo along with the other arguments.
                 return DealDamage(decisionMaker, decision.SelectedCard, targetCriteria, amount, type, isIrreducible, optional,
-                    storedResults: storedResults, cardSource: cardSource);
+                    storedResults, dynamicFollowUpDamageInformation, addStatusEffect, selectTargetsEvenIfCannotDealDamage,
+                    dynamicNumberOfTargets, damageSourceInfo, cardSource);
             };
 
             var selectAndExhaust = SelectCardsAndDoAction(turnTakerDecision, dealDamage, cardSource: cardSource);
