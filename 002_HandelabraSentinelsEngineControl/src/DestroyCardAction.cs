@@ -274,10 +274,13 @@ namespace Handelabra.Sentinels.Engine.Controller
                 }
 
                 // Added actions run in the order the dictionary enumerates them. Each one's
-                // controller is exempted from inhibition only for the length of that action.
+                // controller, if any, is exempted from inhibition only for the length of that action.
                 foreach (Func<IEnumerator> f in _afterDestroyedActions.Keys)
                 {
-                    GameController.AddInhibitorException(_afterDestroyedActions[f], (GameAction d) => true);
+                    if (_afterDestroyedActions[f] != null)
+                    {
+                        GameController.AddInhibitorException(_afterDestroyedActions[f], (GameAction d) => true);
+                    }
                     IEnumerator e = f();
                     if (UseUnityCoroutines)
                     {
@@ -288,7 +291,10 @@ namespace Handelabra.Sentinels.Engine.Controller
                         GameController.ExhaustCoroutine(e);
                         yield return null;
                     }
-                    GameController.RemoveInhibitorException(_afterDestroyedActions[f]);
+                    if (_afterDestroyedActions[f] != null)
+                    {
+                        GameController.RemoveInhibitorException(_afterDestroyedActions[f]);
+                    }
                 }
             }
         }

@@ -77,7 +77,7 @@ namespace Handelabra.Sentinels.Engine.Controller
                 }
                 if (postDestroyAction != null)
                 {
-                    destroyAction.AddAfterDestroyedAction(postDestroyAction, cardSource.CardController);
+                    destroyAction.AddAfterDestroyedAction(postDestroyAction, cardSource != null ? cardSource.CardController : null);
                 }
 
                 IEnumerator actionEnumerator = DoAction(destroyAction);
@@ -283,7 +283,7 @@ namespace Handelabra.Sentinels.Engine.Controller
                     // the count or the tie list runs out.
                     if (ShouldAutoDecideTurnTakersWithMostFewest(gameAction, ambiguousTurnTakers, evenIfCannotDealDamage, cardSource))
                     {
-                        for (int i = 0; i < numberOfTurnTakers && i < ambiguousTurnTakers.Count(); i++)
+                        for (int i = 0; storedResults.Count() < numberOfTurnTakers && i < ambiguousTurnTakers.Count(); i++)
                         {
                             storedResults.Add(ambiguousTurnTakers.ElementAt(i));
                         }
@@ -380,7 +380,7 @@ namespace Handelabra.Sentinels.Engine.Controller
         public IEnumerable<DamagePreviewResult> GetDamagePreviewResults(SelectTargetDecision decision, Card target)
         {
             DamageSource damageSource = null;
-            if (decision.DamageSource.IsCard)
+            if (decision.DamageSource == null || decision.DamageSource.IsCard)
             {
                 damageSource = decision.DamageSource;
                 if(damageSource == null && decision.SelectionType == SelectionType.DealDamageSelf)
