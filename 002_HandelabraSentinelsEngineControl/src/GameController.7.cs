@@ -254,17 +254,19 @@ namespace Handelabra.Sentinels.Engine.Controller
 			}
 			else
 			{
-				// When no count is given, the whole location is moved. The responsible turn taker,
-				// individual messages, isDiscard and storedResults are not passed on to this path.
-				var moveCard = MoveCards(taker, fromLocation.Cards, toLocation, toBottom, isPutIntoPlay, playIfMovingToPlayArea, null, false, false, cardSource);
-				if (UseUnityCoroutines)
+				// When no count is given, the whole location is moved.
+				foreach (Card card in fromLocation.Cards.ToList())
 				{
-					yield return StartCoroutine(moveCard);
-				}
-				else
-				{
-					ExhaustCoroutine(moveCard);
-					yield return null;
+					var moveCard = MoveCard(taker, card, toLocation, toBottom, isPutIntoPlay, playIfMovingToPlayArea, null, showIndividualMessages, null, responsibleTurnTaker, storedResults, false, false, null, isDiscard, false, cardSource);
+					if (UseUnityCoroutines)
+					{
+						yield return StartCoroutine(moveCard);
+					}
+					else
+					{
+						ExhaustCoroutine(moveCard);
+						yield return null;
+					}
 				}
 			}
 		}
