@@ -724,7 +724,7 @@ namespace Handelabra.Sentinels.Engine.Controller
                 {
                     description = "applicable";
                 }
-                string message = "There are no " + description + " in play for " + cardSource.CardController.CardWithoutReplacements.Title + " to destroy.";
+                string message = "There are no " + description + " in play" + (cardSource != null ? " for " + cardSource.CardController.CardWithoutReplacements.Title : "") + " to destroy.";
                 if (hero != null && hero.TurnTaker.Identifier == "Guise")
                 {
                     message += " What a waste!";
