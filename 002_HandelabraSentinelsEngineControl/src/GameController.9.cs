@@ -44,7 +44,10 @@ namespace Handelabra.Sentinels.Engine.Controller
                 // nothing.
                 if (FindCardsWhere(criteria, true).Where((Card c) => !IsCardIndestructible(c)).Count() > 0)
                 {
-                    Log.Debug(cardSource.Card.Title + " will destroy " + cardsToDestroy + " " + cardCriteria.GetDescription() + ".");
+                    if (cardSource != null)
+                    {
+                        Log.Debug(cardSource.Card.Title + " will destroy " + cardsToDestroy + " " + cardCriteria.GetDescription() + ".");
+                    }
                     SelectCardsDecision decision = new SelectCardsDecision(this, hero, criteria, SelectionType.DestroyCard, numberOfCards, optional, requiredDecisions, true, autoDecideIfAble, false, dynamicNumberOfCards, cardSource: cardSource);
                     IEnumerator destroyE = SelectCardsAndDoAction(decision, (SelectCardDecision d) => DestroyCard(FindCardController(d.SelectedCard), storedResultsAction, cardSource: cardSource), cancelDecisionsIfTrue: cancelDecisionsIfTrue);
                     if (UseUnityCoroutines)
@@ -214,7 +217,7 @@ namespace Handelabra.Sentinels.Engine.Controller
                 // When the entire hand must go and the setting allows it, cards are discarded
                 // straight from the top without a decision. Each loop pass removes one card, so
                 // the loop ends when the hand is empty.
-                if(allowAutoDecide && requiredDiscards != null && requiredDiscards.Value >= hero.NumberOfCardsInHand && ShouldAutoDiscardHand())
+                if(allowAutoDecide && !isMatchingDiscard && requiredDiscards != null && requiredDiscards.Value >= hero.NumberOfCardsInHand && ShouldAutoDiscardHand())
                 {
                     while (hero.HeroTurnTaker.Hand.Cards.Count() > 0)
                     {
@@ -278,10 +281,10 @@ namespace Handelabra.Sentinels.Engine.Controller
 
         public IEnumerator SelectAndMoveCard(HeroTurnTakerController hero, Func<Card, bool> criteria, Location toLocation, bool toBottom = false, bool optional = false, bool isPutIntoPlay = false, bool playIfMovingToPlayArea = true, List<SelectCardDecision> storedResults = null, CardSource cardSource = null)
 		{
-			// The move itself is always mandatory here; the optional parameter is not passed into
-			// the decision. The decision is stored before it resolves, so the caller can read its
+			// The optional parameter decides whether the move may be declined. The decision is
+			// stored before it resolves, so the caller can read its
 			// selection afterwards.
-			SelectCardDecision decision = new SelectCardDecision(this, hero, SelectionType.MoveCard, this.FindCardsWhere(criteria, true), false, false, null, null, null, null, null, false, true, cardSource);
+			SelectCardDecision decision = new SelectCardDecision(this, hero, SelectionType.MoveCard, this.FindCardsWhere(criteria, true), optional, false, null, null, null, null, null, false, true, cardSource);
 			if (storedResults != null)
 			{
 				storedResults.Add(decision);
