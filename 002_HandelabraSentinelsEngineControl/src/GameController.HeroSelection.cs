@@ -715,9 +715,9 @@ namespace Handelabra.Sentinels.Engine.Controller
                 else
                 // Move Card
                 {
-                    // The decision is given the caller's original destinations, not the filtered
-                    // list, so in-play options removed above are still passed to it.
-                    MoveCardDecision moveCardDecision = new MoveCardDecision(this, hero, cardToMove, possibleDestinations, cardSource: cardSource);
+                    // The decision is given the filtered destinations, so in-play options removed
+                    // above are not offered.
+                    MoveCardDecision moveCardDecision = new MoveCardDecision(this, hero, cardToMove, destinations, cardSource: cardSource);
                     decisionSources.Add(moveCardDecision);
 
                     IEnumerator decisionEnumerator = MakeDecisionAction(moveCardDecision);
