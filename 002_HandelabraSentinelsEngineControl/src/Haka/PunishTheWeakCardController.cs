@@ -62,8 +62,8 @@ namespace Handelabra.Sentinels.Engine.Controller.Haka
         private IEnumerator ModifyDamageResponse(DealDamageAction dealDamage)
         {
             // Outside pretend mode the value stored by the earlier pretend pass is used as it
-            // stands.
-            if (GameController.PretendMode) // if pretending, determine now and save the result for future reference
+            // stands, unless no value was stored.
+            if (GameController.PretendMode || PerformIncrease == null) // if pretending or nothing is stored, determine now and save the result for future reference
             {
                 List<bool> storedResults = new List<bool>();
                 IEnumerator determineCoroutine = this.DetermineIfGivenCardIsTargetWithLowestOrHighestHitPoints(dealDamage.Target, false, (Card card) => !card.IsHero, dealDamage, storedResults);
