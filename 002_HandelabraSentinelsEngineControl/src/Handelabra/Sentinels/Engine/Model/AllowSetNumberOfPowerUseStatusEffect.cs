@@ -59,7 +59,7 @@ namespace Handelabra.Sentinels.Engine.Model
             // Chooses singular or plural wording, so 1 gives "time" and 2 gives "times".
             string timeString = Amount == 1 ? "time" : "times";
 
-            string description = string.Format(TurnTakerCriteria.ToString() + " may use a power " + Amount + " extra " + timeString + " this turn.");
+            string description = string.Format("{0} may use a power {1} extra {2} this turn.", TurnTakerCriteria.ToString(), Amount, timeString);
 
             // The first body line of a specific card replaces the turn-taker wording. For example,
             // an Amount of 2 gives "<body> may be used 2 times this turn."
@@ -67,7 +67,7 @@ namespace Handelabra.Sentinels.Engine.Model
                 && UsePowerCriteria.IsSpecificCard.Definition.Body != null
                 && UsePowerCriteria.IsSpecificCard.Definition.Body.FirstOrDefault() != null)
             {
-                description = string.Format(UsePowerCriteria.IsSpecificCard.Definition.Body.FirstOrDefault() + " may be used " + Amount + " " + timeString + " this turn.");
+                description = string.Format("{0} may be used {1} {2} this turn.", UsePowerCriteria.IsSpecificCard.Definition.Body.FirstOrDefault(), Amount, timeString);
             }
 
             return description;

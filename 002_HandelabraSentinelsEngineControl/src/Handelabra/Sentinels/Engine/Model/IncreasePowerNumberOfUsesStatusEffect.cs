@@ -35,7 +35,7 @@ namespace Handelabra.Sentinels.Engine.Model
                 && UsePowerCriteria.IsSpecificCard.Definition.Body != null
                 && UsePowerCriteria.IsSpecificCard.Definition.Body.FirstOrDefault() != null)
             {
-                description = string.Format(UsePowerCriteria.IsSpecificCard.Definition.Body.FirstOrDefault() + " may be used an additional time this turn.");
+                description = string.Format("{0} may be used an additional time this turn.", UsePowerCriteria.IsSpecificCard.Definition.Body.FirstOrDefault());
             }
 
             return description;
