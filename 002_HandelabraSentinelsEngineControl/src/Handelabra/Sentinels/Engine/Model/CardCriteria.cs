@@ -74,7 +74,12 @@ namespace Handelabra.Sentinels.Engine.Model
                 && IsOneOfTheseCards.AreSame(other.IsOneOfTheseCards)
                 && MustBeCard == other.MustBeCard
                 && IsSpecificCard == other.IsSpecificCard
-                && NativeDeck == other.NativeDeck;
+                && NativeDeck == other.NativeDeck
+                && IsSame(IsVillain, other.IsVillain)
+                && (HasAnyOfTheseKeywords == other.HasAnyOfTheseKeywords || (HasAnyOfTheseKeywords != null && other.HasAnyOfTheseKeywords != null && HasAnyOfTheseKeywords.SequenceEqual(other.HasAnyOfTheseKeywords)))
+                && OwnedBy == other.OwnedBy
+                && IsAtLocation == other.IsAtLocation
+                && IsNotSpecificCard == other.IsNotSpecificCard;
             
                 
 
@@ -170,22 +175,22 @@ namespace Handelabra.Sentinels.Engine.Model
                 
                 if (IsHero != null)
                 {
-                    // Only whether IsHero is set is checked here, not its value. Each later check
+                    // The turn taker must match the value of IsHero. Each later check
                     // runs only while the result is still true.
-                    value = value & tt.IsHero;
+                    value = value & tt.IsHero == IsHero.Value;
                 }
                 if (value)
                 {
                     if (IsVillain != null)
                     {
-                        value = value & tt.IsVillain;
+                        value = value & tt.IsVillain == IsVillain.Value;
                     }
                 }
                 if (value)
                 {
                     if (IsEnvironment != null)
                     {
-                        value = value & tt.IsEnvironment;
+                        value = value & tt.IsEnvironment == IsEnvironment.Value;
                     }
                 }
                 
