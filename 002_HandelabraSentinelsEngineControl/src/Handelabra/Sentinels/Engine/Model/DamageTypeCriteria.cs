@@ -63,7 +63,7 @@ namespace Handelabra.Sentinels.Engine.Model
                         {
                             // A single inverted type matches everything except that type; e.g.
                             // with Fire listed, Cold matches and Fire does not.
-                            condition = condition || damageType != type;
+                            condition = !_types.Contains(damageType);
                         }
                         else
                         {
