@@ -162,6 +162,11 @@ namespace Handelabra.Sentinels.Engine.Model
                 this.CardMovedExpiryCriteria = new CardMovedExpiryCriteria();
             }
 
+            if (this.CardFlippedExpiryCriteria == null)
+            {
+                this.CardFlippedExpiryCriteria = new CardFlippedExpiryCriteria();
+            }
+
             if (this.TargetLeavesPlayExpiryCriteria == null)
             {
                 this.TargetLeavesPlayExpiryCriteria = new TargetLeavesPlayExpiryCriteria();
