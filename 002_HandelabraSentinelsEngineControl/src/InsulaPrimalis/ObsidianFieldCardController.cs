@@ -48,7 +48,7 @@ namespace Handelabra.Sentinels.Engine.Controller.InsulaPrimalis
                     yield return null;
                 }
                 //If they do, destroy this card.
-                if (base.DidDiscardCards(storedResults, null))
+                if (base.DidDiscardCards(storedResults, new int?(2)))
                 {
                     coroutine = base.DestroyCard(this.Card, false, null, null, null, null, null, null);
                     if (base.UseUnityCoroutines)
