@@ -34,14 +34,14 @@ namespace Handelabra.Sentinels.Engine.Controller.KaargraWarfang
                 string text = "";
                 IEnumerable<DestroyCardJournalEntry> destroyCardEntriesThisTurn = this.GetTargetsDestroyedThisTurn();
                 IEnumerable<Card> enumerable = (from e in destroyCardEntriesThisTurn
-                                                where e.CardSource.ResponsibleTarget.IsInPlayAndHasGameText
+                                                where e.CardSource != null && e.CardSource.ResponsibleTarget != null && e.CardSource.ResponsibleTarget.IsInPlayAndHasGameText
                                                 select e.CardSource.ResponsibleTarget).Distinct<Card>();
                 if (enumerable.Count<Card>() > 0)
                 {
                     List<string> list = new List<string>();
                     foreach (Card target in enumerable)
                     {
-                        int num = destroyCardEntriesThisTurn.Where(e => e.CardSource.ResponsibleTarget == target).Count<DestroyCardJournalEntry>();
+                        int num = destroyCardEntriesThisTurn.Where(e => e.CardSource != null && e.CardSource.ResponsibleTarget == target).Count<DestroyCardJournalEntry>();
                         list.Add(string.Concat(new object[]
                         {
                         target.Title,
