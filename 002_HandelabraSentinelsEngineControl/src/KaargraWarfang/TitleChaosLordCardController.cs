@@ -20,7 +20,7 @@ namespace Handelabra.Sentinels.Engine.Controller.KaargraWarfang
 		{
             // Cards put into play do not count, only plays. Example: a hero with 2 plays this turn
             // qualifies on the third; with 3 already, the fourth does not.
-            GameActionCriteria = (PlayCardAction p) => p.ResponsibleTurnTaker.IsHero && Journal.PlayCardEntriesThisTurn().Where((PlayCardJournalEntry e) => !e.IsPutIntoPlay && e.ResponsibleTurnTaker == p.ResponsibleTurnTaker).Count() < 3;
+            GameActionCriteria = (PlayCardAction p) => p.ResponsibleTurnTaker.IsHero && Journal.PlayCardEntriesThisTurn().Where((PlayCardJournalEntry e) => !e.IsPutIntoPlay && e.ResponsibleTurnTaker == p.ResponsibleTurnTaker).Where(Journal.SinceCardWasMoved<PlayCardJournalEntry>(Card, (MoveCardJournalEntry e) => e.ToLocation == TitleDeckPlayArea)).Count() < 3;
             // The title goes under the character card the responsible hero selects, so heroes with
             // several character cards get a choice.
             TitleGrantedToWhom = (PlayCardAction p, List<Card> s) => FindCharacterCard(p.ResponsibleTurnTaker, SelectionType.MoveCardBelowCard, s);
