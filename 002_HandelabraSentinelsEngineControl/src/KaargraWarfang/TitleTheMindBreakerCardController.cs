@@ -83,7 +83,7 @@ namespace Handelabra.Sentinels.Engine.Controller.KaargraWarfang
             // trigger checks the flag, so this order keeps it from firing again.
             SetCardPropertyToTrueIfRealAction(FirstTimeDamage);
             // The holder deals itself 1 psychic damage; this is not optional.
-            IEnumerator coroutine = DealDamage(GetCardThisCardIsBelow(), (Card c) => true, 1, DamageType.Psychic, optional: false);
+            IEnumerator coroutine = DealDamage(GetCardThisCardIsBelow(), (Card c) => c == GetCardThisCardIsBelow(), 1, DamageType.Psychic, optional: false);
             if(UseUnityCoroutines)
             {
                 yield return GameController.StartCoroutine(coroutine);
