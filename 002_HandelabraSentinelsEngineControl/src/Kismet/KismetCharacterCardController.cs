@@ -111,7 +111,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Kismet
                 }
                 else if (!flipped)
                 {
-                    coroutine = this.DealDamage(CharacterCard, (Card c) => c.IsHero, 1, DamageType.Psychic);
+                    coroutine = GameController.SelectTargetsAndDealDamage(DecisionMaker, new DamageSource(GameController, CharacterCard), 1, DamageType.Psychic, 1, false, 1, additionalCriteria: (Card c) => c.IsHero, cardSource: GetCardSource());
                 }
             }
             // If flipped, flip back when no hero holds the Talisman, otherwise deal damage to the Talisman.
