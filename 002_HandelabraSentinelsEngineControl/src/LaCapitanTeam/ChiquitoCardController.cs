@@ -92,9 +92,12 @@ namespace Handelabra.Sentinels.Engine.Controller.LaCapitanTeam
             // moved separately below.
             this.SetCardPropertyToTrueIfRealAction(FirstDiscardThisTurn);
             var heroDiscardCards = from c in bmc.CardsToMove where c.Location.OwnerTurnTaker.IsHero select c;
-            // Takes the last hero-owned card in the move; if none match, cardToSteal is null and
-            // that null is passed on.
+            // Takes the last hero-owned card in the move; if none match, nothing is stolen.
             var cardToSteal = heroDiscardCards.LastOrDefault();
+            if (cardToSteal == null)
+            {
+                yield break;
+            }
             var temp = new List<Card>();
             temp.Add(cardToSteal);
             bmc.RemoveCardsFromMove(temp);
