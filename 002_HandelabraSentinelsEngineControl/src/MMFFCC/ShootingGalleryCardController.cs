@@ -12,7 +12,7 @@ namespace Handelabra.Sentinels.Engine.Controller.MMFFCC
         public ShootingGalleryCardController(Card card, TurnTakerController turnTakerController) : base(card, turnTakerController)
         {
             // Shows the hero target with the lowest HP. The trigger below selects among hero
-            // character cards only.
+            // targets.
             base.SpecialStringMaker.ShowHeroTargetWithLowestHP();
         }
 
@@ -26,9 +26,8 @@ namespace Handelabra.Sentinels.Engine.Controller.MMFFCC
         {
             // Deal 1 hero target with the lowest HP 1 projectile damage
             List<Card> storedResults = new List<Card>();
-            // The search is narrowed to hero character cards, so a lower-HP hero non-character
-            // target is never chosen.
-            var e = FindTargetWithLowestHitPoints(1, (Card c) => c.IsHeroCharacterCard, storedResults);
+            // The search covers all hero targets, including hero non-character targets.
+            var e = FindTargetWithLowestHitPoints(1, (Card c) => c.IsHero && c.IsTarget, storedResults);
             if (UseUnityCoroutines)
             {
                 yield return GameController.StartCoroutine(e);
@@ -42,9 +41,9 @@ namespace Handelabra.Sentinels.Engine.Controller.MMFFCC
             Card characterToDealDamage = storedResults.FirstOrDefault();
             if (characterToDealDamage != null)
             {
-                // The chosen character deals the damage to hero targets. On a tie for lowest HP
-                // only the first stored card acts.
-                e = DealDamage(characterToDealDamage, (Card c) => c.IsHero, 1, DamageType.Projectile);
+                // This card deals the damage to the chosen hero target. On a tie for lowest HP
+                // only the first stored card is hit.
+                e = DealDamage(base.Card, characterToDealDamage, 1, DamageType.Projectile);
                 if (UseUnityCoroutines)
                 {
                     yield return GameController.StartCoroutine(e);
