@@ -29,7 +29,7 @@ namespace Handelabra.Sentinels.Engine.Controller.MissInformation
         {
             List<DiscardCardAction> storedResults = new List<DiscardCardAction>();
             // A minimum of 0 lets each player decline to discard.
-            IEnumerator coroutine = EachPlayerDiscardsCards(0, null, storedResults, true, null, true);
+            IEnumerator coroutine = EachPlayerDiscardsCards(0, 1, storedResults, true, null, true);
             if (base.UseUnityCoroutines)
             {
                 yield return base.GameController.StartCoroutine(coroutine);
@@ -38,8 +38,8 @@ namespace Handelabra.Sentinels.Engine.Controller.MissInformation
             {
                 base.GameController.ExhaustCoroutine(coroutine);
             }
-            // The discards are totalled across all players. With H = 4, two players discarding 2
-            // each also destroys this card.
+            // The discards are totalled across all players. Each player discards at most one card,
+            // so {H} players must discard to destroy this card.
             if (GetNumberOfCardsDiscarded(storedResults) >= this.H)
             {
                 coroutine = base.DestroyCard(Card);
