@@ -28,6 +28,7 @@ namespace Handelabra.Sentinels.Engine.Controller.MissInformation
             {
                 // Reveals H cards, one per hero. Diversion matches are put into play and the rest
                 // go to the trash.
+                List<Card> trashBefore = base.TurnTaker.Trash.Cards.ToList();
                 IEnumerator coroutine = RevealCards_PutSomeIntoPlay_DiscardRemaining(base.TurnTaker.Deck, this.H, new LinqCardCriteria((Card c) => c.IsDiversion, "diversion"), true);
                 if (base.UseUnityCoroutines)
                 {
@@ -37,9 +38,19 @@ namespace Handelabra.Sentinels.Engine.Controller.MissInformation
                 {
                     base.GameController.ExhaustCoroutine(coroutine);
                 }
-                // Shuffling the trash back moves the discarded reveals into the deck, as the card
+                // Moving only the discarded reveals back and shuffling the deck returns them, as the card
                 // text asks.
-                coroutine = ShuffleTrashIntoDeck(TurnTaker);
+                List<Card> remaining = base.TurnTaker.Trash.Cards.Where((Card c) => !trashBefore.Contains(c)).ToList();
+                coroutine = base.GameController.MoveCards(base.TurnTakerController, remaining, base.TurnTaker.Deck, cardSource: GetCardSource());
+                if (base.UseUnityCoroutines)
+                {
+                    yield return base.GameController.StartCoroutine(coroutine);
+                }
+                else
+                {
+                    base.GameController.ExhaustCoroutine(coroutine);
+                }
+                coroutine = base.GameController.ShuffleCards(base.TurnTaker.Deck, cardSource: GetCardSource());
                 if (base.UseUnityCoroutines)
                 {
                     yield return base.GameController.StartCoroutine(coroutine);
