@@ -65,7 +65,7 @@ namespace Handelabra.Sentinels.Engine.Controller.MrFixer
 			{
 				yield return this.GameController.StartCoroutine(cancelAction);
 				// The message is skipped when the source card is "DualCrowbars".
-				if (action.CardSource.Card.Identifier != "DualCrowbars")
+				if (action.CardSource == null || action.CardSource.Card.Identifier != "DualCrowbars")
 				{
 					yield return this.GameController.StartCoroutine(sendMessage);
 				}
@@ -73,7 +73,7 @@ namespace Handelabra.Sentinels.Engine.Controller.MrFixer
 			else
 			{
 				this.GameController.ExhaustCoroutine(cancelAction);
-				if (action.CardSource.Card.Identifier != "DualCrowbars")
+				if (action.CardSource == null || action.CardSource.Card.Identifier != "DualCrowbars")
 				{
 					this.GameController.ExhaustCoroutine(sendMessage);
 				}
