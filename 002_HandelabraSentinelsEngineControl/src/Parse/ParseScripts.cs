@@ -277,7 +277,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Parse
                 var storedCard = new List<Card>();
                 // An empty deck reveals nothing, so revealedCard is null and only the cleanup
                 // runs.
-                makeChoice = RevealCards(deck, 1, storedCard, true, RevealedCardDisplay.None);
+                makeChoice = RevealCards(deck, 1, storedCard, false, RevealedCardDisplay.None);
 
                 if (UseUnityCoroutines)
                 {
