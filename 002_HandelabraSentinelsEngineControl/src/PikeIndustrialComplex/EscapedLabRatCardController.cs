@@ -13,7 +13,7 @@ namespace Handelabra.Sentinels.Engine.Controller.PikeIndustrialComplex
         {
             // The display shows the one lowest-HP non-environment target, matching the damage
             // trigger below.
-            SpecialStringMaker.ShowNonEnvironmentTargetWithLowestHP(1, 2);
+            SpecialStringMaker.ShowNonEnvironmentTargetWithLowestHP(1, 1);
         }
 
         /// <summary>
@@ -27,7 +27,7 @@ namespace Handelabra.Sentinels.Engine.Controller.PikeIndustrialComplex
         public override void AddTriggers()
         {
             //At the end of the environment turn, this card deals 1 melee damage to the non-environment target with the lowest HP.
-            AddDealDamageAtEndOfTurnTrigger(TurnTaker, Card, (Card c) => !c.IsEnvironment, TargetType.LowestHP, 1, DamageType.Melee, false, false, 1, 2, null, null);
+            AddDealDamageAtEndOfTurnTrigger(TurnTaker, Card, (Card c) => !c.IsEnvironment, TargetType.LowestHP, 1, DamageType.Melee, false, false, 1, 1, null, null);
         }
     }
 }
