@@ -32,7 +32,7 @@ namespace Handelabra.Sentinels.Engine.Controller.PlagueRat
 			// each hit deals 4 damage.
 			int? damageRedirect(Card card)
 			{
-				return new int?(GameController.FindCardsWhere(c=>c.IsInPlayAndHasGameText&&c.IsInfected,true).Count());
+				return new int?(1 + GameController.FindCardsWhere(c=>c.IsInPlayAndHasGameText&&c.IsInfected,true).Count());
 			}
 			IEnumerable<Card> heroesInfected = phaseAction.ToPhase.TurnTaker.CharacterCards.Where(c => c.IsInfected);
 			foreach (Card infectedHero in heroesInfected)
