@@ -205,14 +205,14 @@ namespace Handelabra.Sentinels.Engine.Controller
                 // action is raised.
                 if (destination.Location == cc.TurnTaker.PlayArea)
                 {
-                    // Index rule: an explicit value wins; when null, only cards coming from under
+                    // Index rule: an explicit value wins; when null, only cards not coming from under
                     // a card get a new index.
                     bool reassignIndex = false;
                     if (ReassignPlayIndex != null)
                     {
                         reassignIndex = ReassignPlayIndex.Value;
                     }
-                    else if (origin.IsUnderCard)
+                    else if (!origin.IsUnderCard)
                     {
                         reassignIndex = true;
                     }
@@ -240,7 +240,7 @@ namespace Handelabra.Sentinels.Engine.Controller
                 else
                 {
                     // Any other destination goes through a full move-card action, so move triggers
-                    // can respond.
+                    // can respond; that action journals the move.
                     IEnumerator moveRoutine = GameController.MoveCard(TurnTakerController, CardToPlay, destination.Location, destination.ToBottom, false, true, null, false, decisionSources, null, null, false, FlipFaceDown, null, false, false);
                     if (UseUnityCoroutines)
                     {
@@ -250,8 +250,6 @@ namespace Handelabra.Sentinels.Engine.Controller
                     {
                         GameController.ExhaustCoroutine(moveRoutine);
                     }
-
-                    GameController.Game.Journal.RecordMoveCard(cardSource, CardToPlay, origin, destination.Location, false, ResponsibleTurnTaker, false, cardSourcePlayIndex);
 
                     if (destination.ShowMessage)
                     {
@@ -302,7 +300,10 @@ namespace Handelabra.Sentinels.Engine.Controller
                         }
 
                         GameController.Game.Journal.RecordPlayCard(CardToPlay, ResponsibleTurnTaker, false, IsPutIntoPlay, cardSource);
-                        GameController.Game.Journal.RecordMoveCard(cardSource, CardToPlay, origin, destination.Location, false, ResponsibleTurnTaker, false, cardSourcePlayIndex);
+                        if (destination.Location == cc.TurnTaker.PlayArea)
+                        {
+                            GameController.Game.Journal.RecordMoveCard(cardSource, CardToPlay, origin, destination.Location, false, ResponsibleTurnTaker, false, cardSourcePlayIndex);
+                        }
                     }
                     //Otherwise
                     else if (destination.Location.IsTrash || destination.Location.IsDeck || destination.Location.IsOffToTheSide)
