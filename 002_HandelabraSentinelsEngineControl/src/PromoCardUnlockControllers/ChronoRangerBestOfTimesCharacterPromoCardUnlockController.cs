@@ -11,7 +11,7 @@ namespace Handelabra.Sentinels.Engine.Controller.PromoCardUnlockControllers
 
         public override bool IsUnlockPossibleThisGame()
         {
-            return AreInGame(new string[] { "ChronoRanger", "Tachyon", "Ambuscade", "WagnerMarsBase" }, new Dictionary<string, string>() { { "Chrono", "ChronoRangerCharacter" } });
+            return AreInGame(new string[] { "ChronoRanger", "Tachyon", "Ambuscade", "WagnerMarsBase" }, new Dictionary<string, string>() { { "ChronoRanger", "ChronoRangerCharacter" } });
         }
 
         public override bool CheckForUnlock(GameAction action)
