@@ -25,7 +25,7 @@ namespace Handelabra.Sentinels.Engine.Controller.PromoCardUnlockControllers
         private bool CheckFireColdDamage()
         {
             int num1 = Enumerable.Sum(Enumerable.Select(Journal.DealDamageEntries().Where(dd => dd.DamageType == DamageType.Fire && dd.TargetCard.Identifier == "AbsoluteZeroCharacter"), dd => dd.Amount));
-            int num2 = Enumerable.Sum(Enumerable.Select(Journal.DealDamageEntries().Where(dd => dd.DamageType == DamageType.Cold && dd.SourceCard.Identifier == "AbsoluteZeroCharacter"), dd => dd.Amount));
+            int num2 = Enumerable.Sum(Enumerable.Select(Journal.DealDamageEntries().Where(dd => dd.DamageType == DamageType.Cold && dd.SourceCard != null && dd.SourceCard.Identifier == "AbsoluteZeroCharacter"), dd => dd.Amount));
             int num3 = 29;
             if (num1 > num3)
                 return num2 > num3;

@@ -40,7 +40,7 @@ namespace Handelabra.Sentinels.Engine.Controller.PromoCardUnlockControllers
         {
             return Enumerable.Count(Enumerable.Distinct(Enumerable.Select(Journal.DealDamageEntries().Where(dd =>
                 {
-                    if (dd.SourceCard.Identifier == "BunkerCharacter")
+                    if (dd.SourceCard != null && dd.SourceCard.Identifier == "BunkerCharacter")
                         return dd.TargetCard.Identifier == "ProgenyCharacter";
                     return false;
                 }), dd => dd.DamageType))) >= 4;
