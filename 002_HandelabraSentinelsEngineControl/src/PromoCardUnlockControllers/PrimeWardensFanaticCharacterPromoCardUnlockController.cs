@@ -36,11 +36,11 @@ namespace Handelabra.Sentinels.Engine.Controller.PromoCardUnlockControllers
             {
                 // Each count covers the whole game and includes only destructions whose source
                 // card Fanatic owns.
-                if (Journal.DestroyCardEntries().Where(d => d.Card.Identifier == "ImpPilferer" && d.CardSource.Owner.Identifier == "Fanatic").Count() >= 2)
+                if (Journal.DestroyCardEntries().Where(d => d.Card.Identifier == "ImpPilferer" && d.CardSource != null && d.CardSource.Owner != null && d.CardSource.Owner.Identifier == "Fanatic").Count() >= 2)
                 {
-                    if (Journal.DestroyCardEntries().Where(d => d.Card.Identifier == "FiendishPugilist" && d.CardSource.Owner.Identifier == "Fanatic").Count() >= 2)
+                    if (Journal.DestroyCardEntries().Where(d => d.Card.Identifier == "FiendishPugilist" && d.CardSource != null && d.CardSource.Owner != null && d.CardSource.Owner.Identifier == "Fanatic").Count() >= 2)
                     {
-                        if (Journal.DestroyCardEntries().Where(d => d.Card.Identifier == "RelicSpirit" && d.CardSource.Owner.Identifier == "Fanatic").Count() >= 2)
+                        if (Journal.DestroyCardEntries().Where(d => d.Card.Identifier == "RelicSpirit" && d.CardSource != null && d.CardSource.Owner != null && d.CardSource.Owner.Identifier == "Fanatic").Count() >= 2)
                         {
                             IsUnlocked = true;
                         }
