@@ -56,7 +56,7 @@ namespace Handelabra.Sentinels.Engine.Controller
 
             NewTurnTaker = GameController.Game.ReplaceTurnTaker(OldTurnTaker, NewTurnTakerIdentifier, NewTurnTakerPromoIdentifier);
 
-            Log.Debug(LogName.GameController, OldTurnTaker.Name + " is replaced with " + NewTurnTaker.CharacterCard.Title + "!");
+            Log.Debug(LogName.GameController, OldTurnTaker.Name + " is replaced with " + (NewTurnTaker != null && NewTurnTaker.CharacterCard != null ? NewTurnTaker.CharacterCard.Title : NewTurnTakerIdentifier) + "!");
 
             if (NewTurnTaker != null)
             {
@@ -80,7 +80,7 @@ namespace Handelabra.Sentinels.Engine.Controller
                 }
 
                 // Move the play area to the new turn taker
-                OldTurnTaker.PlayArea.Cards.ForEach(c => { OldTurnTaker.MoveCard(c, NewTurnTaker.PlayArea); });
+                OldTurnTaker.PlayArea.Cards.ToList().ForEach(c => { OldTurnTaker.MoveCard(c, NewTurnTaker.PlayArea); });
 
                 // Send all ani  attachments (attached to cards owned by other systems) to trash
                 foreach (Card card in OldTurnTaker.GetAllCards()
