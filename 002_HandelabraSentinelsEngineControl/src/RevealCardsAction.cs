@@ -28,8 +28,7 @@ namespace Handelabra.Sentinels.Engine.Controller
             this.RevealCardsUntil = revealCardsUntil;
             this.NumberOfMatches = numberOfMatches;
             // MatchingCards is only created by the constructors that take a criterion. With the
-            // count constructors it is null, so FoundMatchingCards and NonMatchingCards throw
-            // there.
+            // count constructors it is null, so FoundMatchingCards throws there.
             this.MatchingCards = new List<Card>();
             this.FromBottom = fromBottom;
             this.RevealedCardDisplay = revealedCardsDisplay;
@@ -61,7 +60,7 @@ namespace Handelabra.Sentinels.Engine.Controller
         /// Returns a copied list, so it stays stable while cards are added to or removed from the
         /// revealed list.
         /// </summary>
-        public IEnumerable<Card> NonMatchingCards { get { return this.RevealedCards.Where(card => !MatchingCards.Contains(card)).ToList(); } }
+        public IEnumerable<Card> NonMatchingCards { get { return this.RevealedCards.Where(card => MatchingCards == null || !MatchingCards.Contains(card)).ToList(); } }
 
         public int? NumberOfCards { get; private set; }
 
