@@ -10,14 +10,14 @@ namespace Handelabra.Sentinels.Engine.Controller.RookCity
 	{
 		public FallingStatuaryCardController(Card card, TurnTakerController turnTakerController) : base(card, turnTakerController)
 		{
-			this.SpecialStringMaker.ShowLowestHP(2, null, null, null);
+			this.SpecialStringMaker.ShowLowestHP(1, () => 2, null, null);
 		}
 
 		public override IEnumerator Play()
 		{
 			// Deals 3 projectile damage to the 2 targets with the lowest HP. Any target can be
 			// hit, including heroes, villains and environment cards.
-			IEnumerator coroutine = this.DealDamageToLowestHP(base.Card, 2, (Card c) => true ,3, DamageType.Projectile, true, false, null, 1, null, null);
+			IEnumerator coroutine = this.DealDamageToLowestHP(base.Card, 1, (Card c) => true ,3, DamageType.Projectile, true, false, null, 2, null, null);
 			if (base.UseUnityCoroutines)
 			{
 				yield return this.GameController.StartCoroutine(coroutine);
