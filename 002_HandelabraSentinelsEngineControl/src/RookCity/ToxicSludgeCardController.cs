@@ -28,7 +28,7 @@ namespace Handelabra.Sentinels.Engine.Controller.RookCity
         /// </summary>
         private IEnumerator DealDamageTwiceResponse(PhaseChangeAction action)
         {
-            IEnumerator coroutine = DealDamage(this.Card, (Card c) => c.HitPoints.Value >= 5, 2, DamageType.Toxic);
+            IEnumerator coroutine = DealDamage(this.Card, (Card c) => c.HitPoints.Value >= 10, 2, DamageType.Toxic);
             IEnumerator coroutine2 = DealDamage(this.Card, (Card c) => c.HitPoints.Value >= 10, 3, DamageType.Toxic);
             // Both branches run the two hits in the same order. The Unity branch yields to the
             // engine between them, and the other branch runs each one to completion inline.
@@ -66,8 +66,8 @@ namespace Handelabra.Sentinels.Engine.Controller.RookCity
             {
                 // One destroy choice is offered per recorded discard, made by the player who
                 // discarded. The guard above only checks that the total discarded is above zero,
-                // so entries that did not discard may still be in this list.
-                var discards = storedResults.Select(d => d.HeroTurnTakerController);
+                // so entries that did not discard are filtered out here.
+                var discards = storedResults.Where(d => d.WasCardDiscarded).Select(d => d.HeroTurnTakerController);
                 foreach (var discard in discards)
                 {
                     // The destroy is optional, and any environment card may be picked, including
