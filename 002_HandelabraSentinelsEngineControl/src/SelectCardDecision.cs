@@ -6,8 +6,8 @@ using Handelabra.Sentinels.Engine.Model;
 namespace Handelabra.Sentinels.Engine.Controller
 {
     /// <summary>
-    /// A choice of one card among Choices. The order of OriginalChoices is kept so Index stays
-    /// stable as the filters change.
+    /// A choice of one card among Choices. Index is a position in the filtered Choices, the
+    /// list that ChooseIndex reads.
     /// </summary>
     public class SelectCardDecision : DecisionBase
     {
@@ -19,8 +19,8 @@ namespace Handelabra.Sentinels.Engine.Controller
         {
             SelectionType = type;
             Choices = choices;
-            // This snapshot ignores AdditionalCriteria and visibility, and Index prefers it. Index
-            // is therefore a position in the unfiltered list whenever the card is in it.
+            // This snapshot ignores AdditionalCriteria and visibility. Index falls back to it only
+            // when the card is not in the filtered Choices.
             OriginalChoices = choices.ToList();
             IsOptional = isOptional;
             AdditionalCriteria = additionalCriteria;
@@ -64,13 +64,13 @@ namespace Handelabra.Sentinels.Engine.Controller
                 // case also logs a warning.
                 if (SelectedCard != null)
                 {
-                    if (this.OriginalChoices.Contains(SelectedCard))
-                    {
-                        return this.OriginalChoices.IndexOf(SelectedCard);
-                    }
-                    else if (this.Choices.Contains(SelectedCard))
+                    if (this.Choices.Contains(SelectedCard))
                     {
                         return this.Choices.IndexOf(SelectedCard);
+                    }
+                    else if (this.OriginalChoices.Contains(SelectedCard))
+                    {
+                        return this.OriginalChoices.IndexOf(SelectedCard);
                     }
                     else
                     {
