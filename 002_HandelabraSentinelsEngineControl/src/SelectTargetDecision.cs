@@ -97,8 +97,8 @@ namespace Handelabra.Sentinels.Engine.Controller
             get
             {
                 // DynamicAmount is non-null whenever Amount has a value, so this branch also
-                // covers fixed amounts; DamageType must be set here or Value throws.
-                if (DynamicAmount != null)
+                // covers fixed amounts; DamageType is checked before its Value is read.
+                if (DynamicAmount != null && DamageType != null)
                 {
                     return new DealDamageAction(CardSource, DamageSource, null, DynamicAmount, DamageType.Value, IsIrreducible, AddStatusEffect, StoredResultsAction);
                 }
