@@ -38,9 +38,9 @@ namespace Handelabra.Sentinels.Engine.Controller.SkyScraper
 				// if the target is still there
 				if (nextTo.IsInPlayAndHasGameText)
 				{
-					// Heroes and the target itself are excluded, so the second 2 psychic damage
-					// only goes to non-hero targets.
-					coroutine = this.SelectTargetAndDealDamage(nextTo, 2, DamageType.Psychic, false, true, c => (!(c.IsHero) && c != nextTo));
+					// The target itself is excluded, so the second 2 psychic damage
+					// goes to another target.
+					coroutine = this.SelectTargetAndDealDamage(nextTo, 2, DamageType.Psychic, false, true, c => (c != nextTo));
 					if (base.UseUnityCoroutines)
 					{
 						yield return this.GameController.StartCoroutine(coroutine);
