@@ -55,15 +55,31 @@ namespace Handelabra.Sentinels.Engine.Controller.SkyScraper
 			// if there were any, deal projectile and fire damage to up to that many targets
 			if (storedDestroyed > 0)
 			{
-				List<DealDamageAction> damageActions = new List<DealDamageAction>();
-				// The two templates carry amount 2 whatever X is; X only sets the most targets
-				// they can hit, from 0 to storedDestroyed.
-				damageActions.Add(new DealDamageAction(this.GetCardSource(null), new DamageSource(this.GameController, this.CharacterCard), null, 2, DamageType.Projectile, false, null, null, null, false));
-				damageActions.Add(new DealDamageAction(this.GetCardSource(null), new DamageSource(this.GameController, this.CharacterCard), null, 2, DamageType.Fire, false, null, null, null, false));
+				// Each point of damage goes to a target chosen in turn: X points of projectile
+				// damage, then X points of fire damage, in any combination.
+				int points = 2 * storedDestroyed;
+				for (int n = 0; n < points; n++)
+				{
+					List<DealDamageAction> damageActions = new List<DealDamageAction>();
+					DamageType damageType = n < storedDestroyed ? DamageType.Projectile : DamageType.Fire;
+					damageActions.Add(new DealDamageAction(this.GetCardSource(null), new DamageSource(this.GameController, this.CharacterCard), null, 1, damageType, false, null, null, null, false));
 
-				// Example: destroying 3 links allows up to 3 targets, each taking 2 projectile and
-				// 2 fire damage.
-				coroutine = this.SelectTargetsAndDealMultipleInstancesOfDamage(damageActions, null, null, new int?(0), new int?(storedDestroyed), false);
+					// Example: destroying 3 links gives 3 projectile and 3 fire damage to split.
+					coroutine = this.SelectTargetsAndDealMultipleInstancesOfDamage(damageActions, null, null, new int?(1), new int?(1), false);
+					// the last selection is run below
+					if (n < points - 1)
+					{
+						if (UseUnityCoroutines)
+						{
+							yield return this.GameController.StartCoroutine(coroutine);
+						}
+						else
+						{
+							this.GameController.ExhaustCoroutine(coroutine);
+							yield return null;
+						}
+					}
+				}
 			}
 			else // otherwise send a message
 			{
