@@ -474,7 +474,7 @@ namespace Handelabra.Sentinels.Engine.Controller.SkyScraper
                 List<Card> whatsHappening = new List<Card>();
                 // This card is shown to the player as the source of the choice.
                 whatsHappening.Add(this.Card);
-                powerCoroutine = this.SelectAndPerformFunction(this.DecisionMaker, functions, forced, null, null, "There are no links in play and no character card to switch to.", whatsHappening);
+                powerCoroutine = this.SelectAndPerformFunction(this.DecisionMaker, functions, !forced, null, null, "There are no links in play and no character card to switch to.", whatsHappening);
                 if (base.UseUnityCoroutines)
                 {
                     yield return base.GameController.StartCoroutine(powerCoroutine);
