@@ -179,17 +179,21 @@ namespace Handelabra.Sentinels.Engine.Controller
         {
             Func<Card, bool> hasHpCriteria = (Card c) => c.IsInPlayAndHasGameText && c.IsTarget && targetCriteria(c);
             List<string> targetHP = new List<string>();
-            foreach (Card item in _cardController.FindCardsWhere(hasHpCriteria, false))
+            Func<List<string>> refreshTargetHP = delegate
             {
-                targetHP.Add(item.Title + " has " + item.HitPoints.Value + " HP");
-            }
-            // Hit points are read once, when this method runs, not each time the string is shown.
-            // The list is captured by the lambda, so later HP changes or new targets are not
-            // reflected.
-            SpecialString retval = AddSpecialString(() => targetHP.ToCommaList() + ".", showInEffectsList, relatedCards);
-            // Hides the string when no target matched at registration, rather than showing a lone
+                targetHP.Clear();
+                foreach (Card item in _cardController.FindCardsWhere(hasHpCriteria, false))
+                {
+                    targetHP.Add(item.Title + " has " + item.HitPoints.Value + " HP");
+                }
+                return targetHP;
+            };
+            // Hit points are read each time the string is shown, so HP changes and new targets
+            // are reflected.
+            SpecialString retval = AddSpecialString(() => refreshTargetHP().ToCommaList() + ".", showInEffectsList, relatedCards);
+            // Hides the string when no target currently matches, rather than showing a lone
             // ".".
-            retval.Condition = () => targetHP.Count() > 0;
+            retval.Condition = () => refreshTargetHP().Count() > 0;
             return retval;
         }
 
@@ -505,13 +509,12 @@ namespace Handelabra.Sentinels.Engine.Controller
                     damageString = damageTypeCriteria.Description + " damage";
                 }
 
-                // When thisTurn is false the text says "this round", even if neither thisRound nor
-                // thisTurn was set.
+                // When thisTurn is false and thisRound is set, the text says "this round".
                 string roundOrTurnString = "";
                 if (thisTurn) 
                 {
                     roundOrTurnString = " this turn";
-                } else
+                } else if (thisRound)
                 {
                     roundOrTurnString = " this round";
                 }

@@ -15,7 +15,7 @@ namespace Handelabra.Sentinels.Engine.Controller.AbsoluteZero
         {
             // Shows the cold damage the character card has dealt so far, so the player can see the
             // backlash before using the power.
-            SpecialStringMaker.ShowDamageDealt(new LinqCardCriteria(CharacterCard), null, new LinqDamageTypeCriteria(d => d == DamageType.Cold, "cold"), true, () => true);
+            SpecialStringMaker.ShowDamageDealt(new LinqCardCriteria(CharacterCard), null, new LinqDamageTypeCriteria(d => d == DamageType.Cold, "cold"), true, () => true, thisTurn: true);
         }
 
         public override IEnumerator UsePower(int index = 0)
