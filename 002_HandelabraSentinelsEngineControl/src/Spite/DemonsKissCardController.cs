@@ -27,9 +27,9 @@ namespace Handelabra.Sentinels.Engine.Controller.Spite
 
         private IEnumerator DealInfernalDamageResponse(PhaseChangeAction phaseChange)
         {
-            // Deals 1 infernal damage to non-villain targets selected through the shared helper;
+            // Deals 1 infernal damage to one selected non-villain target;
             // this can include environment targets, not just heroes.
-            IEnumerator rountine = DealDamage(CharacterCard, (Card c) => !c.IsVillain, 1, DamageType.Infernal);
+            IEnumerator rountine = GameController.SelectTargetsAndDealDamage(DecisionMaker, new DamageSource(GameController, CharacterCard), 1, DamageType.Infernal, 1, false, 1, additionalCriteria: (Card c) => !c.IsVillain, cardSource: GetCardSource());
             if (UseUnityCoroutines)
             {
                 yield return GameController.StartCoroutine(rountine);
