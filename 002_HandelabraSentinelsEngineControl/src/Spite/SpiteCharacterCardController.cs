@@ -153,7 +153,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Spite
         private IEnumerator StartOfTurnCheckIfShouldFlipResponse(PhaseChangeAction phaseChange)
         {
             //if 5 drugs, flip to spite
-            if (GameController.FindCardsWhere((Card c) => c.IsInPlayAndHasGameText && c.IsDrug, true).Count() == 5)
+            if (GameController.FindCardsWhere((Card c) => c.IsInPlayAndHasGameText && c.IsDrug, true).Count() >= 5)
             {
                 IEnumerator coroutine = FlipCard(CharacterCardController, null, false, false);
                 if (UseUnityCoroutines)
