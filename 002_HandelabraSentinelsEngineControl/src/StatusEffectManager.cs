@@ -36,8 +36,8 @@ namespace Handelabra.Sentinels.Engine.Controller
 
             // Pre-creating a list for every enum value means the indexers in
             // AddStatusEffectController and RemoveStatusEffectController cannot throw
-            // KeyNotFoundException. RemoveAllStatusEffectControllers clears this dictionary and
-            // does not refill it.
+            // KeyNotFoundException. RemoveAllStatusEffectControllers empties these lists but keeps
+            // their keys.
             foreach (var a in Enum.GetValues(typeof(CardControllerListType)))
             {
                 _statusEffectControllerList.Add((CardControllerListType)a, new List<StatusEffectController>());
@@ -1738,14 +1738,17 @@ namespace Handelabra.Sentinels.Engine.Controller
 		}
 
         /// <summary>
-        /// The controller dictionary is left empty afterwards, so a later AddStatusEffectController
-        /// for an ActivateEffect would throw on the missing key.
+        /// The keyed lists are emptied but their keys stay, so later adds and removes still find
+        /// them.
         /// </summary>
         public void RemoveAllStatusEffectControllers()
         {
 			GameController.Game.RemoveAllStatusEffects();
             _statusEffectControllers.Clear();
-            _statusEffectControllerList.Clear();
+            foreach (var list in _statusEffectControllerList.Values)
+            {
+                list.Clear();
+            }
         }
 
         private bool UseUnityCoroutines { get { return GameController.UseUnityCoroutines; } }
