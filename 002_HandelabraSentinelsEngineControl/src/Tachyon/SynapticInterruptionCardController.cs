@@ -29,10 +29,10 @@ namespace Handelabra.Sentinels.Engine.Controller.Tachyon
 
         public override void AddTriggers()
         {
-            // Runs before any damage of 3 or more to the character card; the amount is read before
-            // the damage resolves.
+            // Runs before any damage of 3 or more to the character card during Tachyon's turn; the amount
+            // is read before the damage resolves.
             AddTrigger(
-                (DealDamageAction dealDamage) => dealDamage.Target == CharacterCard && dealDamage.Amount >= 3,
+                (DealDamageAction dealDamage) => dealDamage.Target == CharacterCard && dealDamage.Amount >= 3 && Game.ActiveTurnTaker == TurnTaker,
                 RedirectAndDestroyResponse,
                 TriggerType.RedirectDamage,
                 TriggerTiming.Before,
