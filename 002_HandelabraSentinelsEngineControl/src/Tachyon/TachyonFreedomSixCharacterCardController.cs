@@ -24,7 +24,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Tachyon
             {
                 case 0:
                     //One player may draw a card now.
-                    IEnumerator drawCardE = base.SelectHeroToDrawCard(this.HeroTurnTakerController, false, false, false, null, null, null);
+                    IEnumerator drawCardE = base.SelectHeroToDrawCard(this.HeroTurnTakerController, false, true, false, null, null, null);
                     if (base.UseUnityCoroutines)
                     {
                         yield return base.GameController.StartCoroutine(drawCardE);
@@ -37,7 +37,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Tachyon
                     break;
                 case 1:
                     //One player may play a card now.
-                    IEnumerator playCardE = base.SelectHeroToPlayCard(this.HeroTurnTakerController, false, false, false, null, null, null, false, true);
+                    IEnumerator playCardE = base.SelectHeroToPlayCard(this.HeroTurnTakerController, false, true, false, null, null, null, false, true);
                     if (base.UseUnityCoroutines)
                     {
                         yield return base.GameController.StartCoroutine(playCardE);
@@ -50,9 +50,9 @@ namespace Handelabra.Sentinels.Engine.Controller.Tachyon
                     break;
                 //Select a player and shuffle their trash into their deck.
                 case 2:
-                    // Any turn taker may be chosen here, not only heroes.
+                    // Only hero turn takers may be chosen here.
                     List<SelectTurnTakerDecision> storedResults = new List<SelectTurnTakerDecision>();
-                    IEnumerator select = SelectTurnTaker(this.HeroTurnTakerController, SelectionType.TurnTaker, storedResults);
+                    IEnumerator select = SelectTurnTaker(this.HeroTurnTakerController, SelectionType.TurnTaker, storedResults, additionalCriteria: (TurnTaker tt) => tt.IsHero);
                     if (base.UseUnityCoroutines)
                     {
                         yield return base.GameController.StartCoroutine(select);
