@@ -46,7 +46,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Tempest
 
                 case 2:
                     // Every player discards the top card of their own deck.
-                    IEnumerator discardE = DiscardTopCards(this.DecisionMaker, new LinqTurnTakerCriteria(), (TurnTaker tt) => tt.Deck, 1, null, null, null, null, base.TurnTaker);
+                    IEnumerator discardE = DiscardTopCards(this.DecisionMaker, new LinqTurnTakerCriteria((TurnTaker tt) => tt.IsHero), (TurnTaker tt) => tt.Deck, 1, null, null, null, null, base.TurnTaker);
                     if (UseUnityCoroutines)
                     {
                         yield return this.GameController.StartCoroutine(discardE);
