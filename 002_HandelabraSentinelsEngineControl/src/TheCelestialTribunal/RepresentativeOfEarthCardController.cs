@@ -96,6 +96,10 @@ namespace Handelabra.Sentinels.Engine.Controller.TheCelestialTribunal
 		{
 			//When this card leaves play, the card next to it returns to its box.
 			Card votingCard = base.Card.NextToLocation.TopCard;
+			if (votingCard == null)
+			{
+				yield break;
+			}
 
 			TurnTakerController env = TurnTakerController;
 
