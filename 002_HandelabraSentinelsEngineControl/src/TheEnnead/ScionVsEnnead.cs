@@ -234,8 +234,8 @@ namespace Handelabra.Sentinels.Engine.Controller.TheEnnead
     
 
     /// <summary>
-    /// The highest-HP villain target deals H - 2 fire damage to every hero target, even though the
-    /// card text says only one target.
+    /// The highest-HP villain target deals H - 2 fire damage to the single hero target with the
+    /// highest HP.
     /// </summary>
     public class SunsFuryCardController : CardController
     {
@@ -247,7 +247,7 @@ namespace Handelabra.Sentinels.Engine.Controller.TheEnnead
         public override IEnumerator Play()
         {
             //Deal 1 target with the Highest HP {H - 2} Fire damage.
-            IEnumerator coroutine = DealDamage(null, (Card c) => c.IsHero, H - 2, DamageType.Fire, false, false, null, null, null, false, null, new TargetInfo(HighestLowestHP.HighestHP, 1, 1, new LinqCardCriteria((Card c) => c.IsVillain, "The villain target with the highest HP")));
+            IEnumerator coroutine = DealDamageToHighestHP(null, 1, (Card c) => c.IsHero, H - 2, DamageType.Fire, false, false, null, 1, null, new TargetInfo(HighestLowestHP.HighestHP, 1, 1, new LinqCardCriteria((Card c) => c.IsVillain, "The villain target with the highest HP")));
 
             if (UseUnityCoroutines)
             {
