@@ -17,7 +17,7 @@ namespace Handelabra.Sentinels.Engine.Controller.TheFinalWasteland
 		public override void AddTriggers()
 		{
             //At the end of the environment turn, this card deals 1 target 1 melee damage.
-            base.AddDealDamageAtEndOfTurnTrigger(this.TurnTaker, base.Card, (Card c) => c != base.Card, TargetType.All, 1, DamageType.Melee, false, false, 1, 1, null, null);
+            base.AddDealDamageAtEndOfTurnTrigger(this.TurnTaker, base.Card, (Card c) => c != base.Card, TargetType.SelectTarget, 1, DamageType.Melee, false, false, 1, 1, null, null);
 		}
 	}
 }
