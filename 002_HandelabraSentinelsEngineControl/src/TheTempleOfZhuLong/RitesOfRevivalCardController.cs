@@ -88,6 +88,7 @@ namespace Handelabra.Sentinels.Engine.Controller.TheTempleOfZhuLong
                     var expire = new CannotDealDamageStatusEffect();
                     expire.SourceCriteria.IsSpecificCard = unincapped.CardWithoutReplacements;
                     expire.TargetCriteria.IsEnvironment = true;
+                    expire.UntilCardLeavesPlay(Card);
 
                     IEnumerator addStatus = AddStatusEffect(expire);
                     if (UseUnityCoroutines)
