@@ -54,7 +54,7 @@ namespace Handelabra.Sentinels.Engine.Controller.TheTempleOfZhuLong
             AddTrigger((RevealCardsAction r) => r.RevealedCards.Contains(Card), OnTopOfDeckResponse, TriggerType.PutIntoPlay, TriggerTiming.After, ActionDescription.Unspecified, false, true, null, true);
             // Plays by the environment or by this card itself are excluded so that its own
             // PlayCard calls do not trigger it again.
-            AddTrigger((PlayCardAction p) => p.CardToPlay == Card && !p.TurnTakerController.TurnTaker.IsEnvironment && (p.CardSource == null || p.CardSource.Card != Card), OnTopOfDeckResponse, TriggerType.PutIntoPlay, TriggerTiming.After, ActionDescription.Unspecified, false, true, null, true);
+            AddTrigger((PlayCardAction p) => p.CardToPlay == Card && !p.TurnTakerController.TurnTaker.IsEnvironment && (p.CardSource == null || p.CardSource.Card != Card), OnTopOfDeckResponse, TriggerType.PutIntoPlay, TriggerTiming.Before, ActionDescription.Unspecified, false, true, null, true);
             // When it was put into play from a hero deck by its own converted action, the owner
             // replaces that card by playing the next top or bottom card.
             AddTrigger((CompletedCardPlayAction c) => c.CardPlayed == Card && c.Origin.IsDeck && c.Origin.OwnerTurnTaker.IsHero && c.PlayCardAction.ActionSource != null && c.PlayCardAction.ActionSource == c.PlayCardAction, c => PlayTopCardOfDeck(FindTurnTakerController(c.Origin.OwnerTurnTaker), false, 1, false, null, null, null, c.IsPutIntoPlay, c.TurnTakerController.TurnTaker, c.PlayedFromBottom), TriggerType.PutIntoPlay, TriggerTiming.After, ActionDescription.Unspecified, false, true, null, true);
