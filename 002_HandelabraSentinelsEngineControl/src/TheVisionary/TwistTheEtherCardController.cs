@@ -115,11 +115,12 @@ namespace Handelabra.Sentinels.Engine.Controller.TheVisionary
                 }
             }
             // Outside pretend mode the stored decision and action are cleared, so a later damage
-            // event starts fresh. The Target field itself is kept.
+            // event starts fresh. The Target field is cleared as well.
             if (!this.GameController.PretendMode)
             {
                 this.SelectFunctionDecision = null;
                 this.DealDamageAction = null;
+                this.Target = null;
             }
         }
 
