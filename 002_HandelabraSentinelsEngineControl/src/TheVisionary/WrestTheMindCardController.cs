@@ -81,7 +81,7 @@ namespace Handelabra.Sentinels.Engine.Controller.TheVisionary
 
             // Only an actual selection counts. Declining leaves the counter at zero, so no
             // retaliation happens.
-            if (selectedTarget.Count() > 0 && selectedTarget.FirstOrDefault().SelectedCard != null)
+            if (!base.GameController.PretendMode && selectedTarget.Count() > 0 && selectedTarget.FirstOrDefault().SelectedCard != null)
             {
                 //The damage was redirected, flag the event
                 RedirectedDamage++;
