@@ -23,7 +23,7 @@ namespace Handelabra.Sentinels.Engine.Controller.TombOfAnubis
         {
             //If this card deals damage to itself, destroy it.
             ITrigger temp = this.AddTrigger<DealDamageAction>((DealDamageAction dd) => dd.CardSource.Card == base.Card && dd.DidDealDamage && 
-            dd.OriginalTarget == dd.Target, (DealDamageAction dd) => this.DestroyCard(Card), TriggerType.DestroyCard, TriggerTiming.After);
+            dd.Target == base.Card, (DealDamageAction dd) => this.DestroyCard(Card), TriggerType.DestroyCard, TriggerTiming.After);
             //Deal a hero target {H - 2} melee damage.
             IEnumerator e = SelectTargetAndDealDamage(base.Card, H - 2, DamageType.Melee, true, false, additionalCriteria: ((Card card) => card.IsHero));
             if (base.UseUnityCoroutines)
