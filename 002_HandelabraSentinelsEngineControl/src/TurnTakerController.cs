@@ -243,9 +243,8 @@ namespace Handelabra.Sentinels.Engine.Controller
         /// <returns></returns>
         public IEnumerable<CardController> GetCardControllersAtLocation(Model.Location location)
         {
-            // Builds new controllers on every call instead of returning those held in
-            // _cardControllers.
-            return from card in GetCardsAtLocation(location) select CardControllerFactory.CreateInstance(card, this);
+            // Returns the controllers held in _cardControllers for the cards at the location.
+            return from card in GetCardsAtLocation(location) select FindCardController(card);
         }
 
         /// <summary>
@@ -355,9 +354,8 @@ namespace Handelabra.Sentinels.Engine.Controller
         /// <returns></returns>
         public IEnumerable<Card> FindCardsWhere(Func<Card, bool> cardCriteria)
         {
-            // Despite the summary, this searches every card through GameController, not only this
-            // TurnTaker's cards.
-            return GameController.FindCardsWhere(cardCriteria);
+            // Searches only this TurnTaker's cards.
+            return TurnTaker.GetAllCards().Where(cardCriteria);
         }
 
         #endregion // Find cards with certain properties
