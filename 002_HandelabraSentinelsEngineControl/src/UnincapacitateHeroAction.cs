@@ -121,11 +121,10 @@ namespace Handelabra.Sentinels.Engine.Controller
                 // draw 2
                 if (wasIncapacitated)
                 {
-                    // Only null versus non-null matters here; the value is ignored and exactly the
-                    // top two cards always go to hand.
+                    // When a value is given, that many cards from the top of the deck go to hand.
                     if (PutCardsInHand != null)
                     {
-                        e = GameController.BulkMoveCards(card.TurnTakerController, hero.TurnTaker.Deck.GetTopCards(2), hero.ToHero().HeroTurnTaker.Hand, cardSource: CardSource);
+                        e = GameController.BulkMoveCards(card.TurnTakerController, hero.TurnTaker.Deck.GetTopCards(PutCardsInHand.Value), hero.ToHero().HeroTurnTaker.Hand, cardSource: CardSource);
                         if (UseUnityCoroutines)
                         {
                             yield return GameController.StartCoroutine(e);
