@@ -16,8 +16,8 @@ namespace Handelabra.Sentinels.Engine.Controller.WagnerMarsBase
 
         public override void AddTriggers()
 		{
-            // The predicate accepts every damage action, so no source can damage this card.
-            AddImmuneToDamageTrigger((DealDamageAction dealDamage) => true);
+            // The predicate accepts every damage action aimed at this card, so no source can damage this card.
+            AddImmuneToDamageTrigger((DealDamageAction dealDamage) => dealDamage.Target == this.Card);
             AddStartOfTurnTrigger((TurnTaker tt) => tt.IsHero, SkipTheirTurnToDestroyThisCardResponse, new TriggerType[]
             {
                 TriggerType.SkipTurn,
