@@ -190,5 +190,22 @@ namespace HandelabraSentinels.Tests
             Assert.True(PlayerPrefsX.GetBool(GameConstants.OpenHandsKey));
             UnityEngine.Object.Destroy(options);
         }
+
+        [Fact]
+        public void WeeklyScenarioKeepsItsVariantsWhenSetUpAgain()
+        {
+            var scenario = new Scenario();
+            scenario[Scenario.VillainsKey] = new List<object> { "Omnitron" };
+            scenario[Scenario.HeroesKey] = new List<object> { "Legacy", "Ra", "Haka" };
+            scenario[Scenario.EnvironmentsKey] = new List<object> { "RookCity" };
+            scenario[Scenario.VariantsKey] = new Dictionary<string, object> { { "Omnitron", "CosmicOmnitronCharacter" } };
+            var setUp = NewGameDataContainer.CreateInstance();
+
+            // As when the same weekly game is chosen a second time.
+            setUp.ConfigureWithScenario(scenario);
+            setUp.ConfigureWithScenario(scenario);
+
+            Assert.Equal("CosmicOmnitronCharacter", StartBoard(setUp).TurnTakers.First().CharacterCard.PromoIdentifierOrIdentifier);
+        }
     }
 }
