@@ -207,5 +207,11 @@ namespace HandelabraSentinels.Tests
 
             Assert.Equal("CosmicOmnitronCharacter", StartBoard(setUp).TurnTakers.First().CharacterCard.PromoIdentifierOrIdentifier);
         }
+
+        [Fact]
+        public void CoreAssetBundleIsLookedForInStreamingAssetsOnDesktop()
+        {
+            Assert.Equal(Path.Combine(Application.streamingAssetsPath, "Core-Standalone.unity3d"), DLCHelper.AssetBundlePathForExpansionIdentifier(ResourceHelper.CoreAssetBundleIdentifier));
+        }
     }
 }
