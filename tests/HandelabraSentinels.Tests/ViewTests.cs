@@ -213,5 +213,27 @@ namespace HandelabraSentinels.Tests
         {
             Assert.Equal(Path.Combine(Application.streamingAssetsPath, "Core-Standalone.unity3d"), DLCHelper.AssetBundlePathForExpansionIdentifier(ResourceHelper.CoreAssetBundleIdentifier));
         }
+
+        [Fact]
+        public void WeeklyGameWithNoVillainStillShowsItsButtons()
+        {
+            var scenario = new Scenario();
+            scenario[Scenario.HeroesKey] = new List<object> { "Legacy", "Ra", "Haka" };
+            scenario[Scenario.EnvironmentsKey] = new List<object> { "RookCity" };
+            scenario.SaveAsync().Wait();
+            var periodical = new Periodical();
+            periodical[Periodical.ScenarioKey] = scenario;
+            periodical.SaveAsync().Wait();
+            var view = new GameObject("PeriodicalView").AddComponent<PeriodicalView>();
+            view.LargeVillainTexture = new GameObject("LargeVillain").AddComponent<UITexture>();
+            view.NewGameLabel = new GameObject("NewGame").AddComponent<UILabel>();
+
+            view.ConfigureWithPeriodical(periodical);
+
+            Assert.Equal("New Game", view.NewGameLabel.text);
+            UnityEngine.Object.Destroy(view.gameObject);
+            UnityEngine.Object.Destroy(view.LargeVillainTexture.gameObject);
+            UnityEngine.Object.Destroy(view.NewGameLabel.gameObject);
+        }
     }
 }
