@@ -235,5 +235,19 @@ namespace HandelabraSentinels.Tests
             UnityEngine.Object.Destroy(view.LargeVillainTexture.gameObject);
             UnityEngine.Object.Destroy(view.NewGameLabel.gameObject);
         }
+
+        [Fact]
+        public void CardSelectionWithNoChoicesStillGetsAPresentation()
+        {
+            var consoleGame = new ConsoleGame(new[] { "BaronBlade", "Legacy", "Ra", "Tachyon", "Megalopolis" }, 5, TextWriter.Null);
+            var gameController = consoleGame.GameController;
+            var legacy = gameController.FindHeroTurnTakerController(gameController.FindTurnTakerController("Legacy").TurnTaker.ToHero());
+            var decision = new Handelabra.Sentinels.Engine.Controller.SelectCardDecision(gameController, legacy, Handelabra.Sentinels.Engine.Controller.SelectionType.PlayCard, new Card[0]);
+
+            var presentation = new UIDecisionPresentation(decision, new[] { decision });
+
+            Assert.Null(presentation.CardChoices);
+            Assert.Equal(DecisionPresentationStyle.Window, presentation.PresentationStyle);
+        }
     }
 }
