@@ -249,5 +249,20 @@ namespace HandelabraSentinels.Tests
             Assert.Null(presentation.CardChoices);
             Assert.Equal(DecisionPresentationStyle.Window, presentation.PresentationStyle);
         }
+
+        [Fact]
+        public void HandSortsACardViewWithoutACardAfterTheOthers()
+        {
+            var consoleGame = new ConsoleGame(new[] { "BaronBlade", "Legacy", "Ra", "Tachyon", "Megalopolis" }, 5, TextWriter.Null);
+            var table = new GameObject("Hand").AddComponent<UIHandTable>();
+            var empty = new GameObject("Empty").AddComponent<UICardView>();
+            empty.transform.parent = table.transform;
+            var held = new GameObject("Held").AddComponent<UICardView>();
+            held.transform.parent = table.transform;
+            held.Card = consoleGame.GameController.FindCardController("LegacyCharacter").Card;
+
+            Assert.Equal(new[] { held.transform, empty.transform }, table.GetChildList());
+            UnityEngine.Object.Destroy(table.gameObject);
+        }
     }
 }
