@@ -100,5 +100,34 @@ namespace HandelabraSentinels.Tests
             Assert.True(game.GameController.IsGameOver);
             Assert.Equal(EndingResult.PrematureDefeat, game.GameController.GameOverEndingResult);
         }
+
+        private static Card PutCitizenIntoPlay(GameController gameController, string identifier)
+        {
+            Card card = gameController.FindCardController(identifier).Card;
+            if (!card.IsInPlay)
+            {
+                gameController.ExhaustCoroutine(gameController.PlayCard(gameController.FindTurnTakerController("CitizenDawn"), card, true));
+            }
+            return card;
+        }
+
+        [Fact]
+        public void CitizenTruthIsImmuneToDamageButOtherVillainTargetsAreNot()
+        {
+            var game = new ConsoleGame(new[] { "CitizenDawn", "Legacy", "Ra", "Tachyon", "Megalopolis" }, 1, TextWriter.Null);
+            GameController gameController = game.GameController;
+            Card truth = PutCitizenIntoPlay(gameController, "CitizenTruth");
+            Card dawn = gameController.FindTurnTakerController("CitizenDawn").CharacterCard;
+            var ra = new DamageSource(gameController, gameController.FindCardController("RaCharacter").Card);
+            int dawnHitPoints = dawn.HitPoints.Value;
+            int truthHitPoints = truth.HitPoints.Value;
+
+            gameController.ExhaustCoroutine(gameController.DealDamage(ra, dawn, 3, DamageType.Fire));
+            gameController.ExhaustCoroutine(gameController.DealDamage(ra, truth, 3, DamageType.Fire));
+
+            Assert.True(dawn.HitPoints.Value < dawnHitPoints);
+            Assert.Equal(truthHitPoints, truth.HitPoints.Value);
+        }
+
     }
 }
