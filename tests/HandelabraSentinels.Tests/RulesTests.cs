@@ -129,5 +129,20 @@ namespace HandelabraSentinels.Tests
             Assert.Equal(truthHitPoints, truth.HitPoints.Value);
         }
 
+        [Fact]
+        public void CitizenDareIncreasesOnlyItsOwnDamageToHeroes()
+        {
+            var game = new ConsoleGame(new[] { "CitizenDawn", "Legacy", "Ra", "Tachyon", "Megalopolis" }, 1, TextWriter.Null);
+            GameController gameController = game.GameController;
+            Card dare = PutCitizenIntoPlay(gameController, "CitizenDare");
+            Card ra = gameController.FindCardController("RaCharacter").Card;
+            int raHitPoints = ra.HitPoints.Value;
+
+            gameController.ExhaustCoroutine(gameController.DealDamage(new DamageSource(gameController, gameController.FindCardController("LegacyCharacter").Card), ra, 2, DamageType.Melee));
+            Assert.Equal(raHitPoints - 2, ra.HitPoints.Value);
+
+            gameController.ExhaustCoroutine(gameController.DealDamage(new DamageSource(gameController, dare), ra, 1, DamageType.Melee));
+            Assert.Equal(raHitPoints - 4, ra.HitPoints.Value);
+        }
     }
 }
