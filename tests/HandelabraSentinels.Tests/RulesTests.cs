@@ -144,5 +144,19 @@ namespace HandelabraSentinels.Tests
             gameController.ExhaustCoroutine(gameController.DealDamage(new DamageSource(gameController, dare), ra, 1, DamageType.Melee));
             Assert.Equal(raHitPoints - 4, ra.HitPoints.Value);
         }
+
+        [Fact]
+        public void FlyingAssaultHitsOnlyTheHeroTargetWithTheHighestHP()
+        {
+            var game = new ConsoleGame(new[] { "IronLegacy", "Legacy", "Ra", "Tachyon", "Haka", "Megalopolis" }, 1, TextWriter.Null);
+            GameController gameController = game.GameController;
+            var hitPointsBefore = gameController.FindCardsWhere(c => c.IsHero && c.IsTarget && c.IsInPlay).ToDictionary(c => c, c => c.HitPoints);
+            Card flyingAssault = gameController.FindCardsWhere(c => c.Identifier == "FlyingAssault").First();
+
+            gameController.ExhaustCoroutine(gameController.PlayCard(gameController.FindTurnTakerController("IronLegacy"), flyingAssault));
+
+            Assert.Equal(4, hitPointsBefore.Count);
+            Assert.Equal(1, hitPointsBefore.Count(p => p.Key.HitPoints < p.Value));
+        }
     }
 }
