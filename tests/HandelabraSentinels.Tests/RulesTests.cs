@@ -158,5 +158,19 @@ namespace HandelabraSentinels.Tests
             Assert.Equal(4, hitPointsBefore.Count);
             Assert.Equal(1, hitPointsBefore.Count(p => p.Key.HitPoints < p.Value));
         }
+
+        [Fact]
+        public void SelectedTargetsAreDealtDamageFromACardWithoutACardSource()
+        {
+            var game = new ConsoleGame(new[] { "BaronBlade", "Legacy", "Ra", "Tachyon", "Megalopolis" }, 1, TextWriter.Null);
+            GameController gameController = game.GameController;
+            HeroTurnTakerController legacy = gameController.FindTurnTakerController("Legacy").ToHero();
+            Card ra = gameController.FindTurnTakerController("Ra").CharacterCard;
+            int hitPointsBefore = ra.HitPoints.Value;
+
+            gameController.ExhaustCoroutine(gameController.SelectTargetsAndDealDamage(legacy, new DamageSource(gameController, legacy.CharacterCard), 2, DamageType.Melee, 1, false, 1, additionalCriteria: c => c == ra));
+
+            Assert.Equal(hitPointsBefore - 2, ra.HitPoints.Value);
+        }
     }
 }
