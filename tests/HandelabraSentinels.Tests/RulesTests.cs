@@ -172,5 +172,19 @@ namespace HandelabraSentinels.Tests
 
             Assert.Equal(hitPointsBefore - 2, ra.HitPoints.Value);
         }
+
+        [Fact]
+        public void InvertedDamageTypeCriteriaExcludeEveryListedType()
+        {
+            var criteria = new DamageTypeCriteria();
+            criteria.invertTypes = true;
+            criteria.AddType(DamageType.Fire);
+            criteria.AddType(DamageType.Cold);
+            var matches = criteria.GetExpression();
+
+            Assert.False(matches(DamageType.Fire));
+            Assert.False(matches(DamageType.Cold));
+            Assert.True(matches(DamageType.Melee));
+        }
     }
 }
