@@ -186,5 +186,18 @@ namespace HandelabraSentinels.Tests
             Assert.False(matches(DamageType.Cold));
             Assert.True(matches(DamageType.Melee));
         }
+
+        [Fact]
+        public void CardPlayedNextToAHeroIsJournaledAsOneMove()
+        {
+            var game = new ConsoleGame(new[] { "PlagueRat", "Legacy", "Ra", "Tachyon", "Megalopolis" }, 1, TextWriter.Null);
+            var plagueRat = game.GameController.FindTurnTakerController("PlagueRat");
+            Card infection = plagueRat.TurnTaker.GetAllCards().First(c => c.Identifier == "Infection" && !c.IsInPlay);
+
+            game.GameController.ExhaustCoroutine(game.GameController.PlayCard(plagueRat, infection));
+
+            Assert.True(infection.Location.IsNextToCard);
+            Assert.Single(game.GameController.Game.Journal.MoveCardEntries(), e => e.Card == infection && e.ToLocation.IsNextToCard);
+        }
     }
 }
