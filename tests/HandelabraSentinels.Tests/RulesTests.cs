@@ -199,5 +199,19 @@ namespace HandelabraSentinels.Tests
             Assert.True(infection.Location.IsNextToCard);
             Assert.Single(game.GameController.Game.Journal.MoveCardEntries(), e => e.Card == infection && e.ToLocation.IsNextToCard);
         }
+
+        [Fact]
+        public void RecordedCardChoiceReplaysToTheSameCard()
+        {
+            var game = new ConsoleGame(new[] { "BaronBlade", "Legacy", "Ra", "Tachyon", "Megalopolis" }, 1, TextWriter.Null);
+            var heroes = new[] { "LegacyCharacter", "RaCharacter", "TachyonCharacter" }.Select(i => game.GameController.FindCardController(i).Card).ToList();
+            var played = new SelectCardDecision(game.GameController, null, SelectionType.SelectTarget, heroes, additionalCriteria: c => c != heroes[0]);
+            played.SelectedCard = heroes[2];
+            var replayed = new SelectCardDecision(game.GameController, null, SelectionType.SelectTarget, heroes, additionalCriteria: c => c != heroes[0]);
+
+            replayed.ChooseIndex(played.Index.Value);
+
+            Assert.Equal(heroes[2], replayed.SelectedCard);
+        }
     }
 }
