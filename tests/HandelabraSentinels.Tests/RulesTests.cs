@@ -213,5 +213,16 @@ namespace HandelabraSentinels.Tests
 
             Assert.Equal(heroes[2], replayed.SelectedCard);
         }
+
+        [Fact]
+        public void KismetHoldingTheTalismanHitsOneHeroTargetAtTheStartOfHerTurn()
+        {
+            var game = new ConsoleGame(new[] { "Kismet", "Legacy", "Ra", "Tachyon", "Megalopolis" }, 1, TextWriter.Null);
+
+            game.PlayNextPhase();
+
+            Assert.Equal("Kismet", game.GameController.ActiveTurnTaker.Identifier);
+            Assert.Single(game.GameController.Game.Journal.DealDamageEntries(), e => e.SourceCard != null && e.SourceCard.Identifier == "KismetCharacter" && e.DamageType == DamageType.Psychic);
+        }
     }
 }
