@@ -224,5 +224,27 @@ namespace HandelabraSentinels.Tests
             Assert.Equal("Kismet", game.GameController.ActiveTurnTaker.Identifier);
             Assert.Single(game.GameController.Game.Journal.DealDamageEntries(), e => e.SourceCard != null && e.SourceCard.Identifier == "KismetCharacter" && e.DamageType == DamageType.Psychic);
         }
+
+        [Fact]
+        public void ExplosiveRevealDealsXProjectileAndXFireDamageInTotal()
+        {
+            var game = new ConsoleGame(new[] { "BaronBlade", "SkyScraper", "Legacy", "Ra", "Megalopolis" }, 1, TextWriter.Null);
+            GameController gameController = game.GameController;
+            TurnTakerController skyScraper = gameController.FindTurnTakerController("SkyScraper");
+            foreach (Card platform in gameController.FindCardsWhere(c => c.Identifier == "MobileDefensePlatform" && c.IsInPlay).ToList())
+            {
+                gameController.ExhaustCoroutine(gameController.DestroyCard(gameController.FindCardController(platform)));
+            }
+            Card link = skyScraper.TurnTaker.GetCardByIdentifier("MicroAssembler");
+            gameController.ExhaustCoroutine(gameController.PlayCard(skyScraper, link, true));
+            int before = gameController.Game.Journal.DealDamageEntries().Count();
+
+            gameController.ExhaustCoroutine(gameController.PlayCard(skyScraper, skyScraper.TurnTaker.GetCardByIdentifier("ExplosiveReveal")));
+
+            var damage = gameController.Game.Journal.DealDamageEntries().Skip(before).ToList();
+            Assert.False(link.IsInPlay);
+            Assert.Equal(1, damage.Where(e => e.DamageType == DamageType.Projectile).Sum(e => e.Amount));
+            Assert.Equal(1, damage.Where(e => e.DamageType == DamageType.Fire).Sum(e => e.Amount));
+        }
     }
 }
