@@ -246,5 +246,21 @@ namespace HandelabraSentinels.Tests
             Assert.Equal(1, damage.Where(e => e.DamageType == DamageType.Projectile).Sum(e => e.Amount));
             Assert.Equal(1, damage.Where(e => e.DamageType == DamageType.Fire).Sum(e => e.Amount));
         }
+
+        [Fact]
+        public void StatusEffectExpiresAfterAllStatusEffectControllersWereRemoved()
+        {
+            var game = new ConsoleGame(new[] { "BaronBlade", "Legacy", "Ra", "Tachyon", "Megalopolis" }, 1, TextWriter.Null);
+            GameController gameController = game.GameController;
+            var cardSource = new CardSource(gameController.FindCardController("RaCharacter"));
+            var effect = new ReduceDamageStatusEffect(1);
+            effect.UntilThisTurnIsOver(gameController.Game);
+            gameController.RemoveAllStatusEffectControllers();
+
+            gameController.ExhaustCoroutine(gameController.AddStatusEffect(effect, true, cardSource));
+            gameController.ExhaustCoroutine(gameController.ExpireStatusEffect(effect, cardSource));
+
+            Assert.DoesNotContain(effect, gameController.Game.StatusEffects);
+        }
     }
 }
