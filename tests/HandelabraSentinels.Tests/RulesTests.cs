@@ -262,5 +262,24 @@ namespace HandelabraSentinels.Tests
 
             Assert.DoesNotContain(effect, gameController.Game.StatusEffects);
         }
+
+        [Fact]
+        public void MeteorStormDoesNotPreventDamageToOtherTargets()
+        {
+            var game = new ConsoleGame(new[] { "BaronBlade", "Legacy", "Ra", "Tachyon", "WagnerMarsBase" }, 1, TextWriter.Null);
+            GameController gameController = game.GameController;
+            TurnTakerController environment = gameController.FindEnvironmentTurnTakerController();
+            Card meteorStorm = environment.TurnTaker.GetCardByIdentifier("MeteorStorm");
+            gameController.ExhaustCoroutine(gameController.PlayCard(environment, meteorStorm, true));
+            Card ra = gameController.FindCardController("RaCharacter").Card;
+            int hitPoints = ra.HitPoints.Value;
+
+            gameController.ExhaustCoroutine(gameController.DealDamage(new DamageSource(gameController, gameController.FindTurnTakerController("BaronBlade").CharacterCard), ra, 2, DamageType.Melee));
+            gameController.ExhaustCoroutine(gameController.DealDamage(new DamageSource(gameController, ra), meteorStorm, 2, DamageType.Fire));
+
+            Assert.True(meteorStorm.IsInPlay);
+            Assert.Equal(hitPoints - 2, ra.HitPoints.Value);
+            Assert.Equal(meteorStorm.MaximumHitPoints, meteorStorm.HitPoints);
+        }
     }
 }
