@@ -48,11 +48,11 @@ namespace Handelabra.Sentinels.View
 			Table.onCustomSort += delegate(Transform x, Transform y) {
 				if (x != null && y != null)
 				{
-					UICardView v1 = x.GetComponent<UICardView>();
-					UICardView v2 = y.GetComponent<UICardView>();
-					if (v1 != null && v2 != null && v1.Card != null && v2.Card != null)
+					UICardView viewX = x.GetComponent<UICardView>();
+					UICardView viewY = y.GetComponent<UICardView>();
+					if (viewX != null && viewY != null && viewX.Card != null && viewY.Card != null)
 					{
-						return SortCards(v1.Card, v2.Card);
+						return SortCards(viewX.Card, viewY.Card);
 					}
 				}
 				return 0;
@@ -119,35 +119,35 @@ namespace Handelabra.Sentinels.View
 				// Locked decks always come after playable ones, whatever sorting is chosen.
 				if (x1 && !y1) { return -1; }
 				if (!x1 && y1) { return 1; }
-				string name1 = t1.SortName;
-				string name2 = t2.SortName;
+				string sortNameX = t1.SortName;
+				string sortNameY = t2.SortName;
 				if (_deckSorting == GameConstants.DeckSorting.ByExpansion)
 				{
 
-					string e1 = t1.ExpansionIdentifier;
-					string e2 = t2.ExpansionIdentifier;
-					if (e1 == e2) { return name1.CompareTo(name2); }
-					if (e1 == null) { return -1; }
-					if (e2 == null) { return 1; }
-					if (_orderedIdentifiers.Contains(e1) && _orderedIdentifiers.Contains(e2))
+					string expansionX = t1.ExpansionIdentifier;
+					string expansionY = t2.ExpansionIdentifier;
+					if (expansionX == expansionY) { return sortNameX.CompareTo(sortNameY); }
+					if (expansionX == null) { return -1; }
+					if (expansionY == null) { return 1; }
+					if (_orderedIdentifiers.Contains(expansionX) && _orderedIdentifiers.Contains(expansionY))
 					{
-						int i1 = _orderedIdentifiers.IndexOf(e1);
-						int i2 = _orderedIdentifiers.IndexOf(e2);
-						return i1.CompareTo(i2);
+						int expansionIndexX = _orderedIdentifiers.IndexOf(expansionX);
+						int expansionIndexY = _orderedIdentifiers.IndexOf(expansionY);
+						return expansionIndexX.CompareTo(expansionIndexY);
 					}
 				}
 				else
 				{
 					if (_deckSorting == GameConstants.DeckSorting.ByComplexityDifficulty)
 					{
-						float? t1Value = cardX.Definition.Complexity ?? cardX.Definition.Difficulty;
-						float? t2Value = cardY.Definition.Complexity ?? cardY.Definition.Difficulty;
-						if (t1Value == t2Value) { return name1.CompareTo(name2); }
-						if (t1Value == null) { return -1; }
-						if (t2Value == null) { return 1; }
-						return t1Value.Value.CompareTo(t2Value.Value);
+						float? complexityX = cardX.Definition.Complexity ?? cardX.Definition.Difficulty;
+						float? complexityY = cardY.Definition.Complexity ?? cardY.Definition.Difficulty;
+						if (complexityX == complexityY) { return sortNameX.CompareTo(sortNameY); }
+						if (complexityX == null) { return -1; }
+						if (complexityY == null) { return 1; }
+						return complexityX.Value.CompareTo(complexityY.Value);
 					}
-					return name1.CompareTo(name2);
+					return sortNameX.CompareTo(sortNameY);
 				}
 			}
 			return 0;

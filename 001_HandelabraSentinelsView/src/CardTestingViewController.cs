@@ -186,10 +186,10 @@ namespace Handelabra.Sentinels.View
 	        // not remove them; clicking one removes it.
 	        if (smallCardGridToggle.value)
 	        {
-				var cardView00 = UICardViewFactory.CreateCard(model, UICardViewFactory.CardType.SmallCard, smallCardTable.gameObject, false, true);
-			    Debug.Log("Object is active: " + cardView00.activeSelf + " in hierarchy: " + cardView00.activeInHierarchy);
-			    var rom00 = cardView00.AddMissingComponent<RemoveOnClick>();
-			    rom00.objectToRemove = cardView00.transform;
+				var smallCardObject = UICardViewFactory.CreateCard(model, UICardViewFactory.CardType.SmallCard, smallCardTable.gameObject, false, true);
+			    Debug.Log("Object is active: " + smallCardObject.activeSelf + " in hierarchy: " + smallCardObject.activeInHierarchy);
+			    var removeOnClick = smallCardObject.AddMissingComponent<RemoveOnClick>();
+			    removeOnClick.objectToRemove = smallCardObject.transform;
 				smallCardTable.repositionNow = true;
 	        }
 	        else

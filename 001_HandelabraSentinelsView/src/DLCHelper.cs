@@ -310,16 +310,16 @@ namespace Handelabra.Sentinels.View
                 }
             }
 
-            string path2 = null;
+            string bundlePath = null;
             DebugLogger.LogForAmazon("AssetBundlePathForExpansionIdentifier: folder = " + downloadDataPath + ", filename = " + bundleFilename);
             if (!String.IsNullOrEmpty(downloadDataPath) && !String.IsNullOrEmpty(bundleFilename))
             {
-                path2 = Path.Combine(downloadDataPath, bundleFilename);
+                bundlePath = Path.Combine(downloadDataPath, bundleFilename);
             }
 
-            DebugLogger.LogForAmazon("AssetBundlePathForExpansionIdentifier result: " + path2);
+            DebugLogger.LogForAmazon("AssetBundlePathForExpansionIdentifier result: " + bundlePath);
 
-            return path2;
+            return bundlePath;
         }
 
         public static bool IsDeckDownloaded(string deckIdentifier)

@@ -301,10 +301,10 @@ namespace Handelabra.Sentinels.View
                 {
                     Debug.Log("Showing size warning!");
                     // MB to GB shown to one decimal place, e.g. 1536 shows "1.5".
-                    var spaceGb1 = availableSpace.Value / 1024d;
-                    var spaceGb2 = requiredSpace.Value / 1024d;
+                    var availableSpaceGb = availableSpace.Value / 1024d;
+                    var requiredSpaceGb = requiredSpace.Value / 1024d;
                     
-                    var errorMessage = string.Format("The installation process of [b]{0}[/b] temporarily requires [b]{1} MB ({2} GB)[/b] of free space. This device has [b]{3} MB ({4} GB)[/b] available. Please clear some space by removing apps or media.", _selectedProduct.Title, requiredSpace, spaceGb2.ToString("F1"), availableSpace, spaceGb1.ToString("F1"));
+                    var errorMessage = string.Format("The installation process of [b]{0}[/b] temporarily requires [b]{1} MB ({2} GB)[/b] of free space. This device has [b]{3} MB ({4} GB)[/b] available. Please clear some space by removing apps or media.", _selectedProduct.Title, requiredSpace, requiredSpaceGb.ToString("F1"), availableSpace, availableSpaceGb.ToString("F1"));
 
                     ErrorLabel.text = errorMessage;
                     ErrorPanel.gameObject.SetActive(true);

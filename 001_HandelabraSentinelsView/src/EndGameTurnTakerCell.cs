@@ -30,8 +30,8 @@ namespace Handelabra.Sentinels.View
             {
                 this.NameLabel.text = card.Title;
                 this.NameLabel.color = card.BackgroundColor.HexToRGB();
-                string text = card.Definition.PromoIdentifierOrIdentifier;
-                string str = text;
+                string identifier = card.Definition.PromoIdentifierOrIdentifier;
+                string heroSpriteName = identifier;
                 if (hero.HasMultipleCharacterCards)
                 {
                     // The order of these concatenations decides which card is the main one: the
@@ -42,45 +42,45 @@ namespace Handelabra.Sentinels.View
                         .Concat(hero.CharacterCards.Where(c => c.Identifier == "TheIdealistCharacter"))
                         .Concat(hero.CharacterCards.Where(c => c.Identifier == "WritheCharacter"))
                         .Concat(hero.CharacterCards.Where(c => c.Identifier == "DrMedicoCharacter"));
-                    Card card2 = source.First<Card>();
-                    this.ConfigureHP(card2, this.HPLabel, this.HPSprite);
+                    Card mainCharacter = source.First<Card>();
+                    this.ConfigureHP(mainCharacter, this.HPLabel, this.HPSprite);
                     // In landscape or villain team mode, the HP widgets are chained side by side.
                     // Otherwise they are laid out in a two-by-two grid with fixed anchors for each
                     // card.
-                    bool flag = GameConstants.IsLandscape || hero.Game.IsVillainTeamMode;
-                    if (!flag)
+                    bool chainWidgets = GameConstants.IsLandscape || hero.Game.IsVillainTeamMode;
+                    if (!chainWidgets)
                     {
                         // In the grid layout, the first card's widget takes the top-right slot.
                         // Anchoring it here also resets the anchor the clones inherit.
                         this.HPSprite.SetAnchor(base.gameObject, 0.5f, 3, 0f, 15, 1f, -5, 0f, this.HPSprite.height + 15);
                     }
-                    GameObject gameObject = this.HPSprite.gameObject;
-                    foreach (Card card3 in source.Skip(1))
+                    GameObject previousHPObject = this.HPSprite.gameObject;
+                    foreach (Card otherCharacter in source.Skip(1))
                     {
                         // This clones the already configured first widget, so each clone starts
                         // with that card's label and state until ConfigureHP overwrites them.
-                        GameObject gameObject2 = NGUITools.AddChild(this.HPSprite.transform.parent.gameObject, this.HPSprite.gameObject);
-                        UISprite component = gameObject2.GetComponent<UISprite>();
-                        UILabel componentInChildren = gameObject2.GetComponentInChildren<UILabel>();
-                        this.ConfigureHP(card3, componentInChildren, component);
-                        if (flag)
+                        GameObject hpClone = NGUITools.AddChild(this.HPSprite.transform.parent.gameObject, this.HPSprite.gameObject);
+                        UISprite hpSprite = hpClone.GetComponent<UISprite>();
+                        UILabel hpLabel = hpClone.GetComponentInChildren<UILabel>();
+                        this.ConfigureHP(otherCharacter, hpLabel, hpSprite);
+                        if (chainWidgets)
                         {
                             // Each clone anchors to the previous widget rather than the original,
                             // so the row grows one step per card.
-                            component.SetAnchor(gameObject, -1f, 3, 0f, 0, 0f, 3, 1f, 0);
-                            gameObject = gameObject2;
+                            hpSprite.SetAnchor(previousHPObject, -1f, 3, 0f, 0, 0f, 3, 1f, 0);
+                            previousHPObject = hpClone;
                         }
-                        else if (card3.Identifier == "TheIdealistCharacter")
+                        else if (otherCharacter.Identifier == "TheIdealistCharacter")
                         {
-                            component.SetAnchor(base.gameObject, 0.5f, 3, 0f, 10 - this.HPSprite.height, 1f, -5, 0f, 10);
+                            hpSprite.SetAnchor(base.gameObject, 0.5f, 3, 0f, 10 - this.HPSprite.height, 1f, -5, 0f, 10);
                         }
-                        else if (card3.Identifier == "WritheCharacter")
+                        else if (otherCharacter.Identifier == "WritheCharacter")
                         {
-                            component.SetAnchor(base.gameObject, 0f, 5, 0f, 15, 0.5f, -3, 0f, this.HPSprite.height + 15);
+                            hpSprite.SetAnchor(base.gameObject, 0f, 5, 0f, 15, 0.5f, -3, 0f, this.HPSprite.height + 15);
                         }
-                        else if (card3.Identifier == "DrMedicoCharacter")
+                        else if (otherCharacter.Identifier == "DrMedicoCharacter")
                         {
-                            component.SetAnchor(base.gameObject, 0f, 5, 0f, 10 - this.HPSprite.height, 0.5f, -3, 0f, 10);
+                            hpSprite.SetAnchor(base.gameObject, 0f, 5, 0f, 10 - this.HPSprite.height, 0.5f, -3, 0f, 10);
                         }
                     }
                 }
@@ -91,9 +91,9 @@ namespace Handelabra.Sentinels.View
                 if (hero.IsIncapacitatedOrOutOfGame)
                 {
                     // The "Flipped" suffix selects the incapacitated portrait. It is applied after
-                    // the HP setup so that the unsuffixed identifier is still in text for the
+                    // the HP setup so that identifier still holds the unsuffixed value for the
                     // Guise atlas path.
-                    str += "Flipped";
+                    heroSpriteName += "Flipped";
                 }
                 if (card.IsOutOfGame)
                 {
@@ -101,22 +101,22 @@ namespace Handelabra.Sentinels.View
                     // several cards.
                     base.GetComponent<UIWidget>().alpha = 0.3f;
                 }
-                HeroSprite.SetSpriteName(str, this.HeroSpriteAtlasList, false);
+                HeroSprite.SetSpriteName(heroSpriteName, this.HeroSpriteAtlasList, false);
                 if (card.Identifier == "GuiseCharacter" && card.IsInPlay)
                 {
                     GuiseSprite.gameObject.SetActive(true);
                     // For example, with no promo the atlas path is "Atlas/GuiseCharacterEnding".
-                    ResourceHelper.LoadSpriteAtlas(this.GuiseSprite, "Atlas/" + text + "Ending", card.Owner.DeckDefinition.ExpansionIdentifier, false);
-                    string text2 = ResourceHelper.PathForCutoutTexture(card, DeckDefinition.DeckKind.Hero, false, null);
-                    this.GuiseSprite.spriteName = Path.GetFileName(text2);
+                    ResourceHelper.LoadSpriteAtlas(this.GuiseSprite, "Atlas/" + identifier + "Ending", card.Owner.DeckDefinition.ExpansionIdentifier, false);
+                    string cutoutPath = ResourceHelper.PathForCutoutTexture(card, DeckDefinition.DeckKind.Hero, false, null);
+                    this.GuiseSprite.spriteName = Path.GetFileName(cutoutPath);
                 }
                 if (MultiplayerManager.IsInRoom)
                 {
                     // A marker is added only in online rooms, and one is added each time this
                     // method runs.
-                    GameObject gameObject3 = NGUITools.AddChild(this.PlayerMarkerWidget.gameObject, this.PlayerMarkerPrefab);
-                    UIPlayerMarker component2 = gameObject3.GetComponent<UIPlayerMarker>();
-                    component2.ConfigureWithHeroIdentifier(card.Owner.Identifier);
+                    GameObject markerObject = NGUITools.AddChild(this.PlayerMarkerWidget.gameObject, this.PlayerMarkerPrefab);
+                    UIPlayerMarker playerMarker = markerObject.GetComponent<UIPlayerMarker>();
+                    playerMarker.ConfigureWithHeroIdentifier(card.Owner.Identifier);
                 }
             }
         }
@@ -153,12 +153,12 @@ namespace Handelabra.Sentinels.View
             }
             if (villain.IsVillainTeam)
             {
-                string text = villain.CharacterCard.PromoIdentifierOrIdentifier;
+                string portraitName = villain.CharacterCard.PromoIdentifierOrIdentifier;
                 if (villain.HasMultipleCharacterCards)
                 {
                     // A team with several character cards uses the turn taker identifier as its
                     // portrait instead of a card's.
-                    text = villain.Identifier;
+                    portraitName = villain.Identifier;
                     if (villain.CharacterCards.All((Card c) => c.IsOutOfGame))
                     {
                         base.GetComponent<UIWidget>().alpha = 0.3f;
@@ -166,13 +166,13 @@ namespace Handelabra.Sentinels.View
                     // Only the first and last character cards get HP widgets. The original widget
                     // shows the last card, and a clone placed beside it shows the first.
                     Card card = villain.CharacterCards.First<Card>();
-                    Card card2 = villain.CharacterCards.Last<Card>();
-                    this.ConfigureHP(card2, this.HPLabel, this.HPSprite);
-                    GameObject gameObject = NGUITools.AddChild(this.HPSprite.transform.parent.gameObject, this.HPSprite.gameObject);
-                    UISprite component = gameObject.GetComponent<UISprite>();
-                    UILabel componentInChildren = gameObject.GetComponentInChildren<UILabel>();
-                    this.ConfigureHP(card, componentInChildren, component);
-                    component.SetAnchor(this.HPSprite.gameObject, -1f, 3, 0f, 0, 0f, 3, 1f, 0);
+                    Card lastCharacter = villain.CharacterCards.Last<Card>();
+                    this.ConfigureHP(lastCharacter, this.HPLabel, this.HPSprite);
+                    GameObject hpClone = NGUITools.AddChild(this.HPSprite.transform.parent.gameObject, this.HPSprite.gameObject);
+                    UISprite hpSprite = hpClone.GetComponent<UISprite>();
+                    UILabel hpLabel = hpClone.GetComponentInChildren<UILabel>();
+                    this.ConfigureHP(card, hpLabel, hpSprite);
+                    hpSprite.SetAnchor(this.HPSprite.gameObject, -1f, 3, 0f, 0, 0f, 3, 1f, 0);
                 }
                 else
                 {
@@ -184,9 +184,9 @@ namespace Handelabra.Sentinels.View
                 }
                 if (villain.IsIncapacitatedOrOutOfGame)
                 {
-                    text += "Flipped";
+                    portraitName += "Flipped";
                 }
-                this.HeroSprite.spriteName = text;
+                this.HeroSprite.spriteName = portraitName;
             }
             else
             {

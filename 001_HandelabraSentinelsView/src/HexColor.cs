@@ -14,7 +14,7 @@ public static class HexColor
 
     public static string RGBToHex(Color color)
     {
-        Color32 c = color;
-        return c.r.ToString("X2") + c.g.ToString("X2") + c.b.ToString("X2");
+        Color32 color32 = color;
+        return color32.r.ToString("X2") + color32.g.ToString("X2") + color32.b.ToString("X2");
     }
 }

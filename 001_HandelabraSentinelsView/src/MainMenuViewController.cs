@@ -430,8 +430,8 @@ namespace Handelabra.Sentinels.View
 
         public void DebugScreenshot()
         {
-            var c = GameObject.Find("Camera").GetComponent<Camera>();
-            var screenshot = SharingHelper.TakeScreenshot(c);
+            var camera = GameObject.Find("Camera").GetComponent<Camera>();
+            var screenshot = SharingHelper.TakeScreenshot(camera);
             SharingHelper.ShareImage(screenshot, "Test screenshot");
         }
 

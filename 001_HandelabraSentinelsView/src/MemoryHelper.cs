@@ -107,19 +107,19 @@ namespace Handelabra.Sentinels.View
 						// becomes "Cards/HeroFoilPlate"; a path without "Foil" loads the same path
 						// again.
 						string foilPath = path.Replace("Foil", "FoilPlate");
-						Texture2D tex2 = LoadResource<Texture2D>(foilPath, source, bundle);
-						if(tex2 != null)
+						Texture2D plateTexture = LoadResource<Texture2D>(foilPath, source, bundle);
+						if(plateTexture != null)
 						{
 							Material originalMaterial = Resources.Load<Material>("Materials/Foil");
 							// A copy per texture, so setting its textures does not change the
 							// shared asset loaded from Resources.
 							Material mat = new Material(originalMaterial);
 							mat.mainTexture = tex;
-							mat.SetTexture(FoilShaderPropertyName, tex2);
+							mat.SetTexture(FoilShaderPropertyName, plateTexture);
 
 							// The plate is counted like any other texture so the matching release
 							// in the non-foil branch or UnloadTexture balances it.
-							IncrementResourceUsageCount(tex2.name);
+							IncrementResourceUsageCount(plateTexture.name);
 
 							texture.material = mat;
 						}
@@ -216,11 +216,11 @@ namespace Handelabra.Sentinels.View
                     case ResourceHelper.AssetSource.AssetBundle:
                         if (bundle != null)
                         {
-                            AssetBundleRequest request2 = bundle.LoadAssetAsync<Texture2D>(path);
+                            AssetBundleRequest bundleRequest = bundle.LoadAssetAsync<Texture2D>(path);
 
-                            yield return request2;
+                            yield return bundleRequest;
 
-                            tex = request2.asset as Texture2D;
+                            tex = bundleRequest.asset as Texture2D;
                         }
                         break;
                 }
@@ -330,11 +330,11 @@ namespace Handelabra.Sentinels.View
                 case ResourceHelper.AssetSource.AssetBundle:
                     if (bundle != null)
                     {
-                        AssetBundleRequest request2 = bundle.LoadAssetAsync<Texture2D>(path);
+                        AssetBundleRequest bundleRequest = bundle.LoadAssetAsync<Texture2D>(path);
 
-                        yield return request2;
+                        yield return bundleRequest;
 
-                        tex = request2.asset as Texture2D;
+                        tex = bundleRequest.asset as Texture2D;
                     }
                     break;
             }

@@ -319,13 +319,13 @@ namespace Handelabra.Sentinels.View
             if (_allowBackButton && AndroidHelper.IsBackButtonPressed())
             {
                 // prioritize TextChatWindows' back button if they are open
-                var obj2 = _backButtonStack.Where(o =>
+                var textChatHandler = _backButtonStack.Where(o =>
                 {
                     return o != null && o.gameObject.GetComponent<TextChatWindow>() != null;
                 }).FirstOrDefault();
 
-                if ( (obj2 != null && obj2.gameObject.activeSelf && obj == obj2 )
-                || ( ( obj2 == null || !obj2.gameObject.activeSelf ) && obj == _backButtonStack.Peek() )
+                if ( (textChatHandler != null && textChatHandler.gameObject.activeSelf && obj == textChatHandler )
+                || ( ( textChatHandler == null || !textChatHandler.gameObject.activeSelf ) && obj == _backButtonStack.Peek() )
                 )
                 {
                     _allowBackButton = false;
