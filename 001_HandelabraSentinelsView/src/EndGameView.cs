@@ -121,14 +121,11 @@ namespace Handelabra.Sentinels.View
                 var teamHeroVillains = new string[] { "FrightTrainTeam", "ProletariatTeam" };
                 var heroes = new string[] { "CitizensHammerAndAnvilTeam", "Bunker", "BiomancerTeam", "TheSentinels", "GreazerTeam", "TheWraith", "BugbearTeam", "Ra", "AmbuscadeTeam", "Legacy", "WagnerMarsBase" };
                 var isPro = false;
-                var startingConditions = deckSwaps;
                 var randomSeed = default(int?);
                 var useRandomSeed = false;
                 var inPlayCards = default(HashSet<string>);
-                var teamVillains = teamVillainHeroes;
-                var teamHeroes = teamHeroVillains;
 
-                var gc = new GameController(new Game(heroes, isPro, startingConditions, randomSeed, useRandomSeed, null, inPlayCards, teamVillains, false, teamHeroes) { PeriodicalObjectID = "fUCTNl3zON" });
+                var gc = new GameController(new Game(heroes, isPro, deckSwaps, randomSeed, useRandomSeed, null, inPlayCards, teamVillainHeroes, false, teamHeroVillains) { PeriodicalObjectID = "fUCTNl3zON" });
                 goa = new GameOverAction(gc, EndingResult.HeroesDestroyedDefeat, string.Empty, null);
             }
             _wasVictory = goa.ResultIsVictory;
@@ -587,7 +584,7 @@ namespace Handelabra.Sentinels.View
             {
                 if (MultiplayerManager.IsInRoom)
                 {
-                    MultiplayerManager.SetPlayerProperty("x", (byte)2, null);
+                    MultiplayerManager.SetPlayerProperty("x", SentinelsClient.PlayerEndGameActionTryAgain, null);
                 }
                 else
                 {
@@ -618,7 +615,7 @@ namespace Handelabra.Sentinels.View
         {
             if (MultiplayerManager.IsInRoom)
             {
-                MultiplayerManager.SetPlayerProperty("x", (byte)1, null);
+                MultiplayerManager.SetPlayerProperty("x", SentinelsClient.PlayerEndGameActionNewGame, null);
             }
             else
             {

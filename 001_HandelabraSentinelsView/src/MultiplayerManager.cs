@@ -399,10 +399,10 @@ namespace Handelabra.Sentinels.View
                     break;
             }
 
-            // Screen sleep timeout: -1 keeps the screen on while connected, and -2 restores the
-            // system setting. Any state not listed here counts as disconnected.
-            int sleepTimeout = connected ? -1 : -2;
-            Screen.sleepTimeout = sleepTimeout;
+            // Screen sleep timeout: NeverSleep keeps the screen on while connected, and
+            // SystemSetting restores the system setting. Any state not listed here counts as
+            // disconnected.
+            Screen.sleepTimeout = connected ? SleepTimeout.NeverSleep : SleepTimeout.SystemSetting;
             Debug.Log("Connected: " + connected);
         }
 
@@ -539,11 +539,11 @@ namespace Handelabra.Sentinels.View
         /// </summary>
         public static string EncodeRoomName(string name)
         {
-            var name2 = name.Where(char.IsLetterOrDigit).ToArray();
-            var name3 = new string(name2);
-            name3 = name3.ToLower();
+            var letterOrDigitChars = name.Where(char.IsLetterOrDigit).ToArray();
+            var encodedName = new string(letterOrDigitChars);
+            encodedName = encodedName.ToLower();
 
-            return name3;
+            return encodedName;
         }
 
         public static void SaveCurrentInfoForLastRoom()
@@ -644,10 +644,10 @@ namespace Handelabra.Sentinels.View
 
                 if (table.ContainsKey(key))
                 {
-                    object obj = table[key];
-                    if (obj is T)
+                    object rawValue = table[key];
+                    if (rawValue is T)
                     {
-                        val = (T)obj;
+                        val = (T)rawValue;
                     }
                 }
             }

@@ -500,9 +500,9 @@ namespace Handelabra.Sentinels.View
                 MultiplayerManager.ClearLastRoom();
                 ShowJoining("Joining weekly one-shot...");
 
-                Periodical p = ScenarioManager.LatestPeriodical;
+                Periodical latestPeriodical = ScenarioManager.LatestPeriodical;
 
-                MultiplayerManager.JoinRandomRoom(periodical: p);
+                MultiplayerManager.JoinRandomRoom(periodical: latestPeriodical);
             }
         }
 
@@ -668,8 +668,8 @@ namespace Handelabra.Sentinels.View
             string deckIdentifier = null;
             if (heroIndex > 0)
             {
-                DeckDefinition d = _sortedPlayableHeroDecks.ElementAt(heroIndex - 1);
-                deckIdentifier = d.Identifier;
+                DeckDefinition heroDeck = _sortedPlayableHeroDecks.ElementAt(heroIndex - 1);
+                deckIdentifier = heroDeck.Identifier;
             }
             return deckIdentifier;
         }
@@ -856,8 +856,7 @@ namespace Handelabra.Sentinels.View
                             PlayerPrefsX.DeleteKey(GameConstants.MultiplayerQuickPlayPeriodicalIDKey);
 
                             ShowJoining("Joining weekly one-shot...");
-                            Periodical p = periodical;
-                            MultiplayerManager.JoinRandomRoom(periodical: p);
+                            MultiplayerManager.JoinRandomRoom(periodical: periodical);
                         }
                     }
                     else if (PlayerPrefsX.HasKey(GameConstants.MultiplayerCustomGamePeriodicalIDKey))
