@@ -131,8 +131,8 @@ namespace Handelabra.Sentinels.View
 							// are replaced here, so they are not replaced again below.
 							var incapacitatedAbilitiesText = card.IncapacitatedAbilities.Select(a => "[000000]{[-] " + UICardViewFactory.ReplaceTemplates(card, a.Text, resolveH, true, "000000")).ToRecursiveString("\n\n");
 
-							bool isGuide = card.Identifier == "GuiseCharacter" && !card.IsPromoCard;
-							if(isGuide)
+							bool isGuise = card.Identifier == "GuiseCharacter" && !card.IsPromoCard;
+							if(isGuise)
 							{
 								// For this card, top anchoring holds only while its incapacitated
 								// box is added, and bottom anchoring is restored right after.
@@ -141,7 +141,7 @@ namespace Handelabra.Sentinels.View
 
 							UICardBodyBox box = SetupCardBodyItem<UICardBodyBox>(cardBodyArea, card, UICardViewFactory.CardPrefabs.CardBodyBoxPrefab, incapacitatedAbilitiesText, replaceTemplates:false, resolveH:resolveH);
 
-							if(isGuide)
+							if(isGuise)
 							{
 								cardBodyArea.AnchorToTop = false;
 

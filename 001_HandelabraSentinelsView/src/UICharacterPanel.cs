@@ -355,8 +355,8 @@ namespace Handelabra.Sentinels.View
                         cutout.ApplyDepthOffset(-DepthOffsetAmount);
 
                         Card frontOfCardInstance = turnTaker.CharacterCard;
-                        UICharacterCutout cutout2 = _cutouts[frontOfCardInstance];
-                        cutout2.ApplyDepthOffset(DepthOffsetAmount);
+                        UICharacterCutout frontCutout = _cutouts[frontOfCardInstance];
+                        frontCutout.ApplyDepthOffset(DepthOffsetAmount);
                     }
                 }
                 else if (turnTaker.Identifier == "CitizensHammerAndAnvilTeam")
@@ -571,42 +571,42 @@ namespace Handelabra.Sentinels.View
             {
                 if (_cutouts.ContainsKey(turnTaker.CharacterCard))
                 {
-                    UICharacterCutout cutout2 = _cutouts[turnTaker.CharacterCard];
+                    UICharacterCutout guiseCutout = _cutouts[turnTaker.CharacterCard];
                     if (startingTurn)
                     {
                         UnityEngine.Debug.Log("It's now Guise's turn!!!");
                         ResourceHelper.GenerateNewGuiseIndex();
                         ResourceHelper.SpecialGuiseCutout = CheckForSpecialGuiseCutout();
-                        cutout2.UpdateCutoutSprites();
+                        guiseCutout.UpdateCutoutSprites();
 
-                        cutout2.SpeechBubbleSprite.gameObject.SetActive(true);
+                        guiseCutout.SpeechBubbleSprite.gameObject.SetActive(true);
 
-                        cutout2.SpeechBubbleSprite.SetAnchor(cutout2.animatedWidget.transform);
+                        guiseCutout.SpeechBubbleSprite.SetAnchor(guiseCutout.animatedWidget.transform);
 
                         // A wide slot keeps aspect by height and drops the side anchors; a tall
                         // one keeps aspect by width and drops top and bottom, so the bubble never
                         // stretches.
                         if (panelLocation.widget.width > panelLocation.widget.height)
                         {
-                            cutout2.SpeechBubbleSprite.keepAspectRatio = UIWidget.AspectRatioSource.BasedOnHeight;
-                            cutout2.SpeechBubbleSprite.leftAnchor.target = null;
-                            cutout2.SpeechBubbleSprite.rightAnchor.target = null;
+                            guiseCutout.SpeechBubbleSprite.keepAspectRatio = UIWidget.AspectRatioSource.BasedOnHeight;
+                            guiseCutout.SpeechBubbleSprite.leftAnchor.target = null;
+                            guiseCutout.SpeechBubbleSprite.rightAnchor.target = null;
                         }
                         else
                         {
-                            cutout2.SpeechBubbleSprite.keepAspectRatio = UIWidget.AspectRatioSource.BasedOnWidth;
-                            cutout2.SpeechBubbleSprite.topAnchor.target = null;
-                            cutout2.SpeechBubbleSprite.bottomAnchor.target = null;
+                            guiseCutout.SpeechBubbleSprite.keepAspectRatio = UIWidget.AspectRatioSource.BasedOnWidth;
+                            guiseCutout.SpeechBubbleSprite.topAnchor.target = null;
+                            guiseCutout.SpeechBubbleSprite.bottomAnchor.target = null;
                         }
 
                         // The bubble atlas is loaded only once, on first use.
-                        if (cutout2.SpeechBubbleSprite.atlas == null)
+                        if (guiseCutout.SpeechBubbleSprite.atlas == null)
                         {
                             string guiseLookID = turnTaker.CharacterCard.PromoIdentifierOrIdentifier;
-                            ResourceHelper.LoadSpriteAtlas(cutout2.SpeechBubbleSprite, guiseLookID + "Bubbles", turnTaker.DeckDefinition.ExpansionIdentifier, false);
+                            ResourceHelper.LoadSpriteAtlas(guiseCutout.SpeechBubbleSprite, guiseLookID + "Bubbles", turnTaker.DeckDefinition.ExpansionIdentifier, false);
                         }
 
-                        cutout2.SpeechBubbleSprite.spriteName = ResourceHelper.SpriteNameForSpeechBubble(turnTaker.CharacterCard);
+                        guiseCutout.SpeechBubbleSprite.spriteName = ResourceHelper.SpriteNameForSpeechBubble(turnTaker.CharacterCard);
 
 
                         if (ResourceHelper.SpecialGuiseCutout != null)
@@ -615,7 +615,7 @@ namespace Handelabra.Sentinels.View
                             StartCoroutine(EffectsHelper.PlayGuiseEffect(guiseLookID + "RareCutout", 1.0f));
                         }
                     }
-                    cutout2.SpeechBubbleSprite.gameObject.SetActive(panelLocation.IsActiveHeroLocation);
+                    guiseCutout.SpeechBubbleSprite.gameObject.SetActive(panelLocation.IsActiveHeroLocation);
 
                 }
             }
@@ -844,8 +844,8 @@ namespace Handelabra.Sentinels.View
                                 string id = card.SharedIdentifier ?? card.Identifier;
                                 if (_hpWidgets.ContainsKey(id))
                                 {
-                                    bool show2 = show && !card.IsIncapacitatedOrOutOfGame;
-                                    _hpWidgets[id].gameObject.SetActive(show2);
+                                    bool showHPWidget = show && !card.IsIncapacitatedOrOutOfGame;
+                                    _hpWidgets[id].gameObject.SetActive(showHPWidget);
                                 }
                             }
                         }

@@ -20,7 +20,7 @@ namespace Handelabra.Sentinels.View
 			// The timer runs only in an online room. It applies to decisions with no hero owner,
 			// or to decisions for a hero this client controls, so a player is never timed on
 			// another player's choice.
-			return MultiplayerManager.IsInRoom && (decision.HeroTurnTakerController == null || (decision.HeroTurnTakerController != null && MultiplayerManager.IsControllingHero(((TurnTaker)decision.HeroTurnTakerController.HeroTurnTaker).Identifier)));
+			return MultiplayerManager.IsInRoom && (decision.HeroTurnTakerController == null || (decision.HeroTurnTakerController != null && MultiplayerManager.IsControllingHero(decision.HeroTurnTakerController.HeroTurnTaker.Identifier)));
 		}
 
 		private IEnumerator StartDecisionTimer()
@@ -203,11 +203,11 @@ namespace Handelabra.Sentinels.View
 			IEnumerable<int> items = from v in _remoteUndoVotes.Values
 			where v.UndoFile == undo.Key && GameSerializer.DoesSaveFilenameExist(v.UndoFile)
 			select v.PlayerID;
-			foreach (int num in items.Distinct<int>())
+			foreach (int playerId in items.Distinct<int>())
 			{
-				if (MultiplayerManager.PlayersInCurrentRoom.ContainsKey(num))
+				if (MultiplayerManager.PlayersInCurrentRoom.ContainsKey(playerId))
 				{
-					list.Add(MultiplayerManager.PlayersInCurrentRoom[num]);
+					list.Add(MultiplayerManager.PlayersInCurrentRoom[playerId]);
 				}
 			}
 			return list;
@@ -219,11 +219,11 @@ namespace Handelabra.Sentinels.View
 			IEnumerable<int> items = from v in (_remoteUndoVotes.Values)
 			where !string.IsNullOrEmpty(v.UndoFile) && GameSerializer.DoesSaveFilenameExist(v.UndoFile)
 			select v.PlayerID;
-			foreach (int num in items.Distinct<int>())
+			foreach (int playerId in items.Distinct<int>())
 			{
-				if (MultiplayerManager.PlayersInCurrentRoom.ContainsKey(num))
+				if (MultiplayerManager.PlayersInCurrentRoom.ContainsKey(playerId))
 				{
-					list.Add(MultiplayerManager.PlayersInCurrentRoom[num]);
+					list.Add(MultiplayerManager.PlayersInCurrentRoom[playerId]);
 				}
 			}
 			return list;

@@ -143,7 +143,7 @@ namespace Handelabra.Sentinels.View
 		/// </summary>
 		private Game LaCapitanTeamTest()
 		{
-			Game gameObject = new Game(
+			Game game = new Game(
 				new[]
 				{
 					"LaCapitanTeam",
@@ -157,9 +157,9 @@ namespace Handelabra.Sentinels.View
 				isAdvanced: false
 			);
 			// Puts this card on top of the GreazerTeam deck, so its next card play is known.
-			StackDeck( gameObject, "GreazerTeam", "Electroshackles" );
-			SetTurnTaker( gameObject, "Ra" );
-			return gameObject;
+			StackDeck( game, "GreazerTeam", "Electroshackles" );
+			SetTurnTaker( game, "Ra" );
+			return game;
 		}
 		private Game LaCapitanTest()
 		{
@@ -167,7 +167,7 @@ namespace Handelabra.Sentinels.View
 			// one.
 			Dictionary<string, string> dictionary = new Dictionary<string, string>();
 			dictionary.Add( "Bunker", "TermiNationBunkerCharacter" );
-			Game gameObject = new Game(
+			Game game = new Game(
 				new[]
 				{
 					"LaCapitan",
@@ -181,11 +181,11 @@ namespace Handelabra.Sentinels.View
 			);
 			// Environment and hero cards are put into play before the turn is set, so they are
 			// already on the table when Bunker's turn begins.
-			PutIntoPlay( gameObject, "Megalopolis", "HostageSituation" );
-			PutIntoPlay( gameObject, "Megalopolis", "TrafficPileup" );
-			PutIntoPlay( gameObject, "Bunker", "FlakCannon" );
-			SetTurnTaker( gameObject, "Bunker" );
-			return gameObject;
+			PutIntoPlay( game, "Megalopolis", "HostageSituation" );
+			PutIntoPlay( game, "Megalopolis", "TrafficPileup" );
+			PutIntoPlay( game, "Bunker", "FlakCannon" );
+			SetTurnTaker( game, "Bunker" );
+			return game;
 		}
 		/// <summary>
 		/// Sets shouldStartGame so the caller starts the match at once instead of waiting at setup.
@@ -193,10 +193,10 @@ namespace Handelabra.Sentinels.View
 		private Game SetupTestingGameDavid( ref bool shouldStartGame )
 		{
 			shouldStartGame = true;
-			Game gameObject = LaCapitanTeamTest();
+			Game game = LaCapitanTeamTest();
 			// First() throws if the game has no hero; the preset decks always include at least
 			// one.
-			TurnTaker turnTaker = gameObject.TurnTakers.Where( (TurnTaker tt) => tt.IsHero ).First();
+			TurnTaker turnTaker = game.TurnTakers.Where( (TurnTaker tt) => tt.IsHero ).First();
 			// Takes the first hero if no player controls it yet; otherwise, with the first hero
 			// already claimed, this client takes every remaining hero instead.
 			if( (MultiplayerManager.PlayerControllingHero( turnTaker.Identifier ) == null) )
@@ -206,12 +206,12 @@ namespace Handelabra.Sentinels.View
 			else
 			{
 				// Skip(1) leaves the first hero to whoever already controls it.
-				gameObject.TurnTakers.Where( (TurnTaker tt) => tt.IsHero ).Skip( 1 ).ForEach( delegate( TurnTaker tt )
+				game.TurnTakers.Where( (TurnTaker tt) => tt.IsHero ).Skip( 1 ).ForEach( delegate( TurnTaker tt )
 				{
 					MultiplayerManager.StartControllingHero( tt.Identifier );
 				} );
 			}
-			return gameObject;
+			return game;
 		}
 		/// <summary>
 		/// Random seed defaults to 1, so games built here shuffle the same way on every run unless
@@ -272,14 +272,14 @@ namespace Handelabra.Sentinels.View
 		private void SetHitPoints( Game game, string ttIdentifier, int points )
 		{
 			// Only lowers hit points: the difference is applied as damage, so a target above the
-			// current value leaves the card unchanged. Example: current 26, target 10 gives num
+			// current value leaves the card unchanged. Example: current 26, target 10 gives hpDifference
 			// -16, so 16 damage is dealt; target 30 gives +4 and nothing happens.
-			int num = (points - game.FindTurnTaker( ttIdentifier ).CharacterCard.HitPoints.Value);
-			if( (num < 0) )
+			int hpDifference = (points - game.FindTurnTaker( ttIdentifier ).CharacterCard.HitPoints.Value);
+			if( (hpDifference < 0) )
 			{
 				// Damage is passed as a positive amount, hence the sign flip of the negative
 				// difference.
-				game.FindTurnTaker( ttIdentifier ).CharacterCard.TakeDamage( (num * -1) );
+				game.FindTurnTaker( ttIdentifier ).CharacterCard.TakeDamage( (hpDifference * -1) );
 			}
 		}
 		/// <summary>
@@ -321,7 +321,7 @@ namespace Handelabra.Sentinels.View
 		/// </summary>
 		private Game Pre_AbsoluteZeroDealingColdDamageToHimself()
 		{
-			Game gameObject = new Game(
+			Game game = new Game(
 				new[]
 				{
 					"BaronBlade",
@@ -332,7 +332,7 @@ namespace Handelabra.Sentinels.View
 				},
 				isAdvanced: false
 			);
-			HeroTurnTaker heroTurnTaker = gameObject.FindTurnTaker( "AbsoluteZero" ).ToHero();
+			HeroTurnTaker heroTurnTaker = game.FindTurnTaker( "AbsoluteZero" ).ToHero();
 			heroTurnTaker.PutIntoPlay( new[]
 			{
 				"NullPointCalibrationUnit",
@@ -344,11 +344,11 @@ namespace Handelabra.Sentinels.View
 				"Hoarfire",
 			} );
 			// Adds this environment card to the table before play begins.
-			PutIntoPlay( gameObject, "RuinsOfAtlantis", "PhosphorescentChamber" );
+			PutIntoPlay( game, "RuinsOfAtlantis", "PhosphorescentChamber" );
 			// Lowers Absolute Zero to 1 hit point by dealing damage to the character card.
-			SetHitPoints( gameObject, "AbsoluteZero", 1 );
-			SetTurnTaker( gameObject, "AbsoluteZero" );
-			return gameObject;
+			SetHitPoints( game, "AbsoluteZero", 1 );
+			SetTurnTaker( game, "AbsoluteZero" );
+			return game;
 		}
 		/// <summary>
 		/// Preset starting on the environment turn, with known top cards on the villain and
@@ -356,7 +356,7 @@ namespace Handelabra.Sentinels.View
 		/// </summary>
 		private Game Pre_SmokeBombs()
 		{
-			Game gameObject = new Game(
+			Game game = new Game(
 				new[]
 				{
 					"BaronBlade",
@@ -368,17 +368,17 @@ namespace Handelabra.Sentinels.View
 				isAdvanced: false
 			);
 			// Fixes the top card of each deck so the first plays of the preset are known.
-			StackDeck( gameObject, "BaronBlade", "SlashAndBurn" );
-			StackDeck( gameObject, "InsulaPrimalis", "ObsidianField" );
-			PutIntoPlay( gameObject, "TheWraith", "SmokeBombs" );
+			StackDeck( game, "BaronBlade", "SlashAndBurn" );
+			StackDeck( game, "InsulaPrimalis", "ObsidianField" );
+			PutIntoPlay( game, "TheWraith", "SmokeBombs" );
 			// Both heroes are lowered to 10 hit points; a hero already at or below 10 is left as
 			// is.
-			SetHitPoints( gameObject, "TheWraith", 10 );
-			SetHitPoints( gameObject, "Legacy", 10 );
+			SetHitPoints( game, "TheWraith", 10 );
+			SetHitPoints( game, "Legacy", 10 );
 			// Starting on the environment turn means the stacked ObsidianField is the next card
 			// that deck plays.
-			SetTurnTaker( gameObject, "InsulaPrimalis" );
-			return gameObject;
+			SetTurnTaker( game, "InsulaPrimalis" );
+			return game;
 		}
 	}
 }

@@ -11,8 +11,8 @@ namespace Handelabra.Sentinels.View
 		/// </summary>
 		void OnClick()
 		{
-			UIDecisionAnswer component = GetComponent<UIDecisionAnswer>();
-			if (component == null)
+			UIDecisionAnswer decisionAnswer = GetComponent<UIDecisionAnswer>();
+			if (decisionAnswer == null)
 			{
 				ExtraConfirmButton.gameObject.SetActive(true);
 			}

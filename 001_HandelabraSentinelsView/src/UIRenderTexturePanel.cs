@@ -39,11 +39,11 @@ namespace Handelabra.Sentinels.View
 		{
 			SetTint(isEnabled, animated);
 			UITweener[] components = GetComponents<UITweener>();
-			foreach (UITweener uITweener in components)
+			foreach (UITweener tweener in components)
 			{
-				if (uITweener != tweenColor)
+				if (tweener != tweenColor)
 				{
-					uITweener.enabled = isEnabled && ephemeral;
+					tweener.enabled = isEnabled && ephemeral;
 				}
 			}
 			if (!ephemeral)

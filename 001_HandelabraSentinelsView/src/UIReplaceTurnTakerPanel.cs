@@ -63,10 +63,10 @@ namespace Handelabra.Sentinels.View
 			while (elapsed < duration)
 			{
 				elapsed += Time.deltaTime;
-				float num = Mathf.Lerp(start, end, elapsed / duration);
+				float volume = Mathf.Lerp(start, end, elapsed / duration);
 				if (SingletonMonoBehaviour<AudioController>.DoesInstanceExist())
 				{
-					AudioController.SetCategoryVolume(GameConstants.MusicCategory, num);
+					AudioController.SetCategoryVolume(GameConstants.MusicCategory, volume);
 				}
 				yield return null;
 			}

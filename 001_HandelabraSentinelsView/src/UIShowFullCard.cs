@@ -77,25 +77,25 @@ namespace Handelabra.Sentinels.View
 		public void ShowFullCard()
 		{
 			MultiplayerManager.ClearAfk();
-			bool flag = true;
+			bool canShow = true;
 			if (UIGameView.Instance != null)
 			{
-				flag = UIGameView.Instance.CanShowFullCard(cardView.Card.Identifier);
+				canShow = UIGameView.Instance.CanShowFullCard(cardView.Card.Identifier);
 			}
-			if (flag)
+			if (canShow)
 			{
-				IEnumerable<UICardView> enumerable = ContextCardViews;
-				if (enumerable == null)
+				IEnumerable<UICardView> context = ContextCardViews;
+				if (context == null)
 				{
 					// With no context views, paging covers the cards in the card's location in
 					// order, or only this card when it has no location.
-					enumerable = ((!(cardView.Location != null)) ? new UICardView[1] { cardView } : cardView.Location.GetOrderedCardViews());
+					context = ((!(cardView.Location != null)) ? new UICardView[1] { cardView } : cardView.Location.GetOrderedCardViews());
 				}
 				Analytics.LogShowFullCard(cardView.Card);
 				GameObject original = (GameConstants.IsPortrait ? FullCardPanelPortraitPrefab : FullCardPanelPrefab);
-				GameObject obj = NGUITools.AddChild(GetComponent<UIWidget>().root.gameObject, original);
-				UIFullCardPanel component = obj.GetComponent<UIFullCardPanel>();
-				component.ShowFullCard(cardView, enumerable, ShowBackSide, ShowComplexityDifficulty, ShowVariantCards, ShowSpecialStrings);
+				GameObject panelObject = NGUITools.AddChild(GetComponent<UIWidget>().root.gameObject, original);
+				UIFullCardPanel fullCardPanel = panelObject.GetComponent<UIFullCardPanel>();
+				fullCardPanel.ShowFullCard(cardView, context, ShowBackSide, ShowComplexityDifficulty, ShowVariantCards, ShowSpecialStrings);
 			}
 			else
 			{

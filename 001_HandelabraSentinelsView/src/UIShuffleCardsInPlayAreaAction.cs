@@ -77,10 +77,10 @@ namespace Handelabra.Sentinels.View
 						if (otherViews.Count() > 0)
 						{
 							UICardView otherView = GenericEnumerationExtensions.TakeRandom(otherViews, 1, rng).First();
-							int depth1 = view.dragDropItem.widget.depth;
-							int depth2 = otherView.dragDropItem.widget.depth;
-							view.dragDropItem.SetDepth(depth2);
-							otherView.dragDropItem.SetDepth(depth1);
+							int viewDepth = view.dragDropItem.widget.depth;
+							int otherViewDepth = otherView.dragDropItem.widget.depth;
+							view.dragDropItem.SetDepth(otherViewDepth);
+							otherView.dragDropItem.SetDepth(viewDepth);
 						}
 					}
 
