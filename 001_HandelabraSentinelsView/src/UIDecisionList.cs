@@ -370,8 +370,7 @@ namespace Handelabra.Sentinels.View
             
             if (allowSkip)
             {
-                var noneText = NoneButtonText;
-                UIDecisionListButton skipButton = this.AddItem(noneText, true);
+                UIDecisionListButton skipButton = this.AddItem(NoneButtonText, true);
                 UIDecisionNone skip = skipButton.gameObject.AddComponent<UIDecisionNone>();
                 skip.Presentations = presentations;
                 skipButton.Button.SetDynamicColors(GameConstants.DecisionListSkipButtonColor, 0.5f, 0.97f);
@@ -449,9 +448,9 @@ namespace Handelabra.Sentinels.View
         /// </summary>
         public UIDecisionListButton AddItem(string buttonText, bool isExtraButton = false)
         {
-            GameObject obj = NGUITools.AddChild(this.ButtonContainer.gameObject, this.buttonPrefab);
-            obj.transform.localScale = Vector3.one;
-            UIDecisionListButton component = obj.GetComponent<UIDecisionListButton>();
+            GameObject buttonObject = NGUITools.AddChild(this.ButtonContainer.gameObject, this.buttonPrefab);
+            buttonObject.transform.localScale = Vector3.one;
+            UIDecisionListButton button = buttonObject.GetComponent<UIDecisionListButton>();
 
             if (this._presentation != null && this._presentation.Decision != null
                 && this._presentation.Decision.CardSource != null && this._presentation.Decision.CardSource.Card != null)
@@ -465,29 +464,29 @@ namespace Handelabra.Sentinels.View
                 buttonText = "[FEFE00]" + buttonText + "[-]";
             }
             
-            component.Label.text = buttonText;
-            component.Sprite.leftAnchor.target = this.ButtonContainer.transform;
-            component.Sprite.leftAnchor.relative = 0.05f;
-            component.Sprite.rightAnchor.target = this.ButtonContainer.transform;
-            component.Sprite.rightAnchor.relative = 0.95f;
+            button.Label.text = buttonText;
+            button.Sprite.leftAnchor.target = this.ButtonContainer.transform;
+            button.Sprite.leftAnchor.relative = 0.05f;
+            button.Sprite.rightAnchor.target = this.ButtonContainer.transform;
+            button.Sprite.rightAnchor.relative = 0.95f;
 
             int padding = this.ButtonPadding;
             int height = HeightForItem(buttonText);
 
             if (this.buttons.Count == 0)
             {
-                component.Sprite.topAnchor.target = this.ButtonContainer.transform;
-                component.Sprite.topAnchor.relative = 1f;
-                component.Sprite.bottomAnchor.target = this.ButtonContainer.transform;
-                component.Sprite.bottomAnchor.relative = 1f;
+                button.Sprite.topAnchor.target = this.ButtonContainer.transform;
+                button.Sprite.topAnchor.relative = 1f;
+                button.Sprite.bottomAnchor.target = this.ButtonContainer.transform;
+                button.Sprite.bottomAnchor.relative = 1f;
             }
             else
             {
                 Transform targetTransform = this.buttons.Last().transform;
-                component.Sprite.topAnchor.target = targetTransform;
-                component.Sprite.topAnchor.relative = 0f;
-                component.Sprite.bottomAnchor.target = targetTransform;
-                component.Sprite.bottomAnchor.relative = 0f;
+                button.Sprite.topAnchor.target = targetTransform;
+                button.Sprite.topAnchor.relative = 0f;
+                button.Sprite.bottomAnchor.target = targetTransform;
+                button.Sprite.bottomAnchor.relative = 0f;
             }
 
             // Extra gap only before the first extra button and only when two or more buttons
@@ -496,24 +495,24 @@ namespace Handelabra.Sentinels.View
             {
                 padding += this.ButtonPadding;
             }
-            component.Sprite.topAnchor.absolute = -padding;
-            component.Sprite.bottomAnchor.absolute = -(padding + height);
+            button.Sprite.topAnchor.absolute = -padding;
+            button.Sprite.bottomAnchor.absolute = -(padding + height);
 
-            component.Sprite.ResetAndUpdateAnchors();
+            button.Sprite.ResetAndUpdateAnchors();
 
-            component.name = "Button " + this.buttons.Count;
-            this.buttons.Add(component);
+            button.name = "Button " + this.buttons.Count;
+            this.buttons.Add(button);
             if (isExtraButton)
             {
-                this.extraButtons.Add(component);
+                this.extraButtons.Add(button);
             }
 
             if (this.ButtonScrollView != null)
             {
-                UIDragScrollView dragScroll = obj.AddComponent<UIDragScrollView>();
+                UIDragScrollView dragScroll = buttonObject.AddComponent<UIDragScrollView>();
                 dragScroll.scrollView = this.ButtonScrollView;
             }
-            return component;
+            return button;
         }
 
         /// <summary>

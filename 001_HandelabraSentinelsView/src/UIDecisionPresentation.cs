@@ -273,23 +273,23 @@ namespace Handelabra.Sentinels.View
                                 // "[FFFFFF]" and "[-]" are colour markup around a single symbol
                                 // character from the game font. The same wrapping is used for
                                 // every inline glyph in this file.
-                                string arrows = "[FFFFFF]";
+                                string effectIcon = "[FFFFFF]";
                                 if (selectCardDecision.SecondarySelectionType == SelectionType.EnneadAnkhEffect)
                                 {
-                                    arrows += char.ConvertFromUtf32(206);
+                                    effectIcon += char.ConvertFromUtf32(UICardViewFactory.AnkhIconSpecialCharacter);
                                 }
                                 else if (selectCardDecision.SecondarySelectionType == SelectionType.EnneadElementsEffect)
                                 {
-                                    arrows += char.ConvertFromUtf32(180);
+                                    effectIcon += char.ConvertFromUtf32(UICardViewFactory.ElementsIconSpecialCharacter);
                                 }
                                 else
                                 {
-                                    arrows += char.ConvertFromUtf32(205);
+                                    effectIcon += char.ConvertFromUtf32(UICardViewFactory.SunIconSpecialCharacter);
                                 }
-                                arrows += "[-]";
-                                this.Question = "Which " + arrows + " effect should go first?";
+                                effectIcon += "[-]";
+                                this.Question = "Which " + effectIcon + " effect should go first?";
                                 theirDecisionOtherDescription = "deciding which card should take effect first";
-                                itsDecisionVotingDescription = "which " + arrows + " effect should go first";
+                                itsDecisionVotingDescription = "which " + effectIcon + " effect should go first";
                             }
                             else
                             {
@@ -320,7 +320,7 @@ namespace Handelabra.Sentinels.View
                             itsDecisionVotingDescription = string.Format("{0} card to deal damage", countSuffix);
                             break;
                         case SelectionType.DealDamageAllMagicNumber:
-                            string damageGraphic = "[FFFFFF]"+char.ConvertFromUtf32(194)+"[-]";
+                            string damageGraphic = "[FFFFFF]"+char.ConvertFromUtf32(UICardViewFactory.MagicNumberIconSpecialCharacter)+"[-]";
                             this.Question = "select the card whose "+damageGraphic+" damage will be dealt to each target";
                             theirDecisionOtherDescription = "selecting the card whose "+damageGraphic+" damage will be dealt to each target";
                             itsDecisionVotingDescription = "which card's "+damageGraphic+" damage will be dealt to each target";
@@ -1248,17 +1248,17 @@ namespace Handelabra.Sentinels.View
                 switch (decision.SelectionType)
                 {
                     case SelectionType.ActivateCrocodileEffect:
-                        string activatesGraphic = "[FFFFFF]" + char.ConvertFromUtf32(223) + "[-]";
+                        string activatesGraphic = "[FFFFFF]" + char.ConvertFromUtf32(UICardViewFactory.CrocodileIconSpecialCharacter) + "[-]";
                         this.Question = string.Format("Do you want to activate the {0} effect on {1}?", activatesGraphic, srcName);
                         this.TextForVotingPlayers = string.Format("Should {0} activate the {1} effect on {2}?", pn, activatesGraphic, srcName);
                         break;
                     case SelectionType.ActivateGazelleEffect:
-                        string delayedEffectGraphic = "[FFFFFF]" + char.ConvertFromUtf32(8721) + "[-]";
+                        string delayedEffectGraphic = "[FFFFFF]" + char.ConvertFromUtf32(UICardViewFactory.GazelleIconSpecialCharacter) + "[-]";
                         this.Question = string.Format("Do you want to activate the {0} effect on {1}?", delayedEffectGraphic, srcName);
                         this.TextForVotingPlayers = string.Format("Should {0} activate the {1} effect on {2}?", pn, delayedEffectGraphic, srcName);
                         break;
                     case SelectionType.ActivateRhinocerosEffect:
-                        string passiveEffectGraphic = "[FFFFFF]" + char.ConvertFromUtf32(937) + "[-]";
+                        string passiveEffectGraphic = "[FFFFFF]" + char.ConvertFromUtf32(UICardViewFactory.RhinocerosIconSpecialCharacter) + "[-]";
                         this.Question = string.Format("Do you want to activate the {0} effect on {1}?", passiveEffectGraphic, srcName);
                         this.TextForVotingPlayers = string.Format("Should {0} activate the {1} effect on {2}?", pn, passiveEffectGraphic, srcName);
                         break;

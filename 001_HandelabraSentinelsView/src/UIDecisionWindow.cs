@@ -357,19 +357,19 @@ namespace Handelabra.Sentinels.View
 			UpdateKeyboardShortcuts(this.decisionCardLocation.GetOrderedCardViews());
 			if (this._presentation.AllowSkip)
 			{
-				Transform transform = (Transform)UnityEngine.Object.Instantiate(this.SkipButtonSmallCardPrefab);
-				transform.gameObject.SetActive(true);
-				UICardView cardView = transform.GetComponent<UICardView>();
+				Transform skipButton = UnityEngine.Object.Instantiate(this.SkipButtonSmallCardPrefab);
+				skipButton.gameObject.SetActive(true);
+				UICardView cardView = skipButton.GetComponent<UICardView>();
 				cardView.TitleLabel.text = this._presentation.SkipText;
-				this.decisionCardLocation.AddExistingCardView(transform.GetComponent<UICardView>(), UICardLocation.DepthLocation.TOP);
-				UIDecisionAnswer uidecisionAnswer = transform.gameObject.AddComponent<UIDecisionAnswer>();
-				uidecisionAnswer.VoteMarker = cardView.VoteMarker;
-				uidecisionAnswer.DecisionPresentation = this._presentation;
-				uidecisionAnswer.AllowSelect = true;
-				uidecisionAnswer.AnswerIndex = -1;
-				uidecisionAnswer.SupportDoubleClick = false;
-				uidecisionAnswer.OnSelected += this.OnAnswerSelected;
-				this.decisionObjects.Add(transform.gameObject);
+				this.decisionCardLocation.AddExistingCardView(skipButton.GetComponent<UICardView>(), UICardLocation.DepthLocation.TOP);
+				UIDecisionAnswer decisionAnswer = skipButton.gameObject.AddComponent<UIDecisionAnswer>();
+				decisionAnswer.VoteMarker = cardView.VoteMarker;
+				decisionAnswer.DecisionPresentation = this._presentation;
+				decisionAnswer.AllowSelect = true;
+				decisionAnswer.AnswerIndex = -1;
+				decisionAnswer.SupportDoubleClick = false;
+				decisionAnswer.OnSelected += this.OnAnswerSelected;
+				this.decisionObjects.Add(skipButton.gameObject);
 
 				// Skip without confirmation when all choices are heroes and the damage source is a hero
 				// or the decision would destroy a card,
@@ -390,7 +390,7 @@ namespace Handelabra.Sentinels.View
 						)
 					)
 				{
-					this.OnAnswerSelected(uidecisionAnswer);
+					this.OnAnswerSelected(decisionAnswer);
 				}
 			}
 
@@ -400,22 +400,22 @@ namespace Handelabra.Sentinels.View
 		private UICardView AddCardView(Card card, UIDecisionPresentation presentation, int? answerIndex, bool showParent = true)
 		{
 			UICardView cardView = this.decisionCardLocation.AddCardViewForCard(card, UICardLocation.DepthLocation.TOP, true, showParent, true, null, true);
-			GameObject gameObject = cardView.gameObject;
-			UIDecisionAnswer uidecisionAnswer = gameObject.AddMissingComponent<UIDecisionAnswer>();
-			uidecisionAnswer.VoteMarker = cardView.VoteMarker;
-			uidecisionAnswer.DecisionPresentation = presentation;
+			GameObject cardObject = cardView.gameObject;
+			UIDecisionAnswer decisionAnswer = cardObject.AddMissingComponent<UIDecisionAnswer>();
+			decisionAnswer.VoteMarker = cardView.VoteMarker;
+			decisionAnswer.DecisionPresentation = presentation;
 			if (answerIndex.HasValue)
 			{
-				uidecisionAnswer.AnswerIndex = answerIndex.Value;
+				decisionAnswer.AnswerIndex = answerIndex.Value;
 			}
 			else
 			{
-				Debug.LogWarning("No answer index!", uidecisionAnswer);
+				Debug.LogWarning("No answer index!", decisionAnswer);
 			}
-			uidecisionAnswer.AllowSelect = true;
-			uidecisionAnswer.OnSelected += this.OnAnswerSelected;
-			gameObject.name += uidecisionAnswer.AnswerIndex;
-			this.decisionObjects.Add(gameObject);
+			decisionAnswer.AllowSelect = true;
+			decisionAnswer.OnSelected += this.OnAnswerSelected;
+			cardObject.name += decisionAnswer.AnswerIndex;
+			this.decisionObjects.Add(cardObject);
 			return cardView;
 		}
 
@@ -623,12 +623,12 @@ namespace Handelabra.Sentinels.View
 
 		private void OnAnswerSelected(UIDecisionAnswer answer)
 		{						
-			foreach (GameObject gameObject in this.decisionObjects)
+			foreach (GameObject decisionObject in this.decisionObjects)
 			{
-				UICardView cardView = gameObject.GetComponent<UICardView>();
+				UICardView cardView = decisionObject.GetComponent<UICardView>();
 				if (cardView != null)
 				{				
-					bool isSelected = gameObject == answer.gameObject;					
+					bool isSelected = decisionObject == answer.gameObject;					
 					cardView.SetHighlighted(isSelected);					
 					if (isSelected)
 					{
@@ -728,14 +728,14 @@ namespace Handelabra.Sentinels.View
 								this.ConfirmButton.gameObject
 							})
 							{
-								UIDecisionAnswer uidecisionAnswer = confirmObject.AddMissingComponent<UIDecisionAnswer>();
-								uidecisionAnswer.DecisionPresentation = answer.DecisionPresentation;
+								UIDecisionAnswer decisionAnswer = confirmObject.AddMissingComponent<UIDecisionAnswer>();
+								decisionAnswer.DecisionPresentation = answer.DecisionPresentation;
 								// Both the confirm area and button answer with the selected index,
 								// so clicking either commits that choice.
-								uidecisionAnswer.AnswerIndex = answer.AnswerIndex;
-								uidecisionAnswer.AllowClick = true;
-								uidecisionAnswer.SupportDoubleClick = false;
-								uidecisionAnswer.IsConfirmation = true;
+								decisionAnswer.AnswerIndex = answer.AnswerIndex;
+								decisionAnswer.AllowClick = true;
+								decisionAnswer.SupportDoubleClick = false;
+								decisionAnswer.IsConfirmation = true;
 								UIButton button = confirmObject.GetComponent<UIButton>();
 								if (button != null)
 								{
@@ -1056,40 +1056,40 @@ namespace Handelabra.Sentinels.View
 								}
 								if (showEntry)
 								{
-									UIDamagePreviewEntry uidamagePreviewEntry = null;
+									UIDamagePreviewEntry previewEntry = null;
 									// When order changes the outcome, all actions are listed once
 									// as alternatives split by "OR", and the loop ends.
 									if (damagePreviewResult.DoesOrderAffectOutcome && damagePreviewResult.OrderedGameActions.Count() > 1)
 									{
 										for (int i = 0; i < damagePreviewResult.OrderedGameActions.Count(); i++)
 										{
-											uidamagePreviewEntry = this.DamageModifierList.AddDamagePreviewEntry(null);
+											previewEntry = this.DamageModifierList.AddDamagePreviewEntry(null);
 											GameAction gameAction = damagePreviewResult.OrderedGameActions.ElementAt(i);
 											if (gameAction.CardSource.Card != null)
 											{
-												uidamagePreviewEntry.ConfigureWithCard(gameAction.CardSource.Card, null);
+												previewEntry.ConfigureWithCard(gameAction.CardSource.Card, null);
 											}
 											else
 											{
-												uidamagePreviewEntry.ConfigureWithText("Missing card source!");
+												previewEntry.ConfigureWithText("Missing card source!");
 											}
 											if (i < damagePreviewResult.OrderedGameActions.Count() - 1)
 											{
-												uidamagePreviewEntry = this.DamageModifierList.AddDamagePreviewEntry("OR");
-												uidamagePreviewEntry.ConfigureWithText("OR", NGUIText.Alignment.Center);
+												previewEntry = this.DamageModifierList.AddDamagePreviewEntry("OR");
+												previewEntry.ConfigureWithText("OR", NGUIText.Alignment.Center);
 											}
 										}
 										break;
 									}
-									uidamagePreviewEntry = this.DamageModifierList.AddDamagePreviewEntryForAction(orderedAction);
-									if (uidamagePreviewEntry != null && damagePreviewResult.IsActionRemovedAfterRedirect(orderedAction))
+									previewEntry = this.DamageModifierList.AddDamagePreviewEntryForAction(orderedAction);
+									if (previewEntry != null && damagePreviewResult.IsActionRemovedAfterRedirect(orderedAction))
 									{
-										uidamagePreviewEntry.CardTitleLabel.color = GameConstants.DamageDisabledTopColor;
-										uidamagePreviewEntry.CardTitleLabel.gradientTop = GameConstants.DamageDisabledTopColor;
-										uidamagePreviewEntry.CardTitleLabel.gradientBottom = GameConstants.DamageDisabledBottomColor;
-										uidamagePreviewEntry.AmountLabel.color = GameConstants.DamageDisabledTopColor;
-										uidamagePreviewEntry.AmountLabel.gradientTop = GameConstants.DamageDisabledTopColor;
-										uidamagePreviewEntry.AmountLabel.gradientBottom = GameConstants.DamageDisabledBottomColor;
+										previewEntry.CardTitleLabel.color = GameConstants.DamageDisabledTopColor;
+										previewEntry.CardTitleLabel.gradientTop = GameConstants.DamageDisabledTopColor;
+										previewEntry.CardTitleLabel.gradientBottom = GameConstants.DamageDisabledBottomColor;
+										previewEntry.AmountLabel.color = GameConstants.DamageDisabledTopColor;
+										previewEntry.AmountLabel.gradientTop = GameConstants.DamageDisabledTopColor;
+										previewEntry.AmountLabel.gradientBottom = GameConstants.DamageDisabledBottomColor;
 									}
 								}
 
@@ -1149,13 +1149,11 @@ namespace Handelabra.Sentinels.View
 				UICardViewFactory.DestroyCardView(this.cardConfirmView);
 			}
 			UICardViewFactory.CardType cardType = UICardViewFactory.CardType.FullCard;
-			GameObject gameObject = UICardViewFactory.CreateCard(card, cardType, this.ConfirmPanel.gameObject, true, true, false, false, false, null, null, true, false, true, true, null, null);
-			this.cardConfirmView = gameObject.GetComponent<UICardView>();
+			GameObject cardObject = UICardViewFactory.CreateCard(card, cardType, this.ConfirmPanel.gameObject, true, true, false, false, false, null, null, true, false, true, true, null, null);
+			this.cardConfirmView = cardObject.GetComponent<UICardView>();
 			if (this.cardConfirmView.resizeWidget != null)
 			{
-				UICardView uicardView = this.cardConfirmView;
-				IEnumerable<Power> powers = additionalPowers;
-				UICardViewFactory.UpdateCardBodyArea(uicardView, true, null, powers, true);
+				UICardViewFactory.UpdateCardBodyArea(this.cardConfirmView, true, null, additionalPowers, true);
 				UIWidget resizeWidget = this.cardConfirmView.resizeWidget;
 				this.ScaleFullCard(this.cardConfirmView);
 				resizeWidget.GetComponent<Collider>().enabled = false;

@@ -201,32 +201,32 @@ namespace Handelabra.Sentinels.View
 
                     if (allow)
                     {
-                        UIPowerConfirmButton uipowerConfirmButton = button.GetComponent<UIPowerConfirmButton>();
+                        UIPowerConfirmButton powerConfirmButton = button.GetComponent<UIPowerConfirmButton>();
 
                         if (power.RequireExtraConfirmation)
                         {
                             // Powers that need extra confirmation put the answer on the inner
                             // confirm button, so the first tap only reveals it.
-                            button = uipowerConfirmButton.ExtraConfirmButton.gameObject;
+                            button = powerConfirmButton.ExtraConfirmButton.gameObject;
                         }
 
-                        UIDecisionAnswer uidecisionAnswer = button.AddComponent<UIDecisionAnswer>();
-                        uidecisionAnswer.DecisionPresentation = answer.DecisionPresentation;
-                        uidecisionAnswer.AllowClick = true;
+                        UIDecisionAnswer decisionAnswer = button.AddComponent<UIDecisionAnswer>();
+                        decisionAnswer.DecisionPresentation = answer.DecisionPresentation;
+                        decisionAnswer.AllowClick = true;
 
                         if (decision is UsePowerDecision)
                         {
                             // AnswerIndex refers to the position in the decision's full choice
                             // list, not in the filtered list.
-                            uidecisionAnswer.AnswerIndex = ((UsePowerDecision)decision).Choices.IndexOf((Power)power).Value;
+                            decisionAnswer.AnswerIndex = ((UsePowerDecision)decision).Choices.IndexOf((Power)power).Value;
                         }
                         else if (decision is ActivateAbilityDecision)
                         {
-                            uidecisionAnswer.AnswerIndex = ((ActivateAbilityDecision)decision).Choices.IndexOf((ActivatableAbility)power).Value;
+                            decisionAnswer.AnswerIndex = ((ActivateAbilityDecision)decision).Choices.IndexOf((ActivatableAbility)power).Value;
                         }
 
-                        uidecisionAnswer.SupportDoubleClick = false;
-                        uidecisionAnswer.IsConfirmation = true;
+                        decisionAnswer.SupportDoubleClick = false;
+                        decisionAnswer.IsConfirmation = true;
                     }
                     else
                     {
@@ -256,7 +256,7 @@ namespace Handelabra.Sentinels.View
 
         private GameObject AddItem(IChoosableText choosable)
         {
-            Transform transformButton = (Transform)Object.Instantiate(this.buttonPrefab);
+            Transform transformButton = Object.Instantiate(this.buttonPrefab);
             GameObject goButton = transformButton.gameObject;
 
             transformButton.parent = box.transform;
