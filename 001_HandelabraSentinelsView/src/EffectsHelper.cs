@@ -176,7 +176,7 @@ namespace Handelabra.Sentinels.View
                     GameObject ctrl = bundleOrNull.LoadAsset<GameObject>(controllerName);
                     if (ctrl != null)
                     {
-                        controller = GameObject.Instantiate(ctrl) as GameObject;
+                        controller = GameObject.Instantiate(ctrl);
                     }
                 }
             }

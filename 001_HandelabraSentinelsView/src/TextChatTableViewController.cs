@@ -57,7 +57,7 @@ namespace Handelabra.Sentinels.View
             TextChatMessageCell cell = tableView.GetReusableCell(cellPrefab.reuseIdentifier) as TextChatMessageCell;
             if (cell == null)
             {
-                cell = (TextChatMessageCell)Instantiate(cellPrefab);
+                cell = Instantiate(cellPrefab);
                 cell.gameObject.SetActive(true);
             }
 

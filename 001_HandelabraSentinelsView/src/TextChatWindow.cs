@@ -129,7 +129,7 @@ namespace Handelabra.Sentinels.View
 #endif
                 if (keyboardheight > 0)
                 {
-                    float screenFraction = 1f - ((float)keyboardheight / (float)Screen.height);
+                    float screenFraction = 1f - (keyboardheight / (float)Screen.height);
                     float canvasHeight = 960; //This should correspond with the reference resolution, or check in code.
                     int textChatPanelHeight = Mathf.FloorToInt(screenFraction * canvasHeight);
                     Panel.sizeDelta = new Vector2(Panel.sizeDelta.x, textChatPanelHeight);

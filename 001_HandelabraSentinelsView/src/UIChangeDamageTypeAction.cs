@@ -33,9 +33,7 @@ namespace Handelabra.Sentinels.View
                     UIDealDamageAction dealDamage = UIGameActionFactory.Instance.GetComponent<UIDealDamageAction>();
 
 
-                    // The cast assumes every ChangeDamageTypeAction is a ModifyDealDamageAction;
-                    // any other kind would throw here.
-                    yield return StartCoroutine(dealDamage.AddModifier(((ModifyDealDamageAction)action).DealDamageAction, action, modifier));
+                    yield return StartCoroutine(dealDamage.AddModifier(action.DealDamageAction, action, modifier));
                 }
             }
 

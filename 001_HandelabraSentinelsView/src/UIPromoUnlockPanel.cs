@@ -137,14 +137,14 @@ public class UIPromoUnlockPanel : MonoBehaviour
 		{
 			// Hides the button sprites and freezes the effect glows at half alpha so the
 			// screenshot has no buttons and a steady glow.
-			UIButton[] array = new UIButton[2] { ContinueButton, ShareButton };
-			foreach (UIButton uIButton in array)
+			UIButton[] buttons = new UIButton[2] { ContinueButton, ShareButton };
+			foreach (UIButton button in buttons)
 			{
-				uIButton.enabled = false;
-				UISprite component = uIButton.GetComponent<UISprite>();
-				if (component != null)
+				button.enabled = false;
+				UISprite buttonSprite = button.GetComponent<UISprite>();
+				if (buttonSprite != null)
 				{
-					component.alpha = 0f;
+					buttonSprite.alpha = 0f;
 				}
 			}
 			heroEffectsTexture.GetComponent<TweenAlpha>().enabled = false;
@@ -154,18 +154,17 @@ public class UIPromoUnlockPanel : MonoBehaviour
 			// Another end-of-frame wait so the hidden buttons and fixed alpha are rendered before
 			// capture.
 			yield return new WaitForEndOfFrame();
-			Camera component2 = GameObject.Find("UI Camera (2D)").GetComponent<Camera>();
-			_shareScreenshot = Handelabra.Sentinels.View.SharingHelper.TakeScreenshot(component2, null);
+			Camera uiCamera = GameObject.Find("UI Camera (2D)").GetComponent<Camera>();
+			_shareScreenshot = Handelabra.Sentinels.View.SharingHelper.TakeScreenshot(uiCamera, null);
 			// Restores the buttons and glow tweens straight after capture; the effect textures
 			// keep alpha 0.5 until their TweenAlpha drives them again.
-			UIButton[] array2 = array;
-			foreach (UIButton uIButton2 in array2)
+			foreach (UIButton button in buttons)
 			{
-				uIButton2.enabled = true;
-				UISprite component3 = uIButton2.GetComponent<UISprite>();
-				if (component3 != null)
+				button.enabled = true;
+				UISprite buttonSprite = button.GetComponent<UISprite>();
+				if (buttonSprite != null)
 				{
-					component3.alpha = 1f;
+					buttonSprite.alpha = 1f;
 				}
 			}
 			heroEffectsTexture.GetComponent<TweenAlpha>().enabled = true;
@@ -177,9 +176,9 @@ public class UIPromoUnlockPanel : MonoBehaviour
 		yield return new WaitForEndOfFrame();
 		ShareButton.isEnabled = true;
 		ShareButtonLabel.text = "Share";
-		string text = (success ? "Screenshot shared!" : "Could not share screenshot, please try again.");
+		string resultText = (success ? "Screenshot shared!" : "Could not share screenshot, please try again.");
 		ShareResultLabel.gameObject.SetActive(true);
-		ShareResultLabel.text = text;
+		ShareResultLabel.text = resultText;
 	}
 
 	private IEnumerator ShowUnlockedCard()
@@ -214,7 +213,7 @@ public class UIPromoUnlockPanel : MonoBehaviour
 		heroTexture.updateAnchors = UIRect.AnchorUpdate.OnEnable;
 		Vector3 localPosition = heroTexture.transform.localPosition;
 		Debug.Log("Target location: " + localPosition);
-		heroTexture.transform.localPosition = new Vector3(localPosition.x, -screenHeight / 2f - (float)(int)heroTexture.height / 2f, localPosition.z);
+		heroTexture.transform.localPosition = new Vector3(localPosition.x, -screenHeight / 2f - (float)heroTexture.height / 2f, localPosition.z);
 		Debug.Log("Starting location: " + heroTexture.transform.localPosition);
 		// Both textures load before the slide begins, so the cutout never moves in empty.
 		yield return StartCoroutine(Handelabra.Sentinels.View.ResourceHelper.LoadHeroStartOfGameTextureAsync(this, heroTexture, _card.ParentDeck.Identifier, _promoIdentifier));
@@ -233,7 +232,7 @@ public class UIPromoUnlockPanel : MonoBehaviour
 		Debug.Log("Target location: " + localPosition);
 		// Same as the hero cutout, but offset left by half the screen width plus half the texture
 		// width, so it starts fully off the left edge.
-		villainTexture.transform.localPosition = new Vector3(localPosition.x - screenWidth / 2f - (float)(int)villainTexture.width / 2f, localPosition.y, localPosition.z);
+		villainTexture.transform.localPosition = new Vector3(localPosition.x - screenWidth / 2f - (float)villainTexture.width / 2f, localPosition.y, localPosition.z);
 		Debug.Log("Starting location: " + villainTexture.transform.localPosition);
 		yield return StartCoroutine(Handelabra.Sentinels.View.ResourceHelper.LoadVillainStartOfGameTextureAsync(this, villainTexture, _card.ParentDeck.Identifier, _promoIdentifier));
 		yield return StartCoroutine(Handelabra.Sentinels.View.ResourceHelper.LoadVillainStartOfGameTextureAsync(this, villainEffectsTexture, _card.ParentDeck.Identifier, _promoIdentifier, isEffects: true));

@@ -77,11 +77,11 @@ public class UITutorialPanel : MonoBehaviour
         Transform instance = null;
         if(GameConstants.IsPortrait && PopupPrefabPortrait != null)
         {
-            instance = (Transform)GameObject.Instantiate(PopupPrefabPortrait);
+            instance = GameObject.Instantiate(PopupPrefabPortrait);
         }
         else
         {
-            instance = (Transform)GameObject.Instantiate(PopupPrefab);
+            instance = GameObject.Instantiate(PopupPrefab);
         }
 
         instance.parent = transform;
