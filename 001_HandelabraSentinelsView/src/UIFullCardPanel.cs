@@ -161,10 +161,9 @@ namespace Handelabra.Sentinels.View
 				// Each stacked panel draws 10 depth units above the panel beneath it, so a panel
 				// opened from inside another one renders on top.
 				PanelDepthOffset = UIFullCardPanel.FrontMostPanel.PanelDepthOffset + 10;
-				UIPanel[] panelsForDepthOffset = PanelsForDepthOffset;
-				foreach (UIPanel uIPanel in panelsForDepthOffset)
+				foreach (UIPanel panel in PanelsForDepthOffset)
 				{
-					uIPanel.depth += PanelDepthOffset;
+					panel.depth += PanelDepthOffset;
 				}
 			}
 			// The static stack records opening order; FrontMostPanel is its top, and only that
@@ -188,15 +187,15 @@ namespace Handelabra.Sentinels.View
 
 		private void Update()
 		{
-			bool flag = false;
-			if ((UnityEngine.Object)FullCardView != (UnityEngine.Object)null && MenuController.ShouldGoBack(this))
+			bool closed = false;
+			if (FullCardView != null && MenuController.ShouldGoBack(this))
 			{
-				flag = true;
+				closed = true;
 				Close();
 			}
-			else if ((UnityEngine.Object)CardScrollView != (UnityEngine.Object)null)
+			else if (CardScrollView != null)
 			{
-				if ((UnityEngine.Object)CardScrollView.centerOnChild != (UnityEngine.Object)null && CardScrollView.centerOnChild.onCenter == null)
+				if (CardScrollView.centerOnChild != null && CardScrollView.centerOnChild.onCenter == null)
 				{
 					CardScrollView.centerOnChild.onCenter = OnScrollViewCenterStarted;
 					CardScrollView.centerOnChild.onFinished = OnScrollViewCenterFinished;
@@ -206,22 +205,22 @@ namespace Handelabra.Sentinels.View
 				// the nearest page; beyond 10 units the view is between pages and both neighbours
 				// are loaded. Example: x = -1300 gives a page index of 2 and a remainder of -220,
 				// so pages 2 and 3 are loaded.
-				float num = x % 540f;
-				if (Mathf.Abs(num) > 10f)
+				float pageOffset = x % 540f;
+				if (Mathf.Abs(pageOffset) > 10f)
 				{
-					int num2 = -Mathf.RoundToInt(x / 540f);
-					AddFullCardViewIfNeeded(num2);
+					int pageIndex = -Mathf.RoundToInt(x / 540f);
+					AddFullCardViewIfNeeded(pageIndex);
 					// A negative remainder means the view has moved past the page toward higher
 					// indexes, so the next page is loaded; otherwise the previous one is.
 					// Out-of-range indexes are ignored by AddFullCardViewIfNeeded.
-					int gridIndex = num2 + ((!(num < 0f)) ? (-1) : 1);
+					int gridIndex = pageIndex + ((!(pageOffset < 0f)) ? (-1) : 1);
 					AddFullCardViewIfNeeded(gridIndex);
 				}
 			}
 			// In an online setup room, another player can change variant, foil or difficulty at
 			// any moment, so these buttons are refreshed every frame without rebuilding the
 			// variant list.
-			if (!flag && MultiplayerManager.IsInRoom && UIGameView.Instance == null)
+			if (!closed && MultiplayerManager.IsInRoom && UIGameView.Instance == null)
 			{
 				UpdateVariantsButton(false);
 				UpdateToggleFoilButton();
@@ -263,18 +262,18 @@ namespace Handelabra.Sentinels.View
 					{
 						// Builds one grid container per context card, in context order, before the
 						// first card view is placed; grid indexes are worked out from this order.
-						UIWidget uIWidget = CardGrid.gameObject.AddWidget<UIWidget>(int.MaxValue);
-						uIWidget.name = item.Card.Identifier + " Container";
+						UIWidget container = CardGrid.gameObject.AddWidget<UIWidget>(int.MaxValue);
+						container.name = item.Card.Identifier + " Container";
 						// Villain team character cards take two grid pages: a main container plus
 						// a second one whose name ends in Page2Suffix. FindGridIndexForCardView,
 						// FindSmallCardViewForGridIndex and AddFullCardViewIfNeeded all count that
 						// extra page, so this layout has to stay in step with them.
 						if (item.Card.IsVillainTeam && item.Card.IsVillainCharacterCard)
 						{
-							uIWidget = CardGrid.gameObject.AddWidget<UIWidget>(int.MaxValue);
-							uIWidget.name = item.Card.Identifier + Page2Suffix;
-							UICardView uICardView = uIWidget.gameObject.AddComponent<UICardView>();
-							uICardView.Card = item.Card;
+							container = CardGrid.gameObject.AddWidget<UIWidget>(int.MaxValue);
+							container.name = item.Card.Identifier + Page2Suffix;
+							UICardView page2CardView = container.gameObject.AddComponent<UICardView>();
+							page2CardView.Card = item.Card;
 						}
 					}
 				}
@@ -292,7 +291,7 @@ namespace Handelabra.Sentinels.View
 		private int? FindGridIndexForCardView(UICardView smallCardView, Card card)
 		{
 			int? result = default(int?);
-			int num = 0;
+			int gridIndex = 0;
 			foreach (UICardView contextSmallCardView in ContextSmallCardViews)
 			{
 				// With a small view, matching is by identity; without one (title or alternate
@@ -300,13 +299,13 @@ namespace Handelabra.Sentinels.View
 				// after each villain team character card because it owns a second page.
 				if ((smallCardView != null && smallCardView == contextSmallCardView) || (smallCardView == null && card.SharedIdentifier == contextSmallCardView.Card.SharedIdentifier))
 				{
-					result = num;
+					result = gridIndex;
 					break;
 				}
-				num++;
+				gridIndex++;
 				if (contextSmallCardView.Card.IsVillainTeam && contextSmallCardView.Card.IsVillainCharacterCard)
 				{
-					num++;
+					gridIndex++;
 				}
 			}
 			return result;
@@ -337,14 +336,14 @@ namespace Handelabra.Sentinels.View
 
 		public void ShowFullCard(UICardView smallCardView, Card card, bool moveScrollView = true)
 		{
-			if ((UnityEngine.Object)FullCardView != (UnityEngine.Object)null)
+			if (FullCardView != null)
 			{
 				Cleanup();
 			}
 			OverrideFlipped = null;
 			base.gameObject.SetActive(true);
 			BlockingButton.gameObject.SetActive(true);
-			bool flag = UIGameView.Instance != null && UIGameView.Instance.IsTutorialMode;
+			bool isTutorial = UIGameView.Instance != null && UIGameView.Instance.IsTutorialMode;
 			GameObject parent = base.gameObject;
 			if (CardGrid != null && ContextSmallCardViews != null)
 			{
@@ -364,11 +363,11 @@ namespace Handelabra.Sentinels.View
 					Debug.LogWarning("Could not find small card view in context: " + card.Identifier, smallCardView);
 				}
 			}
-			UICardView uICardView = AddFullCardView(smallCardView, card, parent);
+			UICardView fullCardView = AddFullCardView(smallCardView, card, parent);
 			// A null result leaves the previous state cleared: no buttons and no tracked card.
-			if (uICardView != null)
+			if (fullCardView != null)
 			{
-				FullCardView = uICardView;
+				FullCardView = fullCardView;
 				_cardShown = FullCardView.Card;
 				if (!BlockingButton.gameObject.activeSelf)
 				{
@@ -377,7 +376,7 @@ namespace Handelabra.Sentinels.View
 				SmallCardView = smallCardView;
 				UpdateButtonsFromProperties();
 			}
-			if (flag)
+			if (isTutorial)
 			{
 				StartCoroutine(UIGameView.Instance.HandleTutorialSpecialActionEvent(TutorialSpecialAction.ShowFullCard, card.Identifier));
 				if (UIGameView.Instance.ShouldRestrictFullCardPanel())
@@ -390,189 +389,189 @@ namespace Handelabra.Sentinels.View
 
 		private void UpdateButtonsFromProperties()
 		{
-			bool flag = UIGameView.Instance != null && UIGameView.Instance.IsTutorialMode;
+			bool isTutorial = UIGameView.Instance != null && UIGameView.Instance.IsTutorialMode;
 			// Decision buttons appear only while the grid is centred on the card whose small view
 			// opened the panel; after swiping to another card there is no decision answer to
 			// forward.
-			if ((UnityEngine.Object)SmallCardView != (UnityEngine.Object)null && _cardShown != null && SmallCardView.Card == _cardShown)
+			if (SmallCardView != null && _cardShown != null && SmallCardView.Card == _cardShown)
 			{
-				UIDecisionAnswer component = SmallCardView.GetComponent<UIDecisionAnswer>();
-				if (component != null)
+				UIDecisionAnswer decisionAnswer = SmallCardView.GetComponent<UIDecisionAnswer>();
+				if (decisionAnswer != null)
 				{
-					UIDecisionPresentation decisionPresentation = component.DecisionPresentation;
-					bool flag2 = UIGameView.Instance.CanSelectCardForDecisionPresentation(_cardShown, decisionPresentation);
-					if (flag2)
+					UIDecisionPresentation decisionPresentation = decisionAnswer.DecisionPresentation;
+					bool canSelect = UIGameView.Instance.CanSelectCardForDecisionPresentation(_cardShown, decisionPresentation);
+					if (canSelect)
 					{
 						PrimaryActionButton.gameObject.SetActive(true);
-						UILabel componentInChildren = PrimaryActionButton.GetComponentInChildren<UILabel>();
-						componentInChildren.text = decisionPresentation.FullCardPrimaryAction;
-						if (flag)
+						UILabel primaryActionLabel = PrimaryActionButton.GetComponentInChildren<UILabel>();
+						primaryActionLabel.text = decisionPresentation.FullCardPrimaryAction;
+						if (isTutorial)
 						{
 							UIGameView.Instance.ShowTutorialHintArrow(PrimaryActionButton.gameObject, decisionPresentation, TutorialInteractionHint.SingleClick);
 						}
 						if (decisionPresentation.Decision is UsePowerDecision)
 						{
 							UsePowerDecision usePowerDecision = (decisionPresentation.Decision as UsePowerDecision);
-							List<Power> list = usePowerDecision.Choices.ToList();
+							List<Power> allChoices = usePowerDecision.Choices.ToList();
 							// Only powers from the shown card count; PowerComparer removes
 							// duplicates that share a card.
-							IEnumerable<Power> enumerable = list.Where((Power p) => p.CardController.Card == _cardShown).Distinct(new PowerComparer());
-							bool flag3 = false;
-							int num = 0;
+							IEnumerable<Power> cardPowers = allChoices.Where((Power p) => p.CardController.Card == _cardShown).Distinct(new PowerComparer());
+							bool numberEachPower = false;
+							int contributedPowerCount = 0;
 							if (_cardShown.IsHeroCharacterCard)
 							{
 								// Innate powers are listed in reverse before the others. The
 								// non-innate count shifts innate power numbers past the
 								// contributed powers shown in the body area.
-								enumerable = enumerable.Where((Power p) => p.IsInnatePower).Reverse().Concat(enumerable.Where((Power p) => !p.IsInnatePower));
-								IEnumerable<Power> source = from p in enumerable
+								cardPowers = cardPowers.Where((Power p) => p.IsInnatePower).Reverse().Concat(cardPowers.Where((Power p) => !p.IsInnatePower));
+								IEnumerable<Power> contributedPowers = from p in cardPowers
 								                            where !p.IsInnatePower
 								                            select p;
-								num += source.Count();
-								UICardViewFactory.UpdateCardBodyArea(FullCardView, SmallCardView.ResolveH, OverrideFlipped, source, true);
-								if (!enumerable.Any((Power p) => p.IsInnatePower))
+								contributedPowerCount += contributedPowers.Count();
+								UICardViewFactory.UpdateCardBodyArea(FullCardView, SmallCardView.ResolveH, OverrideFlipped, contributedPowers, true);
+								if (!cardPowers.Any((Power p) => p.IsInnatePower))
 								{
 									// Without any innate power, the buttons are numbered even when
 									// only one is left.
-									flag3 = true;
+									numberEachPower = true;
 								}
 							}
 							else
 							{
-								enumerable = enumerable.Reverse();
+								cardPowers = cardPowers.Reverse();
 							}
-							int num2 = 0;
-							UIWidget uIWidget = PrimaryActionButton.GetComponent<UIWidget>();
-							foreach (Power item in enumerable)
+							int buttonIndex = 0;
+							UIWidget previousButtonWidget = PrimaryActionButton.GetComponent<UIWidget>();
+							foreach (Power item in cardPowers)
 							{
-								UIButton uIButton = PrimaryActionButton;
-								if (num2 > 0)
+								UIButton powerButton = PrimaryActionButton;
+								if (buttonIndex > 0)
 								{
 									// The first power uses PrimaryActionButton and each further
 									// power gets a cloned button, chained by anchor to the one
 									// before it. Some slots jump to the next, previous or primary
 									// button so the buttons go around the card rather than off
 									// screen.
-									GameObject gameObject = ActionButtonPanel.gameObject.AddChild(ActionButtonPrefab);
-									gameObject.SetActive(true);
-									uIButton = gameObject.GetComponent<UIButton>();
-									uIButton.onClick.Add(new EventDelegate(this, "PerformAction"));
-									_extraButtons.Add(uIButton);
-									UIWidget component2 = gameObject.GetComponent<UIWidget>();
+									GameObject buttonObject = ActionButtonPanel.gameObject.AddChild(ActionButtonPrefab);
+									buttonObject.SetActive(true);
+									powerButton = buttonObject.GetComponent<UIButton>();
+									powerButton.onClick.Add(new EventDelegate(this, "PerformAction"));
+									_extraButtons.Add(powerButton);
+									UIWidget buttonWidget = buttonObject.GetComponent<UIWidget>();
 									if (GameConstants.IsLandscape)
 									{
-										component2.SetAnchor(uIWidget.gameObject);
-										component2.bottomAnchor.relative = 1f;
-										component2.bottomAnchor.absolute = 0;
-										component2.topAnchor.relative = 2f;
-										component2.topAnchor.absolute = 0;
-										component2.leftAnchor.relative = 0f;
-										component2.leftAnchor.absolute = 0;
-										component2.rightAnchor.relative = 1f;
-										component2.rightAnchor.absolute = 0;
-										if (num2 == 2)
+										buttonWidget.SetAnchor(previousButtonWidget.gameObject);
+										buttonWidget.bottomAnchor.relative = 1f;
+										buttonWidget.bottomAnchor.absolute = 0;
+										buttonWidget.topAnchor.relative = 2f;
+										buttonWidget.topAnchor.absolute = 0;
+										buttonWidget.leftAnchor.relative = 0f;
+										buttonWidget.leftAnchor.absolute = 0;
+										buttonWidget.rightAnchor.relative = 1f;
+										buttonWidget.rightAnchor.absolute = 0;
+										if (buttonIndex == 2)
 										{
-											component2.bottomAnchor.target = NextCardButton.transform;
-											component2.topAnchor.target = NextCardButton.transform;
-											component2.topAnchor.relative = 1f;
-											component2.topAnchor.absolute = (int)uIWidget.height;
+											buttonWidget.bottomAnchor.target = NextCardButton.transform;
+											buttonWidget.topAnchor.target = NextCardButton.transform;
+											buttonWidget.topAnchor.relative = 1f;
+											buttonWidget.topAnchor.absolute = previousButtonWidget.height;
 										}
-										else if (num2 == 3)
+										else if (buttonIndex == 3)
 										{
-											component2.bottomAnchor.target = PrimaryActionButton.transform;
-											component2.bottomAnchor.relative = 0f;
-											component2.topAnchor.target = PrimaryActionButton.transform;
-											component2.topAnchor.relative = 1f;
-											component2.leftAnchor.target = ActionButtonPanel.transform;
-											component2.leftAnchor.relative = 1f - PrimaryActionButton.GetComponent<UIWidget>().rightAnchor.relative;
-											component2.leftAnchor.absolute = 0;
-											component2.rightAnchor.target = ActionButtonPanel.transform;
-											component2.rightAnchor.relative = 1f - PrimaryActionButton.GetComponent<UIWidget>().rightAnchor.relative;
-											component2.rightAnchor.absolute = 0;
+											buttonWidget.bottomAnchor.target = PrimaryActionButton.transform;
+											buttonWidget.bottomAnchor.relative = 0f;
+											buttonWidget.topAnchor.target = PrimaryActionButton.transform;
+											buttonWidget.topAnchor.relative = 1f;
+											buttonWidget.leftAnchor.target = ActionButtonPanel.transform;
+											buttonWidget.leftAnchor.relative = 1f - PrimaryActionButton.GetComponent<UIWidget>().rightAnchor.relative;
+											buttonWidget.leftAnchor.absolute = 0;
+											buttonWidget.rightAnchor.target = ActionButtonPanel.transform;
+											buttonWidget.rightAnchor.relative = 1f - PrimaryActionButton.GetComponent<UIWidget>().rightAnchor.relative;
+											buttonWidget.rightAnchor.absolute = 0;
 										}
-										else if (num2 == 5)
+										else if (buttonIndex == 5)
 										{
-											component2.bottomAnchor.target = PreviousCardButton.transform;
-											component2.topAnchor.target = PreviousCardButton.transform;
-											component2.topAnchor.relative = 1f;
-											component2.topAnchor.absolute = (int)uIWidget.height;
+											buttonWidget.bottomAnchor.target = PreviousCardButton.transform;
+											buttonWidget.topAnchor.target = PreviousCardButton.transform;
+											buttonWidget.topAnchor.relative = 1f;
+											buttonWidget.topAnchor.absolute = previousButtonWidget.height;
 										}
 									}
 									else
 									{
-										component2.SetAnchor(uIWidget.gameObject);
-										component2.leftAnchor.relative = -1f;
-										component2.rightAnchor.relative = 0f;
-										component2.topAnchor.relative = 1f;
-										component2.bottomAnchor.relative = 0f;
-										if (num2 == 3)
+										buttonWidget.SetAnchor(previousButtonWidget.gameObject);
+										buttonWidget.leftAnchor.relative = -1f;
+										buttonWidget.rightAnchor.relative = 0f;
+										buttonWidget.topAnchor.relative = 1f;
+										buttonWidget.bottomAnchor.relative = 0f;
+										if (buttonIndex == 3)
 										{
-											component2.SetAnchor(PrimaryActionButton.transform);
-											component2.leftAnchor.relative = 0f;
-											component2.rightAnchor.relative = 1f;
-											component2.topAnchor.relative = 2f;
-											component2.bottomAnchor.relative = 1f;
+											buttonWidget.SetAnchor(PrimaryActionButton.transform);
+											buttonWidget.leftAnchor.relative = 0f;
+											buttonWidget.rightAnchor.relative = 1f;
+											buttonWidget.topAnchor.relative = 2f;
+											buttonWidget.bottomAnchor.relative = 1f;
 										}
 									}
-									component2.ResetAndUpdateAnchors();
-									uIWidget = component2;
+									buttonWidget.ResetAndUpdateAnchors();
+									previousButtonWidget = buttonWidget;
 								}
-								UILabel componentInChildren2 = uIButton.GetComponentInChildren<UILabel>();
-								string text = string.Empty;
-								if (flag3 || enumerable.Count() > 1 || _cardShown.NumberOfPowers > 1)
+								UILabel powerButtonLabel = powerButton.GetComponentInChildren<UILabel>();
+								string ordinal = string.Empty;
+								if (numberEachPower || cardPowers.Count() > 1 || _cardShown.NumberOfPowers > 1)
 								{
 									// By default numbering counts down from the total. Indexed
 									// innate powers use their own index, shifted by the number of
 									// contributed powers. Example: two contributed powers and an
 									// innate power at Index 0 give "3rd".
-									int num3 = enumerable.Count() - num2;
+									int powerNumber = cardPowers.Count() - buttonIndex;
 									if (item.IsContributionFromCardSource || _cardShown.NumberOfPowers == 1)
 									{
 									}
 									else
 									{
-										int num4 = item.Index + 1;
-										num3 = num4 + num;
+										int innatePowerNumber = item.Index + 1;
+										powerNumber = innatePowerNumber + contributedPowerCount;
 									}
-									text = num3.ToOrdinalString();
+									ordinal = powerNumber.ToOrdinalString();
 								}
-								string arg;
+								string verb;
 								// Players who do not control the hero can only suggest a power, or
 								// vote for it when the controller is away.
 								if (CanUnilaterallyUseCard(_cardShown))
 								{
-									arg = "Use ";
+									verb = "Use ";
 								}
 								else
 								{
 									HeroTurnTakerController heroTurnTakerController = usePowerDecision.HeroTurnTakerController;
 									if (heroTurnTakerController != null && MultiplayerManager.IsInRoom && (!MultiplayerManager.IsControllingHero(heroTurnTakerController.HeroTurnTaker.Identifier) && MultiplayerManager.IsAfk(heroTurnTakerController.HeroTurnTaker)))
 									{
-										arg = "Vote\n";
+										verb = "Vote\n";
 									}
 									else
 									{
-										arg = "Suggest\n";
+										verb = "Suggest\n";
 									}
 								}
-								componentInChildren2.text = $"{arg}{text} Power";
-								UIDecisionAnswer uIDecisionAnswer = uIButton.gameObject.AddComponent<UIDecisionAnswer>();
-								uIDecisionAnswer.DecisionPresentation = decisionPresentation;
-								uIDecisionAnswer.AllowClick = true;
+								powerButtonLabel.text = $"{verb}{ordinal} Power";
+								UIDecisionAnswer powerAnswer = powerButton.gameObject.AddComponent<UIDecisionAnswer>();
+								powerAnswer.DecisionPresentation = decisionPresentation;
+								powerAnswer.AllowClick = true;
 								// The answer index refers to the full choice list, not the
 								// filtered one, so the decision gets the original position.
-								uIDecisionAnswer.AnswerIndex = list.IndexOf(item);
-								uIDecisionAnswer.SupportDoubleClick = false;
-								num2++;
+								powerAnswer.AnswerIndex = allChoices.IndexOf(item);
+								powerAnswer.SupportDoubleClick = false;
+								buttonIndex++;
 							}
 						}
 						else
 						{
-							UIDecisionAnswer uIDecisionAnswer2 = PrimaryActionButton.gameObject.AddComponent<UIDecisionAnswer>();
-							uIDecisionAnswer2.DecisionPresentation = decisionPresentation;
-							uIDecisionAnswer2.AllowClick = true;
-							uIDecisionAnswer2.AnswerIndex = component.AnswerIndex;
-							uIDecisionAnswer2.SupportDoubleClick = false;
+							UIDecisionAnswer primaryAnswer = PrimaryActionButton.gameObject.AddComponent<UIDecisionAnswer>();
+							primaryAnswer.DecisionPresentation = decisionPresentation;
+							primaryAnswer.AllowClick = true;
+							primaryAnswer.AnswerIndex = decisionAnswer.AnswerIndex;
+							primaryAnswer.SupportDoubleClick = false;
 						}
 					}
 				}
@@ -608,25 +607,25 @@ namespace Handelabra.Sentinels.View
 			List<Transform> childList = CardGrid.GetChildList();
 			if (gridIndex >= 0 && gridIndex <= childList.Count - 1)
 			{
-				Transform transform = childList.ElementAt(gridIndex);
+				Transform container = childList.ElementAt(gridIndex);
 				// A page-2 container holds no card view of its own; its card is loaded into the
 				// preceding main container instead.
-				if (transform.name.Contains(Page2Suffix))
+				if (container.name.Contains(Page2Suffix))
 				{
 					gridIndex--;
-					transform = childList.ElementAt(gridIndex);
+					container = childList.ElementAt(gridIndex);
 				}
 				// Only an empty container is filled, so repeated calls from Update on every frame
 				// create each card view once.
-				if (transform.childCount == 0)
+				if (container.childCount == 0)
 				{
-					Debug.Log("Loading card at grid index " + gridIndex, transform);
-					UICardView uICardView = FindSmallCardViewForGridIndex(gridIndex);
-					UICardView uICardView2 = AddFullCardView(uICardView, uICardView.Card, transform.gameObject);
-					if (uICardView2 != null && ShowBackSide)
+					Debug.Log("Loading card at grid index " + gridIndex, container);
+					UICardView smallCardView = FindSmallCardViewForGridIndex(gridIndex);
+					UICardView fullCardView = AddFullCardView(smallCardView, smallCardView.Card, container.gameObject);
+					if (fullCardView != null && ShowBackSide)
 					{
-						uICardView2.ShowFrontSide(false);
-						uICardView2.transform.localRotation = Quaternion.AngleAxis(180f, Vector3.up);
+						fullCardView.ShowFrontSide(false);
+						fullCardView.transform.localRotation = Quaternion.AngleAxis(180f, Vector3.up);
 					}
 				}
 			}
@@ -638,13 +637,12 @@ namespace Handelabra.Sentinels.View
 			{
 				Debug.LogError("AddFullCardView called with null card!");
 			}
-			UnityEngine.Object obj = null;
-			UICardView uICardView = null;
+			UnityEngine.Object cardObject = null;
+			UICardView fullCardView = null;
 			// Explicit arguments take priority, then the small view's settings; with no small
 			// view, ResolveH defaults to true.
-			bool valueOrDefault = resolveH ?? (((UnityEngine.Object)smallCardView != (UnityEngine.Object)null) ? smallCardView.ResolveH : true);
-			bool? nullable = overrideFlipped;
-			bool? overrideFlipped2 = (!overrideFlipped.HasValue) ? (((UnityEngine.Object)smallCardView != (UnityEngine.Object)null) ? smallCardView.OverrideFlipped : null) : nullable;
+			bool effectiveResolveH = resolveH ?? ((smallCardView != null) ? smallCardView.ResolveH : true);
+			bool? effectiveOverrideFlipped = (!overrideFlipped.HasValue) ? ((smallCardView != null) ? smallCardView.OverrideFlipped : null) : overrideFlipped;
 			bool showBodyText = _showText;
 			if (overrideFlipped ?? card.IsFlipped)
 			{
@@ -653,69 +651,69 @@ namespace Handelabra.Sentinels.View
 				if (card.PromoIdentifierOrIdentifier == "GuiseCharacter")
 					showBodyText = true;
 			}
-			obj = UICardViewFactory.CreateCard(card, UICardViewFactory.CardType.FullCard, parent, valueOrDefault, true, ShowBackSide, false, true, overrideFlipped2, null, true, true, false, showBodyText, null, null);
-			if (obj != null)
+			cardObject = UICardViewFactory.CreateCard(card, UICardViewFactory.CardType.FullCard, parent, effectiveResolveH, true, ShowBackSide, false, true, effectiveOverrideFlipped, null, true, true, false, showBodyText, null, null);
+			if (cardObject != null)
 			{
-				UnityEngine.GameObject card_GO = (UnityEngine.GameObject)obj;
-				uICardView = card_GO.GetComponent<UICardView>();
-				uICardView.AllowToggleHPDisplay = true;
-				UIWidget resizeWidget = uICardView.resizeWidget;
-				float num = 1f;
+				UnityEngine.GameObject card_GO = (UnityEngine.GameObject)cardObject;
+				fullCardView = card_GO.GetComponent<UICardView>();
+				fullCardView.AllowToggleHPDisplay = true;
+				UIWidget resizeWidget = fullCardView.resizeWidget;
+				float scale = 1f;
 				if (GameConstants.IsLandscape)
 				{
 					// Scales the card to a share of the screen: 95% usually, 85% when cards lie
 					// beneath it (leaving room for titles), and 70% landscape or 195% portrait for
 					// wide cards. Example: a 600 unit tall card on a 1080 px screen gives 1080 ×
 					// 0.95 / 600 = 1.71.
-					float num2 = resizeWidget.height / UIRoot.GetPixelSizeAdjustment(card_GO);
-					float num3 = 0.95f;
-					if (uICardView.IsWideCard)
+					float cardHeight = resizeWidget.height / UIRoot.GetPixelSizeAdjustment(card_GO);
+					float screenHeightShare = 0.95f;
+					if (fullCardView.IsWideCard)
 					{
-						num3 = 0.7f;
+						screenHeightShare = 0.7f;
 					}
 					else if (card.BelowLocation != null && !card.BelowLocation.IsEmpty)
 					{
-						num3 = 0.85f;
+						screenHeightShare = 0.85f;
 					}
-					float num4 = (float)Screen.height * num3;
-					num = num4 / num2;
+					float targetHeight = (float)Screen.height * screenHeightShare;
+					scale = targetHeight / cardHeight;
 				}
 				else
 				{
-					float num5 = resizeWidget.width / UIRoot.GetPixelSizeAdjustment(card_GO);
-					float num6 = 0.95f;
-					if (uICardView.IsWideCard)
+					float cardWidth = resizeWidget.width / UIRoot.GetPixelSizeAdjustment(card_GO);
+					float screenWidthShare = 0.95f;
+					if (fullCardView.IsWideCard)
 					{
-						num6 = 1.95f;
+						screenWidthShare = 1.95f;
 						// Wide cards in portrait are wider than the screen, so they are shifted by
 						// half a page to line up with the grid.
 						card_GO.transform.localPosition += Vector3.right * 270f;
 					}
 					else if (card.BelowLocation != null && !card.BelowLocation.IsEmpty)
 					{
-						num6 = 0.85f;
+						screenWidthShare = 0.85f;
 					}
-					float num7 = (float)Screen.width * num6;
-					num = num7 / num5;
+					float targetWidth = (float)Screen.width * screenWidthShare;
+					scale = targetWidth / cardWidth;
 				}
-				card_GO.transform.localScale = new Vector3(num, num, num);
+				card_GO.transform.localScale = new Vector3(scale, scale, scale);
 				if (card.BelowLocation != null && !card.BelowLocation.IsEmpty)
 				{
 					card_GO.transform.localPosition += Vector3.up * 30f;
 				}
 				resizeWidget.alpha = 0f;
-				HOTween.To((object)resizeWidget, GameConstants.ShowFullCardAppearDuration, new TweenParms().Prop("alpha", (object)1f).Ease(EaseType.EaseInOutCubic));
+				HOTween.To(resizeWidget, GameConstants.ShowFullCardAppearDuration, new TweenParms().Prop("alpha", 1f).Ease(EaseType.EaseInOutCubic));
 				// The collider is turned off so touches reach the scroll view and the blocking
 				// button, not the enlarged card.
 				resizeWidget.GetComponent<Collider>().enabled = false;
-				if (!DLCHelper.IsDeckPlayable(card.Owner.DeckDefinition.Identifier) && uICardView.GameSetupUnavailableSprite != null)
+				if (!DLCHelper.IsDeckPlayable(card.Owner.DeckDefinition.Identifier) && fullCardView.GameSetupUnavailableSprite != null)
 				{
-					uICardView.GameSetupUnavailableSprite.gameObject.SetActive(true);
-					uICardView.GameSetupUnavailableSprite.atlas = smallCardView.CardImage.atlas;
-					uICardView.GameSetupUnavailableSprite.spriteName = smallCardView.CardImage.spriteName;
+					fullCardView.GameSetupUnavailableSprite.gameObject.SetActive(true);
+					fullCardView.GameSetupUnavailableSprite.atlas = smallCardView.CardImage.atlas;
+					fullCardView.GameSetupUnavailableSprite.spriteName = smallCardView.CardImage.spriteName;
 				}
 			}
-			return uICardView;
+			return fullCardView;
 		}
 
 		private bool CanUnilaterallyUseCard(Card card)
@@ -753,16 +751,16 @@ namespace Handelabra.Sentinels.View
 			{
 				this.OnFullCardHidden(SmallCardView, FullCardView);
 			}
-			if ((UnityEngine.Object)FullCardView != (UnityEngine.Object)null)
+			if (FullCardView != null)
 			{
 				UICardViewFactory.DestroyCardView(FullCardView);
 			}
 			if (CardGrid != null)
 			{
-				UICardView[] componentsInChildren = CardGrid.GetComponentsInChildren<UICardView>();
-				foreach (UICardView uICardView in componentsInChildren)
+				UICardView[] gridCardViews = CardGrid.GetComponentsInChildren<UICardView>();
+				foreach (UICardView gridCardView in gridCardViews)
 				{
-					UICardViewFactory.DestroyCardView(uICardView);
+					UICardViewFactory.DestroyCardView(gridCardView);
 				}
 			}
 			ClearPropertiesAndButtons();
@@ -788,10 +786,10 @@ namespace Handelabra.Sentinels.View
 			UpdateToggleCardTextButton();
 			UpdateToggleDifficultyButton();
 			UpdateShowMembersButton();
-			UIDecisionAnswer component = PrimaryActionButton.GetComponent<UIDecisionAnswer>();
-			if (component != null)
+			UIDecisionAnswer decisionAnswer = PrimaryActionButton.GetComponent<UIDecisionAnswer>();
+			if (decisionAnswer != null)
 			{
-				UnityEngine.Object.Destroy(component);
+				UnityEngine.Object.Destroy(decisionAnswer);
 			}
 			PrimaryActionButton.gameObject.SetActive(false);
 			CleanupExtraButtons();
@@ -811,7 +809,7 @@ namespace Handelabra.Sentinels.View
 		{
 			// A scroll view replaces the arrow buttons, so they are hidden whenever a grid is
 			// present.
-			if ((UnityEngine.Object)FullCardView == (UnityEngine.Object)null || CardScrollView != null)
+			if (FullCardView == null || CardScrollView != null)
 			{
 				PreviousCardButton.gameObject.SetActive(false);
 				NextCardButton.gameObject.SetActive(false);
@@ -826,21 +824,21 @@ namespace Handelabra.Sentinels.View
 					{
 						// IndexOf is assumed to return a value here because the small card came
 						// from this same context.
-						int value = contextSmallCardViews.IndexOf(smallCard).Value;
-						bool flag = false;
-						if (value > 0)
+						int currentIndex = contextSmallCardViews.IndexOf(smallCard).Value;
+						bool hasPrevious = false;
+						if (currentIndex > 0)
 						{
-							UICardView uICardView = FindSmallCardViewAtRelativeIndex(-1);
-							flag = (uICardView != null && uICardView.Card != null);
+							UICardView previousCardView = FindSmallCardViewAtRelativeIndex(-1);
+							hasPrevious = (previousCardView != null && previousCardView.Card != null);
 						}
-						PreviousCardButton.gameObject.SetActive(flag);
-						bool flag2 = false;
-						if (value < contextSmallCardViews.Count() - 1)
+						PreviousCardButton.gameObject.SetActive(hasPrevious);
+						bool hasNext = false;
+						if (currentIndex < contextSmallCardViews.Count() - 1)
 						{
-							UICardView uICardView2 = FindSmallCardViewAtRelativeIndex(1);
-							flag2 = (uICardView2 != null && uICardView2.Card != null);
+							UICardView nextCardView = FindSmallCardViewAtRelativeIndex(1);
+							hasNext = (nextCardView != null && nextCardView.Card != null);
 						}
-						NextCardButton.gameObject.SetActive(flag2);
+						NextCardButton.gameObject.SetActive(hasNext);
 					}
 				}
 				else
@@ -855,13 +853,13 @@ namespace Handelabra.Sentinels.View
 		{
 			// Hidden face-down cards and closed-hand cards cannot be flipped; character cards
 			// always can.
-			bool flag = !ShowBackSide && (UnityEngine.Object)FullCardView != (UnityEngine.Object)null && (FullCardView.Card.IsCharacter || (!FullCardView.Card.IsFaceDownNonCharacter && !MultiplayerManager.IsClosedHandView(FullCardView.Card)));
-			FlipCardButton.gameObject.SetActive(flag);
+			bool canFlip = !ShowBackSide && FullCardView != null && (FullCardView.Card.IsCharacter || (!FullCardView.Card.IsFaceDownNonCharacter && !MultiplayerManager.IsClosedHandView(FullCardView.Card)));
+			FlipCardButton.gameObject.SetActive(canFlip);
 		}
 
 		public void UpdateComplexityDifficultyLabels()
 		{
-			if (ShowComplexityDifficulty && (UnityEngine.Object)FullCardView != (UnityEngine.Object)null && _cardShown != null && (_cardShown.IsCharacter || _cardShown.IsEnvironment))
+			if (ShowComplexityDifficulty && FullCardView != null && _cardShown != null && (_cardShown.IsCharacter || _cardShown.IsEnvironment))
 			{
 				ComplexityDifficulty.Show(_cardShown);
 			}
@@ -919,14 +917,14 @@ namespace Handelabra.Sentinels.View
 			{
 				_variants.Add(card.Owner.CharacterCard);
 				_variantIndex = 0;
-				IEnumerable<CardDefinition> enumerable = PromoHelper.UnlockedPromosForDeck(card.ParentDeck);
-				for (int i = 0; i < enumerable.Count(); i++)
+				IEnumerable<CardDefinition> unlockedPromos = PromoHelper.UnlockedPromosForDeck(card.ParentDeck);
+				for (int i = 0; i < unlockedPromos.Count(); i++)
 				{
-					CardDefinition promoCardDefinition = enumerable.ElementAt(i);
+					CardDefinition promoCardDefinition = unlockedPromos.ElementAt(i);
 					bool useFoil = FoilHelper.ShouldUseFoil(promoCardDefinition.PromoIdentifier);
-					Card card2 = new Card(promoCardDefinition, card.Owner, 0, useFoil);
-					card2.Location = card.Location;
-					_variants.Add(card2);
+					Card promoCard = new Card(promoCardDefinition, card.Owner, 0, useFoil);
+					promoCard.Location = card.Location;
+					_variants.Add(promoCard);
 					if (card.IsPromoCard && card.Definition.PromoIdentifier == promoCardDefinition.PromoIdentifier)
 					{
 						_variantIndex = i + 1;
@@ -937,16 +935,16 @@ namespace Handelabra.Sentinels.View
 			{
 				_variants.Add(card.Owner.CharacterCards.FirstOrDefault((Card c) => c.Identifier == card.Identifier));
 				_variantIndex = 0;
-				IEnumerable<CardDefinition> enumerable2 = PromoHelper.UnlockedPromosForDeck(card.ParentDeck);
-				for (int j = 0; j < enumerable2.Count(); j++)
+				IEnumerable<CardDefinition> unlockedPromos = PromoHelper.UnlockedPromosForDeck(card.ParentDeck);
+				for (int j = 0; j < unlockedPromos.Count(); j++)
 				{
 					// Sentinels members each look up their own promo definition by identifier; the
 					// loop runs once per unlocked promo of the deck.
 					CardDefinition cardDefinition = card.ParentDeck.PromoCardDefinitions.Where((CardDefinition c) => c.Identifier == card.Identifier).FirstOrDefault();
-					bool useFoil2 = FoilHelper.ShouldUseFoil(cardDefinition.PromoIdentifier);
-					Card card3 = new Card(cardDefinition, card.Owner, 0, useFoil2);
-					card3.Location = card.Location;
-					_variants.Add(card3);
+					bool useFoil = FoilHelper.ShouldUseFoil(cardDefinition.PromoIdentifier);
+					Card memberPromoCard = new Card(cardDefinition, card.Owner, 0, useFoil);
+					memberPromoCard.Location = card.Location;
+					_variants.Add(memberPromoCard);
 					if (card.IsPromoCard && card.Definition.PromoIdentifier == cardDefinition.PromoIdentifier)
 					{
 						_variantIndex = j + 1;
@@ -959,19 +957,19 @@ namespace Handelabra.Sentinels.View
 		{
 			if (EffectListPanel != null)
 			{
-				bool flag = false;
-				bool flag2 = (UnityEngine.Object)FullCardView != (UnityEngine.Object)null && ShowSpecialStrings && FullCardView.Card != null && UIGameView.Instance != null && UIGameView.Instance.GameController != null;
+				bool showEffectList = false;
+				bool canShowEffectList = FullCardView != null && ShowSpecialStrings && FullCardView.Card != null && UIGameView.Instance != null && UIGameView.Instance.GameController != null;
 				if (ToggleEffectListButton != null)
 				{
-					flag = (_showingSpecialStrings && flag2);
-					bool flag3 = flag2 && EffectListPanel.WillShowEntriesForCard(FullCardView.Card);
-					ToggleEffectListButton.gameObject.SetActive(flag3);
+					showEffectList = (_showingSpecialStrings && canShowEffectList);
+					bool showToggleButton = canShowEffectList && EffectListPanel.WillShowEntriesForCard(FullCardView.Card);
+					ToggleEffectListButton.gameObject.SetActive(showToggleButton);
 				}
 				else
 				{
-					flag = flag2;
+					showEffectList = canShowEffectList;
 				}
-				if (flag)
+				if (showEffectList)
 				{
 					EffectListPanel.ShowForCard(FullCardView.Card);
 				}
@@ -987,7 +985,7 @@ namespace Handelabra.Sentinels.View
 		{
 			if (TitleContainer != null)
 			{
-				if ((UnityEngine.Object)FullCardView != (UnityEngine.Object)null && FullCardView.Card.BelowLocation != null && !FullCardView.Card.BelowLocation.IsEmpty)
+				if (FullCardView != null && FullCardView.Card.BelowLocation != null && !FullCardView.Card.BelowLocation.IsEmpty)
 				{
 					TitleContainer.transform.parent = FullCardView.transform;
 					TitleContainer.transform.localScale = Vector3.one;
@@ -1024,17 +1022,17 @@ namespace Handelabra.Sentinels.View
 		{
 			if (ShowAlternateCardButton != null)
 			{
-				bool flag = false;
-				if ((UnityEngine.Object)FullCardView != (UnityEngine.Object)null && _cardShown.IsCharacter && _cardShown.Identifier.Contains("SkyScraper"))
+				bool showAlternateButton = false;
+				if (FullCardView != null && _cardShown.IsCharacter && _cardShown.Identifier.Contains("SkyScraper"))
 				{
 					// The alternate button is shown only when the context does not already list
 					// another SkyScraper form.
 					if (ContextSmallCardViews == null || ContextSmallCardViews.Count((UICardView v) => v.Card.SharedIdentifier == (_cardShown.SharedIdentifier)) == 1)
 					{
-						flag = true;
+						showAlternateButton = true;
 					}
 				}
-				ShowAlternateCardButton.gameObject.SetActive(flag);
+				ShowAlternateCardButton.gameObject.SetActive(showAlternateButton);
 			}
 		}
 
@@ -1126,15 +1124,15 @@ namespace Handelabra.Sentinels.View
 		{
 			if (ShowNextToCardsButton != null)
 			{
-				bool flag = false;
-				int num = 0;
-				if ((UnityEngine.Object)FullCardView != (UnityEngine.Object)null && !_cardShown.NextToLocation.IsEmpty)
+				bool hasNextToCards = false;
+				int nextToCardCount = 0;
+				if (FullCardView != null && !_cardShown.NextToLocation.IsEmpty)
 				{
-					flag = true;
-					num = _cardShown.NextToLocation.Cards.Count();
+					hasNextToCards = true;
+					nextToCardCount = _cardShown.NextToLocation.Cards.Count();
 				}
-				NextToCardsCountLabel.text = num.ToString();
-				ShowNextToCardsButton.gameObject.SetActive(flag);
+				NextToCardsCountLabel.text = nextToCardCount.ToString();
+				ShowNextToCardsButton.gameObject.SetActive(hasNextToCards);
 			}
 		}
 
@@ -1142,42 +1140,42 @@ namespace Handelabra.Sentinels.View
 		{
 			if (ShowMembersButton != null)
 			{
-				bool flag = false;
-				if ((UnityEngine.Object)FullCardView != (UnityEngine.Object)null && _cardShown.IsCharacter && _cardShown.Owner.HasMultipleCharacterCards && UIGameView.Instance == null && NewGameDataContainer.Instance != null)
+				bool showMembersButton = false;
+				if (FullCardView != null && _cardShown.IsCharacter && _cardShown.Owner.HasMultipleCharacterCards && UIGameView.Instance == null && NewGameDataContainer.Instance != null)
 				{
-					flag = true;
+					showMembersButton = true;
 					Color color = HexColor.HexToRGB(_cardShown.Owner.BackgroundColor);
 					ShowMembersButton.hover = color;
 					ShowMembersButton.pressed = Color.Lerp(color, Color.black, 0.5f);
 				}
-				ShowMembersButton.gameObject.SetActive(flag);
+				ShowMembersButton.gameObject.SetActive(showMembersButton);
 			}
 		}
 
 		private UICardView FindSmallCardViewForCard(Card card, bool allowVariantMatch = true, bool allowTeamMemberMatch = true)
 		{
-			UICardView uICardView = null;
+			UICardView match = null;
 			IEnumerable<UICardView> contextSmallCardViews = ContextSmallCardViews;
 			if (contextSmallCardViews != null)
 			{
 				// Matches in order: the same card, then the same identifier (a variant), then the
 				// owner's instructions card, used by team decks whose members share one small
 				// view.
-				uICardView = contextSmallCardViews.FirstOrDefault((UICardView v) => v.Card == card);
-				if (uICardView == null && allowVariantMatch)
+				match = contextSmallCardViews.FirstOrDefault((UICardView v) => v.Card == card);
+				if (match == null && allowVariantMatch)
 				{
-					uICardView = contextSmallCardViews.FirstOrDefault((UICardView v) => v.Card.Identifier == card.Identifier);
+					match = contextSmallCardViews.FirstOrDefault((UICardView v) => v.Card.Identifier == card.Identifier);
 				}
-				if (uICardView == null && allowTeamMemberMatch)
+				if (match == null && allowTeamMemberMatch)
 				{
 					Card instructionsCard = card.Owner.GetAllCards(false).Where((Card c) => !(c.IsRealCard)).FirstOrDefault();
 					if (instructionsCard != null)
 					{
-						uICardView = contextSmallCardViews.FirstOrDefault((UICardView v) => v.Card.Identifier == instructionsCard.Identifier);
+						match = contextSmallCardViews.FirstOrDefault((UICardView v) => v.Card.Identifier == instructionsCard.Identifier);
 					}
 				}
 			}
-			return uICardView;
+			return match;
 		}
 
 		private UICardView FindSmallCardViewAtRelativeIndex(int relativeIndex)
@@ -1186,11 +1184,11 @@ namespace Handelabra.Sentinels.View
 			IEnumerable<UICardView> contextSmallCardViews = ContextSmallCardViews;
 			if (contextSmallCardViews != null)
 			{
-				UICardView uICardView = FindSmallCardViewForCard(FullCardView.Card);
-				if (uICardView != null)
+				UICardView currentSmallCardView = FindSmallCardViewForCard(FullCardView.Card);
+				if (currentSmallCardView != null)
 				{
-					int value = contextSmallCardViews.IndexOf(uICardView).Value;
-					result = contextSmallCardViews.ElementAtOrDefault(value + relativeIndex);
+					int currentIndex = contextSmallCardViews.IndexOf(currentSmallCardView).Value;
+					result = contextSmallCardViews.ElementAtOrDefault(currentIndex + relativeIndex);
 					// Steps over cards that may not be shown, one card at a time in the same
 					// direction. The loop ends once ElementAtOrDefault returns null for an index
 					// past either end, and the search then stops with null.
@@ -1198,7 +1196,7 @@ namespace Handelabra.Sentinels.View
 					while (result != null && !AllowedToShowCardView(result))
 					{
 						relativeIndex += step;
-						result = contextSmallCardViews.ElementAtOrDefault(value + relativeIndex);
+						result = contextSmallCardViews.ElementAtOrDefault(currentIndex + relativeIndex);
 					}
 				}
 			}
@@ -1226,12 +1224,12 @@ namespace Handelabra.Sentinels.View
 		{
 			if (UIFullCardPanel.FrontMostPanel == this)
 			{
-				UICardView uICardView = FindSmallCardViewAtRelativeIndex(1);
-				if (uICardView != null && uICardView.Card != null)
+				UICardView nextCardView = FindSmallCardViewAtRelativeIndex(1);
+				if (nextCardView != null && nextCardView.Card != null)
 				{
 					Cleanup();
-					Analytics.LogShowNextFullCard(uICardView.Card);
-					ShowFullCard(uICardView, ContextSmallCardViews, ShowBackSide, ShowComplexityDifficulty, ShowVariantsButtonIfApplicable, ShowSpecialStrings);
+					Analytics.LogShowNextFullCard(nextCardView.Card);
+					ShowFullCard(nextCardView, ContextSmallCardViews, ShowBackSide, ShowComplexityDifficulty, ShowVariantsButtonIfApplicable, ShowSpecialStrings);
 				}
 			}
 		}
@@ -1240,12 +1238,12 @@ namespace Handelabra.Sentinels.View
 		{
 			if (UIFullCardPanel.FrontMostPanel == this)
 			{
-				UICardView uICardView = FindSmallCardViewAtRelativeIndex(-1);
-				if (uICardView != null && uICardView.Card != null)
+				UICardView previousCardView = FindSmallCardViewAtRelativeIndex(-1);
+				if (previousCardView != null && previousCardView.Card != null)
 				{
 					Cleanup();
-					Analytics.LogShowPreviousFullCard(uICardView.Card);
-					ShowFullCard(uICardView, ContextSmallCardViews, ShowBackSide, ShowComplexityDifficulty, ShowVariantsButtonIfApplicable, ShowSpecialStrings);
+					Analytics.LogShowPreviousFullCard(previousCardView.Card);
+					ShowFullCard(previousCardView, ContextSmallCardViews, ShowBackSide, ShowComplexityDifficulty, ShowVariantsButtonIfApplicable, ShowSpecialStrings);
 				}
 			}
 		}
@@ -1254,22 +1252,22 @@ namespace Handelabra.Sentinels.View
 		{
 			if (UIFullCardPanel.FrontMostPanel == this)
 			{
-				UICardView uICardView = FullCardView;
-				UICardView uICardView2 = FullCardView;
+				UICardView shownCardView = FullCardView;
+				UICardView realCardView = FullCardView;
 				// In portrait, a villain team card's page 2 shows the same card as the page before
 				// it; both views are flipped together so they stay matched.
-				if (GameConstants.IsPortrait && _cardShown.IsVillainTeam && _cardShown.IsVillainCharacterCard && uICardView.name.Contains(Page2Suffix))
+				if (GameConstants.IsPortrait && _cardShown.IsVillainTeam && _cardShown.IsVillainCharacterCard && shownCardView.name.Contains(Page2Suffix))
 				{
-					int siblingIndex = uICardView.transform.GetSiblingIndex();
+					int siblingIndex = shownCardView.transform.GetSiblingIndex();
 					if (siblingIndex > 0)
 					{
-						Transform child = uICardView.transform.parent.GetChild(siblingIndex - 1);
-						UICardView componentInChildren = child.GetComponentInChildren<UICardView>();
-						if (componentInChildren != null)
+						Transform child = shownCardView.transform.parent.GetChild(siblingIndex - 1);
+						UICardView previousPageCardView = child.GetComponentInChildren<UICardView>();
+						if (previousPageCardView != null)
 						{
-							uICardView2 = componentInChildren;
-							Debug.Log("The real card view is " + uICardView2, uICardView2);
-							OverrideFlipped = uICardView2.OverrideFlipped;
+							realCardView = previousPageCardView;
+							Debug.Log("The real card view is " + realCardView, realCardView);
+							OverrideFlipped = realCardView.OverrideFlipped;
 						}
 					}
 				}
@@ -1285,9 +1283,9 @@ namespace Handelabra.Sentinels.View
 					OverrideFlipped = !_cardShown.IsFlipped;
 					Debug.Log("Setting OverrideFlipped to " + OverrideFlipped + " to show the other side");
 				}
-				uICardView.OverrideFlipped = OverrideFlipped;
-				uICardView2.OverrideFlipped = OverrideFlipped;
-				StartCoroutine(PlayFlipCardAnimation(uICardView2, uICardView));
+				shownCardView.OverrideFlipped = OverrideFlipped;
+				realCardView.OverrideFlipped = OverrideFlipped;
+				StartCoroutine(PlayFlipCardAnimation(realCardView, shownCardView));
 				UpdateToggleCardTextButton();
 			}
 		}
@@ -1298,15 +1296,13 @@ namespace Handelabra.Sentinels.View
 			FullCardView = fullCardViewToFlip;
 			float rotateHalfDuration = GameConstants.CardDrawFullCardAppearDuration * 0.8f;
 			Quaternion halfRotation = Quaternion.AngleAxis(90f, Vector3.up);
-			yield return StartCoroutine(HOTween.To(FullCardView.transform, rotateHalfDuration, new TweenParms().Prop("localRotation", (object)halfRotation).Ease(EaseType.EaseInCubic)).WaitForCompletion());
+			yield return StartCoroutine(HOTween.To(FullCardView.transform, rotateHalfDuration, new TweenParms().Prop("localRotation", halfRotation).Ease(EaseType.EaseInCubic)).WaitForCompletion());
 			// Halfway through the turn the card is edge-on. The content is swapped there, and the
 			// view then rotates back from 90 degrees to face the player.
 			FullCardView.transform.localRotation = Quaternion.identity;
 			if (_cardShown.IsCharacter)
 			{
-				Card cardToShow = _cardShown;
-				bool showBodyText = _showText;
-				UpdateFullCardView(cardToShow, false, showBodyText);
+				UpdateFullCardView(_cardShown, false, _showText);
 			}
 			else if (OverrideFlipped == true)
 			{
@@ -1334,9 +1330,9 @@ namespace Handelabra.Sentinels.View
 			{
 				// Replacing the view builds a fresh card view in the same parent, for decks whose
 				// variants cannot be updated in place.
-				UICardView uICardView = AddFullCardView(null, cardToShow, FullCardView.transform.parent.gameObject, FullCardView.ResolveH, OverrideFlipped);
+				UICardView newFullCardView = AddFullCardView(null, cardToShow, FullCardView.transform.parent.gameObject, FullCardView.ResolveH, OverrideFlipped);
 				UICardViewFactory.DestroyCardView(FullCardView);
-				FullCardView = uICardView;
+				FullCardView = newFullCardView;
 			}
 			else
 			{
@@ -1379,7 +1375,7 @@ namespace Handelabra.Sentinels.View
 				Debug.Log("cardToShow: " + card.PromoIdentifierOrIdentifier + " variantIndex: " + _variantIndex);
 				// Guise variants need a rebuilt view, not an in-place update.
 				bool replaceView = card.ParentDeck.Identifier == "Guise";
-				Card card2 = card;
+				Card cardToShow = card;
 				// SkyScraper keeps its current size form: the promo or base card with the same
 				// identifier as the shown card is used, not the variant's own form.
 				if (card.Identifier.Contains("SkyScraper"))
@@ -1388,38 +1384,38 @@ namespace Handelabra.Sentinels.View
 					{
 						IEnumerable<CardDefinition> promoCardDefinitions = _cardShown.Owner.DeckDefinition.PromoCardDefinitions;
 						CardDefinition cardDefinition = promoCardDefinitions.Where((CardDefinition p) => p.Identifier == _cardShown.Identifier).First();
-						card2 = new Card(cardDefinition, _cardShown.Owner, 0, _cardShown.IsFoilVersion);
-						card2.Location = _cardShown.Location;
-						Debug.Log("Created temporary promo card for " + card2.PromoIdentifierOrIdentifier);
+						cardToShow = new Card(cardDefinition, _cardShown.Owner, 0, _cardShown.IsFoilVersion);
+						cardToShow.Location = _cardShown.Location;
+						Debug.Log("Created temporary promo card for " + cardToShow.PromoIdentifierOrIdentifier);
 					}
 					else
 					{
 						IEnumerable<Card> cards = _cardShown.Owner.GetCardsWhere((Card c) => c.IsCharacter && !c.IsPromoCard);
-						card2 = cards.Where((Card c) => c.Identifier == _cardShown.Identifier).First();
-						Debug.Log("Showing character card " + card2.PromoIdentifierOrIdentifier);
+						cardToShow = cards.Where((Card c) => c.Identifier == _cardShown.Identifier).First();
+						Debug.Log("Showing character card " + cardToShow.PromoIdentifierOrIdentifier);
 					}
 				}
-				UpdateFullCardView(card2, replaceView, _showText);
-				UICardView uICardView = FindSmallCardViewForCard(card, true, false);
-				if (uICardView != null)
+				UpdateFullCardView(cardToShow, replaceView, _showText);
+				UICardView smallCardView = FindSmallCardViewForCard(card, true, false);
+				if (smallCardView != null)
 				{
 					Debug.Log("Found small card view for " + card.PromoIdentifierOrIdentifier);
-					GameSetupCardView component = uICardView.GetComponent<GameSetupCardView>();
-					if (component != null)
+					GameSetupCardView setupCardView = smallCardView.GetComponent<GameSetupCardView>();
+					if (setupCardView != null)
 					{
-						component.ShowNextVariant();
+						setupCardView.ShowNextVariant();
 					}
 				}
 				else if (card.Owner.Identifier == "TheSentinels")
 				{
 					Debug.Log("Sentinels character variant changed");
-					uICardView = FindSmallCardViewForCard(card);
-					if (uICardView != null)
+					smallCardView = FindSmallCardViewForCard(card);
+					if (smallCardView != null)
 					{
-						GameSetupCardView component2 = uICardView.GetComponent<GameSetupCardView>();
-						if (component2 != null)
+						GameSetupCardView sentinelsSetupCardView = smallCardView.GetComponent<GameSetupCardView>();
+						if (sentinelsSetupCardView != null)
 						{
-							component2.NotifyVariantChanged(card);
+							sentinelsSetupCardView.NotifyVariantChanged(card);
 						}
 					}
 				}
@@ -1447,29 +1443,29 @@ namespace Handelabra.Sentinels.View
 
 		public void ShowTitleFullCard()
 		{
-			if (_titleIndex.HasValue && (UnityEngine.Object)FullCardView != (UnityEngine.Object)null && (UnityEngine.Object)SmallCardView != (UnityEngine.Object)null && FullCardView.Card.BelowLocation != null)
+			if (_titleIndex.HasValue && FullCardView != null && SmallCardView != null && FullCardView.Card.BelowLocation != null)
 			{
 				Card card = FullCardView.Card.BelowLocation.Cards.ElementAt(_titleIndex.Value);
-				GameObject gameObject = base.transform.parent.gameObject.AddChild(SmallCardView.GetComponent<UIShowFullCard>().FullCardPanelPrefab);
-				UIFullCardPanel component = gameObject.GetComponent<UIFullCardPanel>();
-				component.ShowFullCard(null, card);
+				GameObject panelObject = base.transform.parent.gameObject.AddChild(SmallCardView.GetComponent<UIShowFullCard>().FullCardPanelPrefab);
+				UIFullCardPanel titlePanel = panelObject.GetComponent<UIFullCardPanel>();
+				titlePanel.ShowFullCard(null, card);
 			}
 		}
 
 		public void ShowAlternateCard()
 		{
 			IEnumerable<Card> cards = _cardShown.Owner.GetCardsWhere((Card c) => c.IsCharacter);
-			int? num = cards.Select((Card c) => c.Identifier).IndexOf(_cardShown.Identifier);
-			if (num.HasValue)
+			int? index = cards.Select((Card c) => c.Identifier).IndexOf(_cardShown.Identifier);
+			if (index.HasValue)
 			{
 				// Moves to the next character card, wrapping to the first after the last.
-				num = ((!num.HasValue || num.GetValueOrDefault() >= cards.Count() - 1) ? new int?(0) : (num + 1));
-				Card nextCard = cards.ElementAt(num.Value);
+				index = ((!index.HasValue || index.GetValueOrDefault() >= cards.Count() - 1) ? new int?(0) : (index + 1));
+				Card nextCard = cards.ElementAt(index.Value);
 				if (UIGameView.Instance == null && _cardShown.IsPromoCard && !nextCard.IsPromoCard)
 				{
 					IEnumerable<CardDefinition> promoCardDefinitions = _cardShown.Owner.DeckDefinition.PromoCardDefinitions;
 					// Assumes promo definitions are in the same order as the character cards.
-					CardDefinition cardDefinition = promoCardDefinitions.ElementAt(num.Value);
+					CardDefinition cardDefinition = promoCardDefinitions.ElementAt(index.Value);
 					nextCard = new Card(cardDefinition, _cardShown.Owner, 0, _cardShown.IsFoilVersion);
 					nextCard.Location = _cardShown.Location;
 				}
@@ -1486,8 +1482,8 @@ namespace Handelabra.Sentinels.View
 				// A card that is not in play shows the HP of the form that is in play.
 				if (!nextCard.IsInPlay)
 				{
-					Card card3 = cards.Where((Card c) => c.IsInPlay).First();
-					FullCardView.OverrideHP = card3.HitPoints.Value;
+					Card inPlayForm = cards.Where((Card c) => c.IsInPlay).First();
+					FullCardView.OverrideHP = inPlayForm.HitPoints.Value;
 				}
 			}
 		}
@@ -1499,52 +1495,52 @@ namespace Handelabra.Sentinels.View
 				Analytics.LogSetupGameShowNextMember(_cardShown.Owner.Identifier);
 				IEnumerable<Card> cards = _cardShown.Owner.GetAllCards(false).Where((Card c) => c.IsCharacter);
 				Card card = cards.Where((Card c) => c.Identifier == _cardShown.Identifier).FirstOrDefault();
-				int value = cards.IndexOf(card).Value;
+				int memberIndex = cards.IndexOf(card).Value;
 				// Cycles through the owner's character cards, wrapping to the first after the
 				// last.
-				if (value >= cards.Count() - 1)
+				if (memberIndex >= cards.Count() - 1)
 				{
-					value = 0;
+					memberIndex = 0;
 				}
 				else
 				{
-					value++;
+					memberIndex++;
 				}
-				Card card2 = cards.ElementAt(value);
-				string key = card2.IsRealCard ? card2.Identifier : card2.Owner.Identifier;
+				Card nextMember = cards.ElementAt(memberIndex);
+				string key = nextMember.IsRealCard ? nextMember.Identifier : nextMember.Owner.Identifier;
 				// If a promo is chosen for this member in setup, the matching variant is shown in
 				// its place.
 				if (NewGameDataContainer.Instance.PromoIdentifiers.ContainsKey(key))
 				{
 					string promoIdentifier = NewGameDataContainer.Instance.PromoIdentifiers[key];
-					PopulateVariants(card2);
-					card2 = _variants.FirstOrDefault((Card c) => c.Definition.PromoIdentifier == promoIdentifier);
+					PopulateVariants(nextMember);
+					nextMember = _variants.FirstOrDefault((Card c) => c.Definition.PromoIdentifier == promoIdentifier);
 				}
-				UICardView uICardView = null;
+				UICardView smallCardView = null;
 				// Team members share the small view found from the owner's first character card.
-				Card card3 = cards.FirstOrDefault();
-				if (card3 != null)
+				Card firstMember = cards.FirstOrDefault();
+				if (firstMember != null)
 				{
-					uICardView = FindSmallCardViewForCard(card3);
+					smallCardView = FindSmallCardViewForCard(firstMember);
 				}
-				UICardView uICardView2 = FullCardView;
-				if (GameConstants.IsPortrait && card2.IsVillainTeam && card2.IsVillainCharacterCard && uICardView2.name.Contains(Page2Suffix))
+				UICardView realCardView = FullCardView;
+				if (GameConstants.IsPortrait && nextMember.IsVillainTeam && nextMember.IsVillainCharacterCard && realCardView.name.Contains(Page2Suffix))
 				{
-					int siblingIndex = uICardView2.transform.GetSiblingIndex();
+					int siblingIndex = realCardView.transform.GetSiblingIndex();
 					if (siblingIndex > 0)
 					{
-						Transform child = uICardView2.transform.parent.GetChild(siblingIndex - 1);
-						UICardView componentInChildren = child.GetComponentInChildren<UICardView>();
-						if (componentInChildren != null)
+						Transform child = realCardView.transform.parent.GetChild(siblingIndex - 1);
+						UICardView previousPageCardView = child.GetComponentInChildren<UICardView>();
+						if (previousPageCardView != null)
 						{
-							uICardView2 = componentInChildren;
-							Debug.Log("The real card view is " + uICardView2, uICardView2);
+							realCardView = previousPageCardView;
+							Debug.Log("The real card view is " + realCardView, realCardView);
 						}
 					}
 				}
-				UICardViewFactory.DestroyCardView(uICardView2);
+				UICardViewFactory.DestroyCardView(realCardView);
 				FullCardView = null;
-				ShowFullCard(uICardView, card2, false);
+				ShowFullCard(smallCardView, nextMember, false);
 			}
 		}
 
@@ -1578,13 +1574,13 @@ namespace Handelabra.Sentinels.View
 			Debug.Log("OnScrollViewCenterFinished");
 			GameObject centeredObject = CardScrollView.centerOnChild.centeredObject;
 			List<Transform> childList = CardGrid.GetChildList();
-			int num = childList.IndexOf(centeredObject.transform);
-			AddFullCardViewIfNeeded(num);
+			int gridIndex = childList.IndexOf(centeredObject.transform);
+			AddFullCardViewIfNeeded(gridIndex);
 			// The centred card becomes the shown card; the small view is found from its grid
 			// index.
 			FullCardView = centeredObject.GetComponentInChildren<UICardView>();
 			_cardShown = FullCardView.Card;
-			SmallCardView = FindSmallCardViewForGridIndex(num);
+			SmallCardView = FindSmallCardViewForGridIndex(gridIndex);
 			if (!ShowBackSide)
 			{
 				OverrideFlipped = FullCardView.OverrideFlipped;
@@ -1600,29 +1596,29 @@ namespace Handelabra.Sentinels.View
 			bool replaceView = _cardShown.ParentDeck.Identifier == "Guise";
 			UpdateFullCardView(_cardShown, replaceView, _showText);
 			FoilHelper.SetUseFoilForCard(_cardShown);
-			UICardView uICardView = FindSmallCardViewForCard(_cardShown, true, false);
-			if (uICardView != null)
+			UICardView smallCardView = FindSmallCardViewForCard(_cardShown, true, false);
+			if (smallCardView != null)
 			{
-				GameSetupCardView component = uICardView.GetComponent<GameSetupCardView>();
-				if (component != null)
+				GameSetupCardView setupCardView = smallCardView.GetComponent<GameSetupCardView>();
+				if (setupCardView != null)
 				{
-					component.ChooseAtlas();
-					component.NotifyFoilChanged(null);
+					setupCardView.ChooseAtlas();
+					setupCardView.NotifyFoilChanged(null);
 				}
 				else
 				{
-					UICardViewFactory.UpdateImageForCardView(uICardView, false, null, true);
+					UICardViewFactory.UpdateImageForCardView(smallCardView, false, null, true);
 				}
 			}
 			else
 			{
-				uICardView = FindSmallCardViewForCard(_cardShown.Owner.CharacterCard);
-				if (uICardView != null)
+				smallCardView = FindSmallCardViewForCard(_cardShown.Owner.CharacterCard);
+				if (smallCardView != null)
 				{
-					GameSetupCardView component2 = uICardView.GetComponent<GameSetupCardView>();
-					if (component2 != null)
+					GameSetupCardView characterSetupCardView = smallCardView.GetComponent<GameSetupCardView>();
+					if (characterSetupCardView != null)
 					{
-						component2.NotifyFoilChanged(_cardShown);
+						characterSetupCardView.NotifyFoilChanged(_cardShown);
 					}
 				}
 			}
@@ -1642,8 +1638,8 @@ namespace Handelabra.Sentinels.View
 					{
 						// With a grid, every loaded page is updated, so swiping keeps the same
 						// text setting.
-						UICardView component = item.GetChild(0).GetComponent<UICardView>();
-						UICardViewFactory.UpdateCardBodyArea(component, FullCardView.ResolveH, OverrideFlipped, null, _showText);
+						UICardView pageCardView = item.GetChild(0).GetComponent<UICardView>();
+						UICardViewFactory.UpdateCardBodyArea(pageCardView, FullCardView.ResolveH, OverrideFlipped, null, _showText);
 					}
 				}
 			}
@@ -1657,7 +1653,7 @@ namespace Handelabra.Sentinels.View
 		{
 			if (UIGameView.Instance == null && NewGameDataContainer.Instance != null)
 			{
-				bool flag = false;
+				bool difficultyChanged = false;
 				string identifier = _cardShown.ParentDeck.Identifier;
 				DifficultyToggle.ToggleDifficulty();
 				bool advanced = DifficultyToggle.advanced;
@@ -1678,17 +1674,17 @@ namespace Handelabra.Sentinels.View
 					Analytics.LogSetupGameToggleTeamVillainDifficulty(identifier, advanced, challenge);
 					NewGameDataContainer.Instance.SetAdvanced(advanced, identifier);
 					NewGameDataContainer.Instance.SetChallenge(challenge, identifier);
-					flag = true;
+					difficultyChanged = true;
 				}
-				if (flag)
+				if (difficultyChanged)
 				{
-					UICardView uICardView = FindSmallCardViewForCard(_cardShown);
-					if (uICardView != null)
+					UICardView smallCardView = FindSmallCardViewForCard(_cardShown);
+					if (smallCardView != null)
 					{
-						GameSetupCardView component = uICardView.GetComponent<GameSetupCardView>();
-						if (component != null)
+						GameSetupCardView setupCardView = smallCardView.GetComponent<GameSetupCardView>();
+						if (setupCardView != null)
 						{
-							component.NotifyDifficultyChanged();
+							setupCardView.NotifyDifficultyChanged();
 						}
 					}
 				}
