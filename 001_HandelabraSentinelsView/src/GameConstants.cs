@@ -237,10 +237,9 @@ namespace Handelabra.Sentinels.View
         {
             get
             {
-                float promptDuration = PromptDuration;
                 // The second argument is a timed calculation that never returns 9999999, so it
                 // acts as a finite ceiling.
-                return Mathf.Min(promptDuration + 0.2f, GetPromptTextCalculation(CannonicalPromptDuration, MaximumPromptDurationMultiplier) + 0.2f);
+                return Mathf.Min(PromptDuration + 0.2f, GetPromptTextCalculation(CannonicalPromptDuration, MaximumPromptDurationMultiplier) + 0.2f);
             }
         }
 

@@ -331,18 +331,16 @@ namespace Handelabra.Sentinels.View
         /// </summary>
         public void VariantsClicked()
         {
-            UICardView cardView = UICardView;
-            Analytics.LogSetupGameVariantsTapped(cardView.Card.ParentDeck.Identifier);
+            Analytics.LogSetupGameVariantsTapped(UICardView.Card.ParentDeck.Identifier);
 
             ShowNextVariant();
         }
         
         public void ShowNextVariant()
         {
-            UICardView cardView = UICardView;
             // Wraps to the first variant after the last; if the current card is absent IndexOf
             // gives -1, so index 0 is shown.
-            int? nextIndex = Variants.IndexOf(cardView.Card) + 1;
+            int? nextIndex = Variants.IndexOf(UICardView.Card) + 1;
             if (nextIndex >= Variants.Count())
             {
                 nextIndex = 0;
@@ -439,8 +437,7 @@ namespace Handelabra.Sentinels.View
 
         public void RefreshVariant()
         {
-            UICardView cardView = UICardView;
-            ShowVariant(cardView.Card, true);
+            ShowVariant(UICardView.Card, true);
         }
         #endregion
 

@@ -25,7 +25,6 @@ namespace Handelabra.Sentinels.View
 			// Init runs lazily the first time the active table is repositioned in play mode.
 			if (Application.isPlaying && !mInitDone && NGUITools.GetActive(this)) Init();
 			mReposition = false;
-			Transform myTrans = transform;
 
 			List<Transform> ch = GetChildList();
 
@@ -36,7 +35,7 @@ namespace Handelabra.Sentinels.View
 
 			if (keepWithinPanel && mPanel != null)
 			{
-				mPanel.ConstrainTargetToBounds(myTrans, true);
+				mPanel.ConstrainTargetToBounds(transform, true);
 				UIScrollView drag = mPanel.GetComponent<UIScrollView>();
 				if (drag != null) drag.UpdateScrollbars(true);
 			}
