@@ -211,8 +211,8 @@ namespace Handelabra.Sentinels.View
 
                 foreach (TurnTaker tt in Game.VillainTurnTakers)
                 {
-                    EndGameTurnTakerCell c = this.AddCell(TeamVillainCellPrefab, TeamVillainGrid);
-                    c.ConfigureWithVillain(tt);
+                    EndGameTurnTakerCell cell = this.AddCell(TeamVillainCellPrefab, TeamVillainGrid);
+                    cell.ConfigureWithVillain(tt);
                 }
 
                 TeamVillainGrid.repositionNow = true;
@@ -242,8 +242,8 @@ namespace Handelabra.Sentinels.View
             // into each cell in portrait.
             foreach (HeroTurnTaker h in Game.HeroTurnTakers)
             {
-                EndGameTurnTakerCell c = this.AddCell(cellPrefab, grid);
-                c.ConfigureWithHero(h);
+                EndGameTurnTakerCell cell = this.AddCell(cellPrefab, grid);
+                cell.ConfigureWithHero(h);
             }
 
             grid.repositionNow = true;

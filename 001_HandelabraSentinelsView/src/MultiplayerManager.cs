@@ -683,12 +683,12 @@ namespace Handelabra.Sentinels.View
             }
             // An empty list is stored as an empty string, which the getter turns back into an
             // empty sequence.
-            string str = string.Empty;
+            string storedValue = string.Empty;
             if (values.Count() > 0)
             {
-                str = values.ToRecursiveString(",");
+                storedValue = values.ToRecursiveString(",");
             }
-            SetRoomProperty(key, str);
+            SetRoomProperty(key, storedValue);
         }
 
         public static Dictionary<string, object> GetRoomSimpleJSONProperty(string key, RoomInfo roomInfo = null)
@@ -713,12 +713,12 @@ namespace Handelabra.Sentinels.View
 
             // An empty dictionary is stored as an empty string, and the getter returns an empty
             // dictionary for it.
-            string str = string.Empty;
+            string storedValue = string.Empty;
             if (dict.Count() > 0)
             {
-                str = dict.toJson();
+                storedValue = dict.toJson();
             }
-            SetRoomProperty(key, str);
+            SetRoomProperty(key, storedValue);
         }
 
         public static void SetPlayerProperties(Hashtable props, Player player = null)
@@ -759,13 +759,13 @@ namespace Handelabra.Sentinels.View
         /// </summary>
         public static string SetPlayerCommaSeparatedProperty(string key, IEnumerable<string> values, Player player = null)
         {
-            string str = string.Empty;
+            string storedValue = string.Empty;
             if (values.Count() > 0)
             {
-                str = values.ToRecursiveString(",");
+                storedValue = values.ToRecursiveString(",");
             }
-            SetPlayerProperty(key, str, player);
-            return str;
+            SetPlayerProperty(key, storedValue, player);
+            return storedValue;
         }
 
         // ----------------------------------------------------

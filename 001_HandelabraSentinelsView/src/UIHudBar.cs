@@ -88,8 +88,8 @@ namespace Handelabra.Sentinels.View
                 decisionAnswer.VoteMarker = SkipVoteMarker;
                 decisionAnswer.AnswerIndex = -1;
 
-                UILabel text = skipButton.GetComponentInChildren<UILabel>();
-                text.text = presentation.SkipText;
+                UILabel skipLabel = skipButton.GetComponentInChildren<UILabel>();
+                skipLabel.text = presentation.SkipText;
             }
             else if(!enabled)
             {

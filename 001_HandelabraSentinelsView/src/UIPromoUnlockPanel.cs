@@ -79,16 +79,16 @@ public class UIPromoUnlockPanel : MonoBehaviour
 				{
 					StartCoroutine(ShowVillainCutout());
 				}
-				string text = "UnlockVariantCard";
+				string effectName = "UnlockVariantCard";
 				string castIndex = null;
 				// The "SantaGuiseCharacter" promo gets its own effect and the "Guise" cast index;
 				// every other promo uses the generic unlock effect with no cast index.
 				if (_promoIdentifier == "SantaGuiseCharacter")
 				{
-					text = "UnlockVariantCard-SantaGuiseCharacter";
+					effectName = "UnlockVariantCard-SantaGuiseCharacter";
 					castIndex = "Guise";
 				}
-				StartCoroutine(Handelabra.Sentinels.View.EffectsHelper.PlayEffectDuckingMusic(text, castIndex));
+				StartCoroutine(Handelabra.Sentinels.View.EffectsHelper.PlayEffectDuckingMusic(effectName, castIndex));
 			}
 			else
 			{
