@@ -37,8 +37,7 @@ namespace Handelabra.Sentinels.View
             fadePanel.gameObject.SetActive(true);
 
             float tweenDuration = GameConstants.FadeInDuration;
-            float targetAlpha = fadeMax;
-            yield return StartCoroutine(HOTween.To(fadePanel, tweenDuration, new TweenParms().Prop("alpha", targetAlpha).Ease(EaseType.EaseInOutCubic)).WaitForCompletion());
+            yield return StartCoroutine(HOTween.To(fadePanel, tweenDuration, new TweenParms().Prop("alpha", fadeMax).Ease(EaseType.EaseInOutCubic)).WaitForCompletion());
         }
 
         public IEnumerator FadeOut()
@@ -48,8 +47,7 @@ namespace Handelabra.Sentinels.View
             if (fadePanel.gameObject.activeInHierarchy)
             {
                 float tweenDuration = GameConstants.FadeOutDuration;
-                float targetAlpha = fadeMin;
-                yield return StartCoroutine(HOTween.To(fadePanel, tweenDuration, new TweenParms().Prop("alpha", targetAlpha).Ease(EaseType.EaseInOutCubic)).WaitForCompletion());
+                yield return StartCoroutine(HOTween.To(fadePanel, tweenDuration, new TweenParms().Prop("alpha", fadeMin).Ease(EaseType.EaseInOutCubic)).WaitForCompletion());
             }
             else
             {
