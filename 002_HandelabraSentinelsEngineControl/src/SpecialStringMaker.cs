@@ -56,8 +56,8 @@ namespace Handelabra.Sentinels.Engine.Controller
         {
             Func<string> func = delegate
             {
-                int num = _cardController.GameController.FindCardsWhere((Card c) => cardCriteria.Criteria(c)).Count();
-                return "There " + num.ToString_IsOrAre() + " " + num.ToString_NumberOrNo() + " " + cardCriteria.GetDescription(num) + ".";
+                int count = _cardController.GameController.FindCardsWhere((Card c) => cardCriteria.Criteria(c)).Count();
+                return "There " + count.ToString_IsOrAre() + " " + count.ToString_NumberOrNo() + " " + cardCriteria.GetDescription(count) + ".";
             };
             return AddSpecialString(func, showInEffectsList);
         }
@@ -67,8 +67,8 @@ namespace Handelabra.Sentinels.Engine.Controller
         {
             Func<string> func = delegate
             {
-                int num = _cardController.GameController.FindCardsWhere((Card c) => c.Location.IsInGame && cardCriteria.Criteria(c)).Count();
-                return "There " + num.ToString_IsOrAre() + " " + num.ToString_NumberOrNo() + " " + cardCriteria.GetDescription(num) + " in the game.";
+                int count = _cardController.GameController.FindCardsWhere((Card c) => c.Location.IsInGame && cardCriteria.Criteria(c)).Count();
+                return "There " + count.ToString_IsOrAre() + " " + count.ToString_NumberOrNo() + " " + cardCriteria.GetDescription(count) + " in the game.";
             };
             return AddSpecialString(func, showInEffectsList);
         }
@@ -91,7 +91,7 @@ namespace Handelabra.Sentinels.Engine.Controller
         private string StringForListOfCards(LinqCardCriteria cardCriteria, string where = null, bool consolodateDuplicates = true)
         {
             IEnumerable<Card> cards = _cardController.GameController.FindCardsWhere((Card c) => cardCriteria.Criteria(c));
-            int num = cards.Count();
+            int count = cards.Count();
             // Leading space so the phrase joins the description directly, as in "Ongoings in
             // play:".
             if (where != null)
@@ -101,36 +101,36 @@ namespace Handelabra.Sentinels.Engine.Controller
             // When nothing matches, the wording counts matching cards that are in play, not the
             // wider set just searched. For the in-play and out-of-game wrappers the criteria
             // already fixes location, so this is normally zero.
-            if (num == 0)
+            if (count == 0)
             {
-                int num2 = _cardController.GameController.FindCardsWhere((Card c) => c.IsInPlay && cardCriteria.Criteria(c)).Count();
-                return "There " + num2.ToString_NumberOfCards(cardCriteria.GetDescription(true, false), cardCriteria.UseCardsSuffix) + where + ".";
+                int inPlayCount = _cardController.GameController.FindCardsWhere((Card c) => c.IsInPlay && cardCriteria.Criteria(c)).Count();
+                return "There " + inPlayCount.ToString_NumberOfCards(cardCriteria.GetDescription(true, false), cardCriteria.UseCardsSuffix) + where + ".";
             }
-            List<string> list = new List<string>();
-            IEnumerable<string> enumerable = from c in cards
+            List<string> entries = new List<string>();
+            IEnumerable<string> titles = from c in cards
                                              select c.Title;
             // Equal titles merge into one entry with a count. For example, three cards titled
             // "Drone" and one "Turret" give "Drone (x3), Turret".
             if (consolodateDuplicates)
             {
-                foreach (string distinctTitle in enumerable.Distinct())
+                foreach (string distinctTitle in titles.Distinct())
                 {
-                    int num3 = (from s in enumerable
+                    int copies = (from s in titles
                                 where s == distinctTitle
                                 select s).Count();
                     string item = distinctTitle;
-                    if (num3 > 1)
+                    if (copies > 1)
                     {
-                        item += $" (x{num3})";
+                        item += $" (x{copies})";
                     }
-                    list.Add(item);
+                    entries.Add(item);
                 }
             }
             else
             {
-                list = enumerable.ToList();
+                entries = titles.ToList();
             }
-            return cardCriteria.GetDescription(plural: true).Capitalize() + where + ": " + list.ToCommaList() + ".";
+            return cardCriteria.GetDescription(plural: true).Capitalize() + where + ": " + entries.ToCommaList() + ".";
         }
 
         private string StringForLocationOfCard(Card card)
@@ -146,28 +146,28 @@ namespace Handelabra.Sentinels.Engine.Controller
 
         private string GetLocationOutput(Location location, bool specifyPlayAreas)
         {
-            string text = location.GetFriendlyName();
+            string locationText = location.GetFriendlyName();
             if (location.Name == LocationName.PlayArea)
             {
                 if (specifyPlayAreas)
                 {
-                    string text2 = location.OwnerTurnTaker.Name;
+                    string ownerName = location.OwnerTurnTaker.Name;
                     // Possessive follows English style. "Wraith" becomes "Wraith's play area" and
                     // "Legacy Heroes" becomes "Legacy Heroes' play area".
-                    text = ((!text2.EndsWith("s")) ? (text2 + "'s play area") : (text2 + "' play area"));
+                    locationText = ((!ownerName.EndsWith("s")) ? (ownerName + "'s play area") : (ownerName + "' play area"));
                 }
                 else
                 {
-                    text = "play";
+                    locationText = "play";
                 }
             }
             // Next-to and under locations already read as "next to X" or "under X", so "in" is
             // added only for other locations.
             if (location.Name != LocationName.NextToCard && location.Name != LocationName.UnderCard)
             {
-                text = "in " + text;
+                locationText = "in " + locationText;
             }
-            return text;
+            return locationText;
         }
 
         public SpecialString ShowSpecialString(Func<string> specialString, Func<bool> showInEffectsList = null, Func<IEnumerable<Card>> relatedCards = null)
@@ -210,8 +210,8 @@ namespace Handelabra.Sentinels.Engine.Controller
             {
                 func = delegate
                 {
-                    int num = _cardController.GameController.FindCardsWhere((Card c) => c.IsInPlay && cardCriteria.Criteria(c)).Count();
-                    return "There " + num.ToString_NumberOfCards(cardCriteria.GetDescription(num), false) + " in play.";
+                    int count = _cardController.GameController.FindCardsWhere((Card c) => c.IsInPlay && cardCriteria.Criteria(c)).Count();
+                    return "There " + count.ToString_NumberOfCards(cardCriteria.GetDescription(count), false) + " in play.";
                 };
             }
             else if (owners.Count() == 1 && owners.FirstOrDefault().Identifier != "TheSentinels")
@@ -220,16 +220,16 @@ namespace Handelabra.Sentinels.Engine.Controller
                 {
                     // The owners list affects only the wording; the count is not limited to cards
                     // those owners hold.
-                    int num = _cardController.GameController.FindCardsWhere((Card c) => c.IsInPlay && cardCriteria.Criteria(c)).Count();
-                    return owners.FirstOrDefault().Name + " has " + num.ToString_NumberOrNo() + " " + cardCriteria.GetDescription(num) + " in play.";
+                    int count = _cardController.GameController.FindCardsWhere((Card c) => c.IsInPlay && cardCriteria.Criteria(c)).Count();
+                    return owners.FirstOrDefault().Name + " has " + count.ToString_NumberOrNo() + " " + cardCriteria.GetDescription(count) + " in play.";
                 };
             }
             else
             {
                 func = delegate
                 {
-                    int num = _cardController.GameController.FindCardsWhere((Card c) => c.IsInPlay && cardCriteria.Criteria(c)).Count();
-                    return owners.Select((TurnTaker t) => t.Name).ToCommaList() + " have " + num.ToString_NumberOrNo() + " " + cardCriteria.GetDescription(plural: true) + " in play.";
+                    int count = _cardController.GameController.FindCardsWhere((Card c) => c.IsInPlay && cardCriteria.Criteria(c)).Count();
+                    return owners.Select((TurnTaker t) => t.Name).ToCommaList() + " have " + count.ToString_NumberOrNo() + " " + cardCriteria.GetDescription(plural: true) + " in play.";
                 };
             }
             return AddSpecialString(func, showInEffectsList);
@@ -253,15 +253,15 @@ namespace Handelabra.Sentinels.Engine.Controller
             }
             Func<string> func = delegate
             {
-                List<string> list = new List<string>();
-                bool flag = true;
+                List<string> locationStrings = new List<string>();
+                bool isFirst = true;
                 // Only the first location's name is capitalised, because it starts the sentence.
                 foreach (Location item in locations())
                 {
-                    list.Add(StringForNumberOfCardsAtLocation(item, cardCriteria, flag));
-                    flag = false;
+                    locationStrings.Add(StringForNumberOfCardsAtLocation(item, cardCriteria, isFirst));
+                    isFirst = false;
                 }
-                return list.ToCommaList() + ".";
+                return locationStrings.ToCommaList() + ".";
             };
             return AddSpecialString(func, showInEffectsList);
         }
@@ -587,23 +587,23 @@ namespace Handelabra.Sentinels.Engine.Controller
         {
             Func<string> func = delegate
             {
-                List<string> list = new List<string>();
-                List<Card> list2 = _cardController.GameController.FindCardsWhere(cardCriteria.Criteria).ToList();
+                List<string> locationStrings = new List<string>();
+                List<Card> matchingCards = _cardController.GameController.FindCardsWhere(cardCriteria.Criteria).ToList();
                 // Reversing changes both the order of locations and the order of titles within
                 // each location, because Distinct keeps first-seen order.
                 if (reverseOrder)
                 {
-                    list2.Reverse();
+                    matchingCards.Reverse();
                 }
-                foreach (Location location in (from c in list2
+                foreach (Location location in (from c in matchingCards
                                                select c.Location).Distinct())
                 {
-                    IEnumerable<Card> obj = list2.Where((Card c) => c.Location == location);
-                    list.Add(StringForCardsAtLocation(obj, location, specifyPlayAreas));
+                    IEnumerable<Card> cardsAtLocation = matchingCards.Where((Card c) => c.Location == location);
+                    locationStrings.Add(StringForCardsAtLocation(cardsAtLocation, location, specifyPlayAreas));
                 }
-                if (list.Count() > 0)
+                if (locationStrings.Count() > 0)
                 {
-                    return list.ToCommaList() + ".";
+                    return locationStrings.ToCommaList() + ".";
                 }
                 // Null when no card matches, so no empty line is shown.
                 return null;
@@ -791,52 +791,51 @@ namespace Handelabra.Sentinels.Engine.Controller
         {
             Func<string> func = delegate
             {
-                IEnumerable<TurnTaker> arg = _cardController.GameController.AllTurnTakers.Where((TurnTaker tt) => tt.IsHero && !tt.IsIncapacitatedOrOutOfGame);
-                List<string> list = new List<string>();
-                int num = 0;
+                IEnumerable<TurnTaker> activeHeroes = _cardController.GameController.AllTurnTakers.Where((TurnTaker tt) => tt.IsHero && !tt.IsIncapacitatedOrOutOfGame);
+                List<string> heroNames = new List<string>();
+                int mostCards = 0;
                 // This cast assumes every hero turn taker here is a HeroTurnTaker; any other type
                 // would throw.
-                foreach (HeroTurnTaker hero in arg)
+                foreach (HeroTurnTaker hero in activeHeroes)
                 {
                     // Only cards whose location belongs to this hero are counted, so cards a hero
                     // owns in someone else's play area are ignored.
                     IEnumerable<Card> source = hero.GetCardsWhere((Card c) => ((inHand && c.IsInHand) || (!inHand && c.IsInPlay)) && c.Location.OwnerTurnTaker == hero);
-                    List<Card> list2;
+                    List<Card> heroCards;
                     if (additionalCriteria != null)
                     {
-                        list2 = source.Where(additionalCriteria.Criteria).ToList();
+                        heroCards = source.Where(additionalCriteria.Criteria).ToList();
                     }
                     else
                     {
-                        list2 = source.ToList();
+                        heroCards = source.ToList();
                     }
                     // A new maximum clears earlier names, and a tie appends. Starting at zero lets
                     // heroes with zero cards all tie when nobody has any.
-                    if (list2.Count() > num)
+                    if (heroCards.Count() > mostCards)
                     {
-                        list.RemoveAll((string htt) => true);
-                        list.Add(hero.Name);
-                        num = list2.Count();
+                        heroNames.RemoveAll((string htt) => true);
+                        heroNames.Add(hero.Name);
+                        mostCards = heroCards.Count();
                     }
-                    else if (list2.Count() == num)
+                    else if (heroCards.Count() == mostCards)
                     {
-                        list.Add(hero.Name);
+                        heroNames.Add(hero.Name);
                     }
                 }
-                string str = list.Count().ToString_SingularOrPlural("Hero", "Heroes");
-                string str2 = " in play";
+                string heroWord = heroNames.Count().ToString_SingularOrPlural("Hero", "Heroes");
+                string locationSuffix = " in play";
                 if (inHand)
                 {
-                    str2 = " in hand";
+                    locationSuffix = " in hand";
                 }
-                string str3 = " cards";
+                string cardsDescription = " cards";
                 if (additionalCriteria != null)
                 {
-                    str3 = " " + additionalCriteria.GetDescription();
+                    cardsDescription = " " + additionalCriteria.GetDescription();
                 }
                 // The warning shows only when no active heroes exist at all.
-                string text2 = (list.Count() > 0) ? $"{str} with the most{str3}{str2}: {list.ToRecursiveString(", ")}." : "Warning: No heroes found";
-                return text2;
+                return (heroNames.Count() > 0) ? $"{heroWord} with the most{cardsDescription}{locationSuffix}: {heroNames.ToRecursiveString(", ")}." : "Warning: No heroes found";
             };
             return AddSpecialString(func, showInEffectsList);
         }
