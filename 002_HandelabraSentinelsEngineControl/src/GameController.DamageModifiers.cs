@@ -350,44 +350,44 @@ namespace Handelabra.Sentinels.Engine.Controller
             {
                 // Matches a usage recorded for the same physical card; replacements are ignored so
                 // a replaced character card still finds its own entries.
-                bool flag = power.CardController.CardWithoutReplacements == p.CardWithPower;
+                bool matchesPower = power.CardController.CardWithoutReplacements == p.CardWithPower;
                 // Contributed powers fall back to the shared identifier, so another copy of the
                 // contributing card providing the same power counts as the same usage.
-                if (!flag && power.CardController.CardWithoutReplacements.SharedIdentifier != null && power.IsContributionFromCardSource)
+                if (!matchesPower && power.CardController.CardWithoutReplacements.SharedIdentifier != null && power.IsContributionFromCardSource)
                 {
                     // This is a trick which allows powers to be grouped together and not reused even if a different iteration of the card is providing them.
                     // This has the added bonus of matching up powers that have been redirected.
-                    flag = power.CardController.CardWithoutReplacements.SharedIdentifier == p.CardWithPower.SharedIdentifier;
+                    matchesPower = power.CardController.CardWithoutReplacements.SharedIdentifier == p.CardWithPower.SharedIdentifier;
                 }
-                if (flag)
+                if (matchesPower)
                 {
                     // Only entries with zero recorded uses count; entries with a nonzero count are
                     // never treated as a use of this power.
-                    flag = p.NumberOfUses == 0;
+                    matchesPower = p.NumberOfUses == 0;
                 }
-                if (flag)
+                if (matchesPower)
                 {
-                    flag = power.Index == p.PowerIndex;
+                    matchesPower = power.Index == p.PowerIndex;
                 }
-                if (flag)
+                if (matchesPower)
                 {
-                    flag = power.IsContributionFromCardSource == p.IsContributionFromCardSource;
+                    matchesPower = power.IsContributionFromCardSource == p.IsContributionFromCardSource;
                 }
-                if (flag)
+                if (matchesPower)
                 {
                     // Assumes the power's controller is a hero; the entry must belong to the same
                     // hero who would use it now.
-                    flag = power.TurnTakerController.ToHero().HeroTurnTaker == p.PowerUser;
+                    matchesPower = power.TurnTakerController.ToHero().HeroTurnTaker == p.PowerUser;
                 }
-                if (flag)
+                if (matchesPower)
                 {
                     if (!power.IsContributionFromCardSource)
                     {
                         // A card that left play and came back gets a new play index, so its powers
                         // are fresh; the check runs only when both sides carry an index.
-                        if (flag && power.CardController.CardWithoutReplacements.PlayIndex.HasValue && p.CardWithPowerPlayIndex.HasValue)
+                        if (matchesPower && power.CardController.CardWithoutReplacements.PlayIndex.HasValue && p.CardWithPowerPlayIndex.HasValue)
                         {
-                            flag = power.CardController.CardWithoutReplacements.PlayIndex.Value == p.CardWithPowerPlayIndex.Value;
+                            matchesPower = power.CardController.CardWithoutReplacements.PlayIndex.Value == p.CardWithPowerPlayIndex.Value;
                         }
                     }
                     else
@@ -395,14 +395,14 @@ namespace Handelabra.Sentinels.Engine.Controller
                         // For contributed powers the contributing card must match, and when both
                         // play indices are known the contributor must also be the same copy in
                         // play.
-                        flag = p.CardSource == power.CardSource.Card;
+                        matchesPower = p.CardSource == power.CardSource.Card;
                         if (power.CardSource != null && power.CardSource.Card.PlayIndex.HasValue && p.CardSourcePlayIndex.HasValue)
                         {
-                            flag &= power.CardSource.Card.PlayIndex.Value == p.CardSourcePlayIndex.Value;
+                            matchesPower &= power.CardSource.Card.PlayIndex.Value == p.CardSourcePlayIndex.Value;
                         }
                     }
                 }
-                return flag;
+                return matchesPower;
             };
             // The count is passed on so status effects can allow a limited number of extra uses,
             // for example one extra use lets a power with one prior usage run again.

@@ -203,18 +203,18 @@ namespace Handelabra.Sentinels.Engine.Controller
                 // message.
                 string sourceTitle = (cardSource != null) ? cardSource.Card.Title : "GameController";
                 string description = cardCriteria.GetDescription(true, null, null);
-                string message2 = "There are no {0} for {1} to destroy.";
+                string messageFormat = "There are no {0} for {1} to destroy.";
 
                 // Matching cards that exist but are indestructible produce a different message
                 // than having no matching cards at all.
                 LinqCardCriteria indestructibleCriteria = new LinqCardCriteria((Card c) => c.IsInPlay && IsCardIndestructible(c) && !IsCardBeingDestroyed(c) && cardCriteria.Criteria(c));
                 if (FindCardsWhere(indestructibleCriteria.Criteria, true).Count() > 0)
                 {
-                    message2 = "{1} cannot destroy any {0} because they are indestructible.";
+                    messageFormat = "{1} cannot destroy any {0} because they are indestructible.";
                 }
 
-                string message2Formated = string.Format(message2, description, sourceTitle);
-                IEnumerator e = SendMessageAction(message2Formated, Priority.Medium, cardSource, null, true);
+                string message = string.Format(messageFormat, description, sourceTitle);
+                IEnumerator e = SendMessageAction(message, Priority.Medium, cardSource, null, true);
                 if (UseUnityCoroutines)
                 {
                     yield return StartCoroutine(e);
@@ -311,8 +311,7 @@ namespace Handelabra.Sentinels.Engine.Controller
                             }
                             storedResults.Add(selectTurnTakerDecision.SelectedTurnTaker);
                             ambiguousTurnTakers.Remove(selectTurnTakerDecision.SelectedTurnTaker);
-                            int sequence2 = sequence;
-                            sequence = sequence2 + 1;
+                            sequence++;
                         }
                         // A single remaining tied candidate is added without asking, because there
                         // is nothing left to choose.

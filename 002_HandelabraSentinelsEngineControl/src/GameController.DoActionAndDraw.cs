@@ -196,9 +196,8 @@ namespace Handelabra.Sentinels.Engine.Controller
                             ExhaustCoroutine(beforeTriggerEnumerator);
                         }
 
-                        // Despite its name, true means the after triggers do run; it becomes false
-                        // only when the action body is skipped.
-                        bool skipAfterTriggers = true;
+                        // It becomes false only when the action body is skipped.
+                        bool runAfterTriggers = true;
 
                         // Make sure the action is not a preview-less action or unsuccessful before performing it
                         if (!((PreviewMode) && action.IsDecisionAction) && action.IsSuccessful)
@@ -208,7 +207,7 @@ namespace Handelabra.Sentinels.Engine.Controller
                         }
                         else
                         {
-                            skipAfterTriggers = false;
+                            runAfterTriggers = false;
                         }
 
                         // Add results to the CurrentDamagePreviewResult if results are being previewed
@@ -239,7 +238,7 @@ namespace Handelabra.Sentinels.Engine.Controller
                         }
 
                         // Check for after effects
-                        if (skipAfterTriggers)
+                        if (runAfterTriggers)
                         {
                             IEnumerator afterTriggerEnumerator = _triggerManager.AfterAction(action);
                             if (action.AllowTriggersToRespond)
@@ -613,9 +612,9 @@ namespace Handelabra.Sentinels.Engine.Controller
             if (allowAutoDrawOrder && ShouldAutoDrawCards(heroCriteria, numberOfCards))
             {
                 IEnumerable<TurnTaker> heroes = FindTurnTakersWhere(fullCriteria.Criteria);
-                foreach (TurnTaker h in heroes)
+                foreach (TurnTaker hero in heroes)
                 {
-                    IEnumerator drawCards = DrawCards(FindHeroTurnTakerController(h.ToHero()), numberOfCards, optional: optional, upTo: upTo, storedResults: storedResults, allowAutoDraw: allowAutoDraw, stopCondition: stopCondition, cardSource: cardSource);
+                    IEnumerator drawCards = DrawCards(FindHeroTurnTakerController(hero.ToHero()), numberOfCards, optional: optional, upTo: upTo, storedResults: storedResults, allowAutoDraw: allowAutoDraw, stopCondition: stopCondition, cardSource: cardSource);
                     if (UseUnityCoroutines)
                     {
                         yield return StartCoroutine(drawCards);

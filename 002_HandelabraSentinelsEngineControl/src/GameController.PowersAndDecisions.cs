@@ -824,7 +824,7 @@ namespace Handelabra.Sentinels.Engine.Controller
             // This is true only on the first step of a sequence whose source card has an entry in
             // MultipleInstancesOfDamageOutput. Only that step logs the combined message, with the
             // stored target count.
-            bool sequenceAndDamageSourceSizeIsOver1 = sequenceIndex.HasValue && sequenceIndex.Value == 1 && MultipleInstancesOfDamageOutput.ContainsKey(cardSource.Card);
+            bool isFirstOfMultipleInstances = sequenceIndex.HasValue && sequenceIndex.Value == 1 && MultipleInstancesOfDamageOutput.ContainsKey(cardSource.Card);
 
             if (cardSource != null)
             {
@@ -855,7 +855,7 @@ namespace Handelabra.Sentinels.Engine.Controller
                 //If we're trying to run the method from within an action performer decline when it shouldn't run
                 if (sequenceIndex.HasValue)
                 {
-                    if (sequenceAndDamageSourceSizeIsOver1)
+                    if (isFirstOfMultipleInstances)
                     {
                         numberOfTargets = MultipleInstancesOfDamageOutput[cardSource.Card];
                     }
@@ -869,7 +869,7 @@ namespace Handelabra.Sentinels.Engine.Controller
             message += damageInstanceStrings.ToCommaList(true, false) + " damage to";
             // A required count of 0 prints "up to N". Any other count prints "between R and N".
             // Both are left out for a single target or a combined sequence message.
-            if (requiredTargets.HasValue && numberOfTargets > 1 && !sequenceAndDamageSourceSizeIsOver1) //If it's unknown how many cards will run, don't output that information.
+            if (requiredTargets.HasValue && numberOfTargets > 1 && !isFirstOfMultipleInstances) //If it's unknown how many cards will run, don't output that information.
             {
                 if (requiredTargets.Value == 0)
                 {

@@ -34,10 +34,10 @@ namespace Handelabra.Sentinels.Engine.Controller
             }
             foreach (TurnTakerController ttc in _turnTakerControllers)
             {
-                IEnumerable<SpecialString> specialStrings2 = ttc.GetSpecialStringsForEffectsList();
-                if (specialStrings2 != null)
+                IEnumerable<SpecialString> turnTakerSpecialStrings = ttc.GetSpecialStringsForEffectsList();
+                if (turnTakerSpecialStrings != null)
                 {
-                    foreach (SpecialString specialString in specialStrings2)
+                    foreach (SpecialString specialString in turnTakerSpecialStrings)
                     {
                         if (!specialStrings.Select(ss => ss.GeneratedString()).Contains(specialString.GeneratedString()))
                         {
@@ -57,9 +57,9 @@ namespace Handelabra.Sentinels.Engine.Controller
         {
             List<SpecialString> specialStrings = new List<SpecialString>();
             specialStrings.AddRange(FindCardController(card).GetSpecialStrings(false, true));
-            foreach (Card obj in FindCardsWhere(c => c.IsInPlayAndHasGameText, true))
+            foreach (Card cardInPlay in FindCardsWhere(c => c.IsInPlayAndHasGameText, true))
             {
-                foreach (SpecialString specialString in FindCardController(obj).GetSpecialStringsForOtherCard(card))
+                foreach (SpecialString specialString in FindCardController(cardInPlay).GetSpecialStringsForOtherCard(card))
                 {
                     if (!specialStrings.Select(ss => ss.GeneratedString()).Contains(specialString.GeneratedString()))
                     {
@@ -84,9 +84,9 @@ namespace Handelabra.Sentinels.Engine.Controller
             return _promoCardManager.IsPromoCardUnlockableThisGame(identifier);
         }
 
-        public IEnumerator UnlockPromoCard(PromoCardUnlockController promoCard)
+        public IEnumerator UnlockPromoCard(PromoCardUnlockController unlockController)
         {
-            var action = new UnlockPromoCardAction(this, promoCard);
+            var action = new UnlockPromoCardAction(this, unlockController);
             IEnumerator sendUnlock = DoAction(action);
             if (UseUnityCoroutines)
             {
@@ -435,19 +435,19 @@ namespace Handelabra.Sentinels.Engine.Controller
             List<Card> destinationCards = destination.Cards.ToList();
 
             // Move source into OutOfGame.
-            IEnumerator moveSourceToOutCr = BulkMoveCards(tt, sourceCards, tt.TurnTaker.OutOfGame, cardSource: cardSource);
+            IEnumerator moveSourceCardsCr = BulkMoveCards(tt, sourceCards, tt.TurnTaker.OutOfGame, cardSource: cardSource);
             // Both locations are emptied into OutOfGame before either refill, so neither batch
             // lands on top of the other and gets carried back by the second move.
-            IEnumerator moveDestinationToOutCr = BulkMoveCards(tt, destinationCards, tt.TurnTaker.OutOfGame, cardSource: cardSource);
+            IEnumerator moveDestinationCardsCr = BulkMoveCards(tt, destinationCards, tt.TurnTaker.OutOfGame, cardSource: cardSource);
             if (UseUnityCoroutines)
             {
-                yield return StartCoroutine(moveSourceToOutCr);
-                yield return StartCoroutine(moveDestinationToOutCr);
+                yield return StartCoroutine(moveSourceCardsCr);
+                yield return StartCoroutine(moveDestinationCardsCr);
             }
             else
             {
-                ExhaustCoroutine(moveSourceToOutCr);
-                ExhaustCoroutine(moveDestinationToOutCr);
+                ExhaustCoroutine(moveSourceCardsCr);
+                ExhaustCoroutine(moveDestinationCardsCr);
                 yield return null;
             }
 
@@ -460,19 +460,18 @@ namespace Handelabra.Sentinels.Engine.Controller
             }
 
             // Move both sets of cards to their new homes.
-            moveSourceToOutCr = BulkMoveCards(tt, sourceCards, destination, cardSource: cardSource);
-            // This variable now holds the destination-to-source move despite its name; the source
-            // batch goes first.
-            moveDestinationToOutCr = BulkMoveCards(tt, destinationCards, source, cardSource: cardSource);
+            moveSourceCardsCr = BulkMoveCards(tt, sourceCards, destination, cardSource: cardSource);
+            // The source batch goes first.
+            moveDestinationCardsCr = BulkMoveCards(tt, destinationCards, source, cardSource: cardSource);
             if (UseUnityCoroutines)
             {
-                yield return StartCoroutine(moveSourceToOutCr);
-                yield return StartCoroutine(moveDestinationToOutCr);
+                yield return StartCoroutine(moveSourceCardsCr);
+                yield return StartCoroutine(moveDestinationCardsCr);
             }
             else
             {
-                ExhaustCoroutine(moveSourceToOutCr);
-                ExhaustCoroutine(moveDestinationToOutCr);
+                ExhaustCoroutine(moveSourceCardsCr);
+                ExhaustCoroutine(moveDestinationCardsCr);
                 yield return null;
             }
 

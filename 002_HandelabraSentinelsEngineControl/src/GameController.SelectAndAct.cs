@@ -161,7 +161,7 @@ namespace Handelabra.Sentinels.Engine.Controller
 
 		public IEnumerator SelectAndDiscardCards(HeroTurnTakerController hero, int? numberOfCards, bool optional, int? requiredDiscards, List<DiscardCardAction> storedResults = null, bool allowAutoDecide = false, Func<int> dynamicNumberOfCards = null, GameAction gameAction = null, Func<string> extraInfo = null, LinqCardCriteria cardCriteria = null, SelectionType selectionType = SelectionType.DiscardCard, TurnTaker responsibleTurnTaker = null, CardSource cardSource = null)
 		{
-            IEnumerator e1 = null;
+            IEnumerator selectAndDiscardE = null;
 
             // A caller-supplied criterion marks this as a "discard a matching card" effect. Only
             // then is the no-matching-cards message sent, so a plain discard from an empty hand
@@ -181,7 +181,7 @@ namespace Handelabra.Sentinels.Engine.Controller
             // decision.
             if (numberOfCards != null && numberOfCards.Value == 1 && requiredDiscards != null && requiredDiscards.Value == 1)
             {
-                e1 = SelectAndDiscardCard(hero, optional, criteria, storedResults, selectionType, null, responsibleTurnTaker, cardSource);
+                selectAndDiscardE = SelectAndDiscardCard(hero, optional, criteria, storedResults, selectionType, null, responsibleTurnTaker, cardSource);
             }
             else
             {
@@ -238,18 +238,18 @@ namespace Handelabra.Sentinels.Engine.Controller
                     SelectCardsDecision scd = new SelectCardsDecision(this, hero, criteria, selectionType, numberOfCards, optional, requiredDiscards, false, allowAutoDecide, false, dynamicNumberOfCards, gameAction: gameAction, extraInfo: extraInfo, cardSource: cardSource);
                     // Each discard is linked to its own sub-decision d. The single-card path links
                     // the outer decision instead.
-                    e1 = SelectCardsAndDoAction(scd, (SelectCardDecision d) => DiscardCard(hero, d.SelectedCard, ((IDecision)d).ToEnumerable<IDecision>(), responsibleTurnTaker, storedResults, cardSource: cardSource), cardSource: cardSource, gameAction: gameAction);
+                    selectAndDiscardE = SelectCardsAndDoAction(scd, (SelectCardDecision d) => DiscardCard(hero, d.SelectedCard, ((IDecision)d).ToEnumerable<IDecision>(), responsibleTurnTaker, storedResults, cardSource: cardSource), cardSource: cardSource, gameAction: gameAction);
                 }
             }
-            if (e1 != null)
+            if (selectAndDiscardE != null)
             {
                 if (UseUnityCoroutines)
                 {
-                    yield return this.StartCoroutine(e1);
+                    yield return this.StartCoroutine(selectAndDiscardE);
                 }
                 else
                 {
-                    this.ExhaustCoroutine(e1);
+                    this.ExhaustCoroutine(selectAndDiscardE);
                     yield return null;
                 }
             }
@@ -367,14 +367,14 @@ namespace Handelabra.Sentinels.Engine.Controller
 			// option that may be declined.
 			if (selectFunction.Choices.Count() > 1 || (selectFunction.Choices.Count() == 1 && selectFunction.IsOptional))
 			{
-				IEnumerator e2 = this.MakeDecisionAction(selectFunction, true);
+				IEnumerator decisionE = this.MakeDecisionAction(selectFunction, true);
 				if (UseUnityCoroutines)
 				{
-					yield return this.StartCoroutine(e2);
+					yield return this.StartCoroutine(decisionE);
 				}
 				else
 				{
-					this.ExhaustCoroutine(e2);
+					this.ExhaustCoroutine(decisionE);
 					yield return null;
 				}
 			}
@@ -414,14 +414,14 @@ namespace Handelabra.Sentinels.Engine.Controller
             // cancelled choice leaves SelectedFunction null, and nothing runs.
             if (selectFunction.Completed && selectFunction.SelectedFunction != null)
             {
-                IEnumerator e3 = selectFunction.SelectedFunction.FunctionToExecute.Invoke();
+                IEnumerator functionE = selectFunction.SelectedFunction.FunctionToExecute.Invoke();
                 if (UseUnityCoroutines)
                 {
-                    yield return this.StartCoroutine(e3);
+                    yield return this.StartCoroutine(functionE);
                 }
                 else
                 {
-                    this.ExhaustCoroutine(e3);
+                    this.ExhaustCoroutine(functionE);
                     yield return null;
                 }
             }
@@ -430,12 +430,11 @@ namespace Handelabra.Sentinels.Engine.Controller
 
 		public IEnumerator SelectAndPlayCard(HeroTurnTakerController hero, Func<Card, bool> criteria, bool optional, bool isPutIntoPlay = false, CardSource cardSource = null, string noValidCardsMessage = null)
 		{
-			// Despite the variable name, the criterion decides where the cards come from; it is
-			// not limited to the hand.
-			IEnumerable<Card> cardsInHand = this.FindCardsWhere(criteria, true);
-			if (cardsInHand.Count<Card>() > 0)
+			// The criterion decides where the cards come from; it is not limited to the hand.
+			IEnumerable<Card> selectableCards = this.FindCardsWhere(criteria, true);
+			if (selectableCards.Count<Card>() > 0)
 			{
-				IEnumerator selectAndPlayE = this.SelectAndPlayCard(hero, cardsInHand, optional, isPutIntoPlay, cardSource);
+				IEnumerator selectAndPlayE = this.SelectAndPlayCard(hero, selectableCards, optional, isPutIntoPlay, cardSource);
                 if (UseUnityCoroutines)
                 {
                     yield return this.StartCoroutine(selectAndPlayE);

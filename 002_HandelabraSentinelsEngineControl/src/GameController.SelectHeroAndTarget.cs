@@ -550,20 +550,20 @@ namespace Handelabra.Sentinels.Engine.Controller
 
 		/// <summary>
 		/// Reports that damage was prevented and informs the status effect manager, crediting the
-		/// card in canDealDamage.
+		/// card in preventingCardSource.
 		/// </summary>
-		public IEnumerator ShowPreventDealingDamageMessage(CardSource canDealDamage, DamageSource source, CardSource cardSource = null)
+		public IEnumerator ShowPreventDealingDamageMessage(CardSource preventingCardSource, DamageSource source, CardSource cardSource = null)
 		{
-			string message = string.Format("{0} prevented {1} from dealing damage.", canDealDamage.Card.Title, source.TitleOrName);
+			string message = string.Format("{0} prevented {1} from dealing damage.", preventingCardSource.Card.Title, source.TitleOrName);
 			// A source card that is incapacitated or out of the game gets a message naming that
 			// state in place of the generic prevention text.
 			if (source.IsCard && source.Card.IsIncapacitatedOrOutOfGame)
 			{
-				string identifier = (source.Card.IsOutOfGame ? "removed from the game" : "incapacitated");
-				message = $"{source.TitleOrName} cannot deal damage due to being {identifier}.";
+				string state = (source.Card.IsOutOfGame ? "removed from the game" : "incapacitated");
+				message = $"{source.TitleOrName} cannot deal damage due to being {state}.";
 			}
-			StatusEffectManager.InformDamageWasPrevented(canDealDamage);
-			IEnumerator coroutine = SendMessageAction(message, Priority.Medium, cardSource, new Card[1] { canDealDamage.Card }, showCardSource: true);
+			StatusEffectManager.InformDamageWasPrevented(preventingCardSource);
+			IEnumerator coroutine = SendMessageAction(message, Priority.Medium, cardSource, new Card[1] { preventingCardSource.Card }, showCardSource: true);
 			if (UseUnityCoroutines)
 			{
 				yield return StartCoroutine(coroutine);

@@ -18,12 +18,11 @@ namespace Handelabra.Sentinels.Engine.Controller
             Location destination = null;
             bool toBottom = false;
 
-            // Despite its name, this holds the first destination that is in play, or null when no
-            // destination is in play.
-            Location notInPlay = destinations.Where(mcd => mcd.Location.IsInPlay).Select(d => d.Location).FirstOrDefault();
+            // Null when no destination is in play.
+            Location firstInPlayDestination = destinations.Where(mcd => mcd.Location.IsInPlay).Select(d => d.Location).FirstOrDefault();
             // Only a card not already in play with game text can be blocked here. If it could be
             // played or put into play, the in-play destinations stay available.
-            if (!cardToMove.IsInPlayAndHasGameText && notInPlay != null && CanPlayCard(FindCardController(cardToMove), isPutIntoPlay) != CanPlayCardResult.CanPlay)
+            if (!cardToMove.IsInPlayAndHasGameText && firstInPlayDestination != null && CanPlayCard(FindCardController(cardToMove), isPutIntoPlay) != CanPlayCardResult.CanPlay)
             {
                 // Every in-play destination is dropped, so the choice below only covers the
                 // remaining places. If nothing remains, the count is zero and the stored

@@ -18,36 +18,36 @@ namespace Handelabra.Sentinels.Engine.Controller
 		{
 			// When numberOfTargets is null, the count used for logging and the prevention check is
 			// every target in play that meets additionalCriteria. For example, 4 such targets give
-			// num = 4.
-			int num = numberOfTargets ?? FindTargetsInPlay().Where<Card>(additionalCriteria ?? ((Card card) => true)).Count();
-			LogPreDamageMessage(cardSource, source, amount, damageType, isIrreducible, num, requiredTargets, optional, null, followUpDamageInformation, overrideSequenceIndex);
+			// targetCount = 4.
+			int targetCount = numberOfTargets ?? FindTargetsInPlay().Where<Card>(additionalCriteria ?? ((Card card) => true)).Count();
+			LogPreDamageMessage(cardSource, source, amount, damageType, isIrreducible, targetCount, requiredTargets, optional, null, followUpDamageInformation, overrideSequenceIndex);
 			Func<Card, bool> criteria = (Card card) => IsTargetable(card);
 			if (additionalCriteria != null)
 			{
 				criteria = (Card card) => IsTargetable(card) && additionalCriteria(card);
 			}
-			CardSource cardSource2 = CanDealDamage(source, true, cardSource);
-			if (cardSource2 != null)
+			CardSource preventingCardSource = CanDealDamage(source, true, cardSource);
+			if (preventingCardSource != null)
 			{
 				// Damage may be prevented only a limited number of times. If that limit is smaller
 				// than the total number of hits, some hits still land, so targets must be selected
 				// anyway. For example, prevention of 2 against 3 targets with one follow-up gives
 				// 2 < 3 * 2.
-				int? numberOfPotentialTargets = HowManyTimesIsDamagePrevented(source);
+				int? timesDamagePrevented = HowManyTimesIsDamagePrevented(source);
 				// Counts hits per target: the main hit plus one for each follow-up damage entry.
 				int numberOfTargetInfo = 1;
 				if (followUpDamageInformation != null)
 				{
 					numberOfTargetInfo += followUpDamageInformation.Count<DealDamageAction>();
 				}
-				if (numberOfPotentialTargets.HasValue && numberOfPotentialTargets < num * numberOfTargetInfo)
+				if (timesDamagePrevented.HasValue && timesDamagePrevented < targetCount * numberOfTargetInfo)
 				{
 					selectTargetsEvenIfCannotDealDamage = true;
 				}
 			}
-			// A null cardSource2 means nothing prevents the damage. Otherwise the player selects
+			// A null preventingCardSource means nothing prevents the damage. Otherwise the player selects
 			// only when some hits can get through or the caller forced selection.
-			if (cardSource2 == null || selectTargetsEvenIfCannotDealDamage)
+			if (preventingCardSource == null || selectTargetsEvenIfCannotDealDamage)
 			{
 				SelectTargetsDecision decision = new SelectTargetsDecision(this, hero, criteria, numberOfTargets, optional, requiredTargets, allowAutoDecide, source, amount, damageType, isIrreducible, followUpDamageInformation, null, selectTargetsEvenIfCannotDealDamage, null, null, SelectionType.SelectTarget, storedResultsDamage, null, null, cardSource)
 				{
@@ -66,19 +66,19 @@ namespace Handelabra.Sentinels.Engine.Controller
 					bool isFlipped = source.Card.IsFlipped;
 					undealableDamage = delegate
 					{
-						bool flag5 = !source.IsInPlayAndHasGameText || !(source.Card.IsFlipped == isFlipped);
+						bool stopDamage = !source.IsInPlayAndHasGameText || !(source.Card.IsFlipped == isFlipped);
 						// A keeper card that granted the damage from another card, and can enter
 						// play, stops further damage once it leaves play. Damage granted through
 						// status effects is exempt from this.
-						if (!flag5 && cardSource != null && cardSource.CardController.CanEnterPlay && source.Card != cardSource.Card && cardSource.Card.IsKeeper && !cardSource.IsForStatusEffect)
+						if (!stopDamage && cardSource != null && cardSource.CardController.CanEnterPlay && source.Card != cardSource.Card && cardSource.Card.IsKeeper && !cardSource.IsForStatusEffect)
 						{
-							flag5 = !cardSource.Card.IsInPlayAndHasGameText;
+							stopDamage = !cardSource.Card.IsInPlayAndHasGameText;
 						}
-						if (!flag5 && stopDealingDamage != null)
+						if (!stopDamage && stopDealingDamage != null)
 						{
-							flag5 = stopDealingDamage();
+							stopDamage = stopDealingDamage();
 						}
-						if (flag5)
+						if (stopDamage)
 						{
 							CardController cardController = FindCardController(source.Card);
 							if (cardController != null)
@@ -86,10 +86,10 @@ namespace Handelabra.Sentinels.Engine.Controller
 								// A source card that is being destroyed keeps dealing its
 								// remaining damage. Only leaving play or flipping by other means
 								// stops it.
-								flag5 &= !cardController.IsBeingDestroyed;
+								stopDamage &= !cardController.IsBeingDestroyed;
 							}
 						}
-						return flag5;
+						return stopDamage;
 					};
 				}
 				else if (stopDealingDamage != null)
@@ -130,7 +130,7 @@ namespace Handelabra.Sentinels.Engine.Controller
 			}
 			else
 			{
-				IEnumerator messageE = ShowPreventDealingDamageMessage(cardSource2, source, cardSource);
+				IEnumerator messageE = ShowPreventDealingDamageMessage(preventingCardSource, source, cardSource);
 				if (UseUnityCoroutines)
 				{
 					yield return StartCoroutine(messageE);
@@ -182,18 +182,18 @@ namespace Handelabra.Sentinels.Engine.Controller
 					}
 				}
 			}
-			CardSource cardSource2 = CanDealDamage(source, true, cardSource);
-			if (cardSource2 != null)
+			CardSource preventingCardSource = CanDealDamage(source, true, cardSource);
+			if (preventingCardSource != null)
 			{
-				int? numberOfPotentialTargets2 = HowManyTimesIsDamagePrevented(source);
+				int? timesDamagePrevented = HowManyTimesIsDamagePrevented(source);
 				// Unlike the first overload, follow-up damage is not counted here. The prevention
 				// limit is compared only to the number of matching targets.
-				if (numberOfPotentialTargets2.HasValue && numberOfPotentialTargets2 < numberOfPotentialTargets)
+				if (timesDamagePrevented.HasValue && timesDamagePrevented < numberOfPotentialTargets)
 				{
 					selectTargetsEvenIfCannotDealDamage = true;
 				}
 			}
-			if (cardSource2 == null || selectTargetsEvenIfCannotDealDamage)
+			if (preventingCardSource == null || selectTargetsEvenIfCannotDealDamage)
 			{
 				if (storedResultsDamage == null)
 				{
@@ -227,7 +227,7 @@ namespace Handelabra.Sentinels.Engine.Controller
 			}
 			else
 			{
-				IEnumerator messageE = ShowPreventDealingDamageMessage(cardSource2, source, cardSource);
+				IEnumerator messageE = ShowPreventDealingDamageMessage(preventingCardSource, source, cardSource);
 				if (UseUnityCoroutines)
 				{
 					yield return StartCoroutine(messageE);

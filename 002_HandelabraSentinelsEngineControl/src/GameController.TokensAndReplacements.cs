@@ -403,13 +403,13 @@ namespace Handelabra.Sentinels.Engine.Controller
 	    /// </summary>
 	    public IEnumerator SelectWord(HeroTurnTakerController hero, IEnumerable<string> words, SelectionType selectionType, List<SelectWordDecision> storedResults, bool optional, CardSource cardSource)
 	    {
-		    SelectWordDecision d = new SelectWordDecision(this, hero, selectionType, words, optional, cardSource);
+		    SelectWordDecision decision = new SelectWordDecision(this, hero, selectionType, words, optional, cardSource);
 		    if (storedResults != null)
 		    {
-			    storedResults.Add(d);
+			    storedResults.Add(decision);
 		    }
 		    // Running the decision fills in the stored decision object.
-		    IEnumerator coroutineForDecision = this.MakeDecisionAction(d);
+		    IEnumerator coroutineForDecision = this.MakeDecisionAction(decision);
 		    if (UseUnityCoroutines)
 		    {
 			    yield return StartCoroutine(coroutineForDecision);
@@ -427,12 +427,12 @@ namespace Handelabra.Sentinels.Engine.Controller
         /// </summary>
         public IEnumerator SelectFromBox(HeroTurnTakerController hero, Func<string, bool> identifierCriteria, SelectionType selectionType, List<SelectFromBoxDecision> storedResults, bool optional, CardSource cardSource)
 	    {
-		    SelectFromBoxDecision d = new SelectFromBoxDecision(this, hero, selectionType, identifierCriteria, optional, cardSource);
+		    SelectFromBoxDecision decision = new SelectFromBoxDecision(this, hero, selectionType, identifierCriteria, optional, cardSource);
 		    if (storedResults != null)
 		    {
-			    storedResults.Add(d);
+			    storedResults.Add(decision);
 		    }
-		    IEnumerator coroutineForDecision = this.MakeDecisionAction(d);
+		    IEnumerator coroutineForDecision = this.MakeDecisionAction(decision);
 		    if (UseUnityCoroutines)
 		    {
 			    yield return StartCoroutine(coroutineForDecision);

@@ -388,18 +388,18 @@ namespace Handelabra.Sentinels.Engine.Controller
 
             // Last triggers are added in a second pass, so they come after the base and card
             // triggers of every card, not just their own.
-            foreach (CardController cardController2 in allCardControllers)
+            foreach (CardController cardController in allCardControllers)
             {
-                if (cardController2.HasFlippedSide || !cardController2.Card.IsFlipped)
+                if (cardController.HasFlippedSide || !cardController.Card.IsFlipped)
                 {
-                    cardController2.AddLastTriggers();
+                    cardController.AddLastTriggers();
                 }
             }
 
             // Turn taker triggers are added after all card triggers.
-            foreach (TurnTakerController turnTakerController2 in this.TurnTakerControllers)
+            foreach (TurnTakerController turnTakerController in this.TurnTakerControllers)
             {
-                turnTakerController2.AddTriggers();
+                turnTakerController.AddTriggers();
             }
         }
 
@@ -643,8 +643,8 @@ namespace Handelabra.Sentinels.Engine.Controller
 
             foreach (CardController cardController in FindCardControllersWhere((Card c) => c.IsInPlayAndHasGameText))
             {
-                bool? flag = cardController.AskIfCardCanDealDamage(card);
-                if (flag != null && !flag.Value)
+                bool? canDealDamage = cardController.AskIfCardCanDealDamage(card);
+                if (canDealDamage != null && !canDealDamage.Value)
                 {
                     result.Add(cardController.GetCardSource());
                     if (returnOnFirst)
@@ -656,15 +656,15 @@ namespace Handelabra.Sentinels.Engine.Controller
 
             foreach (StatusEffectController statusEffectController in this._statusEffectManager.StatusEffectControllers)
             {
-                bool? flag2 = statusEffectController.AskIfCardCanDealDamage(card);
-                if (flag2 != null && !flag2.Value)
+                bool? canDealDamage = statusEffectController.AskIfCardCanDealDamage(card);
+                if (canDealDamage != null && !canDealDamage.Value)
                 {
                     // The returned source belongs to the card that created the status effect. The
                     // effect controller is attached so callers can tell which effect did the
                     // preventing.
-                    CardSource cardSource2 = this.FindCardController(statusEffectController.StatusEffect.CardSource).GetCardSource();
-                    cardSource2.AddAssociatedStatusEffectController(statusEffectController);
-                    result.Add(cardSource2);
+                    CardSource effectCardSource = this.FindCardController(statusEffectController.StatusEffect.CardSource).GetCardSource();
+                    effectCardSource.AddAssociatedStatusEffectController(statusEffectController);
+                    result.Add(effectCardSource);
                     if (returnOnFirst)
                     {
                         return result;
@@ -774,9 +774,9 @@ namespace Handelabra.Sentinels.Engine.Controller
             //Check Status Effects
             foreach (var statusEffectController in this._statusEffectManager.StatusEffectControllers)
             {
-                bool? flag = statusEffectController.CanPerformAction<T>(ttc);
+                bool? canPerform = statusEffectController.CanPerformAction<T>(ttc);
 
-                if (flag != null && !flag.Value)
+                if (canPerform != null && !canPerform.Value)
                 {
                     // For a status effect, the card that created it is reported as the preventer.
                     result.Add(statusEffectController.StatusEffect.CardSource);
@@ -803,9 +803,9 @@ namespace Handelabra.Sentinels.Engine.Controller
             //Check Status Effects
             foreach (var statusEffectController in this._statusEffectManager.StatusEffectControllers)
             {
-                bool? flag = statusEffectController.CanPerformAction<T>(ttc);
+                bool? canPerform = statusEffectController.CanPerformAction<T>(ttc);
 
-                if (flag != null && !flag.Value)
+                if (canPerform != null && !canPerform.Value)
                 {
                     return statusEffectController.StatusEffect.CardSource;
                 }
@@ -880,10 +880,10 @@ namespace Handelabra.Sentinels.Engine.Controller
         {
             // A non-null answer from a keyword-modifying controller overrides the card's own
             // printed keywords.
-            bool? flag = AskAllCardControllersInList(CardControllerListType.ModifiesKeywords, (CardController cc) => new bool?(cc.AskIfCardContainsKeyword(card, keyword, evenIfUnderCard, evenIfFaceDown)));
-            if (flag != null)
+            bool? containsKeyword = AskAllCardControllersInList(CardControllerListType.ModifiesKeywords, (CardController cc) => new bool?(cc.AskIfCardContainsKeyword(card, keyword, evenIfUnderCard, evenIfFaceDown)));
+            if (containsKeyword != null)
             {
-                return flag.Value;
+                return containsKeyword.Value;
             }
             return card.DoKeywordsContain(keyword, evenIfUnderCard, evenIfFaceDown);
         }
@@ -915,15 +915,15 @@ namespace Handelabra.Sentinels.Engine.Controller
             }
             if (this.IsGameOver)
             {
-                bool flag = false;
+                bool allowedAfterGameOver = false;
                 // A pretend game over still lets phase changes and actions flagged
                 // EvenIfPretendGameOver through. A real game over blocks everything except the
                 // promo and achievement actions handled above.
                 if (!this.IsRealGameOver && this.IsPretendGameOver && (action is PhaseChangeAction || action.EvenIfPretendGameOver))
                 {
-                    flag = true;
+                    allowedAfterGameOver = true;
                 }
-                if (!flag)
+                if (!allowedAfterGameOver)
                 {
                     Log.Debug(LogName.GameControllerEvent, "The game is over, so action will not be performed: " + action);
                     return false;
