@@ -17,8 +17,8 @@ namespace Handelabra.Sentinels.Engine.Controller
             Card[] cards = location.Cards.Where(cardCriteria.Criteria).Reverse().ToArray();
             if (cards.Count() == 0)
             {
-                string isPlural = (isPutIntoPlay ? "put into play" : "play");
-                string output = "There are no " + cardCriteria.GetDescription().ToString() + " in " + location.GetFriendlyName() + " to " + isPlural + ".";
+                string playVerb = (isPutIntoPlay ? "put into play" : "play");
+                string output = "There are no " + cardCriteria.GetDescription().ToString() + " in " + location.GetFriendlyName() + " to " + playVerb + ".";
                 IEnumerator sendMessageRoutine = GameController.SendMessageAction(output, Priority.High, GetCardSource());
                 // Every step follows the same pattern: under Unity the sub-routine runs as a
                 // coroutine, otherwise it is run to completion in place and a single null is
@@ -332,18 +332,18 @@ namespace Handelabra.Sentinels.Engine.Controller
             // nothing out of the selection.
             Func<TurnTaker, bool> criteria = delegate(TurnTaker tt)
             {
-                bool flag = tt.IsHero && !tt.ToHero().IsIncapacitatedOrOutOfGame;
-                if (flag)
+                bool isEligible = tt.IsHero && !tt.ToHero().IsIncapacitatedOrOutOfGame;
+                if (isEligible)
                 {
                     Location location = fromLocation(tt.ToHero());
                     IEnumerable<Card> foundCards = FindCardsWhere((Card c) => c.IsInLocation(location) && cardCriteria.Criteria(c), false);
-                    flag &= (foundCards.Count() > 0);
-                    if (flag && toLocation(tt.ToHero()).All((MoveCardDestination d) => d.Location.IsPlayArea) && playIfMovingToPlayArea)
+                    isEligible &= (foundCards.Count() > 0);
+                    if (isEligible && toLocation(tt.ToHero()).All((MoveCardDestination d) => d.Location.IsPlayArea) && playIfMovingToPlayArea)
                     {
-                        flag &= foundCards.Any((Card c) => GameController.CanPlayCard(FindCardController(c), isPutIntoPlay, null, false, true) == CanPlayCardResult.CanPlay);
+                        isEligible &= foundCards.Any((Card c) => GameController.CanPlayCard(FindCardController(c), isPutIntoPlay, null, false, true) == CanPlayCardResult.CanPlay);
                     }
                 }
-                return flag;
+                return isEligible;
             };
 
             bool autoDecide = true;

@@ -216,7 +216,7 @@ namespace Handelabra.Sentinels.Engine.Controller
 					revealedCards.Remove(selectedCard);
 
 					// Deck destinations with two cards left need an order, so the player picks
-					// which one is moved by moveCard2.
+					// which one is moved by movePickedCardE.
 					if(revealedCards.Count() > 1 && secondAndThirdDestination.IsDeck)
 					{
 						List<SelectCardDecision> veryTopBottom = new List<SelectCardDecision>();
@@ -235,21 +235,21 @@ namespace Handelabra.Sentinels.Engine.Controller
                             GameController.ExhaustCoroutine(bottomE);
                             yield return null;
                         }
-                        var moveCard2 = MoveCard(veryTopBottom.FirstOrDefault().SelectedCard, secondAndThirdDestination, secondAndThirdToBottom, decisionSources: veryTopBottom.Cast<IDecision>(), nullCardSource: true, responsibleTurnTaker: responsibleTurnTaker);
+                        var movePickedCardE = MoveCard(veryTopBottom.FirstOrDefault().SelectedCard, secondAndThirdDestination, secondAndThirdToBottom, decisionSources: veryTopBottom.Cast<IDecision>(), nullCardSource: true, responsibleTurnTaker: responsibleTurnTaker);
 						revealedCards.Remove(veryTopBottom.FirstOrDefault().SelectedCard);
-						// moveCard1 runs before moveCard2. The player's pick is placed second, so
+						// moveOtherCardE runs before movePickedCardE. The player's pick is placed second, so
 						// it ends up outermost: on top when putting on top, or at the very bottom
 						// when putting on the bottom.
-						var moveCard1 = MoveCard(revealedCards.FirstOrDefault(), secondAndThirdDestination, secondAndThirdToBottom, decisionSources: veryTopBottom.Cast<IDecision>(), nullCardSource: true, responsibleTurnTaker: responsibleTurnTaker);
+						var moveOtherCardE = MoveCard(revealedCards.FirstOrDefault(), secondAndThirdDestination, secondAndThirdToBottom, decisionSources: veryTopBottom.Cast<IDecision>(), nullCardSource: true, responsibleTurnTaker: responsibleTurnTaker);
                         if (UseUnityCoroutines)
                         {
-                            yield return GameController.StartCoroutine(moveCard1);
-                            yield return GameController.StartCoroutine(moveCard2);
+                            yield return GameController.StartCoroutine(moveOtherCardE);
+                            yield return GameController.StartCoroutine(movePickedCardE);
                         }
                         else
                         {
-                            GameController.ExhaustCoroutine(moveCard1);
-                            GameController.ExhaustCoroutine(moveCard2);
+                            GameController.ExhaustCoroutine(moveOtherCardE);
+                            GameController.ExhaustCoroutine(movePickedCardE);
                             yield return null;
                         }
                     }
@@ -272,14 +272,14 @@ namespace Handelabra.Sentinels.Engine.Controller
                     {
 						// This covers a single remaining card going to a deck. It goes to the
 						// owner's deck rather than to secondAndThirdDestination.
-						var moveCard1 = MoveCard(revealedCards.FirstOrDefault(), tt.Deck, secondAndThirdToBottom, decisionSources: selectCardDecision.Cast<IDecision>(), nullCardSource: true, responsibleTurnTaker: responsibleTurnTaker);
+						var moveRemainingCardE = MoveCard(revealedCards.FirstOrDefault(), tt.Deck, secondAndThirdToBottom, decisionSources: selectCardDecision.Cast<IDecision>(), nullCardSource: true, responsibleTurnTaker: responsibleTurnTaker);
                         if (UseUnityCoroutines)
                         {
-                            yield return GameController.StartCoroutine(moveCard1);
+                            yield return GameController.StartCoroutine(moveRemainingCardE);
                         }
                         else
                         {
-                            GameController.ExhaustCoroutine(moveCard1);
+                            GameController.ExhaustCoroutine(moveRemainingCardE);
                             yield return null;
                         }
                     }
@@ -472,23 +472,23 @@ namespace Handelabra.Sentinels.Engine.Controller
                         GameController.ExhaustCoroutine(selectCard);
                         yield return null;
                     }
-                    // The player's pick goes on top. moveCard1 runs before moveCard2, so the other
+                    // The player's pick goes on top. moveTopCardE runs before moveBottomCardE, so the other
                     // card is put on the bottom afterwards.
                     Card topCard = selectCardDecisions.FirstOrDefault().SelectedCard;
 					if (topCard != null)
 					{
-						var moveCard1 = MoveCard(topCard, deck, decisionSources: selectCardDecisions.Cast<IDecision>(), nullCardSource: true);
+						var moveTopCardE = MoveCard(topCard, deck, decisionSources: selectCardDecisions.Cast<IDecision>(), nullCardSource: true);
 						revealedCards.Remove(topCard);
-						var moveCard2 = MoveCard(revealedCards.FirstOrDefault(), deck, true, decisionSources: selectCardDecisions.Cast<IDecision>(), nullCardSource: true);
+						var moveBottomCardE = MoveCard(revealedCards.FirstOrDefault(), deck, true, decisionSources: selectCardDecisions.Cast<IDecision>(), nullCardSource: true);
                         if (UseUnityCoroutines)
                         {
-                            yield return GameController.StartCoroutine(moveCard1);
-                            yield return GameController.StartCoroutine(moveCard2);
+                            yield return GameController.StartCoroutine(moveTopCardE);
+                            yield return GameController.StartCoroutine(moveBottomCardE);
                         }
                         else
                         {
-                            GameController.ExhaustCoroutine(moveCard1);
-                            GameController.ExhaustCoroutine(moveCard2);
+                            GameController.ExhaustCoroutine(moveTopCardE);
+                            GameController.ExhaustCoroutine(moveBottomCardE);
                             yield return null;
                         }
                     }

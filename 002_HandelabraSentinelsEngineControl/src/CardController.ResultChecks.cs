@@ -639,18 +639,18 @@ namespace Handelabra.Sentinels.Engine.Controller
             {
                 if (cardCriteria(cardBeingPlayed))
                 {
-                    IEnumerable<PlayCardJournalEntry> enumerable = GameController.Game.Journal.PlayCardEntriesThisTurn().Where((PlayCardJournalEntry e) => cardCriteria(e.CardPlayed));
+                    IEnumerable<PlayCardJournalEntry> matchingPlaysThisTurn = GameController.Game.Journal.PlayCardEntriesThisTurn().Where((PlayCardJournalEntry e) => cardCriteria(e.CardPlayed));
                     if (timing == TriggerTiming.Before)
                     {
                         // Before the play resolves, no matching entry exists yet, so the first
                         // time means zero entries. Afterwards the current play is already in the
                         // journal, so it must be the only match. For example, two matching plays
                         // this turn give false even for the second card.
-                        result = enumerable.Count() == 0;
+                        result = matchingPlaysThisTurn.Count() == 0;
                     }
                     else
                     {
-                        result = enumerable.Count() == 1 && enumerable.Any((PlayCardJournalEntry e) => e.CardPlayed == cardBeingPlayed);
+                        result = matchingPlaysThisTurn.Count() == 1 && matchingPlaysThisTurn.Any((PlayCardJournalEntry e) => e.CardPlayed == cardBeingPlayed);
                     }
                 }
             }

@@ -445,18 +445,18 @@ namespace Handelabra.Sentinels.Engine.Controller
                         {
                             // When one card is revealed, the message is replaced by a singular
                             // form, and that single revealed card is attached so it can be shown.
-                            string m = $"The top {numberOfCards.Value} cards of {source.GetFriendlyName()} did not contain a {cardCriteria.GetDescription()}.";
+                            string noMatchMessage = $"The top {numberOfCards.Value} cards of {source.GetFriendlyName()} did not contain a {cardCriteria.GetDescription()}.";
                             List<Card> showCards = null;
                             if (numberOfCards == 1)
                             {
-                                m = $"The top card of {source.GetFriendlyName()} was not a {cardCriteria.GetDescription()}.";
+                                noMatchMessage = $"The top card of {source.GetFriendlyName()} was not a {cardCriteria.GetDescription()}.";
                                 if (storedResultsCard.Count() > 0)
                                 {
                                     showCards = new List<Card>();
                                     showCards.Add(storedResultsCard.FirstOrDefault());
                                 }
                             }
-                            coroutine = GameController.SendMessageAction(m, Priority.Medium, GetCardSource(), showCards);
+                            coroutine = GameController.SendMessageAction(noMatchMessage, Priority.Medium, GetCardSource(), showCards);
                             if (UseUnityCoroutines)
                             {
                                 yield return GameController.StartCoroutine(coroutine);

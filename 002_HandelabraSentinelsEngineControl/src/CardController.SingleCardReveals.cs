@@ -204,11 +204,11 @@ namespace Handelabra.Sentinels.Engine.Controller
             if (revealedCards.Count() > 0)
             {
                 Card revealedCard = revealedCards.First();
-                List<MoveCardDestination> list = new List<MoveCardDestination>();
+                List<MoveCardDestination> destinations = new List<MoveCardDestination>();
                 // The order of these entries fixes the option numbers the decision maker sees.
-                list.Add(new MoveCardDestination(revealedCard.Owner.Trash)); //option 0 is the trash
-                list.Add(new MoveCardDestination(deck, toBottom)); //option 1 is the deck
-                e = SelectLocationAndMoveCard(decisionMaker, revealedCard, list);
+                destinations.Add(new MoveCardDestination(revealedCard.Owner.Trash)); //option 0 is the trash
+                destinations.Add(new MoveCardDestination(deck, toBottom)); //option 1 is the deck
+                e = SelectLocationAndMoveCard(decisionMaker, revealedCard, destinations);
                 if (UseUnityCoroutines)
                 {
                     yield return GameController.StartCoroutine(e);
@@ -332,7 +332,6 @@ namespace Handelabra.Sentinels.Engine.Controller
         /// </summary>
         protected IEnumerator ReturnCardsInPlayToOwnersHand(LinqCardCriteria cardCriteria, MoveCardDisplay display = MoveCardDisplay.None)
         {
-            HeroTurnTakerController decisionMaker = DecisionMaker;
             // Owner is tested for null before IsHero, and getDestination depends on this filter
             // having left only hero-owned cards for ToHero.
             LinqCardCriteria criteria = new LinqCardCriteria(cardCriteria, (Card c) => c.IsInPlayAndHasGameText
@@ -341,7 +340,7 @@ namespace Handelabra.Sentinels.Engine.Controller
                                                                         && c.Owner.IsHero);
             Func<Card, Location> getDestination = (Card c) => c.Owner.ToHero().Hand;
 
-            IEnumerator e = MoveCards(decisionMaker, criteria, getDestination, false, SelectionType.MoveCardToHand, display: display);
+            IEnumerator e = MoveCards(DecisionMaker, criteria, getDestination, false, SelectionType.MoveCardToHand, display: display);
             if(UseUnityCoroutines)
             {
                 yield return GameController.StartCoroutine(e);
@@ -415,11 +414,11 @@ namespace Handelabra.Sentinels.Engine.Controller
         /// Any action where CardToDestroy is not null, and where that card actually got destroyed,
         /// Add the card to the output.
         /// </summary>
-        protected IEnumerable<Card> GetDestroyedCards(IEnumerable<DestroyCardAction> a)
+        protected IEnumerable<Card> GetDestroyedCards(IEnumerable<DestroyCardAction> destroyActions)
         {
             // Only actions that both report a destroyed card and have a CardToDestroy are taken.
-            // Order and duplicates are kept as in a.
-            return (from DestroyCardAction d in a
+            // Order and duplicates are kept as in destroyActions.
+            return (from DestroyCardAction d in destroyActions
                     where d.WasCardDestroyed && d.CardToDestroy != null
                     select d.CardToDestroy.Card);
         }

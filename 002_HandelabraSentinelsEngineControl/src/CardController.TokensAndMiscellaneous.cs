@@ -31,15 +31,15 @@ namespace Handelabra.Sentinels.Engine.Controller
                     yield return null;
                 }
 
-                SelectNumberDecision d = number.FirstOrDefault();
-                if (d != null)
+                SelectNumberDecision numberDecision = number.FirstOrDefault();
+                if (numberDecision != null)
                 {
                     // Removal happens only when a number was picked; it is recorded when storedResults is given.
                     // Picking 0 still records 0 and removes nothing.
-                    if (d.SelectedNumber != null)
+                    if (numberDecision.SelectedNumber != null)
                     {
                         //Store those tokens
-                        int result = d.SelectedNumber.Value;
+                        int result = numberDecision.SelectedNumber.Value;
                         if (storedResults != null)
                         {
                             storedResults.Add(result);
@@ -101,17 +101,17 @@ namespace Handelabra.Sentinels.Engine.Controller
         /// </summary>
         protected bool DidRemoveTokens(List<RemoveTokensFromPoolAction> storedResults, int? minExpected = null)
         {
-            RemoveTokensFromPoolAction d = storedResults.FirstOrDefault();
-            if (d != null)
+            RemoveTokensFromPoolAction removeTokensAction = storedResults.FirstOrDefault();
+            if (removeTokensAction != null)
             {
                 if (minExpected.HasValue)
                 {
                     // Two tokens removed with minExpected 3 gives false; three or more gives true.
-                    return d.NumberOfTokensActuallyRemoved >= minExpected.Value;
+                    return removeTokensAction.NumberOfTokensActuallyRemoved >= minExpected.Value;
                 }
                 else
                 {
-                    return d.NumberOfTokensActuallyRemoved > 0;
+                    return removeTokensAction.NumberOfTokensActuallyRemoved > 0;
                 }
             }
             return false;
@@ -119,12 +119,12 @@ namespace Handelabra.Sentinels.Engine.Controller
 
         protected int GetNumberOfTokensRemoved(List<RemoveTokensFromPoolAction> storedResults)
         {
-            RemoveTokensFromPoolAction d = storedResults.FirstOrDefault();
-            if (d != null)
+            RemoveTokensFromPoolAction removeTokensAction = storedResults.FirstOrDefault();
+            if (removeTokensAction != null)
             {
                 // Counts tokens actually removed, which can be fewer than asked for when the pool
                 // runs short.
-                return d.NumberOfTokensActuallyRemoved;
+                return removeTokensAction.NumberOfTokensActuallyRemoved;
             }
             return 0;
         }
@@ -342,14 +342,14 @@ namespace Handelabra.Sentinels.Engine.Controller
             // A hero who revealed but became incapacitated or left the game before the question is
             // skipped here and in the cleanup below.
             Func<HeroTurnTakerController, bool> heroes = (HeroTurnTakerController hero) => !hero.HeroTurnTaker.IsIncapacitatedOrOutOfGame && heroesRevealed.Any((HeroTurnTakerController h) => h == hero);
-            Func<HeroTurnTakerController, YesNoDecision> q = hero => new YesNoCardDecision(GameController, hero, SelectionType.DiscardFromDeck, hero.TurnTaker.Revealed.TopCard, null, null, GetCardSource());
+            Func<HeroTurnTakerController, YesNoDecision> makeQuestion = hero => new YesNoCardDecision(GameController, hero, SelectionType.DiscardFromDeck, hero.TurnTaker.Revealed.TopCard, null, null, GetCardSource());
             // Yes discards the revealed card.
-            Func<HeroTurnTakerController, YesNoDecision, IEnumerator> p = (hero, d) => DiscardCard(hero, hero.TurnTaker.Revealed.TopCard, new IDecision[] { d });
+            Func<HeroTurnTakerController, YesNoDecision, IEnumerator> discardResponse = (hero, d) => DiscardCard(hero, hero.TurnTaker.Revealed.TopCard, new IDecision[] { d });
             // No moves the revealed card back to the deck.
-            Func<HeroTurnTakerController, YesNoDecision, IEnumerator> n = (hero, d) => MoveCard(hero.TurnTaker.Revealed.TopCard, hero.TurnTaker.Deck, false, false, false, true, false, new IDecision[] { d });
+            Func<HeroTurnTakerController, YesNoDecision, IEnumerator> returnToDeckResponse = (hero, d) => MoveCard(hero.TurnTaker.Revealed.TopCard, hero.TurnTaker.Deck, false, false, false, true, false, new IDecision[] { d });
 
 
-            IEnumerator routine2 = GameController.YesNoDoAction_ManyPlayers(heroes, q, p, n, null, new SelectionType?(SelectionType.RevealCardsFromDeck), GetCardSource());
+            IEnumerator routine2 = GameController.YesNoDoAction_ManyPlayers(heroes, makeQuestion, discardResponse, returnToDeckResponse, null, new SelectionType?(SelectionType.RevealCardsFromDeck), GetCardSource());
             if (UseUnityCoroutines)
             {
                 yield return GameController.StartCoroutine(routine2);
@@ -362,11 +362,11 @@ namespace Handelabra.Sentinels.Engine.Controller
 
             // Anything still in a hero's revealed area after the answers is returned to their deck
             // face down, so no card is left revealed.
-            foreach (HeroTurnTakerController h in FindActiveHeroTurnTakerControllers().Where(heroes))
+            foreach (HeroTurnTakerController heroController in FindActiveHeroTurnTakerControllers().Where(heroes))
             {
-                List<Location> list = new List<Location>();
-                list.Add(h.TurnTaker.Revealed);                
-                routine2 = this.CleanupCardsAtLocations(list, h.TurnTaker.Deck);
+                List<Location> revealedLocations = new List<Location>();
+                revealedLocations.Add(heroController.TurnTaker.Revealed);                
+                routine2 = this.CleanupCardsAtLocations(revealedLocations, heroController.TurnTaker.Deck);
                 if (UseUnityCoroutines)
                 {
                     yield return GameController.StartCoroutine(routine2);

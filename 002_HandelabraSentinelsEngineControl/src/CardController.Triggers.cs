@@ -144,19 +144,19 @@ namespace Handelabra.Sentinels.Engine.Controller
             List<ITrigger> triggers = new List<ITrigger>();
 
             // Add a target entering play trigger, which will fire when a card that is not yet a target in play becomes one.
-            ITrigger trigger1 = AddTrigger<TargetEntersPlayAction>(tep => criteria(tep.TargetEnteringPlay),
+            ITrigger targetEntersTrigger = AddTrigger<TargetEntersPlayAction>(tep => criteria(tep.TargetEnteringPlay),
                 tep => response(tep.TargetEnteringPlay), triggerType, triggerTiming, ActionDescription.Unspecified, isConditional, outOfPlayTrigger: outOfPlayTrigger);
 
             // Add a record of it into the list of triggers
-            triggers.Add(trigger1);
+            triggers.Add(targetEntersTrigger);
 
 
             // Add a card entering play trigger, which will fire when a matching target card enters play
-            ITrigger trigger2 = AddTrigger<CardEntersPlayAction>(cep => criteria(cep.CardEnteringPlay) && cep.CardEnteringPlay.IsTarget,
+            ITrigger cardEntersTrigger = AddTrigger<CardEntersPlayAction>(cep => criteria(cep.CardEnteringPlay) && cep.CardEnteringPlay.IsTarget,
                 cep => response(cep.CardEnteringPlay), triggerType, triggerTiming, ActionDescription.Unspecified, isConditional, outOfPlayTrigger: outOfPlayTrigger);
 
             // Add a record of it into the list too.
-            triggers.Add(trigger2);
+            triggers.Add(cardEntersTrigger);
 
             // Return the list of all such records made
             return triggers;
@@ -170,19 +170,19 @@ namespace Handelabra.Sentinels.Engine.Controller
             List<ITrigger> triggers = new List<ITrigger>();
 
             // Add a target entering play trigger, which will fire when a card that is not yet a target in play becomes one.
-            ITrigger trigger1 = AddTrigger<TargetEntersPlayAction>(tep => criteria(tep.TargetEnteringPlay),
+            ITrigger targetEntersTrigger = AddTrigger<TargetEntersPlayAction>(tep => criteria(tep.TargetEnteringPlay),
                 tep => response(tep.TargetEnteringPlay), triggerTypes, triggerTiming, isConditional: isConditional, outOfPlayTrigger: outOfPlayTrigger);
 
             // Add a record of it into the list of triggers
-            triggers.Add(trigger1);
+            triggers.Add(targetEntersTrigger);
 
 
             // Add a card entering play trigger, which will fire when a matching target card enters play
-            ITrigger trigger2 = AddTrigger<CardEntersPlayAction>(cep => criteria(cep.CardEnteringPlay) && cep.CardEnteringPlay.IsTarget,
+            ITrigger cardEntersTrigger = AddTrigger<CardEntersPlayAction>(cep => criteria(cep.CardEnteringPlay) && cep.CardEnteringPlay.IsTarget,
                 cep => response(cep.CardEnteringPlay), triggerTypes, triggerTiming, isConditional: isConditional, outOfPlayTrigger: outOfPlayTrigger);
 
             // Add a record of it into the list too.
-            triggers.Add(trigger2);
+            triggers.Add(cardEntersTrigger);
 
             // Return the list of all such records made
             return triggers;
