@@ -144,18 +144,18 @@ namespace Handelabra.Sentinels.Engine.Controller
                 // later queries can tell what destroyed the card.
                 if (ActionSource != null && ActionSource is DealDamageAction)
                 {
-                    DealDamageAction d = ActionSource as DealDamageAction;
+                    DealDamageAction dealDamage = ActionSource as DealDamageAction;
                     Card damSource = null;
                     TurnTaker damSourceTurnTaker = null;
-                    if (d.DamageSource.IsCard)
+                    if (dealDamage.DamageSource.IsCard)
                     {
-                        damSource = d.DamageSource.Card;
+                        damSource = dealDamage.DamageSource.Card;
                     }
-                    if (d.DamageSource.IsTurnTaker)
+                    if (dealDamage.DamageSource.IsTurnTaker)
                     {
-                        damSourceTurnTaker = d.DamageSource.TurnTaker;
+                        damSourceTurnTaker = dealDamage.DamageSource.TurnTaker;
                     }
-                    damageEntry = new DealDamageJournalEntry(GameController.Game.Journal, damSource, d.Target, d.Amount, d.DamageType, d.CardSource.Card, d.NumberOfTimesRedirected, damSourceTurnTaker);
+                    damageEntry = new DealDamageJournalEntry(GameController.Game.Journal, damSource, dealDamage.Target, dealDamage.Amount, dealDamage.DamageType, dealDamage.CardSource.Card, dealDamage.NumberOfTimesRedirected, damSourceTurnTaker);
                 }
                 GameController.Game.Journal.RecordDestroyCard(sourceCard, card, card.Location, postDestroyDestination, HitPointsOfCardBeforeItWasDestroyed.HasValue, damageEntry, ResponsibleCard);
                 // A card with when-destroyed triggers keeps them live until after triggers have
@@ -275,13 +275,13 @@ namespace Handelabra.Sentinels.Engine.Controller
 
                 // Added actions run in the order the dictionary enumerates them. Each one's
                 // controller, if any, is exempted from inhibition only for the length of that action.
-                foreach (Func<IEnumerator> f in _afterDestroyedActions.Keys)
+                foreach (Func<IEnumerator> afterDestroyedAction in _afterDestroyedActions.Keys)
                 {
-                    if (_afterDestroyedActions[f] != null)
+                    if (_afterDestroyedActions[afterDestroyedAction] != null)
                     {
-                        GameController.AddInhibitorException(_afterDestroyedActions[f], (GameAction d) => true);
+                        GameController.AddInhibitorException(_afterDestroyedActions[afterDestroyedAction], (GameAction d) => true);
                     }
-                    IEnumerator e = f();
+                    IEnumerator e = afterDestroyedAction();
                     if (UseUnityCoroutines)
                     {
                         yield return GameController.StartCoroutine(e);
@@ -291,9 +291,9 @@ namespace Handelabra.Sentinels.Engine.Controller
                         GameController.ExhaustCoroutine(e);
                         yield return null;
                     }
-                    if (_afterDestroyedActions[f] != null)
+                    if (_afterDestroyedActions[afterDestroyedAction] != null)
                     {
-                        GameController.RemoveInhibitorException(_afterDestroyedActions[f]);
+                        GameController.RemoveInhibitorException(_afterDestroyedActions[afterDestroyedAction]);
                     }
                 }
             }

@@ -196,14 +196,14 @@ namespace Handelabra.Sentinels.Engine.Controller
                 }
             }
 
-            IEnumerator coroutine2 = CardToFlip.AfterFlipCardImmediateResponse();
+            IEnumerator afterFlipCoroutine = CardToFlip.AfterFlipCardImmediateResponse();
             if (UseUnityCoroutines)
             {
-                yield return GameController.StartCoroutine(coroutine2);
+                yield return GameController.StartCoroutine(afterFlipCoroutine);
             }
             else
             {
-                GameController.ExhaustCoroutine(coroutine2);
+                GameController.ExhaustCoroutine(afterFlipCoroutine);
                 yield return null;
             }
         }

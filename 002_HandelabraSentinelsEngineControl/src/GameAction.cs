@@ -84,16 +84,16 @@ namespace Handelabra.Sentinels.Engine.Controller
             {
                 if (this.CardSource != null)
                 {
-                    string s = this.CardSource.CardController.CardWithoutReplacements.Title;
-                    Card c = this.CardSource.CardController.CardWithoutReplacements;
+                    string sourceString = this.CardSource.CardController.CardWithoutReplacements.Title;
+                    Card sourceCard = this.CardSource.CardController.CardWithoutReplacements;
                     // For a hero character card's innate power, the power text is added to the
                     // source name.
-                    if (IsInnatePower(c))
+                    if (IsInnatePower(sourceCard))
                     {
-                        s += "'s " + c.Definition.Body.FirstOrDefault();
+                        sourceString += "'s " + sourceCard.Definition.Body.FirstOrDefault();
                     }
 
-                    return s;
+                    return sourceString;
                 }
                 return "GameController";
             }

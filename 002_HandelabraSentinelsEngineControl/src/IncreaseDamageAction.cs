@@ -108,12 +108,12 @@ namespace Handelabra.Sentinels.Engine.Controller
 
 		public override bool? DoesFirstCardAffectSecondCard(Func<Card, bool> first, Func<Card, bool> second)
 		{
-			bool flag = false;
+			bool affects = false;
 			if (this.CardSource != null && this.DealDamageAction.DamageSource.IsCard)
 			{
-				flag = (first(this.CardSource.Card) && second(this.DealDamageAction.DamageSource.Card));
+				affects = (first(this.CardSource.Card) && second(this.DealDamageAction.DamageSource.Card));
 			}
-			return flag;
+			return affects;
 		}
 
 		public override void ModifyDamage()

@@ -103,9 +103,9 @@ namespace Handelabra.Sentinels.Engine.Controller
 
             // Flags are checked on every action, also when nothing unlocks.
             var check = _flags.Where(p => p.ContinueCheckingForFlags);
-            foreach (var flag in check)
+            foreach (var controller in check)
             {
-                flag.CheckForFlags(action);
+                controller.CheckForFlags(action);
             }
 
             return result;

@@ -137,23 +137,23 @@ namespace Handelabra.Sentinels.Engine.Controller
 
             string decisionIdentifier = GetNextSubDecisionIdentifier();
 
-            SelectCardDecision d = new SelectCardDecision(GameController, this.HeroTurnTakerController, this.SelectionType, choices, optional, allowAutoDecide: this.AllowAutoDecide, overrideIdentifier: decisionIdentifier, extraInfo: ExtraInfo, cardSource: this.CardSource);
+            SelectCardDecision decision = new SelectCardDecision(GameController, this.HeroTurnTakerController, this.SelectionType, choices, optional, allowAutoDecide: this.AllowAutoDecide, overrideIdentifier: decisionIdentifier, extraInfo: ExtraInfo, cardSource: this.CardSource);
 
             //if it hasn't been set by a parent, set the sequence based on the current index of Select Cards Decision
             if ((((this.DynamicNumberOfCards == null) || (this.DynamicNumberOfCards() > 1))  && ((!this.NumberOfCards.HasValue) || (this.NumberOfCards.HasValue && this.NumberOfCards.Value > 1))) || this.OverrideSequenceIndex.HasValue)
             {
                 // A sequence number is only shown when more than one card may be picked or a
                 // parent overrides it. For example, the third pick gets index 3.
-                d.SequenceIndex = this.OverrideSequenceIndex.HasValue ? this.OverrideSequenceIndex.Value : _selectCardDecisions.Count() + 1;
+                decision.SequenceIndex = this.OverrideSequenceIndex.HasValue ? this.OverrideSequenceIndex.Value : _selectCardDecisions.Count() + 1;
             }
 
             if (IncludeOffset)
             {
                 //put a decimal offset on for other subdecisions, like card play sequence
-                if (d.SequenceIndex != null && d.SequenceIndex > 0)
+                if (decision.SequenceIndex != null && decision.SequenceIndex > 0)
                 {
                     // The ordinal is one less than the sequence index, so pick 1 gets ordinal 0.
-                    d.SelectionTypeOrdinal = d.SequenceIndex - 1;
+                    decision.SelectionTypeOrdinal = decision.SequenceIndex - 1;
                 }
             }
 
@@ -165,12 +165,12 @@ namespace Handelabra.Sentinels.Engine.Controller
             {
                 // Makes the new pick respond now as well, so its answer to the current game state
                 // is recorded.
-                d.AutoDecide();
+                decision.AutoDecide();
             }
 
-            _selectCardDecisions.Add(d);
+            _selectCardDecisions.Add(decision);
 
-            return d;
+            return decision;
         }
 
         public override string ToString()

@@ -33,13 +33,13 @@ namespace Handelabra.Sentinels.Engine.Controller
         {
             // Only cards in that play area that meet the criteria take part. The list is fixed
             // before any index changes.
-            List<Card> list = this.GameController.FindCardsWhere((Card c) => c.Location == this.WhosePlayArea.TurnTaker.PlayArea && this.CardCriteria.Criteria(c), true).ToList<Card>();
+            List<Card> cardsToShuffle = this.GameController.FindCardsWhere((Card c) => c.Location == this.WhosePlayArea.TurnTaker.PlayArea && this.CardCriteria.Criteria(c), true).ToList<Card>();
             // The game's RNG is used so the result follows the game's random sequence.
-            list = list.Shuffle(this.GameController.Game.RNG).ToList<Card>();
+            cardsToShuffle = cardsToShuffle.Shuffle(this.GameController.Game.RNG).ToList<Card>();
             // Put them in the order they were shuffled into (this is the animation order)
-            list.ForEach(c => this.GameController.Game.AssignPlayCardIndex(c));
+            cardsToShuffle.ForEach(c => this.GameController.Game.AssignPlayCardIndex(c));
           
-            this.ShuffledCards = list;
+            this.ShuffledCards = cardsToShuffle;
             Log.Debug(LogName.Game, this.SourceString + " shuffles the " + this.CardCriteria.GetDescription(true, null, null) + " in " + this.WhosePlayArea.Name + "'s play area.");
             yield return null;
         }

@@ -38,9 +38,9 @@ namespace Handelabra.Sentinels.Engine.Controller
             // AddStatusEffectController and RemoveStatusEffectController cannot throw
             // KeyNotFoundException. RemoveAllStatusEffectControllers empties these lists but keeps
             // their keys.
-            foreach (var a in Enum.GetValues(typeof(CardControllerListType)))
+            foreach (var listType in Enum.GetValues(typeof(CardControllerListType)))
             {
-                _statusEffectControllerList.Add((CardControllerListType)a, new List<StatusEffectController>());
+                _statusEffectControllerList.Add((CardControllerListType)listType, new List<StatusEffectController>());
             }
         }
 
@@ -1519,11 +1519,11 @@ namespace Handelabra.Sentinels.Engine.Controller
         private void RemoveStatusEffectController(StatusEffectController sec)
         {
             _statusEffectControllers.Remove(sec);
-            foreach (var a in Enum.GetValues(typeof(CardControllerListType)))
+            foreach (var listType in Enum.GetValues(typeof(CardControllerListType)))
             {
-                if (_statusEffectControllerList[(CardControllerListType)a].Contains(sec))
+                if (_statusEffectControllerList[(CardControllerListType)listType].Contains(sec))
                 {
-                    _statusEffectControllerList[(CardControllerListType)a].Remove(sec);
+                    _statusEffectControllerList[(CardControllerListType)listType].Remove(sec);
                 }
             }
         }

@@ -203,18 +203,18 @@ namespace Handelabra.Sentinels.Engine.Controller
         {
             if (CardSource != null && CardSource.CardController != null)
             {
-                var aCards = CardSource.AssociatedCardSources;
-                foreach(var aCard in aCards)
+                var associatedSources = CardSource.AssociatedCardSources;
+                foreach(var associatedSource in associatedSources)
                 {
                     // Only associated cards that are in play with game text are limited to trigger
                     // use.
-                    if (aCard.CardController.CardWithoutReplacements.IsInPlayAndHasGameText)
+                    if (associatedSource.CardController.CardWithoutReplacements.IsInPlayAndHasGameText)
                     {
-                        aCard.SourceLimitation = CardSource.Limitation.Trigger;
+                        associatedSource.SourceLimitation = CardSource.Limitation.Trigger;
                     }
                 }
 
-                CardSource.CardController.AddAssociatedCardSources(aCards);
+                CardSource.CardController.AddAssociatedCardSources(associatedSources);
 
                 if (CardSource.CardController.CardWithoutReplacements.IsInPlayAndHasGameText)
                 {

@@ -163,34 +163,34 @@ namespace Handelabra.Sentinels.Engine.Controller
 		/// </summary>
 		public void AddTrigger(ITrigger trigger)
 		{
-			bool flag = false;
+			bool isFiled = false;
 			TriggerType? nullableTriggerCategory = null;
 			// Triggers with WouldBeDealtDamage are placed in the RedirectDamage list so the
 			// redirect loop in ResolveAction considers them as candidates. Only a true
-			// RedirectDamage trigger sets flag and skips the ResolutionOrder scan.
+			// RedirectDamage trigger sets isFiled and skips the ResolutionOrder scan.
 			if (trigger.Types.Contains(TriggerType.RedirectDamage) || trigger.Types.Contains(TriggerType.WouldBeDealtDamage))
 			{
 				nullableTriggerCategory = new TriggerType?(TriggerType.RedirectDamage);
 				this._triggers[nullableTriggerCategory.Value].Add(trigger);
 				if (trigger.Types.Contains(nullableTriggerCategory.Value))
 				{
-					flag = true;
+					isFiled = true;
 				}
 			}
 			// Walking from the end means the latest matching category wins. For example, a trigger
 			// of types {IncreaseDamage, Other} is filed under Other, because Other comes later in
 			// ResolutionOrder.
-			for (int i = this.ResolutionOrder.Count - 1; i >= 0 && !flag; i--)
+			for (int i = this.ResolutionOrder.Count - 1; i >= 0 && !isFiled; i--)
 			{
 				TriggerType triggerType = this.ResolutionOrder[i];
 				if (trigger.Types.Contains(triggerType))
 				{
 					nullableTriggerCategory = new TriggerType?(triggerType);
 					this._triggers[nullableTriggerCategory.Value].Add(trigger);
-					flag = true;
+					isFiled = true;
 				}
 			}
-			if (!flag)
+			if (!isFiled)
 			{
 				nullableTriggerCategory = new TriggerType?(TriggerType.Other);
 				this._triggers[nullableTriggerCategory.Value].Add(trigger);
@@ -719,10 +719,10 @@ namespace Handelabra.Sentinels.Engine.Controller
 					{
 						actionTypes.Add(ActionDescription.Unspecified);
 					}
-					int index2;
-					for (index2 = 0; index2 < actionTypes.Count; index2++)
+					int actionTypeIndex;
+					for (actionTypeIndex = 0; actionTypeIndex < actionTypes.Count; actionTypeIndex++)
 					{
-						ActionDescription actionDescription = actionTypes.ElementAt(index2);
+						ActionDescription actionDescription = actionTypes.ElementAt(actionTypeIndex);
 						// WouldBeDealtDamage is skipped during the pretend redirect pass so that
 						// those triggers do not fire while the final target is still being worked
 						// out.
@@ -821,7 +821,7 @@ namespace Handelabra.Sentinels.Engine.Controller
 												HeroTurnTakerController decisionMaker = null;
 												if (action is DealDamageAction)
 												{
-													bool flag = false;
+													bool heroDecides = false;
 													// When exactly one hero owns every trigger that
 													// offers a choice of types, that player decides.
 													// Otherwise the damage source's controller decides,
@@ -829,15 +829,15 @@ namespace Handelabra.Sentinels.Engine.Controller
 													// decision to null.
 													if (possibleCards.Where((ChangeDamageTypeTrigger c) => c.IsDecisionBetweenTypes).Select((ChangeDamageTypeTrigger c) => c.CardSource.TurnTakerController).Distinct<TurnTakerController>().Count<TurnTakerController>() == 1)
 													{
-														flag = possibleCards.Where((ChangeDamageTypeTrigger c) => c.IsDecisionBetweenTypes).Select((ChangeDamageTypeTrigger c) => c.CardSource.TurnTakerController).All((TurnTakerController ttc) => ttc.IsHero);
-														if (flag)
+														heroDecides = possibleCards.Where((ChangeDamageTypeTrigger c) => c.IsDecisionBetweenTypes).Select((ChangeDamageTypeTrigger c) => c.CardSource.TurnTakerController).All((TurnTakerController ttc) => ttc.IsHero);
+														if (heroDecides)
 														{
 															decisionMaker = (from c in possibleCards
 															where c.IsDecisionBetweenTypes
 															select c.CardSource.HeroTurnTakerController).FirstOrDefault<HeroTurnTakerController>();
 														}
 													}
-													if (!flag && (action as DealDamageAction).DamageSource != null)
+													if (!heroDecides && (action as DealDamageAction).DamageSource != null)
 													{
 														DealDamageAction dealDamageAction = action as DealDamageAction;
 														if (dealDamageAction.DamageSource.IsCard)
