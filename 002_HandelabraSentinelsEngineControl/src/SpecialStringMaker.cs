@@ -108,7 +108,7 @@ namespace Handelabra.Sentinels.Engine.Controller
             }
             List<string> entries = new List<string>();
             IEnumerable<string> titles = from c in cards
-                                             select c.Title;
+                                         select c.Title;
             // Equal titles merge into one entry with a count. For example, three cards titled
             // "Drone" and one "Turret" give "Drone (x3), Turret".
             if (consolodateDuplicates)
@@ -116,8 +116,8 @@ namespace Handelabra.Sentinels.Engine.Controller
                 foreach (string distinctTitle in titles.Distinct())
                 {
                     int copies = (from s in titles
-                                where s == distinctTitle
-                                select s).Count();
+                                  where s == distinctTitle
+                                  select s).Count();
                     string item = distinctTitle;
                     if (copies > 1)
                     {
