@@ -36,11 +36,11 @@ namespace Handelabra.Sentinels.Engine.Controller.Achievements
             {
                 // The class name is built from the identifier, so a controller class must be named
                 // Identifier plus AchievementController in this namespace.
-                var t = string.Format("Handelabra.Sentinels.Engine.Controller.Achievements.{0}AchievementController", achievement.Identifier);
+                var controllerTypeName = string.Format("Handelabra.Sentinels.Engine.Controller.Achievements.{0}AchievementController", achievement.Identifier);
                 // find the type for this achievement controller
                 try
                 {
-                    var type = Type.GetType(t);
+                    var type = Type.GetType(controllerTypeName);
                     if (type != null)
                     {
                         // The controller must have a (GameController, Achievement) constructor, or
@@ -83,7 +83,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Achievements
                 {
                     // A failure for one achievement is logged and skipped, so the other
                     // achievements still load.
-                    Log.Error("AchievementManager: " + e.Message + " (" + t + ")");
+                    Log.Error("AchievementManager: " + e.Message + " (" + controllerTypeName + ")");
                 }
             }
             return achievs;
@@ -220,9 +220,9 @@ namespace Handelabra.Sentinels.Engine.Controller.Achievements
 		{
 			if (gameAction is DealDamageAction)
 			{
-				DealDamageAction d = (DealDamageAction)gameAction;
+				DealDamageAction dealDamage = (DealDamageAction)gameAction;
 				// Unlocks when a hero source deals at least 20 damage in one hit.
-				if (d.DidDealDamage && d.Amount >= 20 && d.DamageSource != null && d.DamageSource.IsHero)
+				if (dealDamage.DidDealDamage && dealDamage.Amount >= 20 && dealDamage.DamageSource != null && dealDamage.DamageSource.IsHero)
 				{
 					// then the achievement is unlocked
 					HasBeenUnlocked = true;
@@ -277,10 +277,10 @@ namespace Handelabra.Sentinels.Engine.Controller.Achievements
                 foreach (var vtc in ((GameOverAction)gameAction).GameController.FindVillainTurnTakerControllers(false))
                 {
                     // check we have beaten vs this villain before
-                    var key2 = string.Format("{0}-{1}", this.Achievement.Identifier, vtc.TurnTaker.Identifier);
-                    if (!((GameOverAction)gameAction).GameController.GetPersistentValueFromView<bool>(key2))
+                    var villainKey = string.Format("{0}-{1}", this.Achievement.Identifier, vtc.TurnTaker.Identifier);
+                    if (!((GameOverAction)gameAction).GameController.GetPersistentValueFromView<bool>(villainKey))
                     {
-                        ((GameOverAction)gameAction).GameController.SetPersistentValueInView(key2, true);
+                        ((GameOverAction)gameAction).GameController.SetPersistentValueInView(villainKey, true);
                         // achievement progress changed
                         return GetProgress();
                     }
@@ -298,8 +298,8 @@ namespace Handelabra.Sentinels.Engine.Controller.Achievements
             double progress = 0.0;
             foreach (var vil in CoreGameVillains)
             {
-                var key2 = string.Format("{0}-{1}", this.Achievement.Identifier, vil);
-                if (this.GameController.GetPersistentValueFromView<bool>(key2))
+                var villainKey = string.Format("{0}-{1}", this.Achievement.Identifier, vil);
+                if (this.GameController.GetPersistentValueFromView<bool>(villainKey))
                 {
                     progress += 25.0;
                 }
@@ -311,8 +311,8 @@ namespace Handelabra.Sentinels.Engine.Controller.Achievements
         {
             foreach (var vil in CoreGameVillains)
             {
-                var key2 = string.Format("{0}-{1}", this.Achievement.Identifier, vil);
-                this.GameController.SetPersistentValueInView(key2, false);
+                var villainKey = string.Format("{0}-{1}", this.Achievement.Identifier, vil);
+                this.GameController.SetPersistentValueInView(villainKey, false);
             }
         }
     }
@@ -365,8 +365,8 @@ namespace Handelabra.Sentinels.Engine.Controller.Achievements
             get
             {
                 // Only one of the four core environments can count; each is worth 25 progress.
-                var vtt = this.GameController.FindEnvironmentTurnTakerController();
-                return vtt != null && CoreGameEnvironments.Contains(vtt.TurnTaker.Identifier);
+                var environmentController = this.GameController.FindEnvironmentTurnTakerController();
+                return environmentController != null && CoreGameEnvironments.Contains(environmentController.TurnTaker.Identifier);
             }
         }
 
@@ -382,10 +382,10 @@ namespace Handelabra.Sentinels.Engine.Controller.Achievements
                     // lookup fails when TurnTaker is read.
                     var tt = goGameAction.GameController.FindEnvironmentTurnTakerController().TurnTaker;
                     // check we have beaten vs this environment before
-                    var key2 = string.Format("{0}-{1}", this.Achievement.Identifier, tt.Identifier);
-                    if (!goGameAction.GameController.GetPersistentValueFromView<bool>(key2))
+                    var environmentKey = string.Format("{0}-{1}", this.Achievement.Identifier, tt.Identifier);
+                    if (!goGameAction.GameController.GetPersistentValueFromView<bool>(environmentKey))
                     {
-                        goGameAction.GameController.SetPersistentValueInView(key2, true);
+                        goGameAction.GameController.SetPersistentValueInView(environmentKey, true);
                         // achievement progress changed
                         return GetProgress();
                     }
@@ -401,8 +401,8 @@ namespace Handelabra.Sentinels.Engine.Controller.Achievements
             double progress = 0.0;
             foreach (var env in CoreGameEnvironments)
             {
-                var key2 = string.Format("{0}-{1}", this.Achievement.Identifier, env);
-                if (this.GameController.GetPersistentValueFromView<bool>(key2))
+                var environmentKey = string.Format("{0}-{1}", this.Achievement.Identifier, env);
+                if (this.GameController.GetPersistentValueFromView<bool>(environmentKey))
                 {
                     progress += 25.0;
                 }
@@ -414,8 +414,8 @@ namespace Handelabra.Sentinels.Engine.Controller.Achievements
         {
             foreach (var env in CoreGameEnvironments)
             {
-                var key2 = string.Format("{0}-{1}", this.Achievement.Identifier, env);
-                this.GameController.SetPersistentValueInView(key2, false);
+                var environmentKey = string.Format("{0}-{1}", this.Achievement.Identifier, env);
+                this.GameController.SetPersistentValueInView(environmentKey, false);
             }
         }
     }

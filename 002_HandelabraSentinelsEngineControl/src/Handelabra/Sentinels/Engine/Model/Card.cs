@@ -2024,10 +2024,10 @@ namespace Handelabra.Sentinels.Engine.Model
         {
             // Pools keep the definition order. Each pool is created with this card as its owner.
             TokenPool[] retVal = new TokenPool[definitions.Count()];
-            for (int c = 0; c < definitions.Count(); c++)
+            for (int i = 0; i < definitions.Count(); i++)
             {
-                CardDefinition.TokenPoolDefinition bpd = definitions.ElementAt(c);
-                retVal[c] = new TokenPool(bpd.Identifier, bpd.Name, bpd.InitialValue, bpd.MinimumValue, bpd.MaximumValue, bpd.Color, this);
+                CardDefinition.TokenPoolDefinition poolDefinition = definitions.ElementAt(i);
+                retVal[i] = new TokenPool(poolDefinition.Identifier, poolDefinition.Name, poolDefinition.InitialValue, poolDefinition.MinimumValue, poolDefinition.MaximumValue, poolDefinition.Color, this);
             }
             return retVal;
         }

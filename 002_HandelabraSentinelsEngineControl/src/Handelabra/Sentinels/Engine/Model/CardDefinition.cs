@@ -477,24 +477,24 @@ namespace Handelabra.Sentinels.Engine.Model
             // OverrideKind null, the same as when the key is missing.
             if (jsonObject.ContainsKey("kind"))
             {
-                string s = jsonObject.GetString("kind").ToLower();
-                if (s == "villain") this.OverrideKind = DeckDefinition.DeckKind.Villain;
-                else if (s == "villainteam") this.OverrideKind = DeckDefinition.DeckKind.VillainTeam;
-                else if (s == "hero") this.OverrideKind = DeckDefinition.DeckKind.Hero;
-                else if (s == "environment") this.OverrideKind = DeckDefinition.DeckKind.Environment;
-                else if (s == "other") this.OverrideKind = DeckDefinition.DeckKind.Other;
+                string kind = jsonObject.GetString("kind").ToLower();
+                if (kind == "villain") this.OverrideKind = DeckDefinition.DeckKind.Villain;
+                else if (kind == "villainteam") this.OverrideKind = DeckDefinition.DeckKind.VillainTeam;
+                else if (kind == "hero") this.OverrideKind = DeckDefinition.DeckKind.Hero;
+                else if (kind == "environment") this.OverrideKind = DeckDefinition.DeckKind.Environment;
+                else if (kind == "other") this.OverrideKind = DeckDefinition.DeckKind.Other;
             }
 
             // This uses the same matching as "kind" but sets the kind for the flipped side.
             // Unknown text leaves it null.
             if (jsonObject.ContainsKey("flippedKind"))
             {
-                string s = jsonObject.GetString("flippedKind").ToLower();
-                if (s == "villain") this.OverrideFlippedKind = DeckDefinition.DeckKind.Villain;
-                else if (s == "villainteam") this.OverrideFlippedKind = DeckDefinition.DeckKind.VillainTeam;
-                else if (s == "hero") this.OverrideFlippedKind = DeckDefinition.DeckKind.Hero;
-                else if (s == "environment") this.OverrideFlippedKind = DeckDefinition.DeckKind.Environment;
-                else if (s == "other") this.OverrideFlippedKind = DeckDefinition.DeckKind.Other;
+                string flippedKind = jsonObject.GetString("flippedKind").ToLower();
+                if (flippedKind == "villain") this.OverrideFlippedKind = DeckDefinition.DeckKind.Villain;
+                else if (flippedKind == "villainteam") this.OverrideFlippedKind = DeckDefinition.DeckKind.VillainTeam;
+                else if (flippedKind == "hero") this.OverrideFlippedKind = DeckDefinition.DeckKind.Hero;
+                else if (flippedKind == "environment") this.OverrideFlippedKind = DeckDefinition.DeckKind.Environment;
+                else if (flippedKind == "other") this.OverrideFlippedKind = DeckDefinition.DeckKind.Other;
             }
 
             if (jsonObject.ContainsKey("extraConfirmationIndices"))

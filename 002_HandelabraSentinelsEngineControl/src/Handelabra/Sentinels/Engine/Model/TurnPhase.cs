@@ -49,25 +49,25 @@ namespace Handelabra.Sentinels.Engine.Model
         {
             get
             {
-                string s = Phase.ToFriendlyString();
+                string phaseName = Phase.ToFriendlyString();
                 int? count = GetPhaseActionCount();
                 if (count != null && count > 1)
                 {
                     switch (Phase)
                     {
                         case Phase.PlayCard:
-                            s = string.Format("Play {0} Cards", count);
+                            phaseName = string.Format("Play {0} Cards", count);
                             break;
                         case Phase.UsePower:
-                            s = string.Format("Use {0} Powers", count);
+                            phaseName = string.Format("Use {0} Powers", count);
                             break;
                         case Phase.DrawCard:
-                            s = string.Format("Draw {0} Cards", count);
+                            phaseName = string.Format("Draw {0} Cards", count);
                             break;
                     }
                 }
 
-                return s;
+                return phaseName;
             }
         }
 
