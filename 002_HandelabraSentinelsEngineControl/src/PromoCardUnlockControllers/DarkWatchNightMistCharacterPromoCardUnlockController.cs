@@ -30,20 +30,20 @@ namespace Handelabra.Sentinels.Engine.Controller.PromoCardUnlockControllers
             {
                 // Collects cards Oblivion revealed from a deck this turn, newest first, so the
                 // latest reveals are the ones checked.
-                IEnumerable<Card> cardsFosred = from e in Journal.MoveCardEntriesThisTurn()
-                                                where e.FromLocation.IsDeck
-                                                where e.ToLocation.IsRevealed
-                                                where e.CardSource.Identifier == "Oblivion"
-                                                orderby Journal.GetEntryIndex(e) descending
-                                                select e.Card;
+                IEnumerable<Card> revealedCards = from e in Journal.MoveCardEntriesThisTurn()
+                                                  where e.FromLocation.IsDeck
+                                                  where e.ToLocation.IsRevealed
+                                                  where e.CardSource.Identifier == "Oblivion"
+                                                  orderby Journal.GetEntryIndex(e) descending
+                                                  select e.Card;
 
                 // Only the two most recent reveals count; a third earlier reveal with another
                 // number does not matter.
-                cardsFosred = cardsFosred.Take(2);
-                if (cardsFosred.Count() == 2)
+                revealedCards = revealedCards.Take(2);
+                if (revealedCards.Count() == 2)
                 {
                     // Both cards need magic number 4; a card with no magic number fails the check.
-                    if (cardsFosred.All(c => c.MagicNumber != null && c.MagicNumber == 4))
+                    if (revealedCards.All(c => c.MagicNumber != null && c.MagicNumber == 4))
                     {
                         Card oblivion = ((MoveCardAction)action).CardToMove;
                         // The damage cause is compared by reference against this exact Oblivion

@@ -24,11 +24,11 @@ namespace Handelabra.Sentinels.Engine.Controller.PromoCardUnlockControllers
         /// </summary>
         private bool CheckFireColdDamage()
         {
-            int num1 = Enumerable.Sum(Enumerable.Select(Journal.DealDamageEntries().Where(dd => dd.DamageType == DamageType.Fire && dd.TargetCard.Identifier == "AbsoluteZeroCharacter"), dd => dd.Amount));
-            int num2 = Enumerable.Sum(Enumerable.Select(Journal.DealDamageEntries().Where(dd => dd.DamageType == DamageType.Cold && dd.SourceCard != null && dd.SourceCard.Identifier == "AbsoluteZeroCharacter"), dd => dd.Amount));
-            int num3 = 29;
-            if (num1 > num3)
-                return num2 > num3;
+            int fireDamageTaken = Enumerable.Sum(Enumerable.Select(Journal.DealDamageEntries().Where(dd => dd.DamageType == DamageType.Fire && dd.TargetCard.Identifier == "AbsoluteZeroCharacter"), dd => dd.Amount));
+            int coldDamageDealt = Enumerable.Sum(Enumerable.Select(Journal.DealDamageEntries().Where(dd => dd.DamageType == DamageType.Cold && dd.SourceCard != null && dd.SourceCard.Identifier == "AbsoluteZeroCharacter"), dd => dd.Amount));
+            int threshold = 29;
+            if (fireDamageTaken > threshold)
+                return coldDamageDealt > threshold;
             return false;
         }
 
@@ -39,24 +39,22 @@ namespace Handelabra.Sentinels.Engine.Controller.PromoCardUnlockControllers
         /// </summary>
         private bool CheckOngoings()
         {
-            List<int?> list1 = Enumerable.ToList(Enumerable.Select(Journal.CardEntersPlayEntries().Where(cep => cep.Card.IsOngoing && cep.Card.Owner.Identifier == "AbsoluteZero"), GetEntersPlayIndex));
-            List<int?> list2 = Enumerable.ToList(Enumerable.Select(Journal.CardLeavesPlayEntries().Where(clp => clp.Card.IsOngoing && clp.Card.Owner.Identifier == "AbsoluteZero"), GetLeavesPlayIndex));
-            int num1 = 0;
-            foreach (int? ongoing in list1)
+            List<int?> enterIndices = Enumerable.ToList(Enumerable.Select(Journal.CardEntersPlayEntries().Where(cep => cep.Card.IsOngoing && cep.Card.Owner.Identifier == "AbsoluteZero"), GetEntersPlayIndex));
+            List<int?> leaveIndices = Enumerable.ToList(Enumerable.Select(Journal.CardLeavesPlayEntries().Where(clp => clp.Card.IsOngoing && clp.Card.Owner.Identifier == "AbsoluteZero"), GetLeavesPlayIndex));
+            int ongoingsInPlay = 0;
+            foreach (int? ongoing in enterIndices)
             {
-                ++num1;
-                foreach (int? nullable in Enumerable.ToList(Enumerable.Where(list2, d =>
+                ++ongoingsInPlay;
+                foreach (int? leaveIndex in Enumerable.ToList(Enumerable.Where(leaveIndices, d =>
                 {
-                    int? nullable1 = d;
-                    int? nullable2 = ongoing;
-                    return nullable1 < nullable2;
+                    return d < ongoing;
                 })))
                 {
-                    --num1;
-                    list2.Remove(nullable);
+                    --ongoingsInPlay;
+                    leaveIndices.Remove(leaveIndex);
                 }
                 // Six ongoings in play at the same time are enough, and checking stops at once.
-                if (num1 >= 6)
+                if (ongoingsInPlay >= 6)
                     return true;
             }
             return false;

@@ -23,12 +23,12 @@ namespace Handelabra.Sentinels.Engine.Controller.PromoCardUnlockControllers
         /// </summary>
         private bool CheckModeDiscards()
         {
-            var enumerable = Journal.DiscardCardEntries().Where(dc => dc.Card.IsMode);
-            int num1 = Enumerable.Count(enumerable.Where(dc => dc.Card.Identifier == "UpgradeMode"));
-            int num2 = Enumerable.Count(enumerable.Where(dc => dc.Card.Identifier == "TurretMode"));
-            int num3 = Enumerable.Count(enumerable.Where(dc => dc.Card.Identifier == "RechargeMode"));
-            if (num1 >= 2 && num2 >= 2)
-                return num3 >= 2;
+            var modeDiscards = Journal.DiscardCardEntries().Where(dc => dc.Card.IsMode);
+            int upgradeModeDiscards = Enumerable.Count(modeDiscards.Where(dc => dc.Card.Identifier == "UpgradeMode"));
+            int turretModeDiscards = Enumerable.Count(modeDiscards.Where(dc => dc.Card.Identifier == "TurretMode"));
+            int rechargeModeDiscards = Enumerable.Count(modeDiscards.Where(dc => dc.Card.Identifier == "RechargeMode"));
+            if (upgradeModeDiscards >= 2 && turretModeDiscards >= 2)
+                return rechargeModeDiscards >= 2;
             return false;
         }
 

@@ -27,13 +27,12 @@ namespace Handelabra.Sentinels.Engine.Controller.PromoCardUnlockControllers
         {
             // Every reduce, immune and increase entry here needs a source card with an owner, or
             // the lambda throws.
-            int num1 = Enumerable.Sum(Enumerable.Select(Journal.ReduceDamageEntries(rd => rd.CardSource.Owner.Identifier == "Legacy"), dr => dr.AmountOfDamageReduced));
-            int num2 = Enumerable.Sum(Enumerable.Select(Journal.ImmuneToDamageEntries(pd => pd.CardSource.Owner.Identifier == "Legacy"), pd => pd.AmountPrevented));
-            int num3 = num1 + num2;
-            int num4 = Enumerable.Sum(Enumerable.Select(Journal.IncreaseDamageEntries(id => id.CardSource.Owner.Identifier == "Legacy"), id => id.AmountOfDamageIncreased));
-            int num5 = 20;
-            if (num3 >= num5)
-                return num3 > num4;
+            int damageReduced = Enumerable.Sum(Enumerable.Select(Journal.ReduceDamageEntries(rd => rd.CardSource.Owner.Identifier == "Legacy"), dr => dr.AmountOfDamageReduced));
+            int damagePrevented = Enumerable.Sum(Enumerable.Select(Journal.ImmuneToDamageEntries(pd => pd.CardSource.Owner.Identifier == "Legacy"), pd => pd.AmountPrevented));
+            int damageReducedOrPrevented = damageReduced + damagePrevented;
+            int damageIncreased = Enumerable.Sum(Enumerable.Select(Journal.IncreaseDamageEntries(id => id.CardSource.Owner.Identifier == "Legacy"), id => id.AmountOfDamageIncreased));
+            if (damageReducedOrPrevented >= 20)
+                return damageReducedOrPrevented > damageIncreased;
             return false;
         }
 

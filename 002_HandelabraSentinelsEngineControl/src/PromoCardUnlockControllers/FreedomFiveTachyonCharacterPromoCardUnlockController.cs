@@ -25,22 +25,22 @@ namespace Handelabra.Sentinels.Engine.Controller.PromoCardUnlockControllers
         /// </summary>
         private bool CheckPlays()
         {
-            var enumerable = Enumerable.Select(Journal.PlayCardEntries().Where(pc =>
+            var playTurnIndices = Enumerable.Select(Journal.PlayCardEntries().Where(pc =>
             {
                 if (pc.ResponsibleTurnTaker != null && pc.ResponsibleTurnTaker.Identifier == "Tachyon")
                     return pc.TurnIndex.HasValue;
                 return false;
             }), pc => pc.TurnIndex.Value);
-            int num1 = 0;
+            int mostPlaysInATurn = 0;
             // Finds the largest number of plays in any one turn; if there are no plays the result
             // is 0 and the check fails.
-            foreach (int turn in Enumerable.Distinct(enumerable))
+            foreach (int turn in Enumerable.Distinct(playTurnIndices))
             {
-                int num2 = Enumerable.Count(Enumerable.Where(enumerable, t => t == turn));
-                if (num1 < num2)
-                    num1 = num2;
+                int playsInTurn = Enumerable.Count(Enumerable.Where(playTurnIndices, t => t == turn));
+                if (mostPlaysInATurn < playsInTurn)
+                    mostPlaysInATurn = playsInTurn;
             }
-            return num1 >= 10;
+            return mostPlaysInATurn >= 10;
         }
 
         /// <summary>

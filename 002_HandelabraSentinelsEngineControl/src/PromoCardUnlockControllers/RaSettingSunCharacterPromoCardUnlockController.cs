@@ -63,25 +63,24 @@ namespace Handelabra.Sentinels.Engine.Controller.PromoCardUnlockControllers
         /// </summary>
         private bool CheckRaHP()
         {
-            bool flag1 = false;
-            bool flag2 = false;
+            bool droppedToOneHP = false;
+            bool recoveredToMaximum = false;
             // Only the first time Ra reaches 1 HP counts; recovery entries are compared against
             // that entry's index.
-            DealDamageJournalEntry journalEntry1 = Enumerable.FirstOrDefault(Journal.DealDamageEntries().Where(ddje =>
+            DealDamageJournalEntry dropToOneEntry = Enumerable.FirstOrDefault(Journal.DealDamageEntries().Where(ddje =>
             {
                 if (ddje.TargetCard.Identifier == "RaCharacter")
                 {
                     int? afterDamage = ddje.TargetCardsHitPointsAfterDamage;
-                    int num = 1;
-                    return (afterDamage.GetValueOrDefault() == num) & afterDamage.HasValue;
+                    return (afterDamage.GetValueOrDefault() == 1) & afterDamage.HasValue;
                 }
                 return false;
             }));
-            if (journalEntry1 != null)
+            if (dropToOneEntry != null)
             {
-                flag1 = true;
-                int? journalEntryIndex1 = Journal.GetEntryIndex(journalEntry1);
-                IEnumerable<GainHPJournalEntry> journalEntry2 = Journal.GainHPEntries().Where(ghje =>
+                droppedToOneHP = true;
+                int? dropIndex = Journal.GetEntryIndex(dropToOneEntry);
+                IEnumerable<GainHPJournalEntry> healToMaximumEntries = Journal.GainHPEntries().Where(ghje =>
                 {
                     var targetCard = ghje.TargetCard;
                     if (targetCard != null && targetCard.Identifier == "RaCharacter")
@@ -91,11 +90,11 @@ namespace Handelabra.Sentinels.Engine.Controller.PromoCardUnlockControllers
                         // throws.
                         int? hitPoints = this.FindCardController(targetCard).GetCardPropertyJournalEntryInteger("MaximumHitPoints");
                         if (afterGain == hitPoints.Value)
-                            return this.Journal.GetEntryIndex(ghje) >= journalEntryIndex1;
+                            return this.Journal.GetEntryIndex(ghje) >= dropIndex;
                     }
                     return false;
                 });
-                IEnumerable<SetHPJournalEntry> journalEntry3 = Journal.SetHPEntries().Where(shje =>
+                IEnumerable<SetHPJournalEntry> setToMaximumEntries = Journal.SetHPEntries().Where(shje =>
                 {
                     var card = shje.Card;
                     if (card != null && card.Identifier == "RaCharacter")
@@ -104,17 +103,16 @@ namespace Handelabra.Sentinels.Engine.Controller.PromoCardUnlockControllers
                         int? hitPoints = this.FindCardController(card).GetCardPropertyJournalEntryInteger("MaximumHitPoints");
                         if (amount == hitPoints.Value)
                         {
-                            int? journalEntryIndex2 = this.Journal.GetEntryIndex(shje);
-                            int? nullable2 = journalEntryIndex1;
-                            return journalEntryIndex2 >= nullable2;
+                            int? setHPIndex = this.Journal.GetEntryIndex(shje);
+                            return setHPIndex >= dropIndex;
                         }
                     }
                     return false;
                 });
-                if (Enumerable.Count(journalEntry2) > 0 || Enumerable.Count(journalEntry3) > 0)
-                    flag2 = true;
+                if (Enumerable.Count(healToMaximumEntries) > 0 || Enumerable.Count(setToMaximumEntries) > 0)
+                    recoveredToMaximum = true;
             }
-            return flag1 & flag2;
+            return droppedToOneHP & recoveredToMaximum;
         }
 
         /// <summary>

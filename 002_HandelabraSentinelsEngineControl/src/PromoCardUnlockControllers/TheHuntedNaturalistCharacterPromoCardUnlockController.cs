@@ -137,8 +137,8 @@ namespace Handelabra.Sentinels.Engine.Controller.PromoCardUnlockControllers
         }
 
         /// <summary>
-        /// True when some villain pick v1, v2 and v3 from the crocodile, gazelle and rhinoceros
-        /// lists are pairwise distinct. For example, crocodile [A], gazelle [A, B], rhinoceros [C]
+        /// True when some villain picks from the crocodile, gazelle and rhinoceros lists are
+        /// pairwise distinct. For example, crocodile [A], gazelle [A, B], rhinoceros [C]
         /// gives A/B/C.
         /// </summary>
         private bool DidDefeatThreeVillainsInThreeForms(JSONObject formVictories)
@@ -155,13 +155,13 @@ namespace Handelabra.Sentinels.Engine.Controller.PromoCardUnlockControllers
                     && gazelle.Value.Array != null && rhinoceros.Value != null && rhinoceros.Value.Array != null )
                 {
                     // Own version of select.
-                    foreach (JSONValue v1 in crocodile.Value.Array)
+                    foreach (JSONValue crocodileVillain in crocodile.Value.Array)
                     {
-                        foreach (JSONValue v2 in gazelle.Value.Array)
+                        foreach (JSONValue gazelleVillain in gazelle.Value.Array)
                         {
-                            foreach (JSONValue v3 in rhinoceros.Value.Array)
+                            foreach (JSONValue rhinocerosVillain in rhinoceros.Value.Array)
                             {
-                                if (!v1.Str.Equals(v2.Str) && !v1.Str.Equals(v3.Str) && !v2.Str.Equals(v3.Str))
+                                if (!crocodileVillain.Str.Equals(gazelleVillain.Str) && !crocodileVillain.Str.Equals(rhinocerosVillain.Str) && !gazelleVillain.Str.Equals(rhinocerosVillain.Str))
                                     return true;
                             }
                         }

@@ -32,15 +32,15 @@ namespace Handelabra.Sentinels.Engine.Controller.PromoCardUnlockControllers
             // as that turn's index. For example, a change logged at index 4 expects damage at
             // index 5.
             List<int?> FailedTurnIndices = (from pcj in Journal.PhaseChangeEntries() where pcj.ToPhase != null && pcj.ToPhase.TurnTaker != null && pcj.ToPhase.TurnTaker.Identifier == "Tempest" && pcj.FromPhase != null && (object)pcj.FromPhase.TurnTaker != (object)pcj.ToPhase.TurnTaker && pcj.TurnIndex.HasValue select pcj.TurnIndex + 1).Distinct().ToList();
-            foreach (DealDamageJournalEntry ddj2 in Journal.DealDamageEntries().Where((DealDamageJournalEntry ddj) => ddj.SourceCard != null && ddj.SourceCard.Identifier == "TempestCharacter"))
+            foreach (DealDamageJournalEntry damageEntry in Journal.DealDamageEntries().Where((DealDamageJournalEntry ddj) => ddj.SourceCard != null && ddj.SourceCard.Identifier == "TempestCharacter"))
             {
-                if (ddj2.Amount > 0)
+                if (damageEntry.Amount > 0)
                 {
                     // Removing the index after its first damage means several hits on one turn
                     // still clear that turn only once.
-                    if (ddj2.TurnIndex.HasValue && FailedTurnIndices.Contains(ddj2.TurnIndex))
+                    if (damageEntry.TurnIndex.HasValue && FailedTurnIndices.Contains(damageEntry.TurnIndex))
                     {
-                        FailedTurnIndices.Remove(ddj2.TurnIndex);
+                        FailedTurnIndices.Remove(damageEntry.TurnIndex);
                     }
                 }
             }

@@ -18,17 +18,17 @@ namespace Handelabra.Sentinels.Engine.Controller.PromoCardUnlockControllers
         }
         public override bool IsUnlockPossibleThisGame()
         {
-            bool a = AreInGame(new string[] { "BaronBlade", "Legacy" }, new System.Collections.Generic.Dictionary<string, string> { { "BaronBlade", "BaronBladeCharacter" }, { "Legacy", "LegacyCharacter" } });
+            bool isPossible = AreInGame(new string[] { "BaronBlade", "Legacy" }, new System.Collections.Generic.Dictionary<string, string> { { "BaronBlade", "BaronBladeCharacter" }, { "Legacy", "LegacyCharacter" } });
             // With no environment, the unlock is impossible; otherwise it must be the named one.
             if (GameController.FindEnvironmentTurnTakerController() != null)
             {
-                a &= GameController.FindEnvironmentTurnTakerController().TurnTaker.Identifier == "WagnerMarsBase";
+                isPossible &= GameController.FindEnvironmentTurnTakerController().TurnTaker.Identifier == "WagnerMarsBase";
             }
             else
             {
-                a = false;
+                isPossible = false;
             }
-            return a;
+            return isPossible;
         }
         public override bool CheckForUnlock(GameAction action)
         {
@@ -37,8 +37,8 @@ namespace Handelabra.Sentinels.Engine.Controller.PromoCardUnlockControllers
             {
                 // Only the latest damage entry with a positive amount is checked, so zero-damage
                 // hits are ignored.
-                DealDamageJournalEntry e = GameController.Game.Journal.MostRecentDealDamageEntry((DealDamageJournalEntry f) => f.Amount > 0);
-                if (e != null && e.SourceCard != null && e.SourceCard == _baron.CharacterCard && e.TargetCard == _legacy.CharacterCard)
+                DealDamageJournalEntry lastDamageEntry = GameController.Game.Journal.MostRecentDealDamageEntry((DealDamageJournalEntry f) => f.Amount > 0);
+                if (lastDamageEntry != null && lastDamageEntry.SourceCard != null && lastDamageEntry.SourceCard == _baron.CharacterCard && lastDamageEntry.TargetCard == _legacy.CharacterCard)
                 {
                     IsUnlocked = true;
                 }
