@@ -1007,8 +1007,7 @@ namespace Handelabra.Sentinels.Engine.Controller
 										int? playIndex = applyMe.CardSource.Card.PlayIndex;
 										if (playIndex != null)
 										{
-											int? playIndex2 = applyMe.CardSource.Card.PlayIndex;
-											triggerPlayIndex = new int?(playIndex2.Value);
+											triggerPlayIndex = new int?(playIndex.Value);
 										}
 									}
 									IEnumerator notify = this.NotifyTrigger(applyMe, action);

@@ -47,10 +47,9 @@ namespace Handelabra.Sentinels.Engine.Model
 
         public override string ToString()
         {
-            Phase p = this.StartOrEndPhase;
             string phase = "";
             // Phases other than Start and End leave the label empty, giving "Skip  effects".
-            switch (p)
+            switch (this.StartOrEndPhase)
             {
                 case Phase.Start:
                     phase = "Start of Turn";
