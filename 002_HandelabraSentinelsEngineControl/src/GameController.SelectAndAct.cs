@@ -144,7 +144,7 @@ namespace Handelabra.Sentinels.Engine.Controller
 				}
 				else
 				{
-					IEnumerator selectAndDiscardE = this.SelectCardAndDoAction(decision, (SelectCardDecision d) => this.DiscardCard(hero, d.SelectedCard, ((IDecision)decision).ToEnumerable<IDecision>(), responsibleTurnTaker, storedResults, cardSource), true);
+					IEnumerator selectAndDiscardE = this.SelectCardAndDoAction(decision, (SelectCardDecision d) => this.DiscardCard(hero, d.SelectedCard, decision.ToEnumerable<IDecision>(), responsibleTurnTaker, storedResults, cardSource), true);
 					if (this.UseUnityCoroutines)
 					{
 						yield return this.StartCoroutine(selectAndDiscardE);
@@ -238,7 +238,7 @@ namespace Handelabra.Sentinels.Engine.Controller
                     SelectCardsDecision scd = new SelectCardsDecision(this, hero, criteria, selectionType, numberOfCards, optional, requiredDiscards, false, allowAutoDecide, false, dynamicNumberOfCards, gameAction: gameAction, extraInfo: extraInfo, cardSource: cardSource);
                     // Each discard is linked to its own sub-decision d. The single-card path links
                     // the outer decision instead.
-                    selectAndDiscardE = SelectCardsAndDoAction(scd, (SelectCardDecision d) => DiscardCard(hero, d.SelectedCard, ((IDecision)d).ToEnumerable<IDecision>(), responsibleTurnTaker, storedResults, cardSource: cardSource), cardSource: cardSource, gameAction: gameAction);
+                    selectAndDiscardE = SelectCardsAndDoAction(scd, (SelectCardDecision d) => DiscardCard(hero, d.SelectedCard, d.ToEnumerable<IDecision>(), responsibleTurnTaker, storedResults, cardSource: cardSource), cardSource: cardSource, gameAction: gameAction);
                 }
             }
             if (selectAndDiscardE != null)

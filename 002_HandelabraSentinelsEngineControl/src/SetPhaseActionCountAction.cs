@@ -102,7 +102,7 @@ namespace Handelabra.Sentinels.Engine.Controller
         {
             get
             {
-                if ((object)TurnPhase.OverrideBaseCountWithNumberOfMatchingCards == (object)AmountBasedOnCardCriteria
+                if (TurnPhase.OverrideBaseCountWithNumberOfMatchingCards == AmountBasedOnCardCriteria
                     && TurnPhase.PhaseActionCountRoot == AmountToSet)
                 {
                     return true;

@@ -679,7 +679,7 @@ namespace Handelabra.Sentinels.Engine.Controller
                             && setEffect.UsePowerCriteria.IsSpecificCard.Owner.IsHero)
                         {
                             HeroTurnTakerController hero = GameController.FindHeroTurnTakerController(setEffect.UsePowerCriteria.IsSpecificCard.Owner.ToHero());
-                            return GameController.SelectAndUsePower(hero, true, (Power p) => setEffect.UsePowerCriteria.GetExpression()(p.CardController.Card, (TurnTaker)hero.HeroTurnTaker) && p.CardSource.Card == setEffect.UsePowerCriteria.CardSource, amt, false, null, false, false, true, true, cardSource);
+                            return GameController.SelectAndUsePower(hero, true, (Power p) => setEffect.UsePowerCriteria.GetExpression()(p.CardController.Card, hero.HeroTurnTaker) && p.CardSource.Card == setEffect.UsePowerCriteria.CardSource, amt, false, null, false, false, true, true, cardSource);
                         }
                     }
 					return this.DoNothing();
@@ -814,7 +814,7 @@ namespace Handelabra.Sentinels.Engine.Controller
 
             if (effect is WhenCardIsDestroyedStatusEffect)
             {
-                WhenCardIsDestroyedStatusEffect destroyed = effect as WhenCardIsDestroyedStatusEffect;
+                WhenCardIsDestroyedStatusEffect destroyed = effect;
                 // The card's named method is invoked by reflection with the destroy action, the
                 // decision maker and the effect, in that order. The target method has to accept
                 // those arguments.
@@ -871,7 +871,7 @@ namespace Handelabra.Sentinels.Engine.Controller
 
             if (effect is OnPhaseChangeStatusEffect)
             {
-                OnPhaseChangeStatusEffect onTurnPhase = effect as OnPhaseChangeStatusEffect;
+                OnPhaseChangeStatusEffect onTurnPhase = effect;
                 // This is the evented action
                 actionResponse = (PhaseChangeAction p) => GameController.RunReflectionEnumerator(onTurnPhase.CardWithMethod, onTurnPhase.MethodToExecute, new object[] { p, effect });
                 types.AddRange(onTurnPhase.TriggerTypes);
@@ -917,7 +917,7 @@ namespace Handelabra.Sentinels.Engine.Controller
 
             if (effect is OnDrawCardStatusEffect)
             {
-                OnDrawCardStatusEffect onDrawCard = effect as OnDrawCardStatusEffect;
+                OnDrawCardStatusEffect onDrawCard = effect;
                 actionResponse = (DrawCardAction dc) => GameController.RunReflectionEnumerator(onDrawCard.CardWithMethod, onDrawCard.MethodToExecute, new object[] { dc, onDrawCard.DecisionMaker, effect });
                 types.AddRange(onDrawCard.TriggerTypes);
             }
@@ -963,7 +963,7 @@ namespace Handelabra.Sentinels.Engine.Controller
 
             if (effect is OnDealDamageStatusEffect)
             {
-                OnDealDamageStatusEffect onDealDamage = effect as OnDealDamageStatusEffect;
+                OnDealDamageStatusEffect onDealDamage = effect;
                 actionResponse = (DealDamageAction dd) => GameController.RunReflectionEnumerator(onDealDamage.CardWithMethod, onDealDamage.MethodToExecute, new object[] { dd, onDealDamage.DecisionMaker, effect });
                 types.AddRange(onDealDamage.TriggerTypes);
             }
@@ -1010,7 +1010,7 @@ namespace Handelabra.Sentinels.Engine.Controller
 
             if (effect is OnGainHPStatusEffect)
             {
-                OnGainHPStatusEffect onGainHP = effect as OnGainHPStatusEffect;
+                OnGainHPStatusEffect onGainHP = effect;
                 // Like OnPhaseChange, only the action and the effect are passed.
                 actionResponse = (GainHPAction hp) => GameController.RunReflectionEnumerator(onGainHP.CardWithMethod, onGainHP.MethodToExecute, new object[] { hp, effect });
                 types.AddRange(onGainHP.TriggerTypes);

@@ -48,8 +48,8 @@ namespace Handelabra.Sentinels.Engine.Controller.PromoCardUnlockControllers
                         Card oblivion = ((MoveCardAction)action).CardToMove;
                         // The damage cause is compared by reference against this exact Oblivion
                         // card, not by identifier.
-                        bool forHeroes = GetDealDamageEntriesThisTurn().Any((DealDamageJournalEntry e) => e.TargetCard.IsHero && (object)e.CardThatCausedDamageToOccur == (object)oblivion);
-                        bool forVillain = GetDealDamageEntriesThisTurn().Any((DealDamageJournalEntry e) => e.TargetCard.IsVillain && (object)e.CardThatCausedDamageToOccur == (object)oblivion);
+                        bool forHeroes = GetDealDamageEntriesThisTurn().Any((DealDamageJournalEntry e) => e.TargetCard.IsHero && e.CardThatCausedDamageToOccur == oblivion);
+                        bool forVillain = GetDealDamageEntriesThisTurn().Any((DealDamageJournalEntry e) => e.TargetCard.IsVillain && e.CardThatCausedDamageToOccur == oblivion);
                         if (forHeroes && forVillain)
                         {
                             IsUnlocked = true;

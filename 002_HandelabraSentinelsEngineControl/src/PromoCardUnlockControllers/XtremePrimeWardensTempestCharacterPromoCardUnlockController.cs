@@ -31,7 +31,7 @@ namespace Handelabra.Sentinels.Engine.Controller.PromoCardUnlockControllers
             // another turn taker is taken to mean a new Tempest turn, and TurnIndex + 1 is taken
             // as that turn's index. For example, a change logged at index 4 expects damage at
             // index 5.
-            List<int?> FailedTurnIndices = (from pcj in Journal.PhaseChangeEntries() where pcj.ToPhase != null && pcj.ToPhase.TurnTaker != null && pcj.ToPhase.TurnTaker.Identifier == "Tempest" && pcj.FromPhase != null && (object)pcj.FromPhase.TurnTaker != (object)pcj.ToPhase.TurnTaker && pcj.TurnIndex.HasValue select pcj.TurnIndex + 1).Distinct().ToList();
+            List<int?> FailedTurnIndices = (from pcj in Journal.PhaseChangeEntries() where pcj.ToPhase != null && pcj.ToPhase.TurnTaker != null && pcj.ToPhase.TurnTaker.Identifier == "Tempest" && pcj.FromPhase != null && pcj.FromPhase.TurnTaker != pcj.ToPhase.TurnTaker && pcj.TurnIndex.HasValue select pcj.TurnIndex + 1).Distinct().ToList();
             foreach (DealDamageJournalEntry damageEntry in Journal.DealDamageEntries().Where((DealDamageJournalEntry ddj) => ddj.SourceCard != null && ddj.SourceCard.Identifier == "TempestCharacter"))
             {
                 if (damageEntry.Amount > 0)
