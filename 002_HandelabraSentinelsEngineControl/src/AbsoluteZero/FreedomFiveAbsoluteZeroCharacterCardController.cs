@@ -21,15 +21,15 @@ namespace Handelabra.Sentinels.Engine.Controller.AbsoluteZero
             {
                 case 0:
                     {
-                        IEnumerator e0 = SelectAndDestroyCard(DecisionMaker, new LinqCardCriteria((c) => c.IsEnvironment && c.IsInPlay, "environment"), false);
+                        IEnumerator e = SelectAndDestroyCard(DecisionMaker, new LinqCardCriteria((c) => c.IsEnvironment && c.IsInPlay, "environment"), false);
 
                         if (UseUnityCoroutines)
                         {
-                            yield return GameController.StartCoroutine(e0);
+                            yield return GameController.StartCoroutine(e);
                         }
                         else
                         {
-                            GameController.ExhaustCoroutine(e0);
+                            GameController.ExhaustCoroutine(e);
                             yield return null;
                         }
                         break;
@@ -37,15 +37,15 @@ namespace Handelabra.Sentinels.Engine.Controller.AbsoluteZero
                 case 1:
                     {
                         // Each target in play deals 1 cold damage to itself.
-                        IEnumerator e1 = DealDamageToSelf(c => c.IsInPlay && c.IsTarget, 1, DamageType.Cold);
+                        IEnumerator e = DealDamageToSelf(c => c.IsInPlay && c.IsTarget, 1, DamageType.Cold);
 
                         if (UseUnityCoroutines)
                         {
-                            yield return GameController.StartCoroutine(e1);
+                            yield return GameController.StartCoroutine(e);
                         }
                         else
                         {
-                            GameController.ExhaustCoroutine(e1);
+                            GameController.ExhaustCoroutine(e);
                             yield return null;
                         }
 
@@ -57,32 +57,32 @@ namespace Handelabra.Sentinels.Engine.Controller.AbsoluteZero
                         IncreaseDamageStatusEffect effect = new IncreaseDamageStatusEffect(1);
                         effect.UntilStartOfNextTurn(TurnTaker);
                         effect.SourceCriteria.IsTarget = true;
-                        IEnumerator e2 = AddStatusEffect(effect);
+                        IEnumerator e = AddStatusEffect(effect);
 
                         if (UseUnityCoroutines)
                         {
-                            yield return GameController.StartCoroutine(e2);
+                            yield return GameController.StartCoroutine(e);
                         }
                         else
                         {
-                            GameController.ExhaustCoroutine(e2);
+                            GameController.ExhaustCoroutine(e);
                             yield return null;
                         }
 
                         // Second effect raises damage dealt to any target by 1, so damage from one
                         // target to another goes up by 2 in total.
-                        IncreaseDamageStatusEffect effect2 = new IncreaseDamageStatusEffect(1);
-                        effect2.UntilStartOfNextTurn(TurnTaker);
-                        effect2.TargetCriteria.IsTarget = true;
-                        e2 = AddStatusEffect(effect2);
+                        IncreaseDamageStatusEffect increaseDamageTakenEffect = new IncreaseDamageStatusEffect(1);
+                        increaseDamageTakenEffect.UntilStartOfNextTurn(TurnTaker);
+                        increaseDamageTakenEffect.TargetCriteria.IsTarget = true;
+                        e = AddStatusEffect(increaseDamageTakenEffect);
 
                         if (UseUnityCoroutines)
                         {
-                            yield return GameController.StartCoroutine(e2);
+                            yield return GameController.StartCoroutine(e);
                         }
                         else
                         {
-                            GameController.ExhaustCoroutine(e2);
+                            GameController.ExhaustCoroutine(e);
                             yield return null;
                         }
                         break;

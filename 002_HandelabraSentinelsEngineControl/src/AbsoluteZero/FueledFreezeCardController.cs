@@ -15,9 +15,9 @@ namespace Handelabra.Sentinels.Engine.Controller.AbsoluteZero
 
         public override IEnumerator Play()
         {
-            List<DestroyCardAction> destroy2 = new List<DestroyCardAction>();
+            List<DestroyCardAction> destroyResults = new List<DestroyCardAction>();
             // Up to 3 ongoing cards with a minimum of 0, so the player may destroy none.
-            IEnumerator destroyE = this.SelectAndDestroyCards(this.HeroTurnTakerController, new LinqCardCriteria((Card c) => c.IsOngoing, "ongoing"), new int?(3), false, new int?(0), null, destroy2, null);
+            IEnumerator destroyE = this.SelectAndDestroyCards(this.HeroTurnTakerController, new LinqCardCriteria((Card c) => c.IsOngoing, "ongoing"), new int?(3), false, new int?(0), null, destroyResults, null);
             if (base.UseUnityCoroutines)
             {
                 yield return base.GameController.StartCoroutine(destroyE);
@@ -30,9 +30,9 @@ namespace Handelabra.Sentinels.Engine.Controller.AbsoluteZero
 
             // Damage equals the number actually destroyed; for example, 2 destroyed gives 2 cold
             // damage to each non-hero target, and 0 destroyed gives 0.
-            int num = base.GetNumberOfCardsDestroyed(destroy2);
+            int destroyedCount = base.GetNumberOfCardsDestroyed(destroyResults);
 
-            IEnumerator e = this.DealDamage(this.CharacterCard, (Card card) => !card.IsHero, num, DamageType.Cold, false, false);
+            IEnumerator e = this.DealDamage(this.CharacterCard, (Card card) => !card.IsHero, destroyedCount, DamageType.Cold, false, false);
             if (base.UseUnityCoroutines)
             {
                 yield return base.GameController.StartCoroutine(e);

@@ -30,33 +30,33 @@ namespace Handelabra.Sentinels.Engine.Controller.AbsoluteZero
                 base.GameController.ExhaustCoroutine(dealDamageE);
             }
             // A hero target could be chosen here, because no non-hero filter is used.
-            IEnumerator dealDamageE2 = this.SelectTargetAndDealDamage(this.CharacterCard, 2, DamageType.Fire, additionalCriteria: (Card card) => !targets.Select((SelectCardDecision d) => d.SelectedCard).Contains(card));
+            IEnumerator fireDamageE = this.SelectTargetAndDealDamage(this.CharacterCard, 2, DamageType.Fire, additionalCriteria: (Card card) => !targets.Select((SelectCardDecision d) => d.SelectedCard).Contains(card));
             if (base.UseUnityCoroutines)
             {
-                yield return base.GameController.StartCoroutine(dealDamageE2);
+                yield return base.GameController.StartCoroutine(fireDamageE);
             }
             else
             {
-                base.GameController.ExhaustCoroutine(dealDamageE2);
+                base.GameController.ExhaustCoroutine(fireDamageE);
             }
             // Then the hero deals itself 1 cold and then 1 fire damage.
-            IEnumerator dealDamageE3 = this.DealDamage(this.CharacterCard, this.CharacterCard, 1, DamageType.Cold);
+            IEnumerator selfColdDamageE = this.DealDamage(this.CharacterCard, this.CharacterCard, 1, DamageType.Cold);
             if (base.UseUnityCoroutines)
             {
-                yield return base.GameController.StartCoroutine(dealDamageE3);
+                yield return base.GameController.StartCoroutine(selfColdDamageE);
             }
             else
             {
-                base.GameController.ExhaustCoroutine(dealDamageE3);
+                base.GameController.ExhaustCoroutine(selfColdDamageE);
             }
-            IEnumerator dealDamageE4 = this.DealDamage(this.CharacterCard, this.CharacterCard, 1, DamageType.Fire);
+            IEnumerator selfFireDamageE = this.DealDamage(this.CharacterCard, this.CharacterCard, 1, DamageType.Fire);
             if (base.UseUnityCoroutines)
             {
-                yield return base.GameController.StartCoroutine(dealDamageE4);
+                yield return base.GameController.StartCoroutine(selfFireDamageE);
             }
             else
             {
-                base.GameController.ExhaustCoroutine(dealDamageE4);
+                base.GameController.ExhaustCoroutine(selfFireDamageE);
                 yield return null;
             }
             yield break;

@@ -20,11 +20,11 @@ namespace Handelabra.Sentinels.Engine.Controller.AbsoluteZero
         {
             // Picks one equipment from the trash, and the player chooses whether it goes into play
             // or into hand.
-            IEnumerator e = base.SelectCardFromLocationAndMoveIt(this.HeroTurnTakerController, this.HeroTurnTakerController.HeroTurnTaker.Trash, new LinqCardCriteria((Card c) => this.IsEquipment(c), "equipment"), (IEnumerable<MoveCardDestination>)new MoveCardDestination[2]
+            IEnumerator e = base.SelectCardFromLocationAndMoveIt(this.HeroTurnTakerController, this.HeroTurnTakerController.HeroTurnTaker.Trash, new LinqCardCriteria((Card c) => this.IsEquipment(c), "equipment"), new MoveCardDestination[2]
             {
                 new MoveCardDestination(this.HeroTurnTakerController.HeroTurnTaker.PlayArea, false, false, false),
                 new MoveCardDestination(this.HeroTurnTakerController.HeroTurnTaker.Hand, false, false, false)
-            }, true, true, false, false, false, (List<SelectCardDecision>)null, false, false, (TurnTaker)null, false, false, (List<MoveCardAction>)null);
+            }, true, true, false, false, false, null, false, false, null, false, false, null);
 
             if (UseUnityCoroutines)
             {
@@ -37,18 +37,18 @@ namespace Handelabra.Sentinels.Engine.Controller.AbsoluteZero
 
             // The hero then takes 1 fire and 1 cold damage, in that order, whether or not anything
             // was moved.
-            IEnumerator d1 = this.DealDamage(this.CharacterCard, this.CharacterCard, 1, DamageType.Fire);
-            IEnumerator d2 = this.DealDamage(this.CharacterCard, this.CharacterCard, 1, DamageType.Cold);
+            IEnumerator selfFireDamageE = this.DealDamage(this.CharacterCard, this.CharacterCard, 1, DamageType.Fire);
+            IEnumerator selfColdDamageE = this.DealDamage(this.CharacterCard, this.CharacterCard, 1, DamageType.Cold);
 
             if (UseUnityCoroutines)
             {
-                yield return this.GameController.StartCoroutine(d1);
-                yield return this.GameController.StartCoroutine(d2);
+                yield return this.GameController.StartCoroutine(selfFireDamageE);
+                yield return this.GameController.StartCoroutine(selfColdDamageE);
             }
             else
             {
-                this.GameController.ExhaustCoroutine(d1);
-                this.GameController.ExhaustCoroutine(d2);
+                this.GameController.ExhaustCoroutine(selfFireDamageE);
+                this.GameController.ExhaustCoroutine(selfColdDamageE);
                 yield return null;
             }
             yield break;

@@ -111,15 +111,15 @@ namespace Handelabra.Sentinels.Engine.Controller.AbsoluteZero
         /// </summary>
         private IEnumerator ApplyChangesResponse(GameAction action)
         {
-            IEnumerable<TurnTakerController> enumerable = from ttc in this.GameController.TurnTakerControllers
+            IEnumerable<TurnTakerController> villainControllers = from ttc in this.GameController.TurnTakerControllers
                                                           where this.IsVillain(ttc.TurnTaker)
                                                           select ttc;
-            IEnumerator<TurnTakerController> enumerator = enumerable.GetEnumerator();
+            IEnumerator<TurnTakerController> enumerator = villainControllers.GetEnumerator();
             while (enumerator.MoveNext())
             {
-                TurnTakerController current = enumerator.Current;
+                TurnTakerController villainController = enumerator.Current;
                 // First throws if a villain turn taker has no end phase.
-                TurnPhase turnPhase = (from phase in current.TurnTaker.TurnPhases
+                TurnPhase turnPhase = (from phase in villainController.TurnTaker.TurnPhases
                                        where phase.IsEnd
                                        select phase).First<TurnPhase>();
                 PhaseChangeAction endOfVillainTurn = new PhaseChangeAction(GetCardSource(null), null, turnPhase, turnPhase.IsEphemeral);
@@ -146,17 +146,17 @@ namespace Handelabra.Sentinels.Engine.Controller.AbsoluteZero
         /// </summary>
         private void ApplyChangeTo(PhaseChangeTrigger trigger)
         {
-            Func<PhaseChangeAction, bool> func = delegate (PhaseChangeAction p)
+            Func<PhaseChangeAction, bool> ownStartPhaseCriteria = delegate (PhaseChangeAction p)
             {
                 return p.ToPhase.IsStart && this.IsVillain(p.ToPhase.TurnTaker) && p.ToPhase.TurnTaker == trigger.CardSource.Card.Owner;
             };
-            Func<PhaseChangeAction, bool> func2 = (PhaseChangeAction p) => !this.IsVillain(p.ToPhase.TurnTaker);
-            trigger.AddAdditionalCriteria(func2);
+            Func<PhaseChangeAction, bool> notVillainPhaseCriteria = (PhaseChangeAction p) => !this.IsVillain(p.ToPhase.TurnTaker);
+            trigger.AddAdditionalCriteria(notVillainPhaseCriteria);
             // Dictionary.Add throws if this trigger is already present, so a trigger must not be
             // changed twice without a restore in between.
-            this._additions.Add(trigger, func2);
-            trigger.AddAlternativeCriteria(func);
-            this._alternatives.Add(trigger, func);
+            this._additions.Add(trigger, notVillainPhaseCriteria);
+            trigger.AddAlternativeCriteria(ownStartPhaseCriteria);
+            this._alternatives.Add(trigger, ownStartPhaseCriteria);
             this._triggersChanged.Add(trigger);
         }
 
@@ -181,10 +181,10 @@ namespace Handelabra.Sentinels.Engine.Controller.AbsoluteZero
                                            where p.IsStart
                                            select p).First<TurnPhase>();
                     PhaseChangeAction phase = new PhaseChangeAction(GetCardSource(null), null, turnPhase, turnPhase.IsEphemeral);
-                    bool flag = trigger.CardSource.CardController.CardWithoutReplacements.IsInPlayAndHasGameText;
-                    bool flag2 = trigger.DoesMatchTypeAndCriteria(phase);
-                    bool flag3 = FindTriggersWhere((ITrigger t) => t != trigger && t.CardSource.CardController.CardWithoutReplacements == trigger.CardSource.CardController.CardWithoutReplacements).FirstOrDefault<ITrigger>() != null;
-                    if (flag && !flag2 && !flag3)
+                    bool sourceHasGameText = trigger.CardSource.CardController.CardWithoutReplacements.IsInPlayAndHasGameText;
+                    bool matchesStartPhase = trigger.DoesMatchTypeAndCriteria(phase);
+                    bool sourceHasOtherTriggers = FindTriggersWhere((ITrigger t) => t != trigger && t.CardSource.CardController.CardWithoutReplacements == trigger.CardSource.CardController.CardWithoutReplacements).FirstOrDefault<ITrigger>() != null;
+                    if (sourceHasGameText && !matchesStartPhase && !sourceHasOtherTriggers)
                     {
                         this.GameController.AddTemporaryInhibitor<PhaseChangeAction>(trigger.CardSource.CardController, (PhaseChangeAction phaseChange) => true, this.GetCardSource(null));
                         // Lets this card's own move out of play still go through the inhibitor.
