@@ -29,9 +29,9 @@ namespace Handelabra.Sentinels.Engine.Controller.Ambuscade
             if (!base.Card.IsFlipped)
             {
                 // The damage equals the number of heroes minus one. With 4 heroes, she deals 3.
-                int num = this.GameController.Game.H - 1;
+                int damageAmount = this.GameController.Game.H - 1;
 
-                SideTriggers.Add(AddDealDamageAtEndOfTurnTrigger(this.TurnTaker, this.CharacterCard, c => c.IsHero, TargetType.HighestHP, num, DamageType.Projectile));
+                SideTriggers.Add(AddDealDamageAtEndOfTurnTrigger(this.TurnTaker, this.CharacterCard, c => c.IsHero, TargetType.HighestHP, damageAmount, DamageType.Projectile));
                 if (this.GameController.Game.IsAdvanced)
                 {
                     SideTriggers.Add(AddReduceDamageTrigger(c => c.IsVillain, 1));
@@ -44,9 +44,9 @@ namespace Handelabra.Sentinels.Engine.Controller.Ambuscade
                 SideTriggers.Add(base.AddStartOfTurnTrigger((TurnTaker tt) => tt == TurnTaker, FlipIfNoCloakingDeviceResponse, TriggerType.FlipCard));
                 SideTriggers.Add(AddImmuneToDamageTrigger((DealDamageAction dd) => dd.Target == base.Card));
 
-                int num = this.GameController.Game.H - 1;
+                int damageAmount = this.GameController.Game.H - 1;
 
-                SideTriggers.Add(AddDealDamageAtEndOfTurnTrigger(this.TurnTaker, this.CharacterCard, c => c.IsHero, TargetType.LowestHP, num, DamageType.Energy));
+                SideTriggers.Add(AddDealDamageAtEndOfTurnTrigger(this.TurnTaker, this.CharacterCard, c => c.IsHero, TargetType.LowestHP, damageAmount, DamageType.Energy));
                 if (this.GameController.Game.IsAdvanced)
                 {
                     SideTriggers.Add(AddMakeDamageIrreducibleTrigger(dd => dd.DamageSource.IsSameCard(base.Card)));

@@ -19,27 +19,27 @@ namespace Handelabra.Sentinels.Engine.Controller.Ambuscade
         public override IEnumerator Play()
         {
             //Play(), when it comes out, it deals 1 hero target with the highest HP 2 projectile damage.
-            IEnumerator effect1 = base.DealDamageToHighestHP(this.CharacterCard, 1, (Card c) => c.IsHero, 2, DamageType.Projectile);
+            IEnumerator damageE = base.DealDamageToHighestHP(this.CharacterCard, 1, (Card c) => c.IsHero, 2, DamageType.Projectile);
 
             //Then, the trash is shuffled into the deck, and the top card of the villain deck is played.
-            IEnumerator effect2 = base.ShuffleTrashIntoDeck(this.TurnTaker);
+            IEnumerator shuffleTrashE = base.ShuffleTrashIntoDeck(this.TurnTaker);
             // Built after the shuffle is created but run after it finishes, so the played card can
             // come from the cards just returned to the deck.
-            IEnumerator effect3 = base.PlayTheTopCardOfTheVillainDeckResponse(null);
+            IEnumerator playVillainCardE = base.PlayTheTopCardOfTheVillainDeckResponse(null);
 
             // The three steps must run in this order; playing before the shuffle would draw from
             // the unshuffled deck.
             if (base.UseUnityCoroutines)
             {
-                yield return this.GameController.StartCoroutine(effect1);
-                yield return this.GameController.StartCoroutine(effect2);
-                yield return this.GameController.StartCoroutine(effect3);
+                yield return this.GameController.StartCoroutine(damageE);
+                yield return this.GameController.StartCoroutine(shuffleTrashE);
+                yield return this.GameController.StartCoroutine(playVillainCardE);
             }
             else
             {
-                this.GameController.ExhaustCoroutine(effect1);
-                this.GameController.ExhaustCoroutine(effect2);
-                this.GameController.ExhaustCoroutine(effect3);
+                this.GameController.ExhaustCoroutine(damageE);
+                this.GameController.ExhaustCoroutine(shuffleTrashE);
+                this.GameController.ExhaustCoroutine(playVillainCardE);
                 yield return null;
             }
             yield break;

@@ -19,8 +19,8 @@ namespace Handelabra.Sentinels.Engine.Controller.Ambuscade
             {
                 // Counts face-up copies of this trap in the deck, shown to players as a reminder
                 // of pending traps.
-                int num = GameController.FindCardsWhere((Card c) => c.Identifier == Card.Identifier && c.IsInDeck && c.IsFaceUp, true).Count();
-                return "There " + GenericStringExtensions.ToString_NumberOfCards(num, Card.Title + " trap", true) + " face-up in the villain deck.";
+                int faceUpCount = GameController.FindCardsWhere((Card c) => c.Identifier == Card.Identifier && c.IsInDeck && c.IsFaceUp, true).Count();
+                return "There " + GenericStringExtensions.ToString_NumberOfCards(faceUpCount, Card.Title + " trap", true) + " face-up in the villain deck.";
             }, delegate()
             {
                 return true;
@@ -34,23 +34,23 @@ namespace Handelabra.Sentinels.Engine.Controller.Ambuscade
             if (!this.Card.IsFlipped)
             {
                 Log.Debug(this.Card.Title + " is shuffled face-up into the villain deck...");
-                IEnumerator e1 = base.SendMessage(this.Card.Title + " is shuffled face-up into the villain deck...");
+                IEnumerator messageE = base.SendMessage(this.Card.Title + " is shuffled face-up into the villain deck...");
                 // Turned face-up before the move so it stays visible inside the deck.
                 this.Card.SetFaceUp(true);
-                IEnumerator e2 = base.MoveCard(this.Card, this.TurnTaker.Deck, true, false, false, true);
+                IEnumerator moveToDeckE = base.MoveCard(this.Card, this.TurnTaker.Deck, true, false, false, true);
                 // Shuffled after the move so the trap's position in the deck is random.
-                IEnumerator e3 = base.ShuffleDeck(DecisionMaker, TurnTaker);
+                IEnumerator shuffleE = base.ShuffleDeck(DecisionMaker, TurnTaker);
                 if (base.UseUnityCoroutines)
                 {
-                    yield return this.GameController.StartCoroutine(e1);
-                    yield return this.GameController.StartCoroutine(e2);
-                    yield return this.GameController.StartCoroutine(e3);
+                    yield return this.GameController.StartCoroutine(messageE);
+                    yield return this.GameController.StartCoroutine(moveToDeckE);
+                    yield return this.GameController.StartCoroutine(shuffleE);
                 }
                 else
                 {
-                    this.GameController.ExhaustCoroutine(e1);
-                    this.GameController.ExhaustCoroutine(e2);
-                    this.GameController.ExhaustCoroutine(e3);
+                    this.GameController.ExhaustCoroutine(messageE);
+                    this.GameController.ExhaustCoroutine(moveToDeckE);
+                    this.GameController.ExhaustCoroutine(shuffleE);
                     yield return null;
                 }
             }
