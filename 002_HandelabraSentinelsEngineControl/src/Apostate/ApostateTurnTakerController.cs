@@ -18,27 +18,27 @@ namespace Handelabra.Sentinels.Engine.Controller.Apostate
             CardSource source = new CardSource(this.CharacterCardController);
             Card card = TurnTaker.GetCardByIdentifier("Condemnation");
             IEnumerator play = GameController.PlayCard(this, card, true, null, false, null, null, false, default(bool?), null, null, false, false, true, source);
-            IEnumerator play2 = null;
-            // Only advanced games make play2 non-null, so the Tome is played only then.
+            IEnumerator playTome = null;
+            // Only advanced games make playTome non-null, so the Tome is played only then.
             if (base.GameController.Game.IsAdvanced)
             {
-                Card card2 = TurnTaker.GetCardByIdentifier("TomeOfTheUnknowable");
-                play2 = GameController.PlayCard(this, card2, true, null, false, null, null, false, default(bool?), null, null, false, false, true, source);
+                Card tome = TurnTaker.GetCardByIdentifier("TomeOfTheUnknowable");
+                playTome = GameController.PlayCard(this, tome, true, null, false, null, null, false, default(bool?), null, null, false, false, true, source);
             }
             // The shuffle runs last, after both setup cards have left the deck.
             IEnumerator shuffle = GameController.ShuffleCards(this.TurnTaker.Deck, source);
             if (base.UseUnityCoroutines)
             {
                 yield return this.GameController.StartCoroutine(play);
-                if (play2 != null)
-                    yield return this.GameController.StartCoroutine(play2);
+                if (playTome != null)
+                    yield return this.GameController.StartCoroutine(playTome);
                 yield return this.GameController.StartCoroutine(shuffle);
             }
             else
             {
                 this.GameController.ExhaustCoroutine(play);
-                if (play2 != null)
-                    this.GameController.ExhaustCoroutine(play2);
+                if (playTome != null)
+                    this.GameController.ExhaustCoroutine(playTome);
                 this.GameController.ExhaustCoroutine(shuffle);
             }
         }

@@ -33,11 +33,10 @@ namespace Handelabra.Sentinels.Engine.Controller.Apostate
                 GameController.ExhaustCoroutine(damage);
             }
 
-            HeroTurnTakerController h = this.DecisionMaker;
-            Func<Card, bool> i = (Card card) => card.IsRelic && card.IsVillain;
+            Func<Card, bool> isVillainRelic = (Card card) => card.IsRelic && card.IsVillain;
             // Runs after the damage, so relics gain H + 1 HP (5 with 4 heroes) whatever the heroes
             // do in response.
-            IEnumerator relicHP = this.GainHP(h, i, this.H + 1, null, false, null, null);
+            IEnumerator relicHP = this.GainHP(this.DecisionMaker, isVillainRelic, this.H + 1, null, false, null, null);
             if (base.UseUnityCoroutines)
             {
                 yield return GameController.StartCoroutine(relicHP);
