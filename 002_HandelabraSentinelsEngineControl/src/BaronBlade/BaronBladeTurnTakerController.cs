@@ -24,16 +24,16 @@ namespace Handelabra.Sentinels.Engine.Controller.BaronBlade
                 // The platform is played before the shuffle, so the shuffle mixes a deck that no
                 // longer holds it.
                 IEnumerator coroutine = GameController.PlayCard(this, platform, true, null, false, null, null, false, null, null, null, false, false, true, new CardSource(this.CharacterCardController));
-                IEnumerator coroutine2 = GameController.ShuffleCards(TurnTaker.Deck, new CardSource(this.CharacterCardController));
+                IEnumerator shuffleCoroutine = GameController.ShuffleCards(TurnTaker.Deck, new CardSource(this.CharacterCardController));
                 if (UseUnityCoroutines)
                 {
                     yield return GameController.StartCoroutine(coroutine);
-                    yield return GameController.StartCoroutine(coroutine2);
+                    yield return GameController.StartCoroutine(shuffleCoroutine);
                 }
                 else
                 {
                     GameController.ExhaustCoroutine(coroutine);
-                    GameController.ExhaustCoroutine(coroutine2);
+                    GameController.ExhaustCoroutine(shuffleCoroutine);
                     yield return null;
                 }
             }

@@ -47,15 +47,15 @@ namespace Handelabra.Sentinels.Engine.Controller.BaronBladeTeam
         private IEnumerator DealDamageToLowestAndSelfResponse(PhaseChangeAction p)
         {
             IEnumerator coroutine = this.DealDamageToLowestHP(this.CharacterCard, 1, (Card c) => c.IsHero, 2, DamageType.Melee);
-            IEnumerator coroutine2 = this.DealDamage(base.CharacterCard, base.CharacterCard, 2, DamageType.Melee);
+            IEnumerator selfDamageCoroutine = this.DealDamage(base.CharacterCard, base.CharacterCard, 2, DamageType.Melee);
             if (base.UseUnityCoroutines)
             {
                 yield return this.GameController.StartCoroutine(coroutine);
-                yield return this.GameController.StartCoroutine(coroutine2);
+                yield return this.GameController.StartCoroutine(selfDamageCoroutine);
             } else
             {
                 this.GameController.ExhaustCoroutine(coroutine);
-                this.GameController.ExhaustCoroutine(coroutine2);
+                this.GameController.ExhaustCoroutine(selfDamageCoroutine);
                 yield return null;
             }
         }

@@ -19,21 +19,21 @@ namespace Handelabra.Sentinels.Engine.Controller.BaronBladeTeam
         public override IEnumerator StartGame()
         {
             IEnumerator coroutine = this.PutCardIntoPlay_ShuffleDeck("GeneticallyFusedPhysique");
-            IEnumerator coroutine2 = this.PutCardsIntoPlay_ShuffleDeck(new LinqCardCriteria((Card c) => c.IsDevice, "device"), 1);
+            IEnumerator putDeviceIntoPlayCoroutine = this.PutCardsIntoPlay_ShuffleDeck(new LinqCardCriteria((Card c) => c.IsDevice, "device"), 1);
             
             if(this.UseUnityCoroutines)
             {
                 // Both coroutines are built up front but run in order, so the device search
                 // happens only after the physique card is in play.
                 yield return this.GameController.StartCoroutine(coroutine);
-                yield return this.GameController.StartCoroutine(coroutine2);
+                yield return this.GameController.StartCoroutine(putDeviceIntoPlayCoroutine);
             } 
             else 
             {
                 // Without Unity the coroutines are run to completion synchronously; the single
                 // yield keeps this method a valid iterator.
                 this.GameController.ExhaustCoroutine(coroutine);
-                this.GameController.ExhaustCoroutine(coroutine2);
+                this.GameController.ExhaustCoroutine(putDeviceIntoPlayCoroutine);
                 yield return null;
             }
         }

@@ -47,17 +47,17 @@ namespace Handelabra.Sentinels.Engine.Controller.BaronBladeTeam
             // Reducing by the full amount stops the damage completely, for example 5 becomes 0;
             // the character then gains 2 HP.
             IEnumerator coroutine = base.ReduceDamage(dd, dd.Amount, this._reduceTrigger);
-            IEnumerator coroutine2 = this.GainHP(this.CharacterCard, 2);
+            IEnumerator gainHPCoroutine = this.GainHP(this.CharacterCard, 2);
 
             if (base.UseUnityCoroutines)
             {
                 yield return this.GameController.StartCoroutine(coroutine);
-                yield return this.GameController.StartCoroutine(coroutine2);
+                yield return this.GameController.StartCoroutine(gainHPCoroutine);
             }
             else
             {
                 this.GameController.ExhaustCoroutine(coroutine);
-                this.GameController.ExhaustCoroutine(coroutine2);
+                this.GameController.ExhaustCoroutine(gainHPCoroutine);
                 yield return null;
             }
         }
