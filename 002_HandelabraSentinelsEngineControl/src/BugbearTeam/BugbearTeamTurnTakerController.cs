@@ -87,27 +87,27 @@ namespace Handelabra.Sentinels.Engine.Controller.BugbearTeam
                 card.Add(blood);
                 IEnumerator message = SendMessage("Blood Scent moves next to the hero target with the highest HP...", Priority.High, card, false);
                 List<Card> storedResults = new List<Card>();
-                IEnumerator coroutine1 = FindTargetWithHighestHitPoints(1, (Card c) => c.IsHero, storedResults, null, false, message);
+                IEnumerator moveCoroutine = FindTargetWithHighestHitPoints(1, (Card c) => c.IsHero, storedResults, null, false, message);
                 if (UseUnityCoroutines)
                 {
-                    yield return this.GameController.StartCoroutine(coroutine1);
+                    yield return this.GameController.StartCoroutine(moveCoroutine);
                 }
                 else
                 {
-                    this.GameController.ExhaustCoroutine(coroutine1);
+                    this.GameController.ExhaustCoroutine(moveCoroutine);
                 }
                 // With no hero target found nothing moves and Blood Scent stays in the play area.
                 if (storedResults.FirstOrDefault() != null)
                 {
                     Card highestHero = storedResults.FirstOrDefault<Card>();
-                    coroutine1 = base.MoveCard(blood, highestHero.NextToLocation, false, false, false, true, false, null, null, null, false, false, false);
+                    moveCoroutine = base.MoveCard(blood, highestHero.NextToLocation, false, false, false, true, false, null, null, null, false, false, false);
                     if (UseUnityCoroutines)
                     {
-                        yield return this.GameController.StartCoroutine(coroutine1);
+                        yield return this.GameController.StartCoroutine(moveCoroutine);
                     }
                     else
                     {
-                        this.GameController.ExhaustCoroutine(coroutine1);
+                        this.GameController.ExhaustCoroutine(moveCoroutine);
                     }
                 }
             }
@@ -275,7 +275,7 @@ namespace Handelabra.Sentinels.Engine.Controller.BugbearTeam
             List<DestroyCardAction> storedResults = new List<DestroyCardAction>();
             // Only environment cards with HP of 3 or less match; a card with no HP gives a null
             // comparison, which is false, so it is never picked.
-            IEnumerator coroutine = DestroyCards(DecisionMaker, new LinqCardCriteria((Card c) => c.IsEnvironment && (int?)c.HitPoints <= 3, "environment targets with 3 or fewer HP"), false, storedResults);
+            IEnumerator coroutine = DestroyCards(DecisionMaker, new LinqCardCriteria((Card c) => c.IsEnvironment && c.HitPoints <= 3, "environment targets with 3 or fewer HP"), false, storedResults);
             if (UseUnityCoroutines)
             {
                 yield return GameController.StartCoroutine(coroutine);
@@ -353,16 +353,16 @@ namespace Handelabra.Sentinels.Engine.Controller.BugbearTeam
             if (playedCards.FirstOrDefault<Card>() == null)
             {
                 coroutine = SendMessage("No ongoing card was revealed, so " + CharacterCard.Title + " deals 2 melee damage to the hero target with the highest HP.", Priority.Low, null, true);
-                IEnumerator coroutine1 = DealDamageToHighestHP(CharacterCard, 1, (Card c) => c.IsHero, 2, DamageType.Melee);
+                IEnumerator damageCoroutine = DealDamageToHighestHP(CharacterCard, 1, (Card c) => c.IsHero, 2, DamageType.Melee);
                 if (UseUnityCoroutines)
                 {
                     yield return GameController.StartCoroutine(coroutine);
-                    yield return GameController.StartCoroutine(coroutine1);
+                    yield return GameController.StartCoroutine(damageCoroutine);
                 }
                 else
                 {
                     GameController.ExhaustCoroutine(coroutine);
-                    GameController.ExhaustCoroutine(coroutine1);
+                    GameController.ExhaustCoroutine(damageCoroutine);
                 }
             }
         }
@@ -456,20 +456,20 @@ namespace Handelabra.Sentinels.Engine.Controller.BugbearTeam
         {
             // All three steps always run in this order; the heal and the shuffle happen even when
             // no Bugbear Ongoing is destroyed.
-            IEnumerator c1 = SelectAndDestroyCard(DecisionMaker, new LinqCardCriteria((Card c) => c.IsOngoing && c.Owner == TurnTaker, "ongoing Bugbear"), false);
-            IEnumerator c2 = GainHP(CharacterCard, 4);
-            IEnumerator c3 = ShuffleTrashIntoDeck(TurnTaker);
+            IEnumerator destroyCoroutine = SelectAndDestroyCard(DecisionMaker, new LinqCardCriteria((Card c) => c.IsOngoing && c.Owner == TurnTaker, "ongoing Bugbear"), false);
+            IEnumerator gainHPCoroutine = GainHP(CharacterCard, 4);
+            IEnumerator shuffleCoroutine = ShuffleTrashIntoDeck(TurnTaker);
             if (UseUnityCoroutines)
             {
-                yield return GameController.StartCoroutine(c1);
-                yield return GameController.StartCoroutine(c2);
-                yield return GameController.StartCoroutine(c3);
+                yield return GameController.StartCoroutine(destroyCoroutine);
+                yield return GameController.StartCoroutine(gainHPCoroutine);
+                yield return GameController.StartCoroutine(shuffleCoroutine);
             }
             else
             {
-                GameController.ExhaustCoroutine(c1);
-                GameController.ExhaustCoroutine(c2);
-                GameController.ExhaustCoroutine(c3);
+                GameController.ExhaustCoroutine(destroyCoroutine);
+                GameController.ExhaustCoroutine(gainHPCoroutine);
+                GameController.ExhaustCoroutine(shuffleCoroutine);
             }
             yield break;
         }
