@@ -69,11 +69,11 @@ namespace Handelabra.Sentinels.Engine.Controller.Bunker
 						// for a completed decision with a card chosen.
 						if (storedResults.Any((SelectCardDecision d) => d.Completed && d.SelectedCard != null))
 						{
-							Card c = storedResults.FirstOrDefault().SelectedCard;
+							Card selectedCard = storedResults.FirstOrDefault().SelectedCard;
 							// The card goes back to the deck of its own owner, not to this hero's
 							// deck.
-							Location heroDeck = c.Owner.Deck;
-							e = MoveCard(c, heroDeck, false, false, false, true, false, null, null, null, false, false, false);
+							Location heroDeck = selectedCard.Owner.Deck;
+							e = MoveCard(selectedCard, heroDeck, false, false, false, true, false, null, null, null, false, false, false);
 							if (base.UseUnityCoroutines)
 							{
 								yield return base.GameController.StartCoroutine(e);

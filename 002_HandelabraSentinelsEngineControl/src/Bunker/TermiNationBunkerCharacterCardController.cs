@@ -165,21 +165,21 @@ namespace Handelabra.Sentinels.Engine.Controller.Bunker
 				// blocked right now.
 				Func<string> getNoFunctionString = () =>
 				{
-					List<string> list = new List<string>();
+					List<string> unavailableOptions = new List<string>();
 					if (!GameController.CanUsePowers(DecisionMaker, GetCardSource(), true) || GameController.GetUsablePowersThisTurn(HeroTurnTakerController, true, false, true, true, null).Count() < 1)
-					{ list.Add("use a power"); }
+					{ unavailableOptions.Add("use a power"); }
 					if (!CanPlayCardsFromHand(DecisionMaker))
-					{ list.Add("play a card"); }
+					{ unavailableOptions.Add("play a card"); }
 					if (!CanDrawCards(DecisionMaker))
-					{ list.Add("draw a card"); }
-					return "Bunker cannot " + list.ToCommaList(useWordAnd: true);
+					{ unavailableOptions.Add("draw a card"); }
+					return "Bunker cannot " + unavailableOptions.ToCommaList(useWordAnd: true);
 				};
 
 				// The list is rebuilt each round so availability reflects the flags and the
 				// current game state.
 				for (int i = 0; i < 3; i++)
 				{
-					List<Function> list = new List<Function>
+					List<Function> options = new List<Function>
 						{
                             new Function(DecisionMaker, "Draw a Card", SelectionType.DrawCard,
                                 () => DrawCard(DecisionMaker.HeroTurnTaker), !drewCard && CanDrawCards(DecisionMaker)),
@@ -188,7 +188,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Bunker
 							new Function(DecisionMaker, "Use a Power", SelectionType.UsePower,
                                 () => SelectAndUsePower(DecisionMaker, false), !usedPower && GameController.CanUsePowers(DecisionMaker, GetCardSource(), true) && GameController.GetUsablePowersThisTurn(HeroTurnTakerController, true, false, true, true,null).Count() > 0)
 						};
-					IEnumerator eFunction = SelectAndPerformFunction(DecisionMaker, list, false, storedFunction, noSelectableFunctionMessage: getNoFunctionString());
+					IEnumerator eFunction = SelectAndPerformFunction(DecisionMaker, options, false, storedFunction, noSelectableFunctionMessage: getNoFunctionString());
                     if (base.UseUnityCoroutines)
                     {
                         yield return base.GameController.StartCoroutine(eFunction);
