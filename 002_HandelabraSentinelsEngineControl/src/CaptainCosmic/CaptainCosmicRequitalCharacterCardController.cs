@@ -29,8 +29,8 @@ namespace Handelabra.Sentinels.Engine.Controller.CaptainCosmic
             // The construct counts only matter on the active side, so they are hidden once the
             // card is flipped.
             specialString.Condition = () => !CharacterCard.IsFlipped;
-            SpecialString specialString2 = base.SpecialStringMaker.ShowNumberOfCardsAtLocation(base.TurnTaker.Deck, new LinqCardCriteria((Card c) => c.IsConstruct, "construct", true, false, null, null), null);
-            specialString2.Condition = () => !CharacterCard.IsFlipped;
+            SpecialString constructsInDeckString = base.SpecialStringMaker.ShowNumberOfCardsAtLocation(base.TurnTaker.Deck, new LinqCardCriteria((Card c) => c.IsConstruct, "construct", true, false, null, null), null);
+            constructsInDeckString.Condition = () => !CharacterCard.IsFlipped;
 
             actedConstructs = new List<Card>();
         }
@@ -366,15 +366,15 @@ namespace Handelabra.Sentinels.Engine.Controller.CaptainCosmic
                     //Put a construct from under this card into play, or move a construct in play to another play area.
                     
                     var viableConstructs = base.FindCardsWhere((Card c) => c.IsInPlay && c.IsConstruct).ToList();
-                    var list = new List<Function>();
+                    var options = new List<Function>();
                     // Each option is enabled only when it has cards to work on; if both are empty
                     // the fallback message is shown.
-                    list.Add(new Function(this.DecisionMaker, "Move a construct from under this character card", SelectionType.PutIntoPlay,
+                    options.Add(new Function(this.DecisionMaker, "Move a construct from under this character card", SelectionType.PutIntoPlay,
                         () => this.IncapConstructFromUnderCardResponse(), CharacterCard.UnderLocation.HasCards));
-                    list.Add(new Function(this.DecisionMaker, "Move a construct in play", SelectionType.MoveCard, 
+                    options.Add(new Function(this.DecisionMaker, "Move a construct in play", SelectionType.MoveCard, 
                         () => this.IncapConstructFromAnotherPlayAreaResponse(viableConstructs), viableConstructs.Count() > 0));
 
-                    IEnumerator coroutine = base.SelectAndPerformFunction(this.DecisionMaker, list, false, null, null, "There are no more constructs to move.");
+                    IEnumerator coroutine = base.SelectAndPerformFunction(this.DecisionMaker, options, false, null, null, "There are no more constructs to move.");
                     if (base.UseUnityCoroutines)
                     {
                         yield return base.GameController.StartCoroutine(coroutine);

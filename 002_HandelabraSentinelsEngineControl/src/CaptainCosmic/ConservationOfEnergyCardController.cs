@@ -35,14 +35,14 @@ namespace Handelabra.Sentinels.Engine.Controller.CaptainCosmic
             string pluralOrSingle = X.ToString_CardOrCards();
             // Each option is offered only if the hero can do it. The string after it is the
             // message shown when only the other option is possible.
-            List<Function> storedResults2 = new List<Function>
+            List<Function> options = new List<Function>
             {
                 new Function(DecisionMaker, "Draw " + X + " " + pluralOrSingle, SelectionType.DrawCard, () => DrawCards(this.HeroTurnTakerController, X),CanDrawCards(this.HeroTurnTakerController), HeroTurnTaker.Name + " cannot play cards, but may draw cards."),
                 new Function(DecisionMaker, "Play " + X + " " + pluralOrSingle, SelectionType.PlayCard, () => this.SelectAndPlayCardsFromHand(DecisionMaker, X, false, 0), CanPlayCardsFromHand(this.HeroTurnTakerController), TurnTaker.Name + " cannot draw cards, but may play cards.")
             };
 
             // If neither draw nor play is possible, the final message is shown instead.
-            coroutine = base.SelectAndPerformFunction(DecisionMaker, storedResults2, false, null,null, TurnTaker.Name + " cannot draw cards nor play cards.");
+            coroutine = base.SelectAndPerformFunction(DecisionMaker, options, false, null,null, TurnTaker.Name + " cannot draw cards nor play cards.");
             if (base.UseUnityCoroutines)
             {
                 yield return base.GameController.StartCoroutine(coroutine);

@@ -224,10 +224,9 @@ namespace Handelabra.Sentinels.Engine.Controller.CaptainCosmic
                             if (selected != null && selected.SelectedNumber != null)
                             {
                                 int amount = 0;
-                                int? num = selected.SelectedNumber;
                                 // SelectedNumber is nullable; the null case is ruled out by the
                                 // check above.
-                                amount = num.Value;
+                                amount = selected.SelectedNumber.Value;
 
                                 //deal heroCard amount damage
                                 coroutine = DealDamage(heroCard, heroCard, amount, DamageType.Energy);
@@ -254,20 +253,20 @@ namespace Handelabra.Sentinels.Engine.Controller.CaptainCosmic
                                     numbToPlayDraw += ddje.Amount;
                                 }
 
-                                List<Function> list = new List<Function>();
+                                List<Function> options = new List<Function>();
                                 // Each option is offered only when the hero can actually play or
                                 // draw; if neither is possible the "Cannot play or draw cards!"
                                 // message is shown.
-                                Function item = new Function(hero, string.Format("Play {0} cards", numbToPlayDraw), SelectionType.PlayCard, () => this.SelectAndPlayCardsFromHand(hero, numbToPlayDraw, false, 0, null), new bool?(this.CanPlayCards(hero)), null);
-                                list.Add(item);
-                                item = new Function(hero, string.Format("Draw {0} cards", numbToPlayDraw), SelectionType.DrawCard, () => this.DrawCards(hero, numbToPlayDraw), new bool?(this.CanDrawCards(hero)), null);
-                                list.Add(item);
+                                Function option = new Function(hero, string.Format("Play {0} cards", numbToPlayDraw), SelectionType.PlayCard, () => this.SelectAndPlayCardsFromHand(hero, numbToPlayDraw, false, 0, null), new bool?(this.CanPlayCards(hero)), null);
+                                options.Add(option);
+                                option = new Function(hero, string.Format("Draw {0} cards", numbToPlayDraw), SelectionType.DrawCard, () => this.DrawCards(hero, numbToPlayDraw), new bool?(this.CanDrawCards(hero)), null);
+                                options.Add(option);
                                 
                                 List<Card> mustHeroCardPlayList = new List<Card>
                                 {
                                     this.CharacterCard
                                 };
-                                coroutine = base.SelectAndPerformFunction(hero, list, false, null, null, "Cannot play or draw cards!", mustHeroCardPlayList);
+                                coroutine = base.SelectAndPerformFunction(hero, options, false, null, null, "Cannot play or draw cards!", mustHeroCardPlayList);
                                 if (base.UseUnityCoroutines)
                                 {
                                     yield return base.GameController.StartCoroutine(coroutine);
