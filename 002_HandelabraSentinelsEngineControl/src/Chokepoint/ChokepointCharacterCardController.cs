@@ -224,10 +224,10 @@ namespace Handelabra.Sentinels.Engine.Controller.Chokepoint
             TurnTaker found = storedResults.FirstOrDefault<TurnTaker>();
             if (found != null)
             {
-                List<SelectCardDecision> storedResults2 = new List<SelectCardDecision>();
+                List<SelectCardDecision> moveDecisions = new List<SelectCardDecision>();
                 // That hero picks one card from their own hand and puts it in this play area,
                 // face-down per the flags.
-                coroutine = base.SelectCardFromLocationAndMoveIt(base.FindHeroTurnTakerController(found.ToHero()), found.ToHero().Hand, new LinqCardCriteria(), TurnTaker.PlayArea, false, false, false, false, false, storedResults2, true, false, null, false, false, null);
+                coroutine = base.SelectCardFromLocationAndMoveIt(base.FindHeroTurnTakerController(found.ToHero()), found.ToHero().Hand, new LinqCardCriteria(), TurnTaker.PlayArea, false, false, false, false, false, moveDecisions, true, false, null, false, false, null);
                 if (UseUnityCoroutines)
                 {
                     yield return GameController.StartCoroutine(coroutine);

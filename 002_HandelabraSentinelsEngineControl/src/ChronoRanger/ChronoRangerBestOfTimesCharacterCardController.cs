@@ -18,7 +18,7 @@ namespace Handelabra.Sentinels.Engine.Controller.ChronoRanger
         public ChronoRangerBestOfTimesCharacterCardController(Card card, TurnTakerController turnTakerController) : base(card, turnTakerController)
         {
             // Lists the bounty cards in play so players can see which targets are marked.
-            base.SpecialStringMaker.ShowListOfCards(new LinqCardCriteria((Card c) => c.IsInPlay && c.IsBounty, "bounty"), null as Func<bool>);
+            base.SpecialStringMaker.ShowListOfCards(new LinqCardCriteria((Card c) => c.IsInPlay && c.IsBounty, "bounty"), null);
         }
 
         public override IEnumerator UsePower(int index = 0)
@@ -129,14 +129,14 @@ namespace Handelabra.Sentinels.Engine.Controller.ChronoRanger
                     }
                     break;
                 case 1:
-                    IEnumerator coroutine2 = base.SelectHeroToUsePower(base.DecisionMaker, false, true, false, null, null, true, true);
+                    IEnumerator usePowerCoroutine = base.SelectHeroToUsePower(base.DecisionMaker, false, true, false, null, null, true, true);
                     if (UseUnityCoroutines)
                     {
-                        yield return this.GameController.StartCoroutine(coroutine2);
+                        yield return this.GameController.StartCoroutine(usePowerCoroutine);
                     }
                     else
                     {
-                        base.GameController.ExhaustCoroutine(coroutine2);
+                        base.GameController.ExhaustCoroutine(usePowerCoroutine);
                         yield return null;
                     }
                     break;
@@ -159,14 +159,14 @@ namespace Handelabra.Sentinels.Engine.Controller.ChronoRanger
                         }
                     };
                     oncoming.UntilStartOfNextTurn(base.TurnTaker);
-                    IEnumerator coroutine3 = base.AddStatusEffect(oncoming, true);
+                    IEnumerator addEffectCoroutine = base.AddStatusEffect(oncoming, true);
                     if (UseUnityCoroutines)
                     {
-                        yield return this.GameController.StartCoroutine(coroutine3);
+                        yield return this.GameController.StartCoroutine(addEffectCoroutine);
                     }
                     else
                     {
-                        base.GameController.ExhaustCoroutine(coroutine3);
+                        base.GameController.ExhaustCoroutine(addEffectCoroutine);
                         yield return null;
                     }
                     break;

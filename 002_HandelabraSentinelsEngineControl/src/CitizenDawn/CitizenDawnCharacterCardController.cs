@@ -140,14 +140,14 @@ namespace Handelabra.Sentinels.Engine.Controller.CitizenDawn
                 }
                 Log.Debug(LogName.Game, "Citizen Dawn merges with the power of the sun!");
 
-                IEnumerator coroutine2 = base.FlipCard(this);
+                IEnumerator flipCoroutine = base.FlipCard(this);
                 if (UseUnityCoroutines)
                 {
-                    yield return GameController.StartCoroutine(coroutine2);
+                    yield return GameController.StartCoroutine(flipCoroutine);
                 }
                 else
                 {
-                    GameController.ExhaustCoroutine(coroutine2);
+                    GameController.ExhaustCoroutine(flipCoroutine);
                     yield return null;
                 }
             }
@@ -175,14 +175,14 @@ namespace Handelabra.Sentinels.Engine.Controller.CitizenDawn
                 }
                 Log.Debug(LogName.Game, "Citizen Dawn merged with the sun for as long as she could. She returns to her normal form.");
 
-                IEnumerator coroutine2 = base.FlipCard(this);
+                IEnumerator flipCoroutine = base.FlipCard(this);
                 if (UseUnityCoroutines)
                 {
-                    yield return GameController.StartCoroutine(coroutine2);
+                    yield return GameController.StartCoroutine(flipCoroutine);
                 }
                 else
                 {
-                    GameController.ExhaustCoroutine(coroutine2);
+                    GameController.ExhaustCoroutine(flipCoroutine);
                     yield return null;
                 }
             }
