@@ -365,9 +365,9 @@ namespace Handelabra.Sentinels.Engine.Controller.CitizensHammerAndAnvilTeam
             {
                 // Takes the first character card if it is active, otherwise the last one; with two
                 // cards that is the partner still standing.
-                Card showCard2 = (CharacterCards.FirstOrDefault().IsActive ? CharacterCards.FirstOrDefault() : CharacterCards.LastOrDefault());
+                Card activeCharacter = (CharacterCards.FirstOrDefault().IsActive ? CharacterCards.FirstOrDefault() : CharacterCards.LastOrDefault());
                 // 3 melee to the single hero target with the lowest HP.
-                IEnumerator coroutine = DealDamageToLowestHP(showCard2, 1, (Card c) => c.IsHero, 3, DamageType.Melee, false, false);
+                IEnumerator coroutine = DealDamageToLowestHP(activeCharacter, 1, (Card c) => c.IsHero, 3, DamageType.Melee, false, false);
                 if (UseUnityCoroutines)
                 {
                     yield return GameController.StartCoroutine(coroutine);
@@ -402,14 +402,13 @@ namespace Handelabra.Sentinels.Engine.Controller.CitizensHammerAndAnvilTeam
                 yield return null;
             }
 
-            HeroTurnTakerController heroTurnTakerController = DecisionMaker;
             Func<Card, bool> criteria = delegate (Card c)
             {
                 return c.IsVillain;
             };
 
             // Every villain target gains 1 HP.
-            IEnumerator heal = GainHP(heroTurnTakerController, criteria, 1, null, false, null);
+            IEnumerator heal = GainHP(DecisionMaker, criteria, 1, null, false, null);
             if (UseUnityCoroutines)
             {
                 yield return GameController.StartCoroutine(heal);
@@ -445,10 +444,10 @@ namespace Handelabra.Sentinels.Engine.Controller.CitizensHammerAndAnvilTeam
                 yield return null;
             }
 
-            Card storedResults2 = storedResults.FirstOrDefault<Card>();
-            if (storedResults2 != null)
+            Card lowestEnvironmentTarget = storedResults.FirstOrDefault<Card>();
+            if (lowestEnvironmentTarget != null)
             {
-                coroutine = DestroyCard(storedResults2, false, null, null, null, null, null, null);
+                coroutine = DestroyCard(lowestEnvironmentTarget, false, null, null, null, null, null, null);
 
                 if (UseUnityCoroutines)
                 {

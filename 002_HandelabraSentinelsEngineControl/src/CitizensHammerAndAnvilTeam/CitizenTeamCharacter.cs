@@ -139,12 +139,12 @@ namespace Handelabra.Sentinels.Engine.Controller.CitizensHammerAndAnvilTeam
                 yield return null;
             }
 
-            Card storedResults2 = storedResults.FirstOrDefault<Card>();
+            Card lowestVillainTarget = storedResults.FirstOrDefault<Card>();
             // Skips the heal when no villain target was found, or the result is no longer a
             // target.
-            if (storedResults2 != null && storedResults2.IsTarget)
+            if (lowestVillainTarget != null && lowestVillainTarget.IsTarget)
             {
-                coroutine = GainHP(storedResults2, 2);
+                coroutine = GainHP(lowestVillainTarget, 2);
                 if (base.UseUnityCoroutines)
                 {
                     yield return base.GameController.StartCoroutine(coroutine);
