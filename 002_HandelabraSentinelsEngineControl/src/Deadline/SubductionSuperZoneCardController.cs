@@ -24,12 +24,12 @@ namespace Handelabra.Sentinels.Engine.Controller.Deadline
         {
             // The target is left null so each damage instance is dealt to every target that
             // matches the criteria below.
-            List<DealDamageAction> list = new List<DealDamageAction>();
-            list.Add(new DealDamageAction(GetCardSource(), new DamageSource(GameController, CharacterCard), null, 1, DamageType.Melee));
-            list.Add(new DealDamageAction(GetCardSource(), new DamageSource(GameController, CharacterCard), null, 1, DamageType.Fire));
+            List<DealDamageAction> damageInstances = new List<DealDamageAction>();
+            damageInstances.Add(new DealDamageAction(GetCardSource(), new DamageSource(GameController, CharacterCard), null, 1, DamageType.Melee));
+            damageInstances.Add(new DealDamageAction(GetCardSource(), new DamageSource(GameController, CharacterCard), null, 1, DamageType.Fire));
             // Each non-villain target takes two separate 1-point instances, melee then fire, so
             // reductions and immunities apply to each one separately.
-            IEnumerator coroutine = DealMultipleInstancesOfDamage(list, (Card c) => !c.IsVillain);
+            IEnumerator coroutine = DealMultipleInstancesOfDamage(damageInstances, (Card c) => !c.IsVillain);
             if (UseUnityCoroutines)
             {
                 yield return GameController.StartCoroutine(coroutine);

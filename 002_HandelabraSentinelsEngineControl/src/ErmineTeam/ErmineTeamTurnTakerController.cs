@@ -34,16 +34,16 @@ namespace Handelabra.Sentinels.Engine.Controller.ErmineTeam
             {
                 // Include these cards only in challenge mode
                 coroutine = PutCardIntoPlay_ShuffleDeck("SubtleDiversion");
-                IEnumerator coroutine2 = PutCardIntoPlay_ShuffleDeck("Uncatchable");
+                IEnumerator putUncatchableCoroutine = PutCardIntoPlay_ShuffleDeck("Uncatchable");
                 if (UseUnityCoroutines)
                 {
                     yield return this.GameController.StartCoroutine(coroutine);
-                    yield return this.GameController.StartCoroutine(coroutine2);
+                    yield return this.GameController.StartCoroutine(putUncatchableCoroutine);
                 }
                 else
                 {
                     this.GameController.ExhaustCoroutine(coroutine);
-                    this.GameController.ExhaustCoroutine(coroutine2);
+                    this.GameController.ExhaustCoroutine(putUncatchableCoroutine);
                     yield return null;
                 }
             }

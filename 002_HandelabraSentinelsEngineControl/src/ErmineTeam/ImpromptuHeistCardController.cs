@@ -22,8 +22,8 @@ namespace Handelabra.Sentinels.Engine.Controller.ErmineTeam
         {
             // Separate result lists let each destruction be checked on its own; destroying either
             // card is enough to lose this one.
-            List<DestroyCardAction> storedResults1 = new List<DestroyCardAction>();
-            IEnumerator coroutine = SelectAndDestroyCard(DecisionMaker, new LinqCardCriteria((c) => c.IsHero && c.IsOngoing, "ongoing hero"), false, storedResults1);
+            List<DestroyCardAction> ongoingDestroyResults = new List<DestroyCardAction>();
+            IEnumerator coroutine = SelectAndDestroyCard(DecisionMaker, new LinqCardCriteria((c) => c.IsHero && c.IsOngoing, "ongoing hero"), false, ongoingDestroyResults);
             if (UseUnityCoroutines)
             {
                 yield return this.GameController.StartCoroutine(coroutine);
@@ -33,9 +33,9 @@ namespace Handelabra.Sentinels.Engine.Controller.ErmineTeam
                 this.GameController.ExhaustCoroutine(coroutine);
                 yield return null;
             }
-            List<DestroyCardAction> storedResults2 = new List<DestroyCardAction>();
+            List<DestroyCardAction> equipmentDestroyResults = new List<DestroyCardAction>();
 
-            coroutine = SelectAndDestroyCard(DecisionMaker, new LinqCardCriteria((c) => IsEquipment(c), "equipment"), false, storedResults2);
+            coroutine = SelectAndDestroyCard(DecisionMaker, new LinqCardCriteria((c) => IsEquipment(c), "equipment"), false, equipmentDestroyResults);
             if (UseUnityCoroutines)
             {
                 yield return this.GameController.StartCoroutine(coroutine);
@@ -47,7 +47,7 @@ namespace Handelabra.Sentinels.Engine.Controller.ErmineTeam
             }
             // If neither a hero ongoing nor equipment was destroyed, this card stays and repeats
             // next turn.
-            if(DidDestroyCard(storedResults1) == true || DidDestroyCard(storedResults2) == true)
+            if(DidDestroyCard(ongoingDestroyResults) == true || DidDestroyCard(equipmentDestroyResults) == true)
             {
                 coroutine = DestroyCard(Card);
                 if (UseUnityCoroutines)
