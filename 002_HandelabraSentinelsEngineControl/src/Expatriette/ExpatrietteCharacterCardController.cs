@@ -86,8 +86,8 @@ namespace Handelabra.Sentinels.Engine.Controller.Expatriette
                                 // For a hero with several character cards no single card is named
                                 // as the source, and the effect is not tied to one card being
                                 // destroyed.
-                                var card2 = tt.ToHero().HasMultipleCharacterCards ? null : tt.ToHero().CharacterCard;
-                                var status = new DealDamageAfterUsePowerStatusEffect(tt.ToHero(), card2, null, 1, DamageType.Projectile, 1, false);
+                                var soleCharacterCard = tt.ToHero().HasMultipleCharacterCards ? null : tt.ToHero().CharacterCard;
+                                var status = new DealDamageAfterUsePowerStatusEffect(tt.ToHero(), soleCharacterCard, null, 1, DamageType.Projectile, 1, false);
                                 status.TurnTakerCriteria.IsSpecificTurnTaker = tt.ToHero();
                                 if(!tt.ToHero().HasMultipleCharacterCards)
                                 {

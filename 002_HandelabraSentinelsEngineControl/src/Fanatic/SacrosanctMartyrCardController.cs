@@ -34,9 +34,9 @@ namespace Handelabra.Sentinels.Engine.Controller.Fanatic
             }
             // The number decision is not optional, so one completed decision is expected; First
             // throws if none completed.
-            int num = decision.First((SelectNumberDecision d) => d.Completed).SelectedNumber.Value;
+            int selectedAmount = decision.First((SelectNumberDecision d) => d.Completed).SelectedNumber.Value;
 
-            IEnumerator damageE = this.DealDamage(this.CharacterCard, this.CharacterCard, num, DamageType.Radiant, false, false, false);
+            IEnumerator damageE = this.DealDamage(this.CharacterCard, this.CharacterCard, selectedAmount, DamageType.Radiant, false, false, false);
             if (base.UseUnityCoroutines)
             {
                 yield return this.GameController.StartCoroutine(damageE);

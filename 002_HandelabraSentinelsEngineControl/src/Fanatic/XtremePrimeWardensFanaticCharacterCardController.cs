@@ -95,18 +95,18 @@ namespace Handelabra.Sentinels.Engine.Controller.Fanatic
                         SelectCardDecision selection = storedSelection.FirstOrDefault();
                         if (selection != null && selection.SelectedCard != null)
                         {
-                            Card target2 = selection.SelectedCard;
+                            Card redirectTarget = selection.SelectedCard;
                             RedirectDamageStatusEffect redirectDamage = new RedirectDamageStatusEffect();
                             // Any hero source's damage goes to the chosen target, and the target
                             // itself is excluded so its own damage is not redirected in a loop.
                             redirectDamage.SourceCriteria.IsHero = true;
-                            redirectDamage.RedirectTarget = target2;
-                            redirectDamage.TargetCriteria.IsNotSpecificCard = target2;
+                            redirectDamage.RedirectTarget = redirectTarget;
+                            redirectDamage.TargetCriteria.IsNotSpecificCard = redirectTarget;
                             // Unlike the power, this ends at the start of this player's next turn
                             // and also when the chosen card leaves play.
                             redirectDamage.UntilStartOfNextTurn(TurnTaker);
-                            redirectDamage.UntilTargetLeavesPlay(target2);
-                            redirectDamage.UntilCardLeavesPlay(target2);
+                            redirectDamage.UntilTargetLeavesPlay(redirectTarget);
+                            redirectDamage.UntilCardLeavesPlay(redirectTarget);
                             coroutine = AddStatusEffect(redirectDamage, true);
                             if (base.UseUnityCoroutines)
                             {

@@ -50,14 +50,14 @@ namespace Handelabra.Sentinels.Engine.Controller.FreedomTower
             if (trashCards.Count() == 1)
             {                
                 string message = String.Format("{0} moves {1} from the villain trash into play.", Card.Title, trashCards.First().Title);
-                IEnumerator message2 = SendMessage(message, Priority.Low);
+                IEnumerator messageCoroutine = SendMessage(message, Priority.Low);
                 if (UseUnityCoroutines)
                 {
-                    yield return GameController.StartCoroutine(message2);
+                    yield return GameController.StartCoroutine(messageCoroutine);
                 }
                 else
                 {
-                    GameController.ExhaustCoroutine(message2);
+                    GameController.ExhaustCoroutine(messageCoroutine);
                     yield return null;
 
                 }
