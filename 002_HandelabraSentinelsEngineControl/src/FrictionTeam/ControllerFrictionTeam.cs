@@ -70,17 +70,17 @@ namespace Handelabra.Sentinels.Engine.Controller.FrictionTeam
             // Both coroutines are created before either runs; Shock Dampeners enters play before
             // Stolen Gear in both branches.
             IEnumerator coroutine = base.PutCardIntoPlay_ShuffleDeck("ShockDampeners");
-            IEnumerator coroutine2 = base.PutCardIntoPlay_ShuffleDeck("StolenGear");
+            IEnumerator putStolenGearCoroutine = base.PutCardIntoPlay_ShuffleDeck("StolenGear");
 
             if (UseUnityCoroutines)
             {
                 yield return this.GameController.StartCoroutine(coroutine);
-                yield return this.GameController.StartCoroutine(coroutine2);
+                yield return this.GameController.StartCoroutine(putStolenGearCoroutine);
             }
             else
             {
                 this.GameController.ExhaustCoroutine(coroutine);
-                this.GameController.ExhaustCoroutine(coroutine2);
+                this.GameController.ExhaustCoroutine(putStolenGearCoroutine);
                 yield return null;
             }
 
@@ -278,12 +278,7 @@ namespace Handelabra.Sentinels.Engine.Controller.FrictionTeam
                 // damage is dealt, not only when triggers are added.
                 return dd.DidDealDamage && dd.DamageSource.Card == base.Card && IsHeroActiveInThisGame("GuiseCharacter");
             };
-            TriggerType type = TriggerType.DealDamage;
-            TriggerTiming timing = TriggerTiming.After;
-            ActionDescription description = ActionDescription.DamageTaken;
-            bool? mandatory = null;
-            bool? isConditional = null;
-            this.AddTrigger<DealDamageAction>(criteria, new Func<DealDamageAction, IEnumerator>(this.TargetsDealtDamageCannotDealDamageUntilTheStartOfNextTurnResponse), type, timing, description, false, true, mandatory, false, isConditional, null);
+            this.AddTrigger<DealDamageAction>(criteria, new Func<DealDamageAction, IEnumerator>(this.TargetsDealtDamageCannotDealDamageUntilTheStartOfNextTurnResponse), TriggerType.DealDamage, TriggerTiming.After, ActionDescription.DamageTaken, false, true, null, false, null, null);
         }
     }
 
@@ -373,7 +368,7 @@ namespace Handelabra.Sentinels.Engine.Controller.FrictionTeam
             );
 
             //and deals you 3 lightning damage
-            IEnumerator coroutine2 = this.DealDamage(this.CharacterCard, this.CharacterCard, 3, DamageType.Lightning);
+            IEnumerator selfDamageCoroutine = this.DealDamage(this.CharacterCard, this.CharacterCard, 3, DamageType.Lightning);
 
             if (base.UseUnityCoroutines)
             {
@@ -381,13 +376,13 @@ namespace Handelabra.Sentinels.Engine.Controller.FrictionTeam
                 // in both branches.
                 yield return this.GameController.StartCoroutine(coroutine);
 
-                yield return this.GameController.StartCoroutine(coroutine2);
+                yield return this.GameController.StartCoroutine(selfDamageCoroutine);
             }
             else
             {
                 base.GameController.ExhaustCoroutine(coroutine);
 
-                base.GameController.ExhaustCoroutine(coroutine2);
+                base.GameController.ExhaustCoroutine(selfDamageCoroutine);
                 yield return null;
             }
 
