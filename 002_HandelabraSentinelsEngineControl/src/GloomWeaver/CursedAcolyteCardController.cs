@@ -25,11 +25,11 @@ namespace Handelabra.Sentinels.Engine.Controller.GloomWeaver
         private IEnumerator DealMuchDamageResponse(PhaseChangeAction action)
         {
             //Make a list of two DealDamage actions (one fire, one infernal)
-            List<DealDamageAction> list = new List<DealDamageAction>();
-            list.Add(new DealDamageAction(GetCardSource(), new DamageSource(GameController, base.Card), null, H-2, DamageType.Fire));
-            list.Add(new DealDamageAction(GetCardSource(), new DamageSource(GameController, base.Card), null, H-2, DamageType.Infernal));
+            List<DealDamageAction> damageInstances = new List<DealDamageAction>();
+            damageInstances.Add(new DealDamageAction(GetCardSource(), new DamageSource(GameController, base.Card), null, H-2, DamageType.Fire));
+            damageInstances.Add(new DealDamageAction(GetCardSource(), new DamageSource(GameController, base.Card), null, H-2, DamageType.Infernal));
             // Only cards matching IsHero are hit.
-            IEnumerator coroutine = DealMultipleInstancesOfDamage(list, (Card c) => c.IsHero); //this card deals each hero those two instances of damage
+            IEnumerator coroutine = DealMultipleInstancesOfDamage(damageInstances, (Card c) => c.IsHero); //this card deals each hero those two instances of damage
             if (UseUnityCoroutines)
             {
                 yield return GameController.StartCoroutine(coroutine);

@@ -39,10 +39,10 @@ namespace Handelabra.Sentinels.Engine.Controller.GloomWeaver
                 yield return null;
             }
 
-            int num = GetNumberOfCardsDiscarded(storedResults);
+            int discardedCount = GetNumberOfCardsDiscarded(storedResults);
             // With H = 4 and 3 cards discarded, each hero takes 1; if discards reach or exceed H,
             // the amount is zero or negative.
-            coroutine = DealDamage(CharacterCard, (Card c) => c.IsHero, H - num, DamageType.Infernal);
+            coroutine = DealDamage(CharacterCard, (Card c) => c.IsHero, H - discardedCount, DamageType.Infernal);
 
             if (UseUnityCoroutines)
             {
