@@ -136,8 +136,8 @@ namespace Handelabra.Sentinels.Engine.Controller.GrandWarlordVoss
             // "At the start of his turn, if there are ten or more minions in play, the heroes immediately lose the game."
             else if (minionCount >= 10)
             {
-                string s = "The planet has been overrun by the Thorathian Army. Game over.";
-                IEnumerator gameOverE = GameOver(EndingResult.AlternateDefeat, s);
+                string gameOverMessage = "The planet has been overrun by the Thorathian Army. Game over.";
+                IEnumerator gameOverE = GameOver(EndingResult.AlternateDefeat, gameOverMessage);
                 if (UseUnityCoroutines)
                 {
                     yield return base.GameController.StartCoroutine(gameOverE);
@@ -167,14 +167,14 @@ namespace Handelabra.Sentinels.Engine.Controller.GrandWarlordVoss
             // Challenge: play the top card of the villain deck.
             if (IsGameChallenge)
             {
-                IEnumerator numCardExtra = PlayTopCardOfDeck(this.TurnTakerController);
+                IEnumerator playExtraCardE = PlayTopCardOfDeck(this.TurnTakerController);
                 if (UseUnityCoroutines)
                 {
-                    yield return base.GameController.StartCoroutine(numCardExtra);
+                    yield return base.GameController.StartCoroutine(playExtraCardE);
                 }
                 else
                 {
-                    base.GameController.ExhaustCoroutine(numCardExtra);
+                    base.GameController.ExhaustCoroutine(playExtraCardE);
                 }
             }
         }

@@ -78,12 +78,12 @@ namespace Handelabra.Sentinels.Engine.Controller.GreazerTeam
                 GameController.ExhaustCoroutine(coroutine);
                 yield return null;
             }
-            Card c = storedResults.FirstOrDefault();
+            Card lowestTeamCharacter = storedResults.FirstOrDefault();
 
             // No card is played when no villain team character is found.
-            if(c != null)
+            if(lowestTeamCharacter != null)
             {
-                coroutine = PlayTopCardOfDeck(FindTurnTakerController(c.Owner), false, 1);
+                coroutine = PlayTopCardOfDeck(FindTurnTakerController(lowestTeamCharacter.Owner), false, 1);
                 if (UseUnityCoroutines)
                 {
                     yield return GameController.StartCoroutine(coroutine);
