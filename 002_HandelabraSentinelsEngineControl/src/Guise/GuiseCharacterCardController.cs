@@ -78,8 +78,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Guise
 							else if (discarded.IsOngoing || IsEquipment(discarded))
 							{
 								// The player using this option chooses which hero regains the HP.
-								HeroTurnTakerController toHeal = DecisionMaker;
-								coroutine = SelectAndGainHP(toHeal, 2, false, (Card c) => c.IsHero, 1, null, false);
+								coroutine = SelectAndGainHP(DecisionMaker, 2, false, (Card c) => c.IsHero, 1, null, false);
 							}
 							// Any other kind of card gives no bonus, and coroutine stays null.
 							if (coroutine != null)

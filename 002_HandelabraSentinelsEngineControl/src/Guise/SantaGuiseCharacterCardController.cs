@@ -195,40 +195,40 @@ namespace Handelabra.Sentinels.Engine.Controller.Guise
                         List<DiscardCardAction> storedResultsDiscard = new List<DiscardCardAction>();
                         // Each player may discard up to one card; a minimum of 0 lets a player
                         // decline.
-                        IEnumerator coroutine0 = this.EachPlayerDiscardsCards(0, 1, storedResultsDiscard, true, 0, false, null);
+                        IEnumerator coroutine = this.EachPlayerDiscardsCards(0, 1, storedResultsDiscard, true, 0, false, null);
                         if (this.UseUnityCoroutines)
                         {
-                            yield return this.GameController.StartCoroutine(coroutine0);
+                            yield return this.GameController.StartCoroutine(coroutine);
                         }
                         else
                         {
-                            this.GameController.ExhaustCoroutine(coroutine0);
+                            this.GameController.ExhaustCoroutine(coroutine);
                         }
                         // Only players whose discard actually went through draw, so a declined or
                         // failed discard gives no card.
                         if (this.DidDiscardCards(storedResultsDiscard))
                         {
                             // Then each player who discarded a card draws a card.
-                            coroutine0 = EachPlayerDrawsACard((HeroTurnTaker htt) => storedResultsDiscard.Any((DiscardCardAction d) => d.WasCardDiscarded && d.HeroTurnTakerController.HeroTurnTaker == htt), false, true, null, true);
+                            coroutine = EachPlayerDrawsACard((HeroTurnTaker htt) => storedResultsDiscard.Any((DiscardCardAction d) => d.WasCardDiscarded && d.HeroTurnTakerController.HeroTurnTaker == htt), false, true, null, true);
                             if (this.UseUnityCoroutines)
                             {
-                                yield return this.GameController.StartCoroutine(coroutine0);
+                                yield return this.GameController.StartCoroutine(coroutine);
                             }
                             else
                             {
-                                this.GameController.ExhaustCoroutine(coroutine0);
+                                this.GameController.ExhaustCoroutine(coroutine);
                             }
                         } else
                         {
                             // Send a message 
-                            coroutine0 = this.SendMessage("No heroes discarded any cards, so no cards will be drawn.", Priority.Medium, null, true);
+                            coroutine = this.SendMessage("No heroes discarded any cards, so no cards will be drawn.", Priority.Medium, null, true);
                             if (this.UseUnityCoroutines)
                             {
-                                yield return this.GameController.StartCoroutine(coroutine0);
+                                yield return this.GameController.StartCoroutine(coroutine);
                             }
                             else
                             {
-                                this.GameController.ExhaustCoroutine(coroutine0);
+                                this.GameController.ExhaustCoroutine(coroutine);
                             }
                         }
                         break;

@@ -73,12 +73,12 @@ namespace Handelabra.Sentinels.Engine.Controller.Guise
                 // Registers the copy triggers now, because adding triggers before this card enters
                 // play is disabled in the constructor.
                 this.AddLastTriggers();
-                IEnumerable<Card> play = from c in this._ongoings
+                IEnumerable<Card> ongoingsWithPlay = from c in this._ongoings
                     where this.FindCardController(c).DoesHaveActivePlayMethod
                     select c;
                 // The player chooses the order for ongoings that have their own play method. The
                 // rest are then played in list order.
-                SelectCardsDecision decision = new SelectCardsDecision(this.GameController, DecisionMaker, (Card c) => play.Contains(c), SelectionType.AmbiguousDecision, null, false, null, true, true, false, null, null, null, null, GetCardSource());
+                SelectCardsDecision decision = new SelectCardsDecision(this.GameController, DecisionMaker, (Card c) => ongoingsWithPlay.Contains(c), SelectionType.AmbiguousDecision, null, false, null, true, true, false, null, null, null, null, GetCardSource());
                 coroutine = this.GameController.SelectCardsAndDoAction(decision, (SelectCardDecision d) => this.PlayOngoing(d.SelectedCard), null, null, null, null);
                 if (UseUnityCoroutines)
                 {
@@ -89,11 +89,11 @@ namespace Handelabra.Sentinels.Engine.Controller.Guise
                     GameController.ExhaustCoroutine(coroutine);
                     yield return null;
                 }
-                foreach (Card item in from c in this._ongoings
-                    where !play.Contains(c)
+                foreach (Card ongoing in from c in this._ongoings
+                    where !ongoingsWithPlay.Contains(c)
                     select c)
                 {
-                    coroutine = this.PlayOngoing(item);
+                    coroutine = this.PlayOngoing(ongoing);
                     if (UseUnityCoroutines)
                     {
                         yield return GameController.StartCoroutine(coroutine);
@@ -127,9 +127,9 @@ namespace Handelabra.Sentinels.Engine.Controller.Guise
         private IEnumerator PlayOngoing(Card card)
         {
             CardController cc = this.FindCardController(card);
-            CardSource item = this.GetCardSource();
-            item.SourceLimitation = CardSource.Limitation.Play;
-            cc.AddAssociatedCardSource(item);
+            CardSource cardSource = this.GetCardSource();
+            cardSource.SourceLimitation = CardSource.Limitation.Play;
+            cc.AddAssociatedCardSource(cardSource);
             IEnumerator coroutine = cc.Play();
             if (UseUnityCoroutines)
             {
@@ -140,7 +140,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Guise
                 GameController.ExhaustCoroutine(coroutine);
                 yield return null;
             }
-            cc.RemoveAssociatedCardSource(item);
+            cc.RemoveAssociatedCardSource(cardSource);
         }
 
         public override void AddLastTriggers()
@@ -174,12 +174,12 @@ namespace Handelabra.Sentinels.Engine.Controller.Guise
         {
             foreach (Card ongoing in this._ongoings)
             {
-                CardController card = this.FindCardController(ongoing);
-                if (card.HasWhenDestroyedTriggers)
+                CardController ongoingController = this.FindCardController(ongoing);
+                if (ongoingController.HasWhenDestroyedTriggers)
                 {
-                    CardSource item = this.GetCardSource();
-                    item.SourceLimitation = CardSource.Limitation.WhenDestroyed;
-                    card.AddAssociatedCardSource(item);
+                    CardSource cardSource = this.GetCardSource();
+                    cardSource.SourceLimitation = CardSource.Limitation.WhenDestroyed;
+                    ongoingController.AddAssociatedCardSource(cardSource);
                 }
             }
             yield return null;
@@ -189,12 +189,12 @@ namespace Handelabra.Sentinels.Engine.Controller.Guise
         {
             foreach (Card ongoing in this._ongoings)
             {
-                CardController card = this.FindCardController(ongoing);
-                if (card.HasWhenDestroyedTriggers)
+                CardController ongoingController = this.FindCardController(ongoing);
+                if (ongoingController.HasWhenDestroyedTriggers)
                 {
-                    CardSource item = this.GetCardSource();
-                    item.SourceLimitation = CardSource.Limitation.WhenDestroyed;
-                    card.RemoveAssociatedCardSource(item);
+                    CardSource cardSource = this.GetCardSource();
+                    cardSource.SourceLimitation = CardSource.Limitation.WhenDestroyed;
+                    ongoingController.RemoveAssociatedCardSource(cardSource);
                 }
             }
             yield return null;
@@ -246,10 +246,10 @@ namespace Handelabra.Sentinels.Engine.Controller.Guise
         /// </summary>
         private IEnumerator CopyBeforeDestroyedActions(GameAction action, CardController cc)
         {
-            CardSource item = base.GetCardSource();
+            CardSource cardSource = base.GetCardSource();
             cc.SetCardSourceLimitation(this, CardSource.Limitation.BeforeDestroyed);
             this.SetCardSourceLimitation(this, CardSource.Limitation.BeforeDestroyed);
-            cc.AddAssociatedCardSource(item);
+            cc.AddAssociatedCardSource(cardSource);
             IEnumerator coroutine = cc.PerformBeforeDestroyActions(action);
             if (UseUnityCoroutines)
             {
@@ -261,14 +261,14 @@ namespace Handelabra.Sentinels.Engine.Controller.Guise
                 yield return null;
             }
             cc.RemoveCardSourceLimitation(this);
-            cc.RemoveAssociatedCardSource(item);
+            cc.RemoveAssociatedCardSource(cardSource);
             this.RemoveCardSourceLimitation(this);
         }
 
         private IEnumerator CopyAfterDestroyedActions(GameAction action, CardController cc)
         {
-            CardSource item = base.GetCardSource();
-            cc.AddAssociatedCardSource(item);
+            CardSource cardSource = base.GetCardSource();
+            cc.AddAssociatedCardSource(cardSource);
             cc.SetCardSourceLimitation(this, CardSource.Limitation.AfterDestroyed);
             this.SetCardSourceLimitation(this, CardSource.Limitation.AfterDestroyed);
             // A non-destroy action, such as a move, passes null.
@@ -284,7 +284,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Guise
                 yield return null;
             }
             cc.RemoveCardSourceLimitation(this);
-            cc.RemoveAssociatedCardSource(item);
+            cc.RemoveAssociatedCardSource(cardSource);
             this.RemoveCardSourceLimitation(this);
         }
 
@@ -305,13 +305,13 @@ namespace Handelabra.Sentinels.Engine.Controller.Guise
         private void AddOngoingCard(Card card)
         {
             this._ongoings.Add(card);
-            foreach (ITrigger item in this.FindTriggersWhere((ITrigger t) => t.CardSource.CardController.CardWithoutReplacements == card))
+            foreach (ITrigger trigger in this.FindTriggersWhere((ITrigger t) => t.CardSource.CardController.CardWithoutReplacements == card))
             {
-                if (!item.IsStatusEffect)
+                if (!trigger.IsStatusEffect)
                 {
-                    ITrigger val = (ITrigger)item.Clone();
-                    val.CardSource.AddAssociatedCardSource(this.GetCardSource());
-                    AddTrigger(val);
+                    ITrigger clone = (ITrigger)trigger.Clone();
+                    clone.CardSource.AddAssociatedCardSource(this.GetCardSource());
+                    AddTrigger(clone);
                 }
             }
             CardController cc = FindCardController(card);
@@ -399,13 +399,13 @@ namespace Handelabra.Sentinels.Engine.Controller.Guise
             if (cardSource != null && this._ongoings != null && ShouldSwapCardSources(cardSource))
             {
                 IEnumerable<CardSource> associatedCardSources = cardSource.AssociatedCardSources;
-                CardSource cardSource2 = associatedCardSources.Where((CardSource cs) => cs.CardController == this).LastOrDefault();
-                if (!cardSource2.AssociatedCardSources.Any((CardSource cs) => cs.CardController == cardSource.CardController))
+                CardSource ownCardSource = associatedCardSources.Where((CardSource cs) => cs.CardController == this).LastOrDefault();
+                if (!ownCardSource.AssociatedCardSources.Any((CardSource cs) => cs.CardController == cardSource.CardController))
                 {
-                    cardSource2.AddAssociatedCardSource(cardSource);
+                    ownCardSource.AddAssociatedCardSource(cardSource);
                 }
                 cardSource.RemoveAssociatedCardSourcesWhere((CardSource cs) => cs.CardController == this);
-                return cardSource2;
+                return ownCardSource;
             }
             return null;
         }
@@ -418,25 +418,25 @@ namespace Handelabra.Sentinels.Engine.Controller.Guise
         private bool ShouldSwapCardSources(CardSource cardSource)
         {
             IEnumerable<CardSource> associatedCardSources = cardSource.AssociatedCardSources;
-            CardSource cardSource2 = associatedCardSources.Where((CardSource cs) => cs != null && cs.CardController == this).LastOrDefault();
-            if (cardSource2 != null)
+            CardSource ownCardSource = associatedCardSources.Where((CardSource cs) => cs != null && cs.CardController == this).LastOrDefault();
+            if (ownCardSource != null)
             {
-                bool flag = this._ongoings.Contains(cardSource.CardController.CardWithoutReplacements);
-                bool flag2 = associatedCardSources.Select((CardSource cs) => cs.CardController).Contains(this);
-                if (flag && flag2)
+                bool isOngoingSource = this._ongoings.Contains(cardSource.CardController.CardWithoutReplacements);
+                bool isAssociated = associatedCardSources.Select((CardSource cs) => cs.CardController).Contains(this);
+                if (isOngoingSource && isAssociated)
                 {
-                    bool num = cardSource.SourceLimitation.HasValue;
+                    bool hasSourceLimitation = cardSource.SourceLimitation.HasValue;
                     // During after-destroyed processing, this card's association is forced to
                     // AfterDestroyed so it matches the limitation set in
                     // CopyAfterDestroyedActions.
                     if (CardSourceLimitation == CardSource.Limitation.AfterDestroyed)
                     {
-                        cardSource2.SourceLimitation = CardSource.Limitation.AfterDestroyed;
+                        ownCardSource.SourceLimitation = CardSource.Limitation.AfterDestroyed;
                     }
-                    bool flag3 = cardSource2.SourceLimitation.HasValue;
-                    if (num && flag3)
+                    bool ownHasSourceLimitation = ownCardSource.SourceLimitation.HasValue;
+                    if (hasSourceLimitation && ownHasSourceLimitation)
                     {
-                        return cardSource.SourceLimitation.Value == cardSource2.SourceLimitation.Value;
+                        return cardSource.SourceLimitation.Value == ownCardSource.SourceLimitation.Value;
                     }
                     return true;
                 }
@@ -453,31 +453,31 @@ namespace Handelabra.Sentinels.Engine.Controller.Guise
         {
             if (cardController == this)
             {
-                List<Power> list = new List<Power>();
-                IEnumerable<Card> enumerable = this._ongoings.Where((Card o) => o.HasPowers);
-                int num = 0;
-                for (int i = 0; i < enumerable.Count(); i++)
+                List<Power> powers = new List<Power>();
+                IEnumerable<Card> ongoingsWithPowers = this._ongoings.Where((Card o) => o.HasPowers);
+                int powerIndex = 0;
+                for (int i = 0; i < ongoingsWithPowers.Count(); i++)
                 {
-                    Card card = enumerable.ElementAt(i);
+                    Card card = ongoingsWithPowers.ElementAt(i);
                     for (int j = 0; j < card.NumberOfPowers; j++)
                     {
                         if (card.IsInPlayAndHasGameText)
                         {
-                            CardController cardController2 = FindCardController(card);
+                            CardController ongoingController = FindCardController(card);
                             CardSource cardSource = GetCardSource();
-                            cardSource.AddAssociatedCardSource(cardController2.GetCardSource());
+                            cardSource.AddAssociatedCardSource(ongoingController.GetCardSource());
                             string description = card.GetPowerDescription(j);
                             string oldValue = "{" + card.Owner.Identifier + "}";
                             // Replaces the owner's symbol token in the power text with {Guise} so
                             // the displayed text names this hero.
                             description = description.Replace(oldValue, "{Guise}");
-                            Power item = new Power(DecisionMaker, this, description, cardController2.UsePower(j), num, cardController2, cardSource);
-                            list.Add(item);
+                            Power power = new Power(DecisionMaker, this, description, ongoingController.UsePower(j), powerIndex, ongoingController, cardSource);
+                            powers.Add(power);
                         }
-                        num++;
+                        powerIndex++;
                     }
                 }
-                return list;
+                return powers;
             }
             return null;
         }
@@ -559,8 +559,8 @@ namespace Handelabra.Sentinels.Engine.Controller.Guise
                 {
                     if (c.IsInPlayAndHasGameText)
                     {
-                        bool? num = this.FindCardController(c).AskIfActivatesEffect(this.FindTurnTakerController(c.Owner), effectKey);
-                        return num.HasValue && num.Value;
+                        bool? activates = this.FindCardController(c).AskIfActivatesEffect(this.FindTurnTakerController(c.Owner), effectKey);
+                        return activates.HasValue && activates.Value;
                     }
                     return false;
                 });
