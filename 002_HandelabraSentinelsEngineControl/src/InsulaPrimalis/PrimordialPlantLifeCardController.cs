@@ -44,17 +44,17 @@ namespace Handelabra.Sentinels.Engine.Controller.InsulaPrimalis
                 select d.CardToDestroy.HeroTurnTakerController;
             // The two sets of heroes never overlap, so each hero character is hit once: 2 toxic if
             // their player destroyed a card, 4 otherwise.
-            IEnumerator damageCoroutine1 = DealDamage(Card, (Card card) => card.IsHeroCharacterCard && twoDamage.Select(t => t.TurnTaker).Contains(card.Owner), 2, DamageType.Toxic);
-            IEnumerator damageCoroutine2 = DealDamage(Card, (Card card) => card.IsHeroCharacterCard && !twoDamage.Select(t => t.TurnTaker).Contains(card.Owner), 4, DamageType.Toxic);
+            IEnumerator twoDamageCoroutine = DealDamage(Card, (Card card) => card.IsHeroCharacterCard && twoDamage.Select(t => t.TurnTaker).Contains(card.Owner), 2, DamageType.Toxic);
+            IEnumerator fourDamageCoroutine = DealDamage(Card, (Card card) => card.IsHeroCharacterCard && !twoDamage.Select(t => t.TurnTaker).Contains(card.Owner), 4, DamageType.Toxic);
             if (base.UseUnityCoroutines)
             {
-                yield return GameController.StartCoroutine(damageCoroutine1);
-                yield return GameController.StartCoroutine(damageCoroutine2);
+                yield return GameController.StartCoroutine(twoDamageCoroutine);
+                yield return GameController.StartCoroutine(fourDamageCoroutine);
             }
             else
             {
-                GameController.ExhaustCoroutine(damageCoroutine1);
-                GameController.ExhaustCoroutine(damageCoroutine2);
+                GameController.ExhaustCoroutine(twoDamageCoroutine);
+                GameController.ExhaustCoroutine(fourDamageCoroutine);
                 yield return null;
             }
 

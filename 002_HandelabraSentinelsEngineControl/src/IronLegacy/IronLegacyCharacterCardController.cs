@@ -97,20 +97,20 @@ namespace Handelabra.Sentinels.Engine.Controller.IronLegacy
         private IEnumerator DealDamageToLowestResponse(PhaseChangeAction p)
         {
             IEnumerator coroutine;
-            IEnumerator coroutine2;
+            IEnumerator gainHPCoroutine;
 
             coroutine = this.DealDamageToLowestHP(this.CharacterCard, 1, (Card c) => c.IsHero, this.H - 1, DamageType.Melee, numberOfTargets: 1);
-            coroutine2 = this.GainHP(this.CharacterCard, this.H + 1);
+            gainHPCoroutine = this.GainHP(this.CharacterCard, this.H + 1);
 
             if (base.UseUnityCoroutines)
             {
                 yield return base.GameController.StartCoroutine(coroutine);
-                yield return base.GameController.StartCoroutine(coroutine2);
+                yield return base.GameController.StartCoroutine(gainHPCoroutine);
             }
             else
             {
                 base.GameController.ExhaustCoroutine(coroutine);
-                base.GameController.ExhaustCoroutine(coroutine2);
+                base.GameController.ExhaustCoroutine(gainHPCoroutine);
                 yield return null;
             }
             yield break;
@@ -185,15 +185,15 @@ namespace Handelabra.Sentinels.Engine.Controller.IronLegacy
             }
             if (tryPlaying)
             {
-                IEnumerator coroutine2;
-                coroutine2 = this.ReviveCardFromTrash(c => c.IsOngoing);
+                IEnumerator reviveCoroutine;
+                reviveCoroutine = this.ReviveCardFromTrash(c => c.IsOngoing);
                 if (base.UseUnityCoroutines)
                 {
-                    yield return base.GameController.StartCoroutine(coroutine2);
+                    yield return base.GameController.StartCoroutine(reviveCoroutine);
                 }
                 else
                 {
-                    base.GameController.ExhaustCoroutine(coroutine2);
+                    base.GameController.ExhaustCoroutine(reviveCoroutine);
                     yield return null;
                 }
             }
