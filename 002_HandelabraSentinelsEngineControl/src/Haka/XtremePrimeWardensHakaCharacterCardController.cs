@@ -109,10 +109,10 @@ namespace Handelabra.Sentinels.Engine.Controller.Haka
 					{
 						// Uses the incapacitated card itself as the new target, so it can then be
 						// hit by damage until the start of this player's next turn.
-						MakeTargetStatusEffect foofy = new MakeTargetStatusEffect(0, true);
-						foofy.CardsToMakeTargets.IsSpecificCard = Card;
-						foofy.UntilStartOfNextTurn(TurnTaker);
-						IEnumerator coroutine = AddStatusEffect(foofy, true);
+						MakeTargetStatusEffect makeTargetStatusEffect = new MakeTargetStatusEffect(0, true);
+						makeTargetStatusEffect.CardsToMakeTargets.IsSpecificCard = Card;
+						makeTargetStatusEffect.UntilStartOfNextTurn(TurnTaker);
+						IEnumerator coroutine = AddStatusEffect(makeTargetStatusEffect, true);
 
 						if (base.UseUnityCoroutines)
 						{
