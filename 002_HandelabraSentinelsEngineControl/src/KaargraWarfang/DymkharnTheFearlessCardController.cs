@@ -14,10 +14,10 @@ namespace Handelabra.Sentinels.Engine.Controller.KaargraWarfang
 
         public override void AddTriggers()
         {
-            Func<Card, bool> func = (Card c) => c.IsHero;
+            Func<Card, bool> heroCriteria = (Card c) => c.IsHero;
             // Hits the hero target with the highest HP for 3 lightning damage, with 2 as the
             // number of such attacks passed to the engine.
-            base.AddEndOfTurnTrigger(tt => tt == this.TurnTaker, (PhaseChangeAction p) => DealDamageToHighestHP(this.Card, 1, func, 3, DamageType.Lightning, false, false, null, 2), TriggerType.DealDamage);
+            base.AddEndOfTurnTrigger(tt => tt == this.TurnTaker, (PhaseChangeAction p) => DealDamageToHighestHP(this.Card, 1, heroCriteria, 3, DamageType.Lightning, false, false, null, 2), TriggerType.DealDamage);
             // Only damage actually dealt to this card triggers immunity. Fully prevented damage
             // does not.
             this.AddTrigger((DealDamageAction dd) => dd.DidDealDamage && dd.Target == this.Card, new Func<DealDamageAction, IEnumerator>(this.ImmuneTillEndOfTurnResponse), TriggerType.MakeImmuneToDamage, TriggerTiming.After);

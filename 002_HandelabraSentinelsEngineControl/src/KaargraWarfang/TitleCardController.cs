@@ -47,14 +47,14 @@ namespace Handelabra.Sentinels.Engine.Controller.KaargraWarfang
             if (storedResults.Count() > 1)
             {
                 List<SelectCardDecision> storedDecision = new List<SelectCardDecision>();
-                IEnumerator coroutine3 = SelectCard(base.FindCardController(theChosenOne).DecisionMaker, SelectionType.MoveCardBelowCard, storedResults, storedDecision, false);
+                IEnumerator selectCardCoroutine = SelectCard(base.FindCardController(theChosenOne).DecisionMaker, SelectionType.MoveCardBelowCard, storedResults, storedDecision, false);
                 if (base.UseUnityCoroutines)
                 {
-                    yield return base.GameController.StartCoroutine(coroutine3);
+                    yield return base.GameController.StartCoroutine(selectCardCoroutine);
                 }
                 else
                 {
-                    base.GameController.ExhaustCoroutine(coroutine3);
+                    base.GameController.ExhaustCoroutine(selectCardCoroutine);
                 }
                 Card actionChosen = GetSelectedCard(storedDecision);
                 if (actionChosen != null)

@@ -29,38 +29,38 @@ namespace Handelabra.Sentinels.Engine.Controller.KaargraWarfang
             };
             // Builds a status line listing each in-play responsible target with its kill count,
             // for example "X has destroyed 3 targets this turn."
-            Func<string> func = delegate ()
+            Func<string> specialString = delegate ()
             {
-                string text = "";
+                string resultString = "";
                 IEnumerable<DestroyCardJournalEntry> destroyCardEntriesThisTurn = this.GetTargetsDestroyedThisTurn();
-                IEnumerable<Card> enumerable = (from e in destroyCardEntriesThisTurn
+                IEnumerable<Card> responsibleTargets = (from e in destroyCardEntriesThisTurn
                                                 where e.CardSource != null && e.CardSource.ResponsibleTarget != null && e.CardSource.ResponsibleTarget.IsInPlayAndHasGameText
                                                 select e.CardSource.ResponsibleTarget).Distinct<Card>();
-                if (enumerable.Count<Card>() > 0)
+                if (responsibleTargets.Count<Card>() > 0)
                 {
-                    List<string> list = new List<string>();
-                    foreach (Card target in enumerable)
+                    List<string> targetDescriptions = new List<string>();
+                    foreach (Card target in responsibleTargets)
                     {
-                        int num = destroyCardEntriesThisTurn.Where(e => e.CardSource != null && e.CardSource.ResponsibleTarget == target).Count<DestroyCardJournalEntry>();
-                        list.Add(string.Concat(new object[]
+                        int destroyedCount = destroyCardEntriesThisTurn.Where(e => e.CardSource != null && e.CardSource.ResponsibleTarget == target).Count<DestroyCardJournalEntry>();
+                        targetDescriptions.Add(string.Concat(new object[]
                         {
                         target.Title,
                         " has destroyed ",
-                        num,
+                        destroyedCount,
                         " ",
-                        num.ToString_TargetOrTargets()
+                        destroyedCount.ToString_TargetOrTargets()
                         }));
                     }
-                    text = list.ToCommaList(true, false, null, null) + " this turn.";
+                    resultString = targetDescriptions.ToCommaList(true, false, null, null) + " this turn.";
                 }
                 else
                 {
-                    text = "No targets have destroyed any other targets yet this turn since this card entered play.";
+                    resultString = "No targets have destroyed any other targets yet this turn since this card entered play.";
                 }
-                return text;
+                return resultString;
             };
             // The status line is shown only while the title is unclaimed.
-            SpecialStringMaker.ShowSpecialString(func, null, null).Condition = (() => this.GetCardThisCardIsBelow() == null);
+            SpecialStringMaker.ShowSpecialString(specialString, null, null).Condition = (() => this.GetCardThisCardIsBelow() == null);
         }
 
         /// <summary>

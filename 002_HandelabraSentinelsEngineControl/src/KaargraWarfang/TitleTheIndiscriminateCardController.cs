@@ -17,13 +17,13 @@ namespace Handelabra.Sentinels.Engine.Controller.KaargraWarfang
                 // entries from this turn since this card last moved into the title deck play area.
                 if (dd.DamageSource.IsTarget)
                 {
-                    IEnumerable<DealDamageJournalEntry> entries1 = Journal.DealDamageEntriesThisTurn().Where((DealDamageJournalEntry e) => e.SourceCard != null && dd.DamageSource.IsCard && dd.DamageSource.IsSameCard(e.SourceCard) && (e.TargetCard.IsHero || e.TargetCard.IsVillain)).Where(Journal.SinceCardWasMoved<DealDamageJournalEntry>(Card, (MoveCardJournalEntry e) => e.ToLocation == TitleDeckPlayArea));
+                    IEnumerable<DealDamageJournalEntry> damageEntries = Journal.DealDamageEntriesThisTurn().Where((DealDamageJournalEntry e) => e.SourceCard != null && dd.DamageSource.IsCard && dd.DamageSource.IsSameCard(e.SourceCard) && (e.TargetCard.IsHero || e.TargetCard.IsVillain)).Where(Journal.SinceCardWasMoved<DealDamageJournalEntry>(Card, (MoveCardJournalEntry e) => e.ToLocation == TitleDeckPlayArea));
                     // The comparer merges entries that refer to the same target, so a repeat hit
                     // on one card counts once.
-                    var entries2 = entries1.Select(e => e.TargetCard).Distinct(comparer);
+                    var damagedTargets = damageEntries.Select(e => e.TargetCard).Distinct(comparer);
                     // The count must be strictly more than one for each side, so the source needs
                     // at least 2 distinct hero targets and 2 distinct villain targets.
-                    return entries2.Where(e => e.IsHero).Count() > 1 && entries2.Where(e => e.IsVillain).Count() > 1;
+                    return damagedTargets.Where(e => e.IsHero).Count() > 1 && damagedTargets.Where(e => e.IsVillain).Count() > 1;
                 }
                 return false;
             };
@@ -35,17 +35,17 @@ namespace Handelabra.Sentinels.Engine.Controller.KaargraWarfang
             Func<string> specialString = () =>
             {
                 string resultString = "";
-                var entries1 = Journal.DealDamageEntriesThisTurn().Where((DealDamageJournalEntry e) => e.TargetCard.IsHero || e.TargetCard.IsVillain).Where(Journal.SinceCardWasMoved<DealDamageJournalEntry>(Card, (MoveCardJournalEntry e) => e.ToLocation == TitleDeckPlayArea));
+                var damageEntries = Journal.DealDamageEntriesThisTurn().Where((DealDamageJournalEntry e) => e.TargetCard.IsHero || e.TargetCard.IsVillain).Where(Journal.SinceCardWasMoved<DealDamageJournalEntry>(Card, (MoveCardJournalEntry e) => e.ToLocation == TitleDeckPlayArea));
                 // Only sources still in play with game text are listed, so a destroyed source
                 // drops out of the display.
-                var sourceCards = entries1.Where(e => e.SourceCard != null && e.SourceCard.IsInPlayAndHasGameText).Select(e => e.SourceCard).Distinct(comparer);
+                var sourceCards = damageEntries.Where(e => e.SourceCard != null && e.SourceCard.IsInPlayAndHasGameText).Select(e => e.SourceCard).Distinct(comparer);
                 if (sourceCards.Count() > 0)
                 {
                     var sourceDescriptions = new List<string>();
                     foreach (Card source in sourceCards)
                     {
-                        int heroTargets = entries1.Where(e => e.SourceCard != null && e.SourceCard == source && e.TargetCard.IsHero).Select(e => e.TargetCard).Distinct(comparer).Count();
-                        int villainTargets = entries1.Where(e => e.SourceCard != null && e.SourceCard == source && e.TargetCard.IsVillain).Select(e => e.TargetCard).Distinct(comparer).Count();
+                        int heroTargets = damageEntries.Where(e => e.SourceCard != null && e.SourceCard == source && e.TargetCard.IsHero).Select(e => e.TargetCard).Distinct(comparer).Count();
+                        int villainTargets = damageEntries.Where(e => e.SourceCard != null && e.SourceCard == source && e.TargetCard.IsVillain).Select(e => e.TargetCard).Distinct(comparer).Count();
                         sourceDescriptions.Add(source.Title + " has dealt damage to " + heroTargets.ToString_NumberOrNo() + " hero " + heroTargets.ToString_TargetOrTargets() + " and " + villainTargets.ToString_NumberOrNo() + " villain " + villainTargets.ToString_TargetOrTargets());
                     }
                     resultString = sourceDescriptions.ToCommaList() + " this turn.";

@@ -23,9 +23,9 @@ namespace Handelabra.Sentinels.Engine.Controller.KaargraWarfang
                 {
                     // Counts damage this round against the same target (the comparer rules apply),
                     // since this card entered the title deck play area.
-                    var entries1 = Journal.DealDamageEntriesThisRound().Where((DealDamageJournalEntry e) => TargetEqualityComparer.AreCardsTheSameTarget(e.TargetCard, dd.Target)).Where(Journal.SinceCardWasMoved<DealDamageJournalEntry>(Card, (MoveCardJournalEntry e) => e.ToLocation == TitleDeckPlayArea));
-                    int sourceCardCount = entries1.Where(e => e.SourceCard != null).Select(e => e.SourceCard).Distinct().Count();
-                    int sourceTurnTakerCount = entries1.Where(e => e.SourceTurnTaker != null).Select(e => e.SourceTurnTaker).Distinct().Count();
+                    var damageEntries = Journal.DealDamageEntriesThisRound().Where((DealDamageJournalEntry e) => TargetEqualityComparer.AreCardsTheSameTarget(e.TargetCard, dd.Target)).Where(Journal.SinceCardWasMoved<DealDamageJournalEntry>(Card, (MoveCardJournalEntry e) => e.ToLocation == TitleDeckPlayArea));
+                    int sourceCardCount = damageEntries.Where(e => e.SourceCard != null).Select(e => e.SourceCard).Distinct().Count();
+                    int sourceTurnTakerCount = damageEntries.Where(e => e.SourceTurnTaker != null).Select(e => e.SourceTurnTaker).Distinct().Count();
                     // Source cards and source turn takers are summed. An entry with both counts
                     // once in each, so one card with an owning turn taker adds 2. For example,
                     // with H = 4, two such sources meet the threshold.
@@ -40,11 +40,11 @@ namespace Handelabra.Sentinels.Engine.Controller.KaargraWarfang
             };
             Func<string> specialString = () =>
             {
-                IEnumerable<DealDamageJournalEntry> entries1 = Journal.DealDamageEntriesThisRound();
-                entries1 = entries1.Where(Journal.SinceCardWasMoved<DealDamageJournalEntry>(Card, (MoveCardJournalEntry e) => e.ToLocation == TitleDeckPlayArea));
+                IEnumerable<DealDamageJournalEntry> damageEntries = Journal.DealDamageEntriesThisRound();
+                damageEntries = damageEntries.Where(Journal.SinceCardWasMoved<DealDamageJournalEntry>(Card, (MoveCardJournalEntry e) => e.ToLocation == TitleDeckPlayArea));
                 // The display counts only distinct source cards, not turn takers, so it can read
                 // lower than the total the criteria use.
-                var targetCards = entries1.Select(e => e.TargetCard).Distinct(comparer).ToList();
+                var targetCards = damageEntries.Select(e => e.TargetCard).Distinct(comparer).ToList();
 
                 string resultString = "";
                 if (targetCards.Count() > 0)
@@ -52,7 +52,7 @@ namespace Handelabra.Sentinels.Engine.Controller.KaargraWarfang
                     List<string> targetDescriptions = new List<string>();
                     foreach (Card target in targetCards)
                     {
-                        int sourceCount = entries1.Where(e => e.SourceCard != null && TargetEqualityComparer.AreCardsTheSameTarget(e.TargetCard, target)).Select(e => e.SourceCard).Distinct(comparer).Count();
+                        int sourceCount = damageEntries.Where(e => e.SourceCard != null && TargetEqualityComparer.AreCardsTheSameTarget(e.TargetCard, target)).Select(e => e.SourceCard).Distinct(comparer).Count();
                         targetDescriptions.Add($"{target.Title}: {sourceCount} {sourceCount.ToString_SingularOrPlural("source", "sources")}");
                     }
                     resultString = targetDescriptions.ToCommaList(useWordAnd: false);

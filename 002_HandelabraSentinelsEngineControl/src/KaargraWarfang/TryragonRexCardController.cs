@@ -21,15 +21,15 @@ namespace Handelabra.Sentinels.Engine.Controller.KaargraWarfang
 
 		private IEnumerator DealDamageToHighestResponse(PhaseChangeAction p)
 		{
-			List<DealDamageAction> list = new List<DealDamageAction>();
+			List<DealDamageAction> damageInstances = new List<DealDamageAction>();
 			// The target is left null; the highest-HP selection below fills it in, so each target
 			// chosen takes 1 fire, 1 cold and 1 toxic as separate instances.
-			list.Add(new DealDamageAction(GetCardSource(), new DamageSource(GameController, Card), null, 1, DamageType.Fire, false));
-			list.Add(new DealDamageAction(GetCardSource(), new DamageSource(GameController, Card), null, 1, DamageType.Cold, false));
-			list.Add(new DealDamageAction(GetCardSource(), new DamageSource(GameController, Card), null, 1, DamageType.Toxic, false));
+			damageInstances.Add(new DealDamageAction(GetCardSource(), new DamageSource(GameController, Card), null, 1, DamageType.Fire, false));
+			damageInstances.Add(new DealDamageAction(GetCardSource(), new DamageSource(GameController, Card), null, 1, DamageType.Cold, false));
+			damageInstances.Add(new DealDamageAction(GetCardSource(), new DamageSource(GameController, Card), null, 1, DamageType.Toxic, false));
             // Only hero cards are eligible, and it picks the single highest (1), up to H - 2
             // targets.
-            IEnumerator coroutine = DealMultipleInstancesOfDamageToHighestHP(list, (Card c) => c.IsHero, 1, H - 2);
+            IEnumerator coroutine = DealMultipleInstancesOfDamageToHighestHP(damageInstances, (Card c) => c.IsHero, 1, H - 2);
 			if (UseUnityCoroutines)
 			{
                 yield return GameController.StartCoroutine(coroutine);
