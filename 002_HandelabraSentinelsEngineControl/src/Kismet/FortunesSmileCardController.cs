@@ -20,19 +20,19 @@ namespace Handelabra.Sentinels.Engine.Controller.Kismet
 			//Kismet regains H HP.
             IEnumerator coroutine = GainHP(CharacterCard, H);
             //Kismet deals each hero target 1 psychic damage.
-            IEnumerator coroutine2 = DealDamage(CharacterCard, (Card c) => c.IsHero, 1, DamageType.Psychic);
+            IEnumerator damageCoroutine = DealDamage(CharacterCard, (Card c) => c.IsHero, 1, DamageType.Psychic);
             //Kismet plays the top card of its deck.
-            IEnumerator coroutine3 = PlayTopCardOfDeck(this.TurnTakerController);
+            IEnumerator playTopCardCoroutine = PlayTopCardOfDeck(this.TurnTakerController);
 			if (UseUnityCoroutines)
 			{
 				yield return GameController.StartCoroutine(coroutine);
-				yield return GameController.StartCoroutine(coroutine2);
-                yield return GameController.StartCoroutine(coroutine3);
+				yield return GameController.StartCoroutine(damageCoroutine);
+                yield return GameController.StartCoroutine(playTopCardCoroutine);
 				yield break;
 			}
 			GameController.ExhaustCoroutine(coroutine);
-			GameController.ExhaustCoroutine(coroutine2);
-            GameController.ExhaustCoroutine(coroutine3);
+			GameController.ExhaustCoroutine(damageCoroutine);
+            GameController.ExhaustCoroutine(playTopCardCoroutine);
 			yield break;
 		}
 	}

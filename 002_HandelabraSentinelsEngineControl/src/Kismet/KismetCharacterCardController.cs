@@ -147,8 +147,8 @@ namespace Handelabra.Sentinels.Engine.Controller.Kismet
 		//At the end of the villain turn, if this card is not flipped, reveal the top card of the villain deck.
 		private IEnumerator RevealCardResponse(PhaseChangeAction a)
 		{
-			List<Card> list = new List<Card>();
-			IEnumerator coroutine = RevealCards(this.TurnTaker.Deck, 1, list, false, RevealedCardDisplay.Message, null);
+			List<Card> revealedCards = new List<Card>();
+			IEnumerator coroutine = RevealCards(this.TurnTaker.Deck, 1, revealedCards, false, RevealedCardDisplay.Message, null);
 			if (UseUnityCoroutines)
 			{
 				yield return GameController.StartCoroutine(coroutine);
@@ -160,7 +160,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Kismet
 			}
             // Null when the deck was empty and nothing could be revealed; the cleanup below still
             // runs.
-            Card revealed = list.FirstOrDefault();
+            Card revealed = revealedCards.FirstOrDefault();
 			if (revealed != null)
 			{
 				if (revealed.IsLucky)
@@ -179,25 +179,25 @@ namespace Handelabra.Sentinels.Engine.Controller.Kismet
 				else
 				{
 					coroutine = base.MoveCard(revealed, this.TurnTaker.Deck, false, false, false, true, false, null, null, null, false, false, false);
-					IEnumerator coroutine3 = base.ShuffleDeck(DecisionMaker, TurnTaker);
+					IEnumerator shuffleCoroutine = base.ShuffleDeck(DecisionMaker, TurnTaker);
 					if (UseUnityCoroutines)
 					{
 						yield return GameController.StartCoroutine(coroutine);
-						yield return GameController.StartCoroutine(coroutine3);
+						yield return GameController.StartCoroutine(shuffleCoroutine);
 					}
 					else
 					{
 						GameController.ExhaustCoroutine(coroutine);
-						GameController.ExhaustCoroutine(coroutine3);
+						GameController.ExhaustCoroutine(shuffleCoroutine);
 						yield return null;
 					}
 				}
 			}
-			List<Location> list2 = new List<Location>();
-			list2.Add(this.TurnTaker.Revealed);
+			List<Location> revealedLocations = new List<Location>();
+			revealedLocations.Add(this.TurnTaker.Revealed);
 			// Returns anything still left in the revealed area to the deck so no card stays
 			// stranded there.
-			coroutine = base.CleanupCardsAtLocations(list2, this.TurnTaker.Deck, false, true, false, false, false, true);
+			coroutine = base.CleanupCardsAtLocations(revealedLocations, this.TurnTaker.Deck, false, true, false, false, false, true);
 			if (UseUnityCoroutines)
 			{
 				yield return GameController.StartCoroutine(coroutine);
@@ -229,15 +229,15 @@ namespace Handelabra.Sentinels.Engine.Controller.Kismet
             IEnumerator coroutine = base.GainHP(CharacterCard, () => FindCardsWhere((Card c) => c.IsInPlayAndHasGameText && c.IsLucky).Count());
             // X is read per target when the damage resolves; with the Talisman at 3 HP this deals
             // 9 - 3 = 6.
-            IEnumerator coroutine2 = base.DealDamageToHighestHP(CharacterCard, 1, (Card c) => c.IsHero, (Card c) => 9 - this.Talisman.Card.HitPoints.Value, DamageType.Psychic);
+            IEnumerator damageCoroutine = base.DealDamageToHighestHP(CharacterCard, 1, (Card c) => c.IsHero, (Card c) => 9 - this.Talisman.Card.HitPoints.Value, DamageType.Psychic);
 			if (UseUnityCoroutines)
 			{
 				yield return GameController.StartCoroutine(coroutine);
-				yield return GameController.StartCoroutine(coroutine2);
+				yield return GameController.StartCoroutine(damageCoroutine);
 				yield break;
 			}
 			GameController.ExhaustCoroutine(coroutine);
-			GameController.ExhaustCoroutine(coroutine2);
+			GameController.ExhaustCoroutine(damageCoroutine);
 			yield break;
 		}
 
@@ -258,10 +258,10 @@ namespace Handelabra.Sentinels.Engine.Controller.Kismet
 			// when the Talisman cannot deal damage.
 			if (AskIfCardCanDealDamage(Talisman.Card))
 			{
-				List<Card> list = new List<Card>();
+				List<Card> storedCharacter = new List<Card>();
 				// The hero whose turn it is chooses which of their character cards takes the
 				// damage; the list stays empty if none is found.
-				IEnumerator coroutine = FindCharacterCardToTakeDamage(phaseChange.ToPhase.TurnTaker, list, Talisman.Card, H, DamageType.Fire);
+				IEnumerator coroutine = FindCharacterCardToTakeDamage(phaseChange.ToPhase.TurnTaker, storedCharacter, Talisman.Card, H, DamageType.Fire);
 				if (UseUnityCoroutines)
 				{
 					yield return GameController.StartCoroutine(coroutine);
@@ -271,10 +271,10 @@ namespace Handelabra.Sentinels.Engine.Controller.Kismet
 					GameController.ExhaustCoroutine(coroutine);
 					yield return null;
 				}
-                Card c2 = list.FirstOrDefault();
-				if (c2 != null)
+                Card characterToDamage = storedCharacter.FirstOrDefault();
+				if (characterToDamage != null)
 				{
-					coroutine = DealDamage(Talisman.Card, c2, H, DamageType.Fire);
+					coroutine = DealDamage(Talisman.Card, characterToDamage, H, DamageType.Fire);
 					if (UseUnityCoroutines)
 					{
 						yield return GameController.StartCoroutine(coroutine);

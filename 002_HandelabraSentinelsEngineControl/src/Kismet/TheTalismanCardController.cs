@@ -58,53 +58,53 @@ namespace Handelabra.Sentinels.Engine.Controller.Kismet
             IEnumerator coroutine = base.AfterFlipCardImmediateResponse();
 			// Each flip resets maximum HP to 7 and, with the true argument, restores HP, so the
 			// card does not start the new side at 0.
-			IEnumerator coroutine2 = base.ChangeMaximumHP(Card, 7, true);
+			IEnumerator changeMaxHPCoroutine = base.ChangeMaximumHP(Card, 7, true);
 			if (UseUnityCoroutines)
 			{
 				yield return GameController.StartCoroutine(coroutine);
-				yield return GameController.StartCoroutine(coroutine2);
+				yield return GameController.StartCoroutine(changeMaxHPCoroutine);
 			}
 			else
 			{
 				GameController.ExhaustCoroutine(coroutine);
-				GameController.ExhaustCoroutine(coroutine2);
+				GameController.ExhaustCoroutine(changeMaxHPCoroutine);
 				yield return null;
 			}
 			//When flipped, place this card in the villain play area, or in the play area of the hero character with highest HP.
 			if (!Card.IsFlipped)
 			{
-				IEnumerator coroutine3 = base.MoveCard(Card, this.TurnTaker.PlayArea, false, false, false, false, false, null, null, null, false, false, false);
+				IEnumerator moveCoroutine = base.MoveCard(Card, this.TurnTaker.PlayArea, false, false, false, false, false, null, null, null, false, false, false);
 				if (UseUnityCoroutines)
 				{
-					yield return GameController.StartCoroutine(coroutine3);
+					yield return GameController.StartCoroutine(moveCoroutine);
 					yield break;
 				}
-				GameController.ExhaustCoroutine(coroutine3);
+				GameController.ExhaustCoroutine(moveCoroutine);
 			}
 			else
 			{
-				List<Card> list = new List<Card>();
-				IEnumerator coroutine4 = FindTargetWithHighestHitPoints(1, (Card c) => c.IsHeroCharacterCard, list, null);
+				List<Card> storedHighest = new List<Card>();
+				IEnumerator findHighestCoroutine = FindTargetWithHighestHitPoints(1, (Card c) => c.IsHeroCharacterCard, storedHighest, null);
 				if (UseUnityCoroutines)
 				{
-					yield return GameController.StartCoroutine(coroutine4);
+					yield return GameController.StartCoroutine(findHighestCoroutine);
 				}
 				else
 				{
-					GameController.ExhaustCoroutine(coroutine4);
+					GameController.ExhaustCoroutine(findHighestCoroutine);
 					yield return null;
 				}
-                Card c2 = list.FirstOrDefault();
+                Card highestHero = storedHighest.FirstOrDefault();
 				// If no hero character can be found the Talisman stays where it is.
-				if (c2 != null)
+				if (highestHero != null)
 				{
-					IEnumerator coroutine5 = MoveCard(Card, c2.Owner.PlayArea, false, false, false, false, true, null, null, null, false, false, false);
+					IEnumerator moveCoroutine = MoveCard(Card, highestHero.Owner.PlayArea, false, false, false, false, true, null, null, null, false, false, false);
 					if (UseUnityCoroutines)
 					{
-						yield return GameController.StartCoroutine(coroutine5);
+						yield return GameController.StartCoroutine(moveCoroutine);
 						yield break;
 					}
-					GameController.ExhaustCoroutine(coroutine5);
+					GameController.ExhaustCoroutine(moveCoroutine);
 				}
 			}
 			yield break;
