@@ -22,10 +22,10 @@ namespace Handelabra.Sentinels.Engine.Controller.Knyfe
         /// </summary>
         public override IEnumerator UsePower(int index = 0)
         {
-            List<DealDamageAction> list = new List<DealDamageAction>();
-            list.Add(new DealDamageAction(GetCardSource(), new DamageSource(GameController, base.CharacterCard), null, 1, DamageType.Melee));
-            list.Add(new DealDamageAction(GetCardSource(), new DamageSource(GameController, base.CharacterCard), null, 1, DamageType.Energy));
-            IEnumerator coroutine = SelectTargetsAndDealMultipleInstancesOfDamage(list, null, null, new int?(1), new int?(1), false, null);
+            List<DealDamageAction> damageInstances = new List<DealDamageAction>();
+            damageInstances.Add(new DealDamageAction(GetCardSource(), new DamageSource(GameController, base.CharacterCard), null, 1, DamageType.Melee));
+            damageInstances.Add(new DealDamageAction(GetCardSource(), new DamageSource(GameController, base.CharacterCard), null, 1, DamageType.Energy));
+            IEnumerator coroutine = SelectTargetsAndDealMultipleInstancesOfDamage(damageInstances, null, null, new int?(1), new int?(1), false, null);
             if (base.UseUnityCoroutines)
             {
                 yield return base.GameController.StartCoroutine(coroutine);
