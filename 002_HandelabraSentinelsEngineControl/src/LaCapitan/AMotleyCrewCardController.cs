@@ -14,17 +14,17 @@ namespace Handelabra.Sentinels.Engine.Controller.LaCapitan
             // Reveals the trash and puts up to H - 2 crew cards into play (2 with 4 heroes); the
             // rest go back. Then the top card of the villain deck is played.
             var coroutine = this.RevealCards_PutSomeIntoPlay_ReturnNonMatchingCards(base.TurnTaker.Trash, new LinqCardCriteria((Card c) => c.IsCrew, "crew"), new int?(this.H - 2), null, true);
-            var coroutine2 = this.PlayTopCardOfDeck(base.TurnTakerController);
+            var playTopCardCoroutine = this.PlayTopCardOfDeck(base.TurnTakerController);
 
             if (base.UseUnityCoroutines)
             {
                 yield return base.GameController.StartCoroutine(coroutine);
-                yield return base.GameController.StartCoroutine(coroutine2);
+                yield return base.GameController.StartCoroutine(playTopCardCoroutine);
             }
             else
             {
                 base.GameController.ExhaustCoroutine(coroutine);
-                base.GameController.ExhaustCoroutine(coroutine2);
+                base.GameController.ExhaustCoroutine(playTopCardCoroutine);
                 yield return null;
             }
             yield break;

@@ -27,16 +27,16 @@ namespace Handelabra.Sentinels.Engine.Controller.LaCapitan
 			};
 			IEnumerator coroutine = base.DealDamageToHighestHP(base.CharacterCard, 1, (Card c) => c.IsHero, deal1PlusNumCrewDamage, DamageType.Lightning, false, false, null, null, null, null, false);
 			// Then plays the hideout card from the trash if it is there.
-			IEnumerator coroutine2 = base.PlayCardFromLocation(base.TurnTakerController.TurnTaker.Trash, "LaParadojaMagnifica", true, null, false, true, true);
+			IEnumerator playParadojaCoroutine = base.PlayCardFromLocation(base.TurnTakerController.TurnTaker.Trash, "LaParadojaMagnifica", true, null, false, true, true);
 			if (base.UseUnityCoroutines)
             {
 				yield return base.GameController.StartCoroutine(coroutine);
-				yield return base.GameController.StartCoroutine(coroutine2);
+				yield return base.GameController.StartCoroutine(playParadojaCoroutine);
 			}
             else
             {
 				base.GameController.ExhaustCoroutine(coroutine);
-				base.GameController.ExhaustCoroutine(coroutine2);
+				base.GameController.ExhaustCoroutine(playParadojaCoroutine);
 				yield return null;
 			}
 			yield break;

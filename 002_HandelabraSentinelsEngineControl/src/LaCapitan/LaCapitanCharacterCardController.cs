@@ -152,16 +152,16 @@ namespace Handelabra.Sentinels.Engine.Controller.LaCapitan
 					}
 
 					coroutine = this.SendMessage("The crew card with the highest HP in the villain trash is moved into play...");
-					var coroutine2 = this.PlayCard(topCrew, true);
+					var playCrewCoroutine = this.PlayCard(topCrew, true);
 					if (base.UseUnityCoroutines)
 					{
 						yield return base.GameController.StartCoroutine(coroutine);
-						yield return base.GameController.StartCoroutine(coroutine2);
+						yield return base.GameController.StartCoroutine(playCrewCoroutine);
 					}
 					else
 					{
 						base.GameController.ExhaustCoroutine(coroutine);
-						base.GameController.ExhaustCoroutine(coroutine2);
+						base.GameController.ExhaustCoroutine(playCrewCoroutine);
 						yield return null;
 					}
 				}

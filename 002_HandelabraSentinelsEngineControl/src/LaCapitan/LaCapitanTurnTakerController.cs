@@ -17,8 +17,8 @@ namespace Handelabra.Sentinels.Engine.Controller.LaCapitan
             // Challenge mode opens with H crew cards in play; with 4 heroes that is 4 crew.
             if (base.TurnTaker.IsChallenge)
             {
-                var c = base.PutCardsIntoPlay_ShuffleDeck(new LinqCardCriteria(card => card.IsCrew, null as Func<string>), this.H);
-                if (base.UseUnityCoroutines) { yield return this.GameController.StartCoroutine(c); } else { base.GameController.ExhaustCoroutine(c); yield return null; }
+                var putCrewIntoPlay = base.PutCardsIntoPlay_ShuffleDeck(new LinqCardCriteria(card => card.IsCrew, null as Func<string>), this.H);
+                if (base.UseUnityCoroutines) { yield return this.GameController.StartCoroutine(putCrewIntoPlay); } else { base.GameController.ExhaustCoroutine(putCrewIntoPlay); yield return null; }
             }
 
             yield break;
