@@ -98,9 +98,9 @@ namespace Handelabra.Sentinels.Engine.Controller.LaCapitanTeam
             {
                 yield break;
             }
-            var temp = new List<Card>();
-            temp.Add(cardToSteal);
-            bmc.RemoveCardsFromMove(temp);
+            var stolenCards = new List<Card>();
+            stolenCards.Add(cardToSteal);
+            bmc.RemoveCardsFromMove(stolenCards);
             var mess = this.SendMessage(this.Card.Title + " stole the first discarded card!", Priority.Medium);
             if (this.UseUnityCoroutines)
             {

@@ -142,11 +142,11 @@ namespace Handelabra.Sentinels.Engine.Controller.LaCapitanTeam
 				List<Function> functions = new List<Function>();
 				// The discard option is offered only when the hero has cards in hand, leaving
 				// destruction as the only choice otherwise.
-				Function f1 = new Function(hero, "Discard two cards", SelectionType.DiscardCard, () => SelectAndDiscardCards(hero, new int?(2), false, null, null, false, null, null, null, SelectionType.DiscardCard, null), hero.HasCardsInHand, null);
-				functions.Add(f1);
+				Function discardOption = new Function(hero, "Discard two cards", SelectionType.DiscardCard, () => SelectAndDiscardCards(hero, new int?(2), false, null, null, false, null, null, null, SelectionType.DiscardCard, null), hero.HasCardsInHand, null);
+				functions.Add(discardOption);
 
-				Function f2 = new Function(hero, string.Format("Destroy {0}", ongoing.SelectedCard.Title), SelectionType.DestroyCard, () => DestroyCard(ongoing.SelectedCard, false, null, null, null, null, null, null), null, null);
-				functions.Add(f2);
+				Function destroyOption = new Function(hero, string.Format("Destroy {0}", ongoing.SelectedCard.Title), SelectionType.DestroyCard, () => DestroyCard(ongoing.SelectedCard, false, null, null, null, null, null, null), null, null);
+				functions.Add(destroyOption);
             
 				if (functions.Count<Function>() > 0) {
 					// The owning hero chooses between the two options.
