@@ -28,20 +28,20 @@ namespace Handelabra.Sentinels.Engine.Controller.OmnitronIV
             // heals drones 1 HP.
             var gainHPTrigger = AddTrigger<DestroyCardAction>(d => d.WasCardDestroyed && (IsEquipment(d.CardToDestroy.Card) || d.CardToDestroy.Card.IsComponent) && d.CardSource != null && d.CardSource.CardController == this, d => GainHP(DecisionMaker, (Card c) => c.IsDrone, 1), TriggerType.GainHP, TriggerTiming.After, ActionDescription.Unspecified, false, true, null, false, null, null);
             List<DestroyCardAction> destroyResults = new List<DestroyCardAction>();
-            List<DestroyCardAction> destroyResults2 = new List<DestroyCardAction>();
+            List<DestroyCardAction> componentDestroyResults = new List<DestroyCardAction>();
             // Creating the coroutines runs nothing. The equipment selection finishes before the
             // component selection starts.
             IEnumerator coroutine = SelectAndDestroyCard(DecisionMaker, new LinqCardCriteria((Card c) => IsEquipment(c), "equipment", true, false, null, null), false, destroyResults);
-            IEnumerator coroutine2 = SelectAndDestroyCard(DecisionMaker, new LinqCardCriteria((Card c) => c.IsComponent, "component", true, false, null, null), false, destroyResults2);
+            IEnumerator destroyComponentCoroutine = SelectAndDestroyCard(DecisionMaker, new LinqCardCriteria((Card c) => c.IsComponent, "component", true, false, null, null), false, componentDestroyResults);
             if (UseUnityCoroutines)
             {
                 yield return this.GameController.StartCoroutine(coroutine);
-                yield return this.GameController.StartCoroutine(coroutine2);
+                yield return this.GameController.StartCoroutine(destroyComponentCoroutine);
             }
             else
             {
                 this.GameController.ExhaustCoroutine(coroutine);
-                this.GameController.ExhaustCoroutine(coroutine2);
+                this.GameController.ExhaustCoroutine(destroyComponentCoroutine);
                 yield return null;
             }
             // Removing the trigger stops later destructions by this card from healing drones.

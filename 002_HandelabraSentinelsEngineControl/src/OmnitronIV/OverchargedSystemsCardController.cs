@@ -75,9 +75,9 @@ namespace Handelabra.Sentinels.Engine.Controller.OmnitronIV
             // A villain flip can bring new triggers, so the search runs again afterwards.
             AddTrigger<FlipCardAction>(whereAfter, (FlipCardAction f) => ApplyChangesResponse(f), TriggerType.ChangeTriggerCriteria, TriggerTiming.After, ActionDescription.Unspecified, false, true, null, false, null, null);
 
-            Func<PlayCardAction, bool> whereAfter2 = (PlayCardAction p) => true;
+            Func<PlayCardAction, bool> whereAfterPlay = (PlayCardAction p) => true;
             // Any played card can add triggers, so the search repeats after every play.
-            AddTrigger<PlayCardAction>(whereAfter2, (PlayCardAction p) => ApplyChangesResponse(p), TriggerType.ChangeTriggerCriteria, TriggerTiming.After, ActionDescription.Unspecified, false, true, null, false, null, null);
+            AddTrigger<PlayCardAction>(whereAfterPlay, (PlayCardAction p) => ApplyChangesResponse(p), TriggerType.ChangeTriggerCriteria, TriggerTiming.After, ActionDescription.Unspecified, false, true, null, false, null, null);
 
             // The changes are undone before this card leaves play.
             AddBeforeLeavesPlayActions(action => RestoreTriggersOnDestroy(action));

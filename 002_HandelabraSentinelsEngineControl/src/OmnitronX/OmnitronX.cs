@@ -505,8 +505,8 @@ namespace Handelabra.Sentinels.Engine.Controller.OmnitronX
             // Each component that was actually destroyed adds 2 damage, e.g. three destroyed
             // components give 6. Entries with no card or a blocked destruction add nothing, so
             // with none destroyed the amount is 0.
-            int num = storedResults.Where(d => d.CardToDestroy != null && d.WasCardDestroyed).Count() * 2;
-            IEnumerator damageCoroutine = SelectTargetAndDealDamage(CharacterCard, num, DamageType.Energy);
+            int damageAmount = storedResults.Where(d => d.CardToDestroy != null && d.WasCardDestroyed).Count() * 2;
+            IEnumerator damageCoroutine = SelectTargetAndDealDamage(CharacterCard, damageAmount, DamageType.Energy);
             if (UseUnityCoroutines)
             {
                 yield return GameController.StartCoroutine(damageCoroutine);
@@ -602,11 +602,11 @@ namespace Handelabra.Sentinels.Engine.Controller.OmnitronX
             // This is the count of equipment actually destroyed, so destroying four gives 4
             // lightning damage to each non-hero target. Destruction that was prevented does not
             // count.
-            int? num = storedResults.Where(d => d.CardToDestroy != null && d.WasCardDestroyed).Count();
+            int? destroyedCount = storedResults.Where(d => d.CardToDestroy != null && d.WasCardDestroyed).Count();
 
             // The amount is read through the closure when damage is dealt, so it uses the count
             // taken after the destruction step has finished.
-            IEnumerator damageCoroutine = DealDamage(CharacterCard, (Card c) => !c.IsHero, (Card c) => num, DamageType.Lightning);
+            IEnumerator damageCoroutine = DealDamage(CharacterCard, (Card c) => !c.IsHero, (Card c) => destroyedCount, DamageType.Lightning);
             if (UseUnityCoroutines)
             {
                 yield return GameController.StartCoroutine(damageCoroutine);
