@@ -73,12 +73,12 @@ namespace Handelabra.Sentinels.Engine.Controller.Ra
 
                         // Nothing is dealt and the card stays in play when no living,
                         // non-incapacitated hero was selected.
-                        SelectCardDecision d = storedResults.FirstOrDefault();
+                        SelectCardDecision decision = storedResults.FirstOrDefault();
 
-                        if (d != null && d.SelectedCard != null)
+                        if (decision != null && decision.SelectedCard != null)
                         {
                             // The chosen hero, not this card, is the source of the 10 fire damage.
-                            coroutine = this.SelectTargetAndDealDamage(d.SelectedCard, 10, DamageType.Fire, false, true, null, null, null, false, false, null, null, false, null, null);
+                            coroutine = this.SelectTargetAndDealDamage(decision.SelectedCard, 10, DamageType.Fire, false, true, null, null, null, false, false, null, null, false, null, null);
 
                             if (base.UseUnityCoroutines)
                             {
