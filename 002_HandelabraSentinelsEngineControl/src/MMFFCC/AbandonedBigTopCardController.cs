@@ -47,13 +47,13 @@ namespace Handelabra.Sentinels.Engine.Controller.MMFFCC
         {
 			// Counted again at trigger time rather than cached, so cards entering or leaving play
 			// this turn are reflected.
-			int num = this.FindCardsWhere(c => c.IsAttraction && c.IsInPlayAndHasGameText).Count();
+			int attractionCount = this.FindCardsWhere(c => c.IsAttraction && c.IsInPlayAndHasGameText).Count();
 			int activeHeroes = this.FindCardsWhere(c => c.IsCharacter && c.IsActive).Count();
 
-			Log.Debug("There are " + num + " attractions in play, and " + activeHeroes + " active characters.");
+			Log.Debug("There are " + attractionCount + " attractions in play, and " + activeHeroes + " active characters.");
             // Strictly fewer: with 2 attractions and 3 active characters one card is played; with
             // 3 and 3 nothing happens.
-            if (num < activeHeroes) {
+            if (attractionCount < activeHeroes) {
                 IEnumerator coroutine = base.PlayTopCardOfDeck(base.TurnTakerController, false, 1, false, null, null, null, false, null, false, false, true);
                 if (base.UseUnityCoroutines)
                 {

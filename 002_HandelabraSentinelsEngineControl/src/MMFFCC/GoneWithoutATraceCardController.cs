@@ -73,24 +73,24 @@ namespace Handelabra.Sentinels.Engine.Controller.MMFFCC
 						{
 							// The destruction is cancelled before the move, so the card goes out
 							// of the game instead of to a trash.
-							IEnumerator coroutine1 = base.CancelAction(storedResultsDamage.FirstOrDefault<DealDamageAction>(), false, true);
+							IEnumerator cancelCoroutine = base.CancelAction(storedResultsDamage.FirstOrDefault<DealDamageAction>(), false, true);
 
-							IEnumerator coroutine2 = base.MoveCard(destroyedTarget.Card, destroyedTarget.TurnTaker.OutOfGame, false, false, false, true, false, null, null, null, false, false, false);
+							IEnumerator moveOutOfGameCoroutine = base.MoveCard(destroyedTarget.Card, destroyedTarget.TurnTaker.OutOfGame, false, false, false, true, false, null, null, null, false, false, false);
 
-							IEnumerator coroutine3 = base.SendMessage(Card.Title + " removes " + destroyedTarget.Card.Title + " from the game!", Priority.Medium, new Card[] { destroyedTarget.Card }, true);
+							IEnumerator messageCoroutine = base.SendMessage(Card.Title + " removes " + destroyedTarget.Card.Title + " from the game!", Priority.Medium, new Card[] { destroyedTarget.Card }, true);
 
 
 							if (base.UseUnityCoroutines)
 							{
-								yield return base.GameController.StartCoroutine(coroutine1);
-								yield return base.GameController.StartCoroutine(coroutine2);
-								yield return base.GameController.StartCoroutine(coroutine3);
+								yield return base.GameController.StartCoroutine(cancelCoroutine);
+								yield return base.GameController.StartCoroutine(moveOutOfGameCoroutine);
+								yield return base.GameController.StartCoroutine(messageCoroutine);
 							}
 							else
 							{
-								base.GameController.ExhaustCoroutine(coroutine1);
-								base.GameController.ExhaustCoroutine(coroutine2);
-								base.GameController.ExhaustCoroutine(coroutine3);
+								base.GameController.ExhaustCoroutine(cancelCoroutine);
+								base.GameController.ExhaustCoroutine(moveOutOfGameCoroutine);
+								base.GameController.ExhaustCoroutine(messageCoroutine);
 
 								yield return null;
 							}

@@ -24,7 +24,7 @@ namespace Handelabra.Sentinels.Engine.Controller.MMFFCC
             List<MoveCardAction> storedResults = new List<MoveCardAction>();
             // Cards are revealed until an Attraction appears. That card is put into play and the
             // other revealed cards are discarded.
-            IEnumerator x = RevealCard_PlayItOrDiscardIt(
+            IEnumerator coroutine = RevealCard_PlayItOrDiscardIt(
                 storedResults: storedResults,
                 deck: TurnTaker.Deck,
                 autoPlayCriteria: new LinqCardCriteria((Card c) => c.IsAttraction, "attraction"),
@@ -33,11 +33,11 @@ namespace Handelabra.Sentinels.Engine.Controller.MMFFCC
 
             if (UseUnityCoroutines)
             {
-                yield return GameController.StartCoroutine(x);
+                yield return GameController.StartCoroutine(coroutine);
             }
             else
             {
-                GameController.ExhaustCoroutine(x);
+                GameController.ExhaustCoroutine(coroutine);
                 yield return null;
             }
 
@@ -45,7 +45,7 @@ namespace Handelabra.Sentinels.Engine.Controller.MMFFCC
             if (storedResults.Count > 0 && storedResults.First().IsDiscard)
             {
                 // ... targets deal themselves 1 psychic damage
-                x = DealDamageToSelf(
+                coroutine = DealDamageToSelf(
                     (Card c) => c.IsTarget,
                     1,
                     DamageType.Psychic
@@ -53,11 +53,11 @@ namespace Handelabra.Sentinels.Engine.Controller.MMFFCC
 
                 if (UseUnityCoroutines)
                 {
-                    yield return GameController.StartCoroutine(x);
+                    yield return GameController.StartCoroutine(coroutine);
                 }
                 else
                 {
-                    GameController.ExhaustCoroutine(x);
+                    GameController.ExhaustCoroutine(coroutine);
                     yield return null;
                 }
             }

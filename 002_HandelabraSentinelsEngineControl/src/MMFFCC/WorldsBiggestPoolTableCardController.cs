@@ -26,7 +26,7 @@ namespace Handelabra.Sentinels.Engine.Controller.MMFFCC
             // In the no-Unity path both coroutines are built before either runs. The villain
             // target with the highest HP is therefore chosen only after the hero damage has
             // resolved.
-            IEnumerator deal1 = DealDamageToHighestHP(
+            IEnumerator heroDamageCoroutine = DealDamageToHighestHP(
                 source: Card,
                 ranking: 1,
                 targetCriteria: (Card c) => c.IsHero,
@@ -39,7 +39,7 @@ namespace Handelabra.Sentinels.Engine.Controller.MMFFCC
                 addStatusEffect: null,
                 damageSourceInfo: null
             );
-            IEnumerator deal2 = DealDamageToHighestHP(
+            IEnumerator villainDamageCoroutine = DealDamageToHighestHP(
                 source: Card,
                 ranking: 1,
                 targetCriteria: (Card c) => c.IsVillain,
@@ -54,13 +54,13 @@ namespace Handelabra.Sentinels.Engine.Controller.MMFFCC
             );
             if(UseUnityCoroutines)
             {
-                yield return GameController.StartCoroutine(deal1);
-                yield return GameController.StartCoroutine(deal2);
+                yield return GameController.StartCoroutine(heroDamageCoroutine);
+                yield return GameController.StartCoroutine(villainDamageCoroutine);
             }
             else
             {
-                GameController.ExhaustCoroutine(deal1);
-                GameController.ExhaustCoroutine(deal2);
+                GameController.ExhaustCoroutine(heroDamageCoroutine);
+                GameController.ExhaustCoroutine(villainDamageCoroutine);
                 yield return null;
             }
             yield break;

@@ -27,7 +27,7 @@ namespace Handelabra.Sentinels.Engine.Controller.MMFFCC
 
             List<DealDamageAction> storedDamage = new List<DealDamageAction>();
 
-            IEnumerator d = DealDamageToSelf(
+            IEnumerator coroutine = DealDamageToSelf(
                 (Card c) => c.IsCharacter,
                 attractionCount,
                 DamageType.Psychic,
@@ -36,29 +36,29 @@ namespace Handelabra.Sentinels.Engine.Controller.MMFFCC
             );
             if (UseUnityCoroutines)
             {
-                yield return GameController.StartCoroutine(d);
+                yield return GameController.StartCoroutine(coroutine);
             }
             else
             {
-                GameController.ExhaustCoroutine(d);
+                GameController.ExhaustCoroutine(coroutine);
                 yield return null;
             }
 
             // If fewer than 5 targets take damage this way, destroy this card.
             if (storedDamage.Where((DealDamageAction dd) => dd.DidDealDamage && dd.Target != null).Select((DealDamageAction dd) => dd.Target).Distinct().Count() < 5)
             {
-                d = DestroyCard(
+                coroutine = DestroyCard(
                     Card, 
                     false, 
                     overrideOutput: $"Fewer than 5 targets took damage from {Card.Title}, so it is destroyed!"
                 );
                 if (UseUnityCoroutines)
                 {
-                    yield return GameController.StartCoroutine(d);
+                    yield return GameController.StartCoroutine(coroutine);
                 }
                 else
                 {
-                    GameController.ExhaustCoroutine(d);
+                    GameController.ExhaustCoroutine(coroutine);
                     yield return null;
                 }
             }
