@@ -20,12 +20,12 @@ namespace Handelabra.Sentinels.Engine.Controller.MissInformation
             // own non-character cards.
             Func<HeroTurnTakerController, IEnumerable<Function>> optionsToSelect = delegate(HeroTurnTakerController httc)
             {
-                Function[] array = new Function[2];
-                Function displayText4 = new Function(httc, "Discard all your cards", SelectionType.DiscardHand, () => DiscardHand(httc));
-                array[0] = displayText4;
-                Function displayText5 = new Function(httc, "Destroy all your cards", SelectionType.DestroyCard, () => DestroyCards(httc, (Card c) => c.Owner == httc.TurnTaker && !c.IsCharacter));
-                array[1] = displayText5;
-                return array;
+                Function[] options = new Function[2];
+                Function discardHandOption = new Function(httc, "Discard all your cards", SelectionType.DiscardHand, () => DiscardHand(httc));
+                options[0] = discardHandOption;
+                Function destroyCardsOption = new Function(httc, "Destroy all your cards", SelectionType.DestroyCard, () => DestroyCards(httc, (Card c) => c.Owner == httc.TurnTaker && !c.IsCharacter));
+                options[1] = destroyCardsOption;
+                return options;
             };
             // Incapacitated or out-of-game players are never asked to choose.
             Func<HeroTurnTakerController, bool> criteria = (HeroTurnTakerController h) => !h.IsIncapacitatedOrOutOfGame;

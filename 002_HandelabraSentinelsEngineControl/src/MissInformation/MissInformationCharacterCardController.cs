@@ -118,14 +118,14 @@ namespace Handelabra.Sentinels.Engine.Controller.MissInformation
             }
             else
             {
-                IEnumerator coroutine2 = this.SendMessage("There are no diversion cards in play, so no hero ongoing or equipment cards will be destroyed.", Priority.Low, null, true);
+                IEnumerator messageCoroutine = this.SendMessage("There are no diversion cards in play, so no hero ongoing or equipment cards will be destroyed.", Priority.Low, null, true);
                 if (base.UseUnityCoroutines)
                 {
-                    yield return base.GameController.StartCoroutine(coroutine2);
+                    yield return base.GameController.StartCoroutine(messageCoroutine);
                 }
                 else
                 {
-                    base.GameController.ExhaustCoroutine(coroutine2);
+                    base.GameController.ExhaustCoroutine(messageCoroutine);
                 }
             }
             yield break;

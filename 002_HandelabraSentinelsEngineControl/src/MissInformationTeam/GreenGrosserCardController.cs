@@ -51,10 +51,10 @@ namespace Handelabra.Sentinels.Engine.Controller.MissInformationTeam
                     {
                         List<SelectCardDecision> storedSelection = new List<SelectCardDecision>();
                         yield return base.GameController.StartCoroutine(SelectCard(FindHeroTurnTakerController(storedResults.FirstOrDefault().ToHero()), SelectionType.CharacterCard, storedResults.FirstOrDefault().CharacterCards, storedSelection));
-                        SelectCardDecision b = storedSelection.FirstOrDefault();
-                        if (b != null)
+                        SelectCardDecision selection = storedSelection.FirstOrDefault();
+                        if (selection != null)
                         {
-                            targetCard = b.SelectedCard;
+                            targetCard = selection.SelectedCard;
                         }
                     }
                     else
