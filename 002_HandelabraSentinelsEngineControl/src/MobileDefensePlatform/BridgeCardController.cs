@@ -46,8 +46,8 @@ namespace Handelabra.Sentinels.Engine.Controller.MobileDefensePlatform
             // targets deal 1 more damage.
             Func<DealDamageAction, bool> criteria = (DealDamageAction dd) => dd.Target.IsEnvironment;
             this.AddIncreaseDamageTrigger(criteria, 1);
-            Func<DealDamageAction, bool> criteria2 = (DealDamageAction dd) => dd.DamageSource.IsTarget && dd.DamageSource.IsEnvironmentCard;
-            this.AddIncreaseDamageTrigger(criteria2, 1);
+            Func<DealDamageAction, bool> environmentSourceCriteria = (DealDamageAction dd) => dd.DamageSource.IsTarget && dd.DamageSource.IsEnvironmentCard;
+            this.AddIncreaseDamageTrigger(environmentSourceCriteria, 1);
         }
 
         #endregion Public Methods	
