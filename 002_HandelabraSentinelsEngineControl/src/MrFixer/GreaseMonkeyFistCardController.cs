@@ -16,7 +16,7 @@ namespace Handelabra.Sentinels.Engine.Controller.MrFixer
         public override void AddTriggers()
         {
             // The damage type of each hit from the hero is chosen as the damage is dealt.
-            AddTrigger((ChangeDamageTypeTrigger)new ChangeDamageTypeTrigger(GameController, (DealDamageAction dd) => dd.DamageSource.IsSameCard(CharacterCard), SelectDamageTypeForDealDamageAction, new TriggerType[1]
+            AddTrigger(new ChangeDamageTypeTrigger(GameController, (DealDamageAction dd) => dd.DamageSource.IsSameCard(CharacterCard), SelectDamageTypeForDealDamageAction, new TriggerType[1]
             {
             TriggerType.ChangeDamageType
             }, null, GetCardSource()));
