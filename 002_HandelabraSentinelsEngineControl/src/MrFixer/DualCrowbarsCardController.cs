@@ -74,16 +74,16 @@ namespace Handelabra.Sentinels.Engine.Controller.MrFixer
                         {
                     card
                         }, false);
-                        IEnumerator coroutine2 = dualCrowbarsCardController.DealMoreDamageResponse(dd);
+                        IEnumerator dealMoreDamageCoroutine = dualCrowbarsCardController.DealMoreDamageResponse(dd);
                         if (UseUnityCoroutines)
                         {
                             yield return GameController.StartCoroutine(coroutine);
-                            yield return GameController.StartCoroutine(coroutine2);
+                            yield return GameController.StartCoroutine(dealMoreDamageCoroutine);
                         }
                         else
                         {
                             GameController.ExhaustCoroutine(coroutine);
-                            GameController.ExhaustCoroutine(coroutine2);
+                            GameController.ExhaustCoroutine(dealMoreDamageCoroutine);
                         }
                         // Cleared once done so later hits can be handed off again.
                         _sentDamageToSecondDualCrowbars = false;

@@ -52,27 +52,27 @@ namespace Handelabra.Sentinels.Engine.Controller.MrFixer
                     break;
                 case 1:
                     // Another hero draws a card.
-                    IEnumerator coroutine2 = base.SelectHeroToDrawCard(this.HeroTurnTakerController);
+                    IEnumerator drawCoroutine = base.SelectHeroToDrawCard(this.HeroTurnTakerController);
                     if (UseUnityCoroutines)
                     {
-                        yield return this.GameController.StartCoroutine(coroutine2);
+                        yield return this.GameController.StartCoroutine(drawCoroutine);
                     }
                     else
                     {
-                        this.GameController.ExhaustCoroutine(coroutine2);
+                        this.GameController.ExhaustCoroutine(drawCoroutine);
                         yield return null;
                     }
                     break;
                 case 2:
                     // Destroy an ongoing.
-                    IEnumerator coroutine3 = base.SelectAndDestroyCard(this.HeroTurnTakerController, new LinqCardCriteria((Card c) => c.IsOngoing, "ongoing"));
+                    IEnumerator destroyOngoingCoroutine = base.SelectAndDestroyCard(this.HeroTurnTakerController, new LinqCardCriteria((Card c) => c.IsOngoing, "ongoing"));
                     if (UseUnityCoroutines)
                     {
-                        yield return this.GameController.StartCoroutine(coroutine3);
+                        yield return this.GameController.StartCoroutine(destroyOngoingCoroutine);
                     }
                     else
                     {
-                        this.GameController.ExhaustCoroutine(coroutine3);
+                        this.GameController.ExhaustCoroutine(destroyOngoingCoroutine);
                         yield return null;
                     }
 

@@ -39,16 +39,16 @@ namespace Handelabra.Sentinels.Engine.Controller.MrFixer
         {
             // The message is sent first so it shows before the card leaves play.
             IEnumerator coroutine = SendMessage($"{Card.Title} returns itself to {TurnTaker.Name}'s hand.", Priority.Low, null, true);
-            IEnumerator coroutine2 = MoveCard(Card, HeroTurnTaker.Hand);
+            IEnumerator moveToHandCoroutine = MoveCard(Card, HeroTurnTaker.Hand);
             if (UseUnityCoroutines)
             {
                 yield return GameController.StartCoroutine(coroutine);
-                yield return GameController.StartCoroutine(coroutine2);
+                yield return GameController.StartCoroutine(moveToHandCoroutine);
             }
             else
             {
                 GameController.ExhaustCoroutine(coroutine);
-                GameController.ExhaustCoroutine(coroutine2);
+                GameController.ExhaustCoroutine(moveToHandCoroutine);
             }
         }
     }
