@@ -38,9 +38,8 @@ namespace Handelabra.Sentinels.Engine.Controller.NightMist
                 yield return null;
             }
 
-            List<DiscardCardAction> results = storedResults;
             // Healing happens only when a discard actually took place.
-            if (DidDiscardCards(results))
+            if (DidDiscardCards(storedResults))
             {
                 Card card = storedResults.First().CardToDiscard;
                 // A discarded card without a number heals nothing.
