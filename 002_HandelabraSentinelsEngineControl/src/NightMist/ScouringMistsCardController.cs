@@ -43,20 +43,20 @@ namespace Handelabra.Sentinels.Engine.Controller.NightMist
                 // trash.
                 if (card.MagicNumber != null)
                 {
-                    int num = card.MagicNumber.Value;
+                    int magicNumber = card.MagicNumber.Value;
                     // The hero takes the damage first, then up to 2 chosen targets take the same
                     // amount; a card numbered 3 means 3 to self and 3 to each of two targets.
-                    IEnumerator coroutine2 = DealDamage(CharacterCard, CharacterCard, num, DamageType.Infernal, false, false, false, null);
-                    IEnumerator coroutine3 = SelectTargetsAndDealDamage(CharacterCard, 2, DamageType.Infernal, num, false, 0, false, false, false);
+                    IEnumerator selfDamageCoroutine = DealDamage(CharacterCard, CharacterCard, magicNumber, DamageType.Infernal, false, false, false, null);
+                    IEnumerator targetDamageCoroutine = SelectTargetsAndDealDamage(CharacterCard, 2, DamageType.Infernal, magicNumber, false, 0, false, false, false);
                     if (UseUnityCoroutines)
                     {
-                        yield return GameController.StartCoroutine(coroutine2);
-                        yield return GameController.StartCoroutine(coroutine3);
+                        yield return GameController.StartCoroutine(selfDamageCoroutine);
+                        yield return GameController.StartCoroutine(targetDamageCoroutine);
                     }
                     else
                     {
-                        GameController.ExhaustCoroutine(coroutine2);
-                        GameController.ExhaustCoroutine(coroutine3);
+                        GameController.ExhaustCoroutine(selfDamageCoroutine);
+                        GameController.ExhaustCoroutine(targetDamageCoroutine);
                         yield return null;
                     }
                 }
