@@ -152,7 +152,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Parse
                 }
                 else if (revealedCards.Count() == 2)
                 {
-                    Card selected2 = null;
+                    Card cardForTop = null;
                     List<SelectCardDecision> storeOption = new List<SelectCardDecision>();
                     // The card chosen here goes back last, so it ends up on top of the deck.
                     coroutine = SelectCard(heroTTC, SelectionType.MoveCardOnDeck, revealedCards, storeOption, false, false, false);
@@ -165,12 +165,12 @@ namespace Handelabra.Sentinels.Engine.Controller.Parse
                         GameController.ExhaustCoroutine(coroutine);
                         yield return null;
                     }
-                    selected2 = GetSelectedCard(storeOption);
-                    if (selected2 != null)
+                    cardForTop = GetSelectedCard(storeOption);
+                    if (cardForTop != null)
                     {
                         // The other card is moved first so that it lies underneath the chosen one.
                         Card card = (from c in revealedCards
-                                     where c != selected2
+                                     where c != cardForTop
                                      select c).FirstOrDefault();
                         coroutine = GameController.MoveCard(TurnTakerController, card, heroTTC.HeroTurnTaker.Deck);
                         if (UseUnityCoroutines)
@@ -182,7 +182,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Parse
                             GameController.ExhaustCoroutine(coroutine);
                             yield return null;
                         }
-                        coroutine = GameController.MoveCard(TurnTakerController, selected2, heroTTC.HeroTurnTaker.Deck, decisionSources: storeOption.CastEnumerable<SelectCardDecision, IDecision>());
+                        coroutine = GameController.MoveCard(TurnTakerController, cardForTop, heroTTC.HeroTurnTaker.Deck, decisionSources: storeOption.CastEnumerable<SelectCardDecision, IDecision>());
                         if (UseUnityCoroutines)
                         {
                             yield return GameController.StartCoroutine(coroutine);
@@ -196,9 +196,9 @@ namespace Handelabra.Sentinels.Engine.Controller.Parse
                 }
                 // Anything still in the hero's revealed area, such as a card a failed action left
                 // there, is returned to the deck.
-                List<Location> list = new List<Location>();
-                list.Add(hero.Revealed);
-                coroutine = CleanupCardsAtLocations(list, hero.Deck);
+                List<Location> revealedLocations = new List<Location>();
+                revealedLocations.Add(hero.Revealed);
+                coroutine = CleanupCardsAtLocations(revealedLocations, hero.Deck);
                 if (UseUnityCoroutines)
                 {
                     yield return GameController.StartCoroutine(coroutine);
@@ -336,15 +336,15 @@ namespace Handelabra.Sentinels.Engine.Controller.Parse
         public override IEnumerator UsePower(int index = 0)
         {
             // Play the bottom card of the deck.
-            var c = PlayBottomCardOfDeck(DecisionMaker, this.TurnTakerController);
+            var coroutine = PlayBottomCardOfDeck(DecisionMaker, this.TurnTakerController);
 
             if (UseUnityCoroutines)
             {
-                yield return GameController.StartCoroutine(c);
+                yield return GameController.StartCoroutine(coroutine);
             }
             else
             {
-                GameController.ExhaustCoroutine(c);
+                GameController.ExhaustCoroutine(coroutine);
                 yield return null;
             }
 
@@ -371,14 +371,14 @@ namespace Handelabra.Sentinels.Engine.Controller.Parse
                     // Bottom deck.
                     var targetControl = FindTurnTakerController(target);
                     // The chosen hero's controller makes this play, so it counts as their card.
-                    c = PlayBottomCardOfDeck(targetControl.ToHero(), targetControl, true);
+                    coroutine = PlayBottomCardOfDeck(targetControl.ToHero(), targetControl, true);
                     if (UseUnityCoroutines)
                     {
-                        yield return GameController.StartCoroutine(c);
+                        yield return GameController.StartCoroutine(coroutine);
                     }
                     else
                     {
-                        GameController.ExhaustCoroutine(c);
+                        GameController.ExhaustCoroutine(coroutine);
                         yield return null;
                     }
                 }
