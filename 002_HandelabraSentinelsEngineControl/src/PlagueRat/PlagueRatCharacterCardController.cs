@@ -126,11 +126,11 @@ namespace Handelabra.Sentinels.Engine.Controller.PlagueRat
                 // The trailing 0 and 1 are the power indices; they must differ so the two granted
                 // powers stay distinct.
                 Power power = new Power(cardController.HeroTurnTakerController, cardController, "Your hero deals a hero target 3 toxic damage. Your hero regains 3 HP.", this.DealDamageAndGainHPResponse(cardController), 0, null, base.GetCardSource());
-                Power power2 = new Power(cardController.HeroTurnTakerController, cardController, "Your hero deals themself {H} toxic damage. Destroy a card named Infection.", this.DealDamageToSelfAndDestroyCardResponse(cardController), 1, null, base.GetCardSource());
+                Power selfDamagePower = new Power(cardController.HeroTurnTakerController, cardController, "Your hero deals themself {H} toxic damage. Destroy a card named Infection.", this.DealDamageToSelfAndDestroyCardResponse(cardController), 1, null, base.GetCardSource());
                 return new Power[]
                 {
                 power,
-                power2
+                selfDamagePower
                 };
             }
             return null;
@@ -140,16 +140,16 @@ namespace Handelabra.Sentinels.Engine.Controller.PlagueRat
         {
             // The chosen target may be any hero target, including the hero using the power.
             IEnumerator coroutine = base.SelectTargetAndDealDamage(characterCard.Card, 3, DamageType.Toxic, false, false, (Card c) => c.IsHero, null, null, false, false, null, null, false, null, null);
-            IEnumerator coroutine2 = base.GainHP(characterCard.Card, 3);
+            IEnumerator gainHPCoroutine = base.GainHP(characterCard.Card, 3);
             if (this.UseUnityCoroutines)
             {
                 yield return base.GameController.StartCoroutine(coroutine);
-                yield return base.GameController.StartCoroutine(coroutine2);
+                yield return base.GameController.StartCoroutine(gainHPCoroutine);
             }
             else
             {
                 base.GameController.ExhaustCoroutine(coroutine);
-                base.GameController.ExhaustCoroutine(coroutine2);
+                base.GameController.ExhaustCoroutine(gainHPCoroutine);
             }
             yield break;
         }
@@ -160,16 +160,16 @@ namespace Handelabra.Sentinels.Engine.Controller.PlagueRat
             IEnumerator coroutine = base.DealDamage(characterCard.Card, characterCard.Card, this.H, DamageType.Toxic, false, false, false, null, null, null);
             // Matches by title; with no Infection in play there is nothing to destroy, but the
             // self damage has already been dealt.
-            IEnumerator coroutine2 = base.SelectAndDestroyCard(characterCard.HeroTurnTakerController, new LinqCardCriteria((Card c) => c.Title == "Infection", "Infection", true, false, null, null), false, null);
+            IEnumerator destroyInfectionCoroutine = base.SelectAndDestroyCard(characterCard.HeroTurnTakerController, new LinqCardCriteria((Card c) => c.Title == "Infection", "Infection", true, false, null, null), false, null);
             if (this.UseUnityCoroutines)
             {
                 yield return base.GameController.StartCoroutine(coroutine);
-                yield return base.GameController.StartCoroutine(coroutine2);
+                yield return base.GameController.StartCoroutine(destroyInfectionCoroutine);
             }
             else
             {
                 base.GameController.ExhaustCoroutine(coroutine);
-                base.GameController.ExhaustCoroutine(coroutine2);
+                base.GameController.ExhaustCoroutine(destroyInfectionCoroutine);
             }
             yield break;
         }
