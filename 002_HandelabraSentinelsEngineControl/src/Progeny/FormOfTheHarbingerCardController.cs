@@ -20,16 +20,16 @@ namespace Handelabra.Sentinels.Engine.Controller.Progeny
             IEnumerator coroutine = base.RevealCards_PutSomeIntoPlay_DiscardRemaining(this.TurnTaker.Deck, null, new LinqCardCriteria((Card c) => c.IsScion, "scion", true, false, null, null), true, null, null, null, false, new int?(1));
             // The damage runs after the reveal, so a scion played first adds its own damage
             // boosts, such as Scion of Flame's +1.
-            IEnumerator coroutine2 = base.DealDamage(this.CharacterCard, (Card c) => c.IsHero, 1, DamageType.Energy, false, false, null, null, null, false, null, null, false);
+            IEnumerator damageCoroutine = base.DealDamage(this.CharacterCard, (Card c) => c.IsHero, 1, DamageType.Energy, false, false, null, null, null, false, null, null, false);
             if (this.UseUnityCoroutines)
             {
                 yield return base.GameController.StartCoroutine(coroutine);
-                yield return base.GameController.StartCoroutine(coroutine2);
+                yield return base.GameController.StartCoroutine(damageCoroutine);
             }
             else
             {
                 base.GameController.ExhaustCoroutine(coroutine);
-                base.GameController.ExhaustCoroutine(coroutine2);
+                base.GameController.ExhaustCoroutine(damageCoroutine);
                 yield return null;
             }
             yield break;

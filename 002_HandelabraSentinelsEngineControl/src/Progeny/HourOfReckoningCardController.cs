@@ -32,20 +32,20 @@ namespace Handelabra.Sentinels.Engine.Controller.Progeny
             // The turn-taker criteria accepts every turn taker; the card criteria alone limits
             // what can be chosen.
             IEnumerator coroutine = base.EachPlayerDestroysTheirCards(new LinqTurnTakerCriteria((TurnTaker tt) => true, "heroes with ongoing cards in play"), new LinqCardCriteria((Card c) => c.IsOngoing && c.IsHero, "hero ongoing", true, false, null, null), new int?(1), null, null, null);
-            IEnumerator coroutine2 = base.SelectAndDestroyCard(this.DecisionMaker, new LinqCardCriteria((Card c) => c.IsScion, "scion", true, false, null, null), false, null);
+            IEnumerator destroyScionCoroutine = base.SelectAndDestroyCard(this.DecisionMaker, new LinqCardCriteria((Card c) => c.IsScion, "scion", true, false, null, null), false, null);
             // Self-destruction comes last, so the play block lasts through the whole response.
-            IEnumerator coroutine3 = base.DestroyCard(this.Card, false, null, null, null, null, null, null);
+            IEnumerator destroySelfCoroutine = base.DestroyCard(this.Card, false, null, null, null, null, null, null);
             if (this.UseUnityCoroutines)
             {
                 yield return base.GameController.StartCoroutine(coroutine);
-                yield return base.GameController.StartCoroutine(coroutine2);
-                yield return base.GameController.StartCoroutine(coroutine3);
+                yield return base.GameController.StartCoroutine(destroyScionCoroutine);
+                yield return base.GameController.StartCoroutine(destroySelfCoroutine);
             }
             else
             {
                 base.GameController.ExhaustCoroutine(coroutine);
-                base.GameController.ExhaustCoroutine(coroutine2);
-                base.GameController.ExhaustCoroutine(coroutine3);
+                base.GameController.ExhaustCoroutine(destroyScionCoroutine);
+                base.GameController.ExhaustCoroutine(destroySelfCoroutine);
                 yield return null;
             }
             yield break;

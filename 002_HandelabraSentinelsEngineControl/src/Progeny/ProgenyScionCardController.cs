@@ -45,10 +45,10 @@ namespace Handelabra.Sentinels.Engine.Controller.Progeny
                 yield return null;
             }
             // The count includes this card, since it is already in play when Play runs.
-            int num = base.FindCardsWhere((Card c) => c.IsScion && c.IsInPlay).Count<Card>();
+            int scionsInPlay = base.FindCardsWhere((Card c) => c.IsScion && c.IsInPlay).Count<Card>();
             // Limit is 5 scions in challenge mode, otherwise 3.
-            int num2 = this.IsGameChallenge ? 5 : 3;
-            if (num >= num2)
+            int scionLimit = this.IsGameChallenge ? 5 : 3;
+            if (scionsInPlay >= scionLimit)
             {
                 // This card is excluded, so the newly played scion always survives the cull.
                 coroutine = base.SelectAndDestroyCard(this.DecisionMaker, new LinqCardCriteria((Card c) => c.IsScion && c != this.Card, "scion", true, false, null, null), false, null);

@@ -18,16 +18,16 @@ namespace Handelabra.Sentinels.Engine.Controller.Progeny
         public override IEnumerator Play()
         {
             IEnumerator coroutine = base.RevealCards_PutSomeIntoPlay_DiscardRemaining(this.TurnTaker.Deck, null, new LinqCardCriteria((Card c) => c.IsOngoing, "ongoing", true, false, null, null), true, null, null, null, false, new int?(1));
-            IEnumerator coroutine2 = base.DealDamage(this.CharacterCard, (Card c) => c.IsHero, 1, DamageType.Energy, false, false, null, null, null, false, null, null, false);
+            IEnumerator damageCoroutine = base.DealDamage(this.CharacterCard, (Card c) => c.IsHero, 1, DamageType.Energy, false, false, null, null, null, false, null, null, false);
             if (this.UseUnityCoroutines)
             {
                 yield return base.GameController.StartCoroutine(coroutine);
-                yield return base.GameController.StartCoroutine(coroutine2);
+                yield return base.GameController.StartCoroutine(damageCoroutine);
             }
             else
             {
                 base.GameController.ExhaustCoroutine(coroutine);
-                base.GameController.ExhaustCoroutine(coroutine2);
+                base.GameController.ExhaustCoroutine(damageCoroutine);
                 yield return null;
             }
             yield break;

@@ -31,21 +31,21 @@ namespace Handelabra.Sentinels.Engine.Controller.Progeny
         private IEnumerator DestroyCardsResponse(PhaseChangeAction p)
         {
             IEnumerator coroutine = base.EachPlayerDestroysTheirCards(new LinqTurnTakerCriteria((TurnTaker tt) => true, "heroes with equipment cards in play"), new LinqCardCriteria((Card c) => base.IsEquipment(c) && c.IsHero, "hero equipment", true, false, null, null), new int?(1), null, null, null);
-            IEnumerator coroutine2 = base.SelectAndDestroyCard(this.DecisionMaker, new LinqCardCriteria((Card c) => c.IsScion, "scion", true, false, null, null), false, null);
+            IEnumerator destroyScionCoroutine = base.SelectAndDestroyCard(this.DecisionMaker, new LinqCardCriteria((Card c) => c.IsScion, "scion", true, false, null, null), false, null);
             // Self-destruction comes last, so the +2 still applies to any damage dealt during this
             // response.
-            IEnumerator coroutine3 = base.DestroyCard(this.Card, false, null, null, null, null, null, null);
+            IEnumerator destroySelfCoroutine = base.DestroyCard(this.Card, false, null, null, null, null, null, null);
             if (this.UseUnityCoroutines)
             {
                 yield return base.GameController.StartCoroutine(coroutine);
-                yield return base.GameController.StartCoroutine(coroutine2);
-                yield return base.GameController.StartCoroutine(coroutine3);
+                yield return base.GameController.StartCoroutine(destroyScionCoroutine);
+                yield return base.GameController.StartCoroutine(destroySelfCoroutine);
             }
             else
             {
                 base.GameController.ExhaustCoroutine(coroutine);
-                base.GameController.ExhaustCoroutine(coroutine2);
-                base.GameController.ExhaustCoroutine(coroutine3);
+                base.GameController.ExhaustCoroutine(destroyScionCoroutine);
+                base.GameController.ExhaustCoroutine(destroySelfCoroutine);
                 yield return null;
             }
             yield break;
