@@ -17,15 +17,15 @@ namespace Handelabra.Sentinels.Engine.Controller.ProletariatTeam
         public override IEnumerator StartGame()
         {
             // Put a copy of each of the Proletariat cards in the deck into play. Shuffle deck.
-            var c = PutCardsIntoPlay_ShuffleDeck(new LinqCardCriteria((Card card) => card.Identifier == "Proletariat", "cards named Proletariat"), 2);
+            var coroutine = PutCardsIntoPlay_ShuffleDeck(new LinqCardCriteria((Card card) => card.Identifier == "Proletariat", "cards named Proletariat"), 2);
 
             if (UseUnityCoroutines)
             {
-                yield return GameController.StartCoroutine(c);
+                yield return GameController.StartCoroutine(coroutine);
             }
             else
             {
-                GameController.ExhaustCoroutine(c);
+                GameController.ExhaustCoroutine(coroutine);
                 yield return null;
             }
             yield break;

@@ -29,10 +29,10 @@ namespace Handelabra.Sentinels.Engine.Controller.ProletariatTeam
 				yield return null;
 			}
 			var destroyed = GetDestroyedCards(storedResults);
-			int num = destroyed.Count();
-			if (num > 0)
+			int destroyedCount = destroyed.Count();
+			if (destroyedCount > 0)
 			{
-				coroutine = GainHP(CharacterCard, 3 * num);
+				coroutine = GainHP(CharacterCard, 3 * destroyedCount);
 				if (UseUnityCoroutines)
 				{
 					yield return GameController.StartCoroutine(coroutine);
