@@ -14,10 +14,10 @@ namespace Handelabra.Sentinels.Engine.Controller.RealmOfDiscord
 
         public override void AddTriggers()
         {
-            Func<DealDamageAction, bool> c = (DealDamageAction dd) => true;
+            Func<DealDamageAction, bool> anyDamage = (DealDamageAction dd) => true;
             // While this card is in play, every damage action is increased by 1, whatever its
             // source or target.
-            this.AddIncreaseDamageTrigger(c, 1, null, null);
+            this.AddIncreaseDamageTrigger(anyDamage, 1, null, null);
         }
     }
 }

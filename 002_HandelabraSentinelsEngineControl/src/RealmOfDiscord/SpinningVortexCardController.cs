@@ -49,14 +49,14 @@ namespace Handelabra.Sentinels.Engine.Controller.RealmOfDiscord
             }
             // This runs after the destroy step, so a hero character takes 3 sonic damage only if
             // its owner still has ongoing or equipment cards in play.
-            IEnumerator coroutine2 = base.DealDamageToSelf((Card hero) => hero.IsHeroCharacterCard && hero.Owner.HasCardsWhere((Card c) => c.IsInPlayAndHasGameText && (c.IsOngoing || this.IsEquipment(c))), 3, DamageType.Sonic, false, null);
+            IEnumerator selfDamageCoroutine = base.DealDamageToSelf((Card hero) => hero.IsHeroCharacterCard && hero.Owner.HasCardsWhere((Card c) => c.IsInPlayAndHasGameText && (c.IsOngoing || this.IsEquipment(c))), 3, DamageType.Sonic, false, null);
             if (base.UseUnityCoroutines)
             {
-                yield return base.GameController.StartCoroutine(coroutine2);
+                yield return base.GameController.StartCoroutine(selfDamageCoroutine);
             }
             else
             {
-                base.GameController.ExhaustCoroutine(coroutine2);
+                base.GameController.ExhaustCoroutine(selfDamageCoroutine);
                 yield return null;
             }
             yield break;
