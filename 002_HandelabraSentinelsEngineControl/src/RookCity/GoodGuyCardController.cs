@@ -79,16 +79,16 @@ namespace Handelabra.Sentinels.Engine.Controller.RookCity
 				}
 				// Returns any cards still in the revealed area to the deck, so a deck with fewer
 				// than 2 cards does not leave cards stranded there.
-				List<Location> list = new List<Location>();
-				list.Add(whoseDeck.TurnTaker.Revealed);
-                IEnumerator coroutine2 = this.CleanupCardsAtLocations(list, whoseDeck.TurnTaker.Deck, false, true, false, false, false, true);
+				List<Location> revealedLocations = new List<Location>();
+				revealedLocations.Add(whoseDeck.TurnTaker.Revealed);
+                IEnumerator cleanupCoroutine = this.CleanupCardsAtLocations(revealedLocations, whoseDeck.TurnTaker.Deck, false, true, false, false, false, true);
 				if (base.UseUnityCoroutines)
 				{
-					yield return this.GameController.StartCoroutine(coroutine2);
+					yield return this.GameController.StartCoroutine(cleanupCoroutine);
 				}
 				else
 				{
-					this.GameController.ExhaustCoroutine(coroutine2);
+					this.GameController.ExhaustCoroutine(cleanupCoroutine);
 					yield return null;
 				}
 			}

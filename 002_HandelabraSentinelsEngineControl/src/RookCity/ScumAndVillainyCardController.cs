@@ -37,16 +37,16 @@ namespace Handelabra.Sentinels.Engine.Controller.RookCity
 			// highest HP. With H = 4 each hero target takes 3.
 			IEnumerator coroutine = this.DealDamage(null, (Card c) => c.IsHero, H - 1, DamageType.Melee, false, false, null, null, null, false, null,
 					new TargetInfo(HighestLowestHP.HighestHP, 1, 1, new LinqCardCriteria(c => c.IsVillainCharacterCard, "the villain character card with the highest HP")), false);
-			IEnumerator coroutine3 = DestroyCard(base.Card, false);
+			IEnumerator destroySelfCoroutine = DestroyCard(base.Card, false);
 			if (base.UseUnityCoroutines)
 			{
 				yield return this.GameController.StartCoroutine(coroutine);
-				yield return this.GameController.StartCoroutine(coroutine3);
+				yield return this.GameController.StartCoroutine(destroySelfCoroutine);
 			}
 			else
 			{
 				this.GameController.ExhaustCoroutine(coroutine);
-				this.GameController.ExhaustCoroutine(coroutine3);
+				this.GameController.ExhaustCoroutine(destroySelfCoroutine);
 				yield return null;
 			}
 		}
