@@ -22,8 +22,8 @@ namespace Handelabra.Sentinels.Engine.Controller.LaCapitan
 			// lightning damage.
 			Func<Card, int?> deal1PlusNumCrewDamage = delegate (Card card)
 			{
-				IEnumerable<Card> source = this.GameController.FindCardsWhere((Card c) => c.IsInPlayAndHasGameText && c.IsCrew, true);
-				return new int?(source.Count<Card>() + 1);
+				IEnumerable<Card> crewInPlay = this.GameController.FindCardsWhere((Card c) => c.IsInPlayAndHasGameText && c.IsCrew, true);
+				return new int?(crewInPlay.Count<Card>() + 1);
 			};
 			IEnumerator coroutine = base.DealDamageToHighestHP(base.CharacterCard, 1, (Card c) => c.IsHero, deal1PlusNumCrewDamage, DamageType.Lightning, false, false, null, null, null, null, false);
 			// Then plays the hideout card from the trash if it is there.
