@@ -21,8 +21,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Unity
             // One target takes 3 lightning damage from the hero character card; the minimum of
             // zero lets the player skip dealing it.
             IEnumerator coroutine2 = this.SelectTargetsAndDealDamage(this.CharacterCard, 1, DamageType.Lightning, 3, false, new int?(0), false, false, false, null, null, null, null, null, false, default(int?), null, null);
-            bool flag = base.UseUnityCoroutines;
-            if (flag)
+            if (base.UseUnityCoroutines)
             {
                 yield return base.GameController.StartCoroutine(coroutine);
                 yield return base.GameController.StartCoroutine(coroutine2);

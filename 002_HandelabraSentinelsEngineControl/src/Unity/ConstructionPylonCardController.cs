@@ -22,8 +22,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Unity
             // Built before either runs, but it only runs after the plays, so the pylon is
             // destroyed whether or not any golem was played.
             IEnumerator coroutine2 = this.DestroyCard(this.Card, false, null, null, null, null, null, null);
-            bool flag = base.UseUnityCoroutines;
-            if (flag)
+            if (base.UseUnityCoroutines)
             {
                 yield return base.GameController.StartCoroutine(coroutine);
                 yield return base.GameController.StartCoroutine(coroutine2);

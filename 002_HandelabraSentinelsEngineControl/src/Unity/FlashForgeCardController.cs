@@ -23,8 +23,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Unity
             // Any number of cards may be discarded, from zero up; the results are kept so the
             // search size can be counted.
             IEnumerator coroutine = this.SelectAndDiscardCards(base.HeroTurnTakerController, null, false, new int?(0), storedResults, false, null, null, null, SelectionType.DiscardCard, null);
-            bool flag = base.UseUnityCoroutines;
-            if (flag)
+            if (base.UseUnityCoroutines)
             {
                 yield return base.GameController.StartCoroutine(coroutine);
             }
@@ -40,8 +39,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Unity
             if (numberOfCardsDiscarded == 0)
             {
                 coroutine = this.SendMessage("No cards were discarded, so no cards will be searched for.", Priority.High, null, false);
-                flag = base.UseUnityCoroutines;
-                if (flag)
+                if (base.UseUnityCoroutines)
                 {
                     yield return base.GameController.StartCoroutine(coroutine);
                 }
@@ -55,8 +53,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Unity
             {
                 // Searches the deck for golems or equipment, taking as many as were discarded.
                 coroutine = this.SearchForCards(base.HeroTurnTakerController, true, false, null, numberOfCardsDiscarded, new LinqCardCriteria((Card c) => c.IsMechanicalGolem || this.IsEquipment(c), "mechanical golem or equipment", true, false, null, null), false, true, false, false, null, false, null);
-                flag = base.UseUnityCoroutines;
-                if (flag)
+                if (base.UseUnityCoroutines)
                 {
                     yield return base.GameController.StartCoroutine(coroutine);
                 }

@@ -20,8 +20,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Unity
             // One hero uses a power; any damage that power deals is increased by 2, at low
             // priority so the increase is applied after most other modifiers.
             IEnumerator coroutine = this.SelectHeroToUsePowerAndModifyIfDealsDamage(base.HeroTurnTakerController, (Func<DealDamageAction, bool> c) => this.AddIncreaseDamageTrigger(c, 2, null, new TriggerPriority?(TriggerPriority.Low)), new int?(2), false, null);
-            bool flag = base.UseUnityCoroutines;
-            if (flag)
+            if (base.UseUnityCoroutines)
             {
                 yield return base.GameController.StartCoroutine(coroutine);
             }

@@ -23,8 +23,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Unity
             // Every mechanical golem this hero controls regains 3 HP; this runs last so a golem
             // played in the previous step is also healed.
             IEnumerator coroutine3 = this.GainHP(base.HeroTurnTakerController, (Card c) => c.IsMechanicalGolem, 3, null, false, null, null);
-            bool flag = base.UseUnityCoroutines;
-            if (flag)
+            if (base.UseUnityCoroutines)
             {
                 yield return base.GameController.StartCoroutine(coroutine);
                 yield return base.GameController.StartCoroutine(coroutine2);

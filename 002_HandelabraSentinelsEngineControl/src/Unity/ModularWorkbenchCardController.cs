@@ -20,8 +20,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Unity
             // Exactly one discard is asked for; the results show whether a card was actually
             // discarded, since the hand may be empty.
             IEnumerator coroutine = this.SelectAndDiscardCard(base.HeroTurnTakerController, false, null, storedResults, SelectionType.DiscardCard, null, null);
-            bool flag = base.UseUnityCoroutines;
-            if (flag)
+            if (base.UseUnityCoroutines)
             {
                 yield return base.GameController.StartCoroutine(coroutine);
             }
@@ -32,8 +31,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Unity
             }
             // A golem may be played only if the discard happened; otherwise a message explains why
             // nothing is played.
-            bool flag2 = this.DidDiscardCards(storedResults, null);
-            if (flag2)
+            if (this.DidDiscardCards(storedResults, null))
             {
                 // The play from hand is limited to mechanical golems.
                 coroutine = this.SelectAndPlayCardFromHand(base.HeroTurnTakerController, false, null, new LinqCardCriteria((Card c) => c.IsMechanicalGolem, "mechanical golem", true, false, null, null), true, false, true);
@@ -42,8 +40,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Unity
             {
                 coroutine = this.SendMessage(this.TurnTaker.Name + " did not discard a card, so no mechanical golem cards will be put into play.", Priority.High, null, false);
             }
-            bool flag3 = base.UseUnityCoroutines;
-            if (flag3)
+            if (base.UseUnityCoroutines)
             {
                 yield return base.GameController.StartCoroutine(coroutine);
             }

@@ -24,8 +24,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Unity
             Func<Card, int?> damageAmount = (Card target) => new int?(this.GetNumberOfMechanicalGolemsInPlay() + 1);
             // Hits every villain target rather than a selected one.
             IEnumerator coroutine = this.DealDamage(this.CharacterCard, (Card c) => this.IsVillain(c), damageAmount, DamageType.Lightning, false, false, null, null, null, false, null, null);
-            bool flag = base.UseUnityCoroutines;
-            if (flag)
+            if (base.UseUnityCoroutines)
             {
                 yield return base.GameController.StartCoroutine(coroutine);
             }

@@ -22,8 +22,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Unity
             IEnumerator coroutine = this.SearchForCards(base.HeroTurnTakerController, false, true, new int?(0), 5, new LinqCardCriteria((Card c) => c.IsMechanicalGolem, "mechanical golem", true, false, null, null), false, false, true, false, null, false, null);
             // The draw happens after the search and is not optional.
             IEnumerator coroutine2 = this.DrawCard(base.HeroTurnTakerController.HeroTurnTaker, false, null, true);
-            bool flag = base.UseUnityCoroutines;
-            if (flag)
+            if (base.UseUnityCoroutines)
             {
                 yield return base.GameController.StartCoroutine(coroutine);
                 yield return base.GameController.StartCoroutine(coroutine2);

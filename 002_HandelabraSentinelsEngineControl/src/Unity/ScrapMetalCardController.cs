@@ -30,8 +30,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Unity
             // At most one golem is returned, and the minimum of zero lets the player decline; the
             // results show whether a card moved.
             IEnumerator coroutine = this.SelectAndReturnCardsToPlayersHands(base.HeroTurnTakerController, new int?(1), new LinqCardCriteria((Card c) => c.IsMechanicalGolem, "mechanical golem", true, false, null, null), false, new int?(0), storedResults, null);
-            bool flag = UseUnityCoroutines;
-            if (flag)
+            if (UseUnityCoroutines)
             {
                 yield return GameController.StartCoroutine(coroutine);
             }
@@ -42,12 +41,10 @@ namespace Handelabra.Sentinels.Engine.Controller.Unity
             }
             // Destruction is the price of not returning a golem, whether by choice or because none
             // were in play.
-            bool flag2 = !this.DidMoveCard(storedResults);
-            if (flag2)
+            if (!this.DidMoveCard(storedResults))
             {
                 coroutine = this.DestroyCard(Card, false, null, null, null, null, null, null);
-                flag = UseUnityCoroutines;
-                if (flag)
+                if (UseUnityCoroutines)
                 {
                     yield return GameController.StartCoroutine(coroutine);
                 }
@@ -65,8 +62,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Unity
             List<YesNoDecision> yesNoResults = new List<YesNoDecision>();
             // The yes/no answer alone does not destroy the card; only an actual play does.
             IEnumerator coroutine = this.MakeYesNoDecision(base.HeroTurnTakerController, SelectionType.PlayCard, false, null, yesNoResults, null);
-            bool flag = UseUnityCoroutines;
-            if (flag)
+            if (UseUnityCoroutines)
             {
                 yield return GameController.StartCoroutine(coroutine);
             }
@@ -75,13 +71,11 @@ namespace Handelabra.Sentinels.Engine.Controller.Unity
                 GameController.ExhaustCoroutine(coroutine);
                 yield return null;
             }
-            bool flag2 = this.DidPlayerAnswerYes(yesNoResults);
-            if (flag2)
+            if (this.DidPlayerAnswerYes(yesNoResults))
             {
                 List<PlayCardAction> storedResults = new List<PlayCardAction>();
                 coroutine = this.SelectAndPlayCardFromHand(base.HeroTurnTakerController, true, storedResults, null, false, false, true);
-                flag = UseUnityCoroutines;
-                if (flag)
+                if (UseUnityCoroutines)
                 {
                     yield return GameController.StartCoroutine(coroutine);
                 }
@@ -92,12 +86,10 @@ namespace Handelabra.Sentinels.Engine.Controller.Unity
                 }
                 // If the player says yes but no card gets played, for example with an empty hand,
                 // this card survives.
-                bool flag3 = this.DidPlayCards(storedResults, null);
-                if (flag3)
+                if (this.DidPlayCards(storedResults, null))
                 {
                     coroutine = this.DestroyCard(Card, false, null, null, null, null, null, null);
-                    flag = UseUnityCoroutines;
-                    if (flag)
+                    if (UseUnityCoroutines)
                     {
                         yield return GameController.StartCoroutine(coroutine);
                     }

@@ -18,8 +18,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Unity
         public override IEnumerator Play()
         {
             IEnumerator coroutine = this.DrawCard(HeroTurnTaker, false, null, true);
-            bool flag = base.UseUnityCoroutines;
-            if (flag)
+            if (base.UseUnityCoroutines)
             {
                 yield return base.GameController.StartCoroutine(coroutine);
             }
@@ -46,8 +45,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Unity
             Func<GameAction, IEnumerator> action = this.AddBeforeDestroyAction(new Func<GameAction, IEnumerator>(this.Draw2CardsResponse));
             // The destroy is optional, so the player can keep the card and skip the draw.
             IEnumerator destroy = DestroyCard(Card, true, null, null, null, null, null, null);
-            bool flag = base.UseUnityCoroutines;
-            if (flag)
+            if (base.UseUnityCoroutines)
             {
                 yield return base.GameController.StartCoroutine(destroy);
             }
@@ -65,8 +63,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Unity
         private IEnumerator Draw2CardsResponse(GameAction action)
         {
             IEnumerator coroutine = this.DrawCards(base.HeroTurnTakerController, 2, false, false, null, true, null);
-            bool flag = base.UseUnityCoroutines;
-            if (flag)
+            if (base.UseUnityCoroutines)
             {
                 yield return base.GameController.StartCoroutine(coroutine);
             }

@@ -20,8 +20,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Unity
             IEnumerator coroutine = this.DealDamage(Card, Card, 4, DamageType.Energy, false, false, false, null, null, null);
             // The play from hand is limited to mechanical golems and is not optional.
             IEnumerator coroutine2 = this.SelectAndPlayCardFromHand(base.HeroTurnTakerController, false, null, new LinqCardCriteria((Card c) => c.IsMechanicalGolem, "mechanical golem", true, false, null, null), true, false, true);
-            bool flag = base.UseUnityCoroutines;
-            if (flag)
+            if (base.UseUnityCoroutines)
             {
                 yield return base.GameController.StartCoroutine(coroutine);
                 yield return base.GameController.StartCoroutine(coroutine2);
@@ -44,8 +43,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Unity
             {
                 case 0:
                     IEnumerator drawCards = this.SelectHeroToDrawCard(base.HeroTurnTakerController, false, true, false, null, null, null);
-                    bool flag = base.UseUnityCoroutines;
-                    if (flag)
+                    if (base.UseUnityCoroutines)
                     {
                         yield return base.GameController.StartCoroutine(drawCards);
                     }
@@ -57,8 +55,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Unity
                     break;
                 case 1:
                     IEnumerator playCard = this.SelectHeroToPlayCard(base.HeroTurnTakerController, false, true, false, null, null, null, false, true);
-                    flag = base.UseUnityCoroutines;
-                    if (flag)
+                    if (base.UseUnityCoroutines)
                     {
                         yield return base.GameController.StartCoroutine(playCard);
                     }
@@ -72,8 +69,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Unity
                     // Character cards are excluded, so only a non-character device can be
                     // destroyed.
                     IEnumerator selectDamage = this.SelectAndDestroyCard(base.HeroTurnTakerController, new LinqCardCriteria((Card c) => !c.IsCharacter && c.IsDevice, "non-character device", true, false, null, null), false, null);
-                    flag = base.UseUnityCoroutines;
-                    if (flag)
+                    if (base.UseUnityCoroutines)
                     {
                         yield return base.GameController.StartCoroutine(selectDamage);
                     }

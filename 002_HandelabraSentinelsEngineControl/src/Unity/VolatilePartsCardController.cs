@@ -29,8 +29,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Unity
         {
             // Deals 2 fire damage to the non-hero target with the lowest HP.
             IEnumerator coroutine = this.DealDamageToLowestHP(this.CharacterCard, 1, (Card c) => !c.IsHero, 2, DamageType.Fire, false, false, null, 1, null, null);
-            bool flag = base.UseUnityCoroutines;
-            if (flag)
+            if (base.UseUnityCoroutines)
             {
                 yield return base.GameController.StartCoroutine(coroutine);
             }
