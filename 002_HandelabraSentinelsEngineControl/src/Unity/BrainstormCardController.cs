@@ -20,16 +20,16 @@ namespace Handelabra.Sentinels.Engine.Controller.Unity
             IEnumerator coroutine = this.DrawCards(base.HeroTurnTakerController, 2, false, false, null, true, null);
             // One target takes 3 lightning damage from the hero character card; the minimum of
             // zero lets the player skip dealing it.
-            IEnumerator coroutine2 = this.SelectTargetsAndDealDamage(this.CharacterCard, 1, DamageType.Lightning, 3, false, new int?(0), false, false, false, null, null, null, null, null, false, default(int?), null, null);
+            IEnumerator damageCoroutine = this.SelectTargetsAndDealDamage(this.CharacterCard, 1, DamageType.Lightning, 3, false, new int?(0), false, false, false, null, null, null, null, null, false, default(int?), null, null);
             if (base.UseUnityCoroutines)
             {
                 yield return base.GameController.StartCoroutine(coroutine);
-                yield return base.GameController.StartCoroutine(coroutine2);
+                yield return base.GameController.StartCoroutine(damageCoroutine);
             }
             else
             {
                 base.GameController.ExhaustCoroutine(coroutine);
-                base.GameController.ExhaustCoroutine(coroutine2);
+                base.GameController.ExhaustCoroutine(damageCoroutine);
                 yield return null;
                 yield break;
             }

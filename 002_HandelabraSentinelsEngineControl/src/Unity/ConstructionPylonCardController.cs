@@ -21,16 +21,16 @@ namespace Handelabra.Sentinels.Engine.Controller.Unity
             IEnumerator coroutine = this.SelectAndPlayCardsFromHand(base.HeroTurnTakerController, 2, false, new int?(0), new LinqCardCriteria((Card c) => c.IsMechanicalGolem, "mechanical golem", true, false, null, null), true, null);
             // Built before either runs, but it only runs after the plays, so the pylon is
             // destroyed whether or not any golem was played.
-            IEnumerator coroutine2 = this.DestroyCard(this.Card, false, null, null, null, null, null, null);
+            IEnumerator destroyCoroutine = this.DestroyCard(this.Card, false, null, null, null, null, null, null);
             if (base.UseUnityCoroutines)
             {
                 yield return base.GameController.StartCoroutine(coroutine);
-                yield return base.GameController.StartCoroutine(coroutine2);
+                yield return base.GameController.StartCoroutine(destroyCoroutine);
             }
             else
             {
                 base.GameController.ExhaustCoroutine(coroutine);
-                base.GameController.ExhaustCoroutine(coroutine2);
+                base.GameController.ExhaustCoroutine(destroyCoroutine);
                 yield return null;
                 yield break;
             }

@@ -21,16 +21,16 @@ namespace Handelabra.Sentinels.Engine.Controller.Unity
             // taking none.
             IEnumerator coroutine = this.SearchForCards(base.HeroTurnTakerController, false, true, new int?(0), 5, new LinqCardCriteria((Card c) => c.IsMechanicalGolem, "mechanical golem", true, false, null, null), false, false, true, false, null, false, null);
             // The draw happens after the search and is not optional.
-            IEnumerator coroutine2 = this.DrawCard(base.HeroTurnTakerController.HeroTurnTaker, false, null, true);
+            IEnumerator drawCoroutine = this.DrawCard(base.HeroTurnTakerController.HeroTurnTaker, false, null, true);
             if (base.UseUnityCoroutines)
             {
                 yield return base.GameController.StartCoroutine(coroutine);
-                yield return base.GameController.StartCoroutine(coroutine2);
+                yield return base.GameController.StartCoroutine(drawCoroutine);
             }
             else
             {
                 base.GameController.ExhaustCoroutine(coroutine);
-                base.GameController.ExhaustCoroutine(coroutine2);
+                base.GameController.ExhaustCoroutine(drawCoroutine);
                 yield return null;
                 yield break;
             }

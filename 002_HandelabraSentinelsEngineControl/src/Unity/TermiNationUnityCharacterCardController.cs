@@ -22,15 +22,15 @@ namespace Handelabra.Sentinels.Engine.Controller.Unity
         /// </summary>
         public override IEnumerator UsePower(int index = 0)
         {
-            var tf = FindCardsWhere((Card c) => c.IsMechanicalGolem && c.IsInPlay).ToList();
+            var golemsInPlay = FindCardsWhere((Card c) => c.IsMechanicalGolem && c.IsInPlay).ToList();
 
             // With no golem in play the destroy step is skipped and only a message is shown. The
             // return and draw below still run.
-            if (tf.Count > 0)
+            if (golemsInPlay.Count > 0)
             {
                 List<SelectCardDecision> storedResults = new List<SelectCardDecision>();
 
-                var selectRoutine = this.SelectCard(DecisionMaker, SelectionType.DestroyCard, tf, storedResults);
+                var selectRoutine = this.SelectCard(DecisionMaker, SelectionType.DestroyCard, golemsInPlay, storedResults);
 
                 if (this.UseUnityCoroutines)
                 {

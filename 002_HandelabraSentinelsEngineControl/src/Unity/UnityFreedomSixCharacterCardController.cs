@@ -19,16 +19,16 @@ namespace Handelabra.Sentinels.Engine.Controller.Unity
             // runs.
             IEnumerator coroutine = this.DealDamage(Card, Card, 4, DamageType.Energy, false, false, false, null, null, null);
             // The play from hand is limited to mechanical golems and is not optional.
-            IEnumerator coroutine2 = this.SelectAndPlayCardFromHand(base.HeroTurnTakerController, false, null, new LinqCardCriteria((Card c) => c.IsMechanicalGolem, "mechanical golem", true, false, null, null), true, false, true);
+            IEnumerator playGolemCoroutine = this.SelectAndPlayCardFromHand(base.HeroTurnTakerController, false, null, new LinqCardCriteria((Card c) => c.IsMechanicalGolem, "mechanical golem", true, false, null, null), true, false, true);
             if (base.UseUnityCoroutines)
             {
                 yield return base.GameController.StartCoroutine(coroutine);
-                yield return base.GameController.StartCoroutine(coroutine2);
+                yield return base.GameController.StartCoroutine(playGolemCoroutine);
             }
             else
             {
                 base.GameController.ExhaustCoroutine(coroutine);
-                base.GameController.ExhaustCoroutine(coroutine2);
+                base.GameController.ExhaustCoroutine(playGolemCoroutine);
                 yield return null;
                 yield break;
             }
@@ -68,14 +68,14 @@ namespace Handelabra.Sentinels.Engine.Controller.Unity
                 case 2:
                     // Character cards are excluded, so only a non-character device can be
                     // destroyed.
-                    IEnumerator selectDamage = this.SelectAndDestroyCard(base.HeroTurnTakerController, new LinqCardCriteria((Card c) => !c.IsCharacter && c.IsDevice, "non-character device", true, false, null, null), false, null);
+                    IEnumerator destroyDevice = this.SelectAndDestroyCard(base.HeroTurnTakerController, new LinqCardCriteria((Card c) => !c.IsCharacter && c.IsDevice, "non-character device", true, false, null, null), false, null);
                     if (base.UseUnityCoroutines)
                     {
-                        yield return base.GameController.StartCoroutine(selectDamage);
+                        yield return base.GameController.StartCoroutine(destroyDevice);
                     }
                     else
                     {
-                        base.GameController.ExhaustCoroutine(selectDamage);
+                        base.GameController.ExhaustCoroutine(destroyDevice);
                         yield return null;
                     }
                     break;
