@@ -28,11 +28,11 @@ namespace Handelabra.Sentinels.Engine.Controller.TheBlock
             // start the same enumerator so the effect happens exactly once.
             if (base.UseUnityCoroutines)
             {
-                yield return base.GameController.StartCoroutine((IEnumerator)coroutine);
+                yield return base.GameController.StartCoroutine(coroutine);
             }
             else
             {
-                base.GameController.ExhaustCoroutine((IEnumerator)coroutine);
+                base.GameController.ExhaustCoroutine(coroutine);
 
                 yield return null;
             }
@@ -60,11 +60,11 @@ namespace Handelabra.Sentinels.Engine.Controller.TheBlock
 
                 if (base.UseUnityCoroutines)
                 {
-                    yield return base.GameController.StartCoroutine((IEnumerator)coroutine);
+                    yield return base.GameController.StartCoroutine(coroutine);
                 }
                 else
                 {
-                    base.GameController.ExhaustCoroutine((IEnumerator)coroutine);
+                    base.GameController.ExhaustCoroutine(coroutine);
 
                     yield return null;
                 }
@@ -93,11 +93,11 @@ namespace Handelabra.Sentinels.Engine.Controller.TheBlock
 
             if (base.UseUnityCoroutines)
             {
-                yield return base.GameController.StartCoroutine((IEnumerator)coroutine);
+                yield return base.GameController.StartCoroutine(coroutine);
             }
             else
             {
-                base.GameController.ExhaustCoroutine((IEnumerator)coroutine);
+                base.GameController.ExhaustCoroutine(coroutine);
 
                 yield return null;
             }
@@ -142,11 +142,11 @@ namespace Handelabra.Sentinels.Engine.Controller.TheBlock
 
             if (base.UseUnityCoroutines)
             {
-                yield return base.GameController.StartCoroutine((IEnumerator)coroutine);
+                yield return base.GameController.StartCoroutine(coroutine);
             }
             else
             {
-                base.GameController.ExhaustCoroutine((IEnumerator)coroutine);
+                base.GameController.ExhaustCoroutine(coroutine);
 
                 yield return null;
             }
@@ -194,11 +194,11 @@ namespace Handelabra.Sentinels.Engine.Controller.TheBlock
 
                 if (base.UseUnityCoroutines)
                 {
-                    yield return base.GameController.StartCoroutine((IEnumerator)coroutine);
+                    yield return base.GameController.StartCoroutine(coroutine);
                 }
                 else
                 {
-                    base.GameController.ExhaustCoroutine((IEnumerator)coroutine);
+                    base.GameController.ExhaustCoroutine(coroutine);
 
                     yield return null;
                 }
@@ -211,11 +211,11 @@ namespace Handelabra.Sentinels.Engine.Controller.TheBlock
 
                     if (base.UseUnityCoroutines)
                     {
-                        yield return base.GameController.StartCoroutine((IEnumerator)coroutine2);
+                        yield return base.GameController.StartCoroutine(coroutine2);
                     }
                     else
                     {
-                        base.GameController.ExhaustCoroutine((IEnumerator)coroutine2);
+                        base.GameController.ExhaustCoroutine(coroutine2);
 
                         yield return null;
                     }
@@ -229,11 +229,11 @@ namespace Handelabra.Sentinels.Engine.Controller.TheBlock
 
                 if (base.UseUnityCoroutines)
                 {
-                    yield return base.GameController.StartCoroutine((IEnumerator)coroutine);
+                    yield return base.GameController.StartCoroutine(coroutine);
                 }
                 else
                 {
-                    base.GameController.ExhaustCoroutine((IEnumerator)coroutine);
+                    base.GameController.ExhaustCoroutine(coroutine);
 
                     yield return null;
                 }

@@ -36,11 +36,11 @@ namespace Handelabra.Sentinels.Engine.Controller.TimeCataclysm
 
             if (base.UseUnityCoroutines)
             {
-                yield return base.GameController.StartCoroutine((IEnumerator)damage);
+                yield return base.GameController.StartCoroutine(damage);
             }
             else
             {
-                base.GameController.ExhaustCoroutine((IEnumerator)damage);
+                base.GameController.ExhaustCoroutine(damage);
 
                 yield return null;
             }
@@ -74,11 +74,11 @@ namespace Handelabra.Sentinels.Engine.Controller.TimeCataclysm
 
             if (base.UseUnityCoroutines)
             {
-                yield return base.GameController.StartCoroutine((IEnumerator)damage);
+                yield return base.GameController.StartCoroutine(damage);
             }
             else
             {
-                base.GameController.ExhaustCoroutine((IEnumerator)damage);
+                base.GameController.ExhaustCoroutine(damage);
 
                 yield return null;
             }
@@ -110,11 +110,11 @@ namespace Handelabra.Sentinels.Engine.Controller.TimeCataclysm
             IEnumerator coroutine = EachPlayerDrawsACard(null, true, true, storedResults, false);
             if (base.UseUnityCoroutines)
             {
-                yield return base.GameController.StartCoroutine((IEnumerator)coroutine);
+                yield return base.GameController.StartCoroutine(coroutine);
             }
             else
             {
-                base.GameController.ExhaustCoroutine((IEnumerator)coroutine);
+                base.GameController.ExhaustCoroutine(coroutine);
 
                 yield return null;
             }
@@ -126,11 +126,11 @@ namespace Handelabra.Sentinels.Engine.Controller.TimeCataclysm
                 coroutine = DestroyCard(Card);
                 if (base.UseUnityCoroutines)
                 {
-                    yield return base.GameController.StartCoroutine((IEnumerator)coroutine);
+                    yield return base.GameController.StartCoroutine(coroutine);
                 }
                 else
                 {
-                    base.GameController.ExhaustCoroutine((IEnumerator)coroutine);
+                    base.GameController.ExhaustCoroutine(coroutine);
 
                     yield return null;
                 }
@@ -166,11 +166,11 @@ namespace Handelabra.Sentinels.Engine.Controller.TimeCataclysm
             IEnumerator coroutine = SelectHeroToDiscardTheirHand(DecisionMaker, true, false, false, null, storedResultsDecision, null);
             if (base.UseUnityCoroutines)
             {
-                yield return base.GameController.StartCoroutine((IEnumerator)coroutine);
+                yield return base.GameController.StartCoroutine(coroutine);
             }
             else
             {
-                base.GameController.ExhaustCoroutine((IEnumerator)coroutine);
+                base.GameController.ExhaustCoroutine(coroutine);
 
                 yield return null;
             }
@@ -181,11 +181,11 @@ namespace Handelabra.Sentinels.Engine.Controller.TimeCataclysm
                 coroutine = DestroyCard(Card);
                 if (base.UseUnityCoroutines)
                 {
-                    yield return base.GameController.StartCoroutine((IEnumerator)coroutine);
+                    yield return base.GameController.StartCoroutine(coroutine);
                 }
                 else
                 {
-                    base.GameController.ExhaustCoroutine((IEnumerator)coroutine);
+                    base.GameController.ExhaustCoroutine(coroutine);
 
                     yield return null;
                 }
@@ -201,17 +201,17 @@ namespace Handelabra.Sentinels.Engine.Controller.TimeCataclysm
             IEnumerator coroutine2 = DestroyCards(DecisionMaker, (Card c) => c.IsHero && c.IsOngoing);
             if (base.UseUnityCoroutines)
             {
-                yield return base.GameController.StartCoroutine((IEnumerator)coroutine);
+                yield return base.GameController.StartCoroutine(coroutine);
 
                 // The order matters: damage resolves fully before any Ongoing is destroyed, so
                 // Ongoings that react to damage still act.
-                yield return base.GameController.StartCoroutine((IEnumerator)coroutine2);
+                yield return base.GameController.StartCoroutine(coroutine2);
             }
             else
             {
-                base.GameController.ExhaustCoroutine((IEnumerator)coroutine);
+                base.GameController.ExhaustCoroutine(coroutine);
 
-                base.GameController.ExhaustCoroutine((IEnumerator)coroutine2);
+                base.GameController.ExhaustCoroutine(coroutine2);
 
                 yield return null;
             }
@@ -261,11 +261,11 @@ namespace Handelabra.Sentinels.Engine.Controller.TimeCataclysm
 
             if (base.UseUnityCoroutines)
             {
-                yield return base.GameController.StartCoroutine((IEnumerator)coroutine);
+                yield return base.GameController.StartCoroutine(coroutine);
             }
             else
             {
-                base.GameController.ExhaustCoroutine((IEnumerator)coroutine);
+                base.GameController.ExhaustCoroutine(coroutine);
 
                 yield return null;
             }
@@ -279,19 +279,19 @@ namespace Handelabra.Sentinels.Engine.Controller.TimeCataclysm
             IEnumerator coroutine3 = SelectAndDestroyCard(DecisionMaker, new LinqCardCriteria((Card c) => c.IsEnvironment, "environment"));
             if (base.UseUnityCoroutines)
             {
-                yield return base.GameController.StartCoroutine((IEnumerator)coroutine);
+                yield return base.GameController.StartCoroutine(coroutine);
 
-                yield return base.GameController.StartCoroutine((IEnumerator)coroutine2);
+                yield return base.GameController.StartCoroutine(coroutine2);
 
-                yield return base.GameController.StartCoroutine((IEnumerator)coroutine3);
+                yield return base.GameController.StartCoroutine(coroutine3);
             }
             else
             {
-                base.GameController.ExhaustCoroutine((IEnumerator)coroutine);
+                base.GameController.ExhaustCoroutine(coroutine);
 
-                base.GameController.ExhaustCoroutine((IEnumerator)coroutine2);
+                base.GameController.ExhaustCoroutine(coroutine2);
 
-                base.GameController.ExhaustCoroutine((IEnumerator)coroutine3);
+                base.GameController.ExhaustCoroutine(coroutine3);
 
                 yield return null;
             }
@@ -320,11 +320,11 @@ namespace Handelabra.Sentinels.Engine.Controller.TimeCataclysm
 
             if (base.UseUnityCoroutines)
             {
-                yield return base.GameController.StartCoroutine((IEnumerator)coroutine);
+                yield return base.GameController.StartCoroutine(coroutine);
             }
             else
             {
-                base.GameController.ExhaustCoroutine((IEnumerator)coroutine);
+                base.GameController.ExhaustCoroutine(coroutine);
 
                 yield return null;
             }
@@ -356,11 +356,11 @@ namespace Handelabra.Sentinels.Engine.Controller.TimeCataclysm
 
             if (base.UseUnityCoroutines)
             {
-                yield return base.GameController.StartCoroutine((IEnumerator)coroutine);
+                yield return base.GameController.StartCoroutine(coroutine);
             }
             else
             {
-                base.GameController.ExhaustCoroutine((IEnumerator)coroutine);
+                base.GameController.ExhaustCoroutine(coroutine);
 
                 yield return null;
             }
@@ -391,11 +391,11 @@ namespace Handelabra.Sentinels.Engine.Controller.TimeCataclysm
             IEnumerator coroutine = DestroyCard(Card);
             if (base.UseUnityCoroutines)
             {
-                yield return base.GameController.StartCoroutine((IEnumerator)coroutine);
+                yield return base.GameController.StartCoroutine(coroutine);
             }
             else
             {
-                base.GameController.ExhaustCoroutine((IEnumerator)coroutine);
+                base.GameController.ExhaustCoroutine(coroutine);
 
                 yield return null;
             }
