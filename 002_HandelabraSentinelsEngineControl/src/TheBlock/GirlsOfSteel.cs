@@ -207,15 +207,15 @@ namespace Handelabra.Sentinels.Engine.Controller.TheBlock
                 // targets, so the list is checked before First().
                 if (storedResults.Count() > 0)
                 {
-                    IEnumerator coroutine2 = DestroyCard(storedResults.First());
+                    IEnumerator destroyCoroutine = DestroyCard(storedResults.First());
 
                     if (base.UseUnityCoroutines)
                     {
-                        yield return base.GameController.StartCoroutine(coroutine2);
+                        yield return base.GameController.StartCoroutine(destroyCoroutine);
                     }
                     else
                     {
-                        base.GameController.ExhaustCoroutine(coroutine2);
+                        base.GameController.ExhaustCoroutine(destroyCoroutine);
 
                         yield return null;
                     }

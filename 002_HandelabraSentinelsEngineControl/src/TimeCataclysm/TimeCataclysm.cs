@@ -198,20 +198,20 @@ namespace Handelabra.Sentinels.Engine.Controller.TimeCataclysm
             IEnumerator coroutine = DealDamage(Card, (Card c) => true, 4, DamageType.Melee);
             // Both enumerators are built up front, but the Ongoing sweep only runs after the
             // damage loop is done, since each is started in turn.
-            IEnumerator coroutine2 = DestroyCards(DecisionMaker, (Card c) => c.IsHero && c.IsOngoing);
+            IEnumerator destroyOngoingsCoroutine = DestroyCards(DecisionMaker, (Card c) => c.IsHero && c.IsOngoing);
             if (base.UseUnityCoroutines)
             {
                 yield return base.GameController.StartCoroutine(coroutine);
 
                 // The order matters: damage resolves fully before any Ongoing is destroyed, so
                 // Ongoings that react to damage still act.
-                yield return base.GameController.StartCoroutine(coroutine2);
+                yield return base.GameController.StartCoroutine(destroyOngoingsCoroutine);
             }
             else
             {
                 base.GameController.ExhaustCoroutine(coroutine);
 
-                base.GameController.ExhaustCoroutine(coroutine2);
+                base.GameController.ExhaustCoroutine(destroyOngoingsCoroutine);
 
                 yield return null;
             }
@@ -275,23 +275,23 @@ namespace Handelabra.Sentinels.Engine.Controller.TimeCataclysm
         {
             //The player whose turn it is chooses 1 Villain, 1 Hero, and 1 Environment Card and destroys them.
             IEnumerator coroutine = SelectAndDestroyCard(DecisionMaker, new LinqCardCriteria((Card c) => c.IsVillain && c.IsOngoing, "villain ongoing"));
-            IEnumerator coroutine2 = SelectAndDestroyCard(DecisionMaker, new LinqCardCriteria((Card c) => c.IsHero && c.IsOngoing, "hero ongoing"));
-            IEnumerator coroutine3 = SelectAndDestroyCard(DecisionMaker, new LinqCardCriteria((Card c) => c.IsEnvironment, "environment"));
+            IEnumerator destroyHeroOngoingCoroutine = SelectAndDestroyCard(DecisionMaker, new LinqCardCriteria((Card c) => c.IsHero && c.IsOngoing, "hero ongoing"));
+            IEnumerator destroyEnvironmentCoroutine = SelectAndDestroyCard(DecisionMaker, new LinqCardCriteria((Card c) => c.IsEnvironment, "environment"));
             if (base.UseUnityCoroutines)
             {
                 yield return base.GameController.StartCoroutine(coroutine);
 
-                yield return base.GameController.StartCoroutine(coroutine2);
+                yield return base.GameController.StartCoroutine(destroyHeroOngoingCoroutine);
 
-                yield return base.GameController.StartCoroutine(coroutine3);
+                yield return base.GameController.StartCoroutine(destroyEnvironmentCoroutine);
             }
             else
             {
                 base.GameController.ExhaustCoroutine(coroutine);
 
-                base.GameController.ExhaustCoroutine(coroutine2);
+                base.GameController.ExhaustCoroutine(destroyHeroOngoingCoroutine);
 
-                base.GameController.ExhaustCoroutine(coroutine3);
+                base.GameController.ExhaustCoroutine(destroyEnvironmentCoroutine);
 
                 yield return null;
             }
