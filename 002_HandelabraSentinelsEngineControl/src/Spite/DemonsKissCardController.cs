@@ -29,14 +29,14 @@ namespace Handelabra.Sentinels.Engine.Controller.Spite
         {
             // Deals 1 infernal damage to one selected non-villain target;
             // this can include environment targets, not just heroes.
-            IEnumerator rountine = GameController.SelectTargetsAndDealDamage(DecisionMaker, new DamageSource(GameController, CharacterCard), 1, DamageType.Infernal, 1, false, 1, additionalCriteria: (Card c) => !c.IsVillain, cardSource: GetCardSource());
+            IEnumerator routine = GameController.SelectTargetsAndDealDamage(DecisionMaker, new DamageSource(GameController, CharacterCard), 1, DamageType.Infernal, 1, false, 1, additionalCriteria: (Card c) => !c.IsVillain, cardSource: GetCardSource());
             if (UseUnityCoroutines)
             {
-                yield return GameController.StartCoroutine(rountine);
+                yield return GameController.StartCoroutine(routine);
             }
             else
             {
-                GameController.ExhaustCoroutine(rountine);
+                GameController.ExhaustCoroutine(routine);
                 yield return null;
             }
             yield break;

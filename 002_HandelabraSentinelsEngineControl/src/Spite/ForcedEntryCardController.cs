@@ -19,18 +19,18 @@ namespace Handelabra.Sentinels.Engine.Controller.Spite
             //Play victim from safe house, destroy victim
             var cardsUnderSafeHouse = GameController.FindCardController("SafeHouse").Card.UnderLocation.Cards;
 
-            IEnumerator action1 = PlayCards(DecisionMaker, (Card c) => cardsUnderSafeHouse.Contains(c), false, true, null, null, true, null, "cards under Safe House");
-            IEnumerator action2 = SelectAndDestroyCard(DecisionMaker, new LinqCardCriteria((Card c) => c.IsVictim, "victim"));
+            IEnumerator playRoutine = PlayCards(DecisionMaker, (Card c) => cardsUnderSafeHouse.Contains(c), false, true, null, null, true, null, "cards under Safe House");
+            IEnumerator destroyVictimRoutine = SelectAndDestroyCard(DecisionMaker, new LinqCardCriteria((Card c) => c.IsVictim, "victim"));
 
             if (UseUnityCoroutines)
             {
-                yield return GameController.StartCoroutine(action1);
-                yield return GameController.StartCoroutine(action2);
+                yield return GameController.StartCoroutine(playRoutine);
+                yield return GameController.StartCoroutine(destroyVictimRoutine);
             }
             else
             {
-                GameController.ExhaustCoroutine(action1);
-                GameController.ExhaustCoroutine(action2);
+                GameController.ExhaustCoroutine(playRoutine);
+                GameController.ExhaustCoroutine(destroyVictimRoutine);
 
             }
 

@@ -16,16 +16,16 @@ namespace Handelabra.Sentinels.Engine.Controller.Spite
         {
             // X is the number destroyed, so destroying 2 looks for 3 drugs; destroying none still
             // looks for 1.
-            IEnumerator action1 = DestroyCardsAndDoActionBasedOnNumberOfCardsDestroyed(DecisionMaker, new LinqCardCriteria(c => c.IsEnvironment), 
+            IEnumerator destroyEnvironmentRoutine = DestroyCardsAndDoActionBasedOnNumberOfCardsDestroyed(DecisionMaker, new LinqCardCriteria(c => c.IsEnvironment), 
                 (int X) => RevealCards_PutSomeIntoPlay_ReturnNonMatchingCards(TurnTaker.Deck, new LinqCardCriteria((Card c) => c.IsDrug, "drug"), X + 1));
 
             if (UseUnityCoroutines)
             {
-                yield return GameController.StartCoroutine(action1);
+                yield return GameController.StartCoroutine(destroyEnvironmentRoutine);
             }
             else
             {
-                GameController.ExhaustCoroutine(action1);
+                GameController.ExhaustCoroutine(destroyEnvironmentRoutine);
             }
             yield break;
         }

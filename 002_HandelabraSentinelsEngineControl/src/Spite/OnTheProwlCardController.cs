@@ -17,21 +17,21 @@ namespace Handelabra.Sentinels.Engine.Controller.Spite
         public override IEnumerator Play()
         {
             //Destroy a victim
-            IEnumerator action1 = SelectAndDestroyCard(DecisionMaker, new LinqCardCriteria((Card c) => c.IsVictim, "victim"));
+            IEnumerator destroyVictimRoutine = SelectAndDestroyCard(DecisionMaker, new LinqCardCriteria((Card c) => c.IsVictim, "victim"));
 
             // Runs after the destroy, so the victim put into play here cannot be the one
             // destroyed.
-            IEnumerator action2 = RevealCards_PutSomeIntoPlay_ReturnNonMatchingCards(TurnTaker.Deck, new LinqCardCriteria((Card c) => c.IsVictim, "victim"), 1);
+            IEnumerator revealRoutine = RevealCards_PutSomeIntoPlay_ReturnNonMatchingCards(TurnTaker.Deck, new LinqCardCriteria((Card c) => c.IsVictim, "victim"), 1);
 
             if (UseUnityCoroutines)
             {
-                yield return GameController.StartCoroutine(action1);
-                yield return GameController.StartCoroutine(action2);
+                yield return GameController.StartCoroutine(destroyVictimRoutine);
+                yield return GameController.StartCoroutine(revealRoutine);
             }
             else
             {
-                GameController.ExhaustCoroutine(action1);
-                GameController.ExhaustCoroutine(action2);
+                GameController.ExhaustCoroutine(destroyVictimRoutine);
+                GameController.ExhaustCoroutine(revealRoutine);
             }
             yield break;
         }

@@ -68,14 +68,14 @@ namespace Handelabra.Sentinels.Engine.Controller.Spite
             }
 
             //Discard the top 5 cards
-            IEnumerator routine2 = DiscardCardsFromTopOfDeck(usePower.Power.TurnTakerController, 5);
+            IEnumerator discardRoutine = DiscardCardsFromTopOfDeck(usePower.Power.TurnTakerController, 5);
             if (UseUnityCoroutines)
             {
-                yield return GameController.StartCoroutine(routine2);
+                yield return GameController.StartCoroutine(discardRoutine);
             }
             else
             {
-                GameController.ExhaustCoroutine(routine2);
+                GameController.ExhaustCoroutine(discardRoutine);
                 yield return null;
             }
             yield break;

@@ -114,14 +114,14 @@ namespace Handelabra.Sentinels.Engine.Controller.Spite
                 }
             }
             //Each player draws 2 cards
-            IEnumerator routine2 = EachPlayerDrawsCards(new LinqTurnTakerCriteria((TurnTaker tt) => true), numberOfCards: 2);
+            IEnumerator drawRoutine = EachPlayerDrawsCards(new LinqTurnTakerCriteria((TurnTaker tt) => true), numberOfCards: 2);
             if (UseUnityCoroutines)
             {
-                yield return GameController.StartCoroutine(routine2);
+                yield return GameController.StartCoroutine(drawRoutine);
             }
             else
             {
-                GameController.ExhaustCoroutine(routine2);
+                GameController.ExhaustCoroutine(drawRoutine);
                 yield return null;
             }
         }

@@ -194,26 +194,26 @@ namespace Handelabra.Sentinels.Engine.Controller.Spite
         /// </summary>
         private IEnumerator DealDamageInsteadResponse(PlayCardAction p)
         {
-            IEnumerator e1 = SendMessage(TurnTaker.Name + " would have played " + p.CardToPlay.Title + ", but will deal damage instead.", Priority.Medium, new Card[] { p.CardToPlay }, true);
+            IEnumerator messageE = SendMessage(TurnTaker.Name + " would have played " + p.CardToPlay.Title + ", but will deal damage instead.", Priority.Medium, new Card[] { p.CardToPlay }, true);
             // Without this the cancel would not stop a card already being put into play.
             p.AllowPutIntoPlayCancel = true;
-            IEnumerator e2 = this.CancelAction(p, false, true);
-            IEnumerator e3 = MoveCard(p.CardToPlay, TurnTaker.Trash);
-            IEnumerator e4 = DealDamage(CharacterCard, (Card c) => c.IsHero, 2, DamageType.Melee);
+            IEnumerator cancelE = this.CancelAction(p, false, true);
+            IEnumerator moveToTrashE = MoveCard(p.CardToPlay, TurnTaker.Trash);
+            IEnumerator damageE = DealDamage(CharacterCard, (Card c) => c.IsHero, 2, DamageType.Melee);
 
             if (UseUnityCoroutines)
             {
-                yield return GameController.StartCoroutine(e1);
-                yield return GameController.StartCoroutine(e2);
-                yield return GameController.StartCoroutine(e3);
-                yield return GameController.StartCoroutine(e4);
+                yield return GameController.StartCoroutine(messageE);
+                yield return GameController.StartCoroutine(cancelE);
+                yield return GameController.StartCoroutine(moveToTrashE);
+                yield return GameController.StartCoroutine(damageE);
             }
             else
             {
-                GameController.ExhaustCoroutine(e1);
-                GameController.ExhaustCoroutine(e2);
-                GameController.ExhaustCoroutine(e3);
-                GameController.ExhaustCoroutine(e4);
+                GameController.ExhaustCoroutine(messageE);
+                GameController.ExhaustCoroutine(cancelE);
+                GameController.ExhaustCoroutine(moveToTrashE);
+                GameController.ExhaustCoroutine(damageE);
                 yield return null;
             }
         }

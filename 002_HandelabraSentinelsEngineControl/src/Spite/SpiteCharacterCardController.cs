@@ -136,17 +136,17 @@ namespace Handelabra.Sentinels.Engine.Controller.Spite
             IEnumerator coroutine = PlayTheTopCardOfTheVillainDeckResponse(phaseChange);
             // Damage is H - 1, so 3 with four heroes; the card is played first, so its effects
             // apply before the hit.
-            IEnumerator coroutine2 = DealDamageToHighestHP(CharacterCard, 1, (Card c) => c.IsHero, H - 1, DamageType.Energy);
+            IEnumerator damageCoroutine = DealDamageToHighestHP(CharacterCard, 1, (Card c) => c.IsHero, H - 1, DamageType.Energy);
 
             if (UseUnityCoroutines)
             {
                 yield return GameController.StartCoroutine(coroutine);
-                yield return GameController.StartCoroutine(coroutine2);
+                yield return GameController.StartCoroutine(damageCoroutine);
             }
             else
             {
                 GameController.ExhaustCoroutine(coroutine);
-                GameController.ExhaustCoroutine(coroutine2);
+                GameController.ExhaustCoroutine(damageCoroutine);
             }
         }
 
@@ -197,16 +197,16 @@ namespace Handelabra.Sentinels.Engine.Controller.Spite
 
             IEnumerator coroutine = SendMessage(message, Priority.Low, null);
             // The play or shuffle is cancelled whether or not damage follows.
-            IEnumerator coroutine2 = CancelAction(action, false);
+            IEnumerator cancelCoroutine = CancelAction(action, false);
             if (UseUnityCoroutines)
             {
                 yield return GameController.StartCoroutine(coroutine);
-                yield return GameController.StartCoroutine(coroutine2);
+                yield return GameController.StartCoroutine(cancelCoroutine);
             }
             else
             {
                 GameController.ExhaustCoroutine(coroutine);
-                GameController.ExhaustCoroutine(coroutine2);
+                GameController.ExhaustCoroutine(cancelCoroutine);
             }
 
 

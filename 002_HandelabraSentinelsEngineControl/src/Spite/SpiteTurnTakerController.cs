@@ -24,19 +24,19 @@ namespace Handelabra.Sentinels.Engine.Controller.Spite
             {
                 // The matching cards are copied with ToList before anything is flipped or moved,
                 // so the deck is not changed while it is being read.
-                List<Card> list = (from c in base.TurnTaker.Deck.Cards
+                List<Card> drugCards = (from c in base.TurnTaker.Deck.Cards
                                    where c.IsDrug
                                    select c).ToList();
-                foreach (Card c in list)
+                foreach (Card c in drugCards)
                 {
                     c.SetFlipped(true);
                 }
                 // The flipped drugs are shuffled so that their order in the play area is random.
-                list.Shuffle(GameController.Game.RNG);
+                drugCards.Shuffle(GameController.Game.RNG);
                 
                 IEnumerator moveCoroutine = GameController.MoveCards(
                     this,
-                    list,
+                    drugCards,
                     base.TurnTaker.PlayArea,
                     toBottom: false, isDiscard: false, responsibleTurnTaker: null, showIndividualMessages: false, playIfMovingToPlayArea: false,
                     cardSource: new CardSource(CharacterCardController));
@@ -55,18 +55,18 @@ namespace Handelabra.Sentinels.Engine.Controller.Spite
             Card safeHouse = this.TurnTaker.GetCardByIdentifier("SafeHouse");
             // Safe House is played before the deck is shuffled.
             IEnumerator coroutine = base.GameController.PlayCard(this, safeHouse, true, cardSource: new CardSource(CharacterCardController));
-            IEnumerator coroutine2 = GameController.ShuffleCards(TurnTaker.Deck, new CardSource(CharacterCardController));
+            IEnumerator shuffleCoroutine = GameController.ShuffleCards(TurnTaker.Deck, new CardSource(CharacterCardController));
 
             if (base.UseUnityCoroutines)
             {
                 yield return base.GameController.StartCoroutine(coroutine);
 
-                yield return base.GameController.StartCoroutine(coroutine2);
+                yield return base.GameController.StartCoroutine(shuffleCoroutine);
             }
             else
             {
                 base.GameController.ExhaustCoroutine(coroutine);
-                base.GameController.ExhaustCoroutine(coroutine2);
+                base.GameController.ExhaustCoroutine(shuffleCoroutine);
                 yield return null;
             }
             yield break;
@@ -77,8 +77,8 @@ namespace Handelabra.Sentinels.Engine.Controller.Spite
             // The trigger fires before the move, so the move can be cancelled before the drug
             // reaches the trash. The trigger is registered on the character card controller, which
             // is also the card source.
-            Trigger<MoveCardAction> trok = new Trigger<MoveCardAction>(this.GameController, move => move.CardToMove.IsDrug && move.Destination == this.TurnTaker.Trash, PutTheDrugIntoPlayResponse, new TriggerType[] { TriggerType.PlayCard }, TriggerTiming.Before, new CardSource(CharacterCardController));
-            this.CharacterCardController.AddTrigger(trok);
+            Trigger<MoveCardAction> drugToTrashTrigger = new Trigger<MoveCardAction>(this.GameController, move => move.CardToMove.IsDrug && move.Destination == this.TurnTaker.Trash, PutTheDrugIntoPlayResponse, new TriggerType[] { TriggerType.PlayCard }, TriggerTiming.Before, new CardSource(CharacterCardController));
+            this.CharacterCardController.AddTrigger(drugToTrashTrigger);
         }
 
         private IEnumerator PutTheDrugIntoPlayResponse(MoveCardAction action)
@@ -87,16 +87,16 @@ namespace Handelabra.Sentinels.Engine.Controller.Spite
             // The move to the trash is cancelled, and the drug is then played instead. If the
             // order were reversed, the drug would still land in the trash.
             IEnumerator coroutine = GameController.CancelAction(action, true, true, cardSource);
-            IEnumerator coroutine2 = GameController.PlayCard(this, action.CardToMove, true, cardSource : cardSource);
+            IEnumerator playCoroutine = GameController.PlayCard(this, action.CardToMove, true, cardSource : cardSource);
             if (base.UseUnityCoroutines)
             {
                 yield return base.GameController.StartCoroutine(coroutine);
-                yield return base.GameController.StartCoroutine(coroutine2);
+                yield return base.GameController.StartCoroutine(playCoroutine);
             }
             else
             {
                 base.GameController.ExhaustCoroutine(coroutine);
-                base.GameController.ExhaustCoroutine(coroutine2);
+                base.GameController.ExhaustCoroutine(playCoroutine);
                 yield return null;
             }
             yield break;

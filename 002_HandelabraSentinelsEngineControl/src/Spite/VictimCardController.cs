@@ -56,15 +56,15 @@ namespace Handelabra.Sentinels.Engine.Controller.Spite
                 }
             }
 
-            IEnumerator coroutine2 = base.GainHP(CharacterCard, H);
+            IEnumerator gainHPCoroutine = base.GainHP(CharacterCard, H);
 
             if (UseUnityCoroutines)
             {
-                yield return GameController.StartCoroutine(coroutine2);
+                yield return GameController.StartCoroutine(gainHPCoroutine);
             }
             else
             {
-                GameController.ExhaustCoroutine(coroutine2);
+                GameController.ExhaustCoroutine(gainHPCoroutine);
             }
 
             yield break;
