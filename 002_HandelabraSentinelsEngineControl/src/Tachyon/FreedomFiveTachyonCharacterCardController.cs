@@ -41,11 +41,11 @@ namespace Handelabra.Sentinels.Engine.Controller.Tachyon
                         if (cardsResult != null && cardsResult.SelectedTurnTaker != null)
                         {
                             // Adds one to the chosen hero's play phase action count, used once.
-                            IncreasePhaseActionCountStatusEffect increaseDrawAction = new IncreasePhaseActionCountStatusEffect(1);
-                            increaseDrawAction.ToTurnPhaseCriteria.Phase = new Phase?(Phase.PlayCard);
-                            increaseDrawAction.ToTurnPhaseCriteria.TurnTaker = cardsResult.SelectedTurnTaker;
-                            increaseDrawAction.NumberOfUses = new int?(1);
-                            e = AddStatusEffect(increaseDrawAction);
+                            IncreasePhaseActionCountStatusEffect extraPlay = new IncreasePhaseActionCountStatusEffect(1);
+                            extraPlay.ToTurnPhaseCriteria.Phase = new Phase?(Phase.PlayCard);
+                            extraPlay.ToTurnPhaseCriteria.TurnTaker = cardsResult.SelectedTurnTaker;
+                            extraPlay.NumberOfUses = new int?(1);
+                            e = AddStatusEffect(extraPlay);
                             if (UseUnityCoroutines)
                             {
                                 yield return base.GameController.StartCoroutine(e);
@@ -60,33 +60,33 @@ namespace Handelabra.Sentinels.Engine.Controller.Tachyon
                     }
                 case 1:
                     {
-                        List<SelectTurnTakerDecision> storedResults2 = new List<SelectTurnTakerDecision>();
-                        IEnumerator c2 = this.SelectHeroTurnTaker(DecisionMaker, SelectionType.PlayExtraCard, storedResults2);
+                        List<SelectTurnTakerDecision> storedResults = new List<SelectTurnTakerDecision>();
+                        IEnumerator e = this.SelectHeroTurnTaker(DecisionMaker, SelectionType.PlayExtraCard, storedResults);
                         if (base.UseUnityCoroutines)
                         {
-                            yield return base.GameController.StartCoroutine(c2);
+                            yield return base.GameController.StartCoroutine(e);
                         }
                         else
                         {
-                            base.GameController.ExhaustCoroutine(c2);
+                            base.GameController.ExhaustCoroutine(e);
                             yield return null;
                         }
-                        SelectTurnTakerDecision cards2Result = storedResults2.FirstOrDefault<SelectTurnTakerDecision>();
-                        if (cards2Result != null && cards2Result.SelectedTurnTaker != null)
+                        SelectTurnTakerDecision cardsResult = storedResults.FirstOrDefault<SelectTurnTakerDecision>();
+                        if (cardsResult != null && cardsResult.SelectedTurnTaker != null)
                         {
-                            IncreasePhaseActionCountStatusEffect increaseDrawAction2 = new IncreasePhaseActionCountStatusEffect(1);
+                            IncreasePhaseActionCountStatusEffect extraDraw = new IncreasePhaseActionCountStatusEffect(1);
                             // Same as ability 0 but for the draw phase, giving one extra draw.
-                            increaseDrawAction2.ToTurnPhaseCriteria.Phase = new Phase?(Phase.DrawCard);
-                            increaseDrawAction2.ToTurnPhaseCriteria.TurnTaker = cards2Result.SelectedTurnTaker;
-                            increaseDrawAction2.NumberOfUses = new int?(1);
-                            c2 = AddStatusEffect(increaseDrawAction2);
+                            extraDraw.ToTurnPhaseCriteria.Phase = new Phase?(Phase.DrawCard);
+                            extraDraw.ToTurnPhaseCriteria.TurnTaker = cardsResult.SelectedTurnTaker;
+                            extraDraw.NumberOfUses = new int?(1);
+                            e = AddStatusEffect(extraDraw);
                             if (UseUnityCoroutines)
                             {
-                                yield return base.GameController.StartCoroutine(c2);
+                                yield return base.GameController.StartCoroutine(e);
                             }
                             else
                             {
-                                base.GameController.ExhaustCoroutine(c2);
+                                base.GameController.ExhaustCoroutine(e);
                                 yield return null;
                             }
                         }
@@ -97,14 +97,14 @@ namespace Handelabra.Sentinels.Engine.Controller.Tachyon
                         List<SelectTurnTakerDecision> resultTurnTakers = new List<SelectTurnTakerDecision>();
                         // Only active heroes can be picked; their trash's top card is put into
                         // their hand.
-                        IEnumerator c3 = this.SelectTurnTaker(HeroTurnTakerController, SelectionType.PlayExtraCard, resultTurnTakers, false, false, (TurnTaker tt) => !tt.IsIncapacitatedOrOutOfGame && tt.IsHero);
+                        IEnumerator e = this.SelectTurnTaker(HeroTurnTakerController, SelectionType.PlayExtraCard, resultTurnTakers, false, false, (TurnTaker tt) => !tt.IsIncapacitatedOrOutOfGame && tt.IsHero);
                         if (base.UseUnityCoroutines)
                         {
-                            yield return base.GameController.StartCoroutine(c3);
+                            yield return base.GameController.StartCoroutine(e);
                         }
                         else
                         {
-                            base.GameController.ExhaustCoroutine(c3);
+                            base.GameController.ExhaustCoroutine(e);
                             yield return null;
                         }
                         TurnTaker turnTaker = (from d in (from d in resultTurnTakers
@@ -157,28 +157,28 @@ namespace Handelabra.Sentinels.Engine.Controller.Tachyon
         public override IEnumerator UsePower(int index = 0)
         {
             // Tachyon deals one target 1 melee damage before the burst check.
-            IEnumerator pay50Dmg = base.SelectTargetAndDealDamage(this.Card, 1, DamageType.Melee, false, false, null, null, null, false, false, null, null, false, null, null);
+            IEnumerator e = base.SelectTargetAndDealDamage(this.Card, 1, DamageType.Melee, false, false, null, null, null, false, false, null, null, false, null, null);
             if (base.UseUnityCoroutines)
             {
-                yield return base.GameController.StartCoroutine(pay50Dmg);
+                yield return base.GameController.StartCoroutine(e);
             }
             else
             {
-                base.GameController.ExhaustCoroutine(pay50Dmg);
+                base.GameController.ExhaustCoroutine(e);
                 yield return null;
             }
             MoveCardDestination moveTopDeck = new MoveCardDestination(base.TurnTaker.Deck, true, false, false);
             List<SelectCardDecision> storedResults = new List<SelectCardDecision>();
             // Moving a burst card from the trash to the top of the deck is optional; declining
             // ends the power.
-            pay50Dmg = base.SelectCardFromLocationAndMoveIt(base.DecisionMaker, base.TurnTaker.Trash, new LinqCardCriteria((Card c) => c.IsBurst, "burst", true, false, null, null), moveTopDeck, false, true, false, true, false, storedResults, true, true);
+            e = base.SelectCardFromLocationAndMoveIt(base.DecisionMaker, base.TurnTaker.Trash, new LinqCardCriteria((Card c) => c.IsBurst, "burst", true, false, null, null), moveTopDeck, false, true, false, true, false, storedResults, true, true);
             if (base.UseUnityCoroutines)
             {
-                yield return base.GameController.StartCoroutine(pay50Dmg);
+                yield return base.GameController.StartCoroutine(e);
             }
             else
             {
-                base.GameController.ExhaustCoroutine(pay50Dmg);
+                base.GameController.ExhaustCoroutine(e);
                 yield return null;
             }
             SelectCardDecision cardsResult = storedResults.FirstOrDefault<SelectCardDecision>();
@@ -186,26 +186,26 @@ namespace Handelabra.Sentinels.Engine.Controller.Tachyon
             // player declines or no burst card remains in the trash.
             if (cardsResult != null && cardsResult.SelectedCard != null)
             {
-                pay50Dmg = base.SendMessage(this.Card.Title + " uses this power again.", Priority.Low, null, true);
+                e = base.SendMessage(this.Card.Title + " uses this power again.", Priority.Low, null, true);
                 if (base.UseUnityCoroutines)
                 {
-                    yield return base.GameController.StartCoroutine(pay50Dmg);
+                    yield return base.GameController.StartCoroutine(e);
                 }
                 else
                 {
-                    base.GameController.ExhaustCoroutine(pay50Dmg);
+                    base.GameController.ExhaustCoroutine(e);
                     yield return null;
                 }
                 // Reuses power index 0 on this same card; the third argument flags this as a reuse
                 // rather than a normal power use.
-                pay50Dmg = base.GameController.UsePower(this.Card, 0, true, base.GetCardSource(null));
+                e = base.GameController.UsePower(this.Card, 0, true, base.GetCardSource(null));
                 if (base.UseUnityCoroutines)
                 {
-                    yield return base.GameController.StartCoroutine(pay50Dmg);
+                    yield return base.GameController.StartCoroutine(e);
                 }
                 else
                 {
-                    base.GameController.ExhaustCoroutine(pay50Dmg);
+                    base.GameController.ExhaustCoroutine(e);
                     yield return null;
                 }
             }

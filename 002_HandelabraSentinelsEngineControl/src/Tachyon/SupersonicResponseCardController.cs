@@ -65,14 +65,14 @@ namespace Handelabra.Sentinels.Engine.Controller.Tachyon
                 Card targetCard = target.FirstOrDefault().SelectedCard;
                 if (HasTargetDealtDamageToTachyonSinceHerLastTurn(targetCard))
                 {
-                    IEnumerator dealDamageE2 = DealDamage(this.CharacterCard, targetCard, 2, DamageType.Sonic);
+                    IEnumerator sonicDamageE = DealDamage(this.CharacterCard, targetCard, 2, DamageType.Sonic);
                     if (base.UseUnityCoroutines)
                     {
-                        yield return base.GameController.StartCoroutine(dealDamageE2);
+                        yield return base.GameController.StartCoroutine(sonicDamageE);
                     }
                     else
                     {
-                        base.GameController.ExhaustCoroutine(dealDamageE2);
+                        base.GameController.ExhaustCoroutine(sonicDamageE);
                         yield return null;
                     }
                 }

@@ -60,11 +60,11 @@ namespace Handelabra.Sentinels.Engine.Controller.Tachyon {
                     // selection leaves every trash as it was.
                     if (storedResults.Any((SelectCardDecision d) => d.Completed && d.SelectedCard != null))
                     {
-                        Card c = storedResults.FirstOrDefault().SelectedCard;
+                        Card selectedCard = storedResults.FirstOrDefault().SelectedCard;
                         // The hand comes from the owner of the trash the card sits in, so it goes
                         // back to that hero and not to Tachyon.
-                        Location l = c.Location.OwnerTurnTaker.ToHero().Hand;
-                        e = base.MoveCard(c, l, false, false, false, true, false, null, null, null, false, false, false);
+                        Location ownerHand = selectedCard.Location.OwnerTurnTaker.ToHero().Hand;
+                        e = base.MoveCard(selectedCard, ownerHand, false, false, false, true, false, null, null, null, false, false, false);
                         if (base.UseUnityCoroutines)
                         {
                             yield return base.GameController.StartCoroutine(e);

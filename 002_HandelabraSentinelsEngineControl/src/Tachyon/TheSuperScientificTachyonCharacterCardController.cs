@@ -205,9 +205,9 @@ namespace Handelabra.Sentinels.Engine.Controller.Tachyon
                         // Keywords include ones added by other effects, not just the printed ones,
                         // for both cards.
                         var firstCardKeywords = card.Definition.Keywords.Concat(base.GameController.GetAdditionalKeywords(card));
-                        Card card2 = revealedCards.Last<Card>();
-                        var secondCardKeywords = card2.Definition.Keywords;
-                        secondCardKeywords = secondCardKeywords.Concat(base.GameController.GetAdditionalKeywords(card2));
+                        Card secondCard = revealedCards.Last<Card>();
+                        var secondCardKeywords = secondCard.Definition.Keywords;
+                        secondCardKeywords = secondCardKeywords.Concat(base.GameController.GetAdditionalKeywords(secondCard));
                         // Any single shared keyword is enough; for example two cards that are both
                         // One-Shot are both played.
                         if (firstCardKeywords.Intersect(secondCardKeywords).Count() > 0)
@@ -246,20 +246,20 @@ namespace Handelabra.Sentinels.Engine.Controller.Tachyon
                                                    select d.SelectedCard).FirstOrDefault<Card>();
                             if (firstToDiscard != null)
                             {
-                                IEnumerator discard1 = this.MoveCard(firstToDiscard, deck.OwnerTurnTaker.Trash, false, false, false, true, false, null, base.TurnTaker, null, false, false, false);
+                                IEnumerator discardFirst = this.MoveCard(firstToDiscard, deck.OwnerTurnTaker.Trash, false, false, false, true, false, null, base.TurnTaker, null, false, false, false);
                                 // The second discard is whichever revealed card was not chosen, so
                                 // both revealed cards always end up in the trash.
-                                Card card3 = revealedCards.First((Card c) => c != firstToDiscard);
-                                IEnumerator discard2 = this.MoveCard(card3, deck.OwnerTurnTaker.Trash, false, false, false, true, false, null, base.TurnTaker, null, false, false, false);
+                                Card secondToDiscard = revealedCards.First((Card c) => c != firstToDiscard);
+                                IEnumerator discardSecond = this.MoveCard(secondToDiscard, deck.OwnerTurnTaker.Trash, false, false, false, true, false, null, base.TurnTaker, null, false, false, false);
                                 if (base.UseUnityCoroutines)
                                 {
-                                    yield return base.GameController.StartCoroutine(discard1);
-                                    yield return base.GameController.StartCoroutine(discard2);
+                                    yield return base.GameController.StartCoroutine(discardFirst);
+                                    yield return base.GameController.StartCoroutine(discardSecond);
                                 }
                                 else
                                 {
-                                    base.GameController.ExhaustCoroutine(discard1);
-                                    base.GameController.ExhaustCoroutine(discard2);
+                                    base.GameController.ExhaustCoroutine(discardFirst);
+                                    base.GameController.ExhaustCoroutine(discardSecond);
                                     yield return null;
                                 }
                             }
