@@ -21,8 +21,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Tempest
 
         public override IEnumerator UsePower(int index = 0)
         {
-            int choice = index;
-            switch (choice)
+            switch (index)
             {
                 // Power 0 hits up to two targets for 3 projectile each, then the player may draw
                 // up to two cards.

@@ -16,8 +16,7 @@ namespace Handelabra.Sentinels.Engine.Controller.Tempest
 
         public override IEnumerator UseIncapacitatedAbility(int index)
         {
-            int choice = index;
-            switch (choice)
+            switch (index)
             {
                 case 0:
                     IEnumerator usePowerE = SelectHeroToUsePower(HeroTurnTakerController);
