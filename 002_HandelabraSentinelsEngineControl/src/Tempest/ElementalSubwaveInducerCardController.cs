@@ -58,17 +58,17 @@ namespace Handelabra.Sentinels.Engine.Controller.Tempest
             }
 
             //Reduce damage of that type dealt to Tempest by 1 until the start of the next turn
-            ReduceDamageStatusEffect effect2 = new ReduceDamageStatusEffect(1);
-            effect2.TargetCriteria.IsSpecificCard = this.CharacterCard;
-            effect2.DamageTypeCriteria.AddType(damageType.Value);
+            ReduceDamageStatusEffect reduceDamageEffect = new ReduceDamageStatusEffect(1);
+            reduceDamageEffect.TargetCriteria.IsSpecificCard = this.CharacterCard;
+            reduceDamageEffect.DamageTypeCriteria.AddType(damageType.Value);
             // Lasts past the end of this turn until the start of this hero's next turn, unlike the
             // type change, which ends with this turn.
-            effect2.UntilStartOfNextTurn(TurnTaker);
+            reduceDamageEffect.UntilStartOfNextTurn(TurnTaker);
             // Before, so the 1-point reduction is counted before the damage is dealt.
-            effect2.BeforeOrAfter = BeforeOrAfter.Before;
-            effect2.CardDestroyedExpiryCriteria.Card = this.CharacterCard;
+            reduceDamageEffect.BeforeOrAfter = BeforeOrAfter.Before;
+            reduceDamageEffect.CardDestroyedExpiryCriteria.Card = this.CharacterCard;
 
-            applyEnumerator = AddStatusEffect(effect2, true);
+            applyEnumerator = AddStatusEffect(reduceDamageEffect, true);
             if (UseUnityCoroutines)
             {
                 yield return GameController.StartCoroutine(applyEnumerator);

@@ -63,14 +63,14 @@ namespace Handelabra.Sentinels.Engine.Controller.Tempest
                 case 1:
                     // Destroys one ongoing card; the criteria do not limit it to hero or villain
                     // ongoings.
-                    IEnumerator coroutine2 = SelectAndDestroyCard(DecisionMaker, new LinqCardCriteria((Handelabra.Sentinels.Engine.Model.Card c) => c.IsOngoing, "ongoing", true, false, null, null), false, null);
+                    IEnumerator destroyOngoingCoroutine = SelectAndDestroyCard(DecisionMaker, new LinqCardCriteria((Handelabra.Sentinels.Engine.Model.Card c) => c.IsOngoing, "ongoing", true, false, null, null), false, null);
                     if (base.UseUnityCoroutines)
                     {
-                        yield return base.GameController.StartCoroutine(coroutine2);
+                        yield return base.GameController.StartCoroutine(destroyOngoingCoroutine);
                     }
                     else
                     {
-                        base.GameController.ExhaustCoroutine(coroutine2);
+                        base.GameController.ExhaustCoroutine(destroyOngoingCoroutine);
                         yield return null;
                     }
 
@@ -82,14 +82,14 @@ namespace Handelabra.Sentinels.Engine.Controller.Tempest
                         string trash = IsVillain(this.TurnTaker) ? "hero" : "villain";
                         // The text names the trashes that were searched when nothing can be
                         // played.
-                        IEnumerator coroutine3 = SelectAndPlayCard(base.DecisionMaker, (Handelabra.Sentinels.Engine.Model.Card c) => c.Location.IsTrash && (IsVillain(c.Location.OwnerTurnTaker) || c.Location.IsEnvironment), false, true, "There are no cards in the " + trash + " nor the environment trashes.");
+                        IEnumerator playFromTrashCoroutine = SelectAndPlayCard(base.DecisionMaker, (Handelabra.Sentinels.Engine.Model.Card c) => c.Location.IsTrash && (IsVillain(c.Location.OwnerTurnTaker) || c.Location.IsEnvironment), false, true, "There are no cards in the " + trash + " nor the environment trashes.");
                         if (base.UseUnityCoroutines)
                         {
-                            yield return base.GameController.StartCoroutine(coroutine3);
+                            yield return base.GameController.StartCoroutine(playFromTrashCoroutine);
                         }
                         else
                         {
-                            base.GameController.ExhaustCoroutine(coroutine3);
+                            base.GameController.ExhaustCoroutine(playFromTrashCoroutine);
                             yield return null;
                         }
 

@@ -127,14 +127,14 @@ namespace Handelabra.Sentinels.Engine.Controller.Tempest
                 case 2:
                     // Up to 2 environment cards are destroyed, minimum 0, so the player may
                     // destroy none.
-                    IEnumerator coroutine3 = SelectAndDestroyCards(this.HeroTurnTakerController, new LinqCardCriteria((Handelabra.Sentinels.Engine.Model.Card c) => c.IsEnvironment, "environment", true, false, null, null), 2, false, new int?(0), null, null, null);
+                    IEnumerator destroyEnvironmentCoroutine = SelectAndDestroyCards(this.HeroTurnTakerController, new LinqCardCriteria((Handelabra.Sentinels.Engine.Model.Card c) => c.IsEnvironment, "environment", true, false, null, null), 2, false, new int?(0), null, null, null);
                     if (base.UseUnityCoroutines)
                     {
-                        yield return base.GameController.StartCoroutine(coroutine3);
+                        yield return base.GameController.StartCoroutine(destroyEnvironmentCoroutine);
                     }
                     else
                     {
-                        base.GameController.ExhaustCoroutine(coroutine3);
+                        base.GameController.ExhaustCoroutine(destroyEnvironmentCoroutine);
                         yield return null;
                     }
 
