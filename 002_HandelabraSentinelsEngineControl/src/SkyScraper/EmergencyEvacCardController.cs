@@ -46,24 +46,24 @@ namespace Handelabra.Sentinels.Engine.Controller.SkyScraper
 			}
 			
 			// destroy one of each
-			IEnumerator coroutine2 = this.DestroyCards(this.DecisionMaker, c => c.IsLink);
-			IEnumerator coroutine3 = this.DestroyCards(this.DecisionMaker, c => c.IsEnvironment);
+			IEnumerator destroyLinksCoroutine = this.DestroyCards(this.DecisionMaker, c => c.IsLink);
+			IEnumerator destroyEnvironmentCoroutine = this.DestroyCards(this.DecisionMaker, c => c.IsEnvironment);
 			string details = base.IsVillain(base.TurnTaker) ? "hero ongoing" : "villain ongoing";
-			IEnumerator coroutine4 = this.SelectAndDestroyCards(this.DecisionMaker, new LinqCardCriteria( c => IsVillain(c) && c.IsOngoing, details, true, false), 2, false, 0);
+			IEnumerator destroyOngoingsCoroutine = this.SelectAndDestroyCards(this.DecisionMaker, new LinqCardCriteria( c => IsVillain(c) && c.IsOngoing, details, true, false), 2, false, 0);
 
 			// All three coroutines are built before any runs, but each is started only after the
 			// previous one finishes.
 			if (UseUnityCoroutines)
 			{
-				yield return this.GameController.StartCoroutine(coroutine2);
-				yield return this.GameController.StartCoroutine(coroutine3);
-				yield return this.GameController.StartCoroutine(coroutine4);
+				yield return this.GameController.StartCoroutine(destroyLinksCoroutine);
+				yield return this.GameController.StartCoroutine(destroyEnvironmentCoroutine);
+				yield return this.GameController.StartCoroutine(destroyOngoingsCoroutine);
 			}
 			else
 			{
-				this.GameController.ExhaustCoroutine(coroutine2);
-				this.GameController.ExhaustCoroutine(coroutine3);
-				this.GameController.ExhaustCoroutine(coroutine4);
+				this.GameController.ExhaustCoroutine(destroyLinksCoroutine);
+				this.GameController.ExhaustCoroutine(destroyEnvironmentCoroutine);
+				this.GameController.ExhaustCoroutine(destroyOngoingsCoroutine);
 				yield return null;
 			}
 

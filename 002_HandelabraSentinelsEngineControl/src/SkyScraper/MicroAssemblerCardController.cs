@@ -33,8 +33,8 @@ namespace Handelabra.Sentinels.Engine.Controller.SkyScraper
             if (GetCardThisCardIsNextTo() != null && cardController.Card == GetCardThisCardIsNextTo())
             {
                 List<Power> explicitIndexList = new List<Power>();
-                Power item = new Power(cardController.DecisionMaker, cardController, "Discard a card. Then, search your deck for an equipment card and put it either into your hand or into play. Then shuffle your deck.", DiscardAndSearchResponse(cardController), 0, null, GetCardSource());
-                explicitIndexList.Add(item);
+                Power power = new Power(cardController.DecisionMaker, cardController, "Discard a card. Then, search your deck for an equipment card and put it either into your hand or into play. Then shuffle your deck.", DiscardAndSearchResponse(cardController), 0, null, GetCardSource());
+                explicitIndexList.Add(power);
                 return explicitIndexList;
             }
             return null;

@@ -46,12 +46,12 @@ namespace Handelabra.Sentinels.Engine.Controller.SkyScraper
             // destroy or move it.
             if (IsRealAction())
             {
-                List<Function> list = new List<Function>();
+                List<Function> functions = new List<Function>();
                 // Both options depend on the card not being indestructible; if it is, neither can
                 // be picked and the heading text is shown instead.
-                list.Add(new Function(DecisionMaker, "Destroy this card", SelectionType.DestroyCard, () => this.DestroyCard(Card), !this.GameController.IsCardIndestructible(Card), Card.Title + " cannot be put back on top of " + TurnTaker.Name + "'s deck."));
-                list.Add(new Function(DecisionMaker, "Put this card on top of your deck", SelectionType.MoveCardOnDeck, () => this.MoveCard(Card, TurnTaker.Deck, false, false, false, true), !this.GameController.IsCardIndestructible(Card), Card.Title + " cannot be destroyed."));
-                coroutine = SelectAndPerformFunction(DecisionMaker, list, optional: false, storedResults: null, noSelectableFunctionMessage: Card.Title + " cannot be destroyed nor put on top of " + TurnTaker.Name + "'s deck.");
+                functions.Add(new Function(DecisionMaker, "Destroy this card", SelectionType.DestroyCard, () => this.DestroyCard(Card), !this.GameController.IsCardIndestructible(Card), Card.Title + " cannot be put back on top of " + TurnTaker.Name + "'s deck."));
+                functions.Add(new Function(DecisionMaker, "Put this card on top of your deck", SelectionType.MoveCardOnDeck, () => this.MoveCard(Card, TurnTaker.Deck, false, false, false, true), !this.GameController.IsCardIndestructible(Card), Card.Title + " cannot be destroyed."));
+                coroutine = SelectAndPerformFunction(DecisionMaker, functions, optional: false, storedResults: null, noSelectableFunctionMessage: Card.Title + " cannot be destroyed nor put on top of " + TurnTaker.Name + "'s deck.");
                 if (UseUnityCoroutines)
                 {
                     yield return GameController.StartCoroutine(coroutine);

@@ -69,14 +69,14 @@ namespace Handelabra.Sentinels.Engine.Controller.SkyScraper
                     break;
                 case 1:
                     //Destroy an environment card.
-                    IEnumerator dest = SelectAndDestroyCard(DecisionMaker, new LinqCardCriteria(c => c.IsEnvironment, "environment"));
+                    IEnumerator destroyEnvironment = SelectAndDestroyCard(DecisionMaker, new LinqCardCriteria(c => c.IsEnvironment, "environment"));
                     if (UseUnityCoroutines)
                     {
-                        yield return GameController.StartCoroutine(dest);
+                        yield return GameController.StartCoroutine(destroyEnvironment);
                     }
                     else
                     {
-                        GameController.ExhaustCoroutine(dest);
+                        GameController.ExhaustCoroutine(destroyEnvironment);
                         yield return null;
                     }
                     break;
