@@ -37,10 +37,9 @@ namespace Handelabra.Sentinels.Engine.Controller.SilverGulch1883
 			// Both instances come from this card.
 			list.Add(new DealDamageAction(base.GetCardSource(null), new DamageSource(this.GameController, Card), null, 2, DamageType.Fire, false, null, null, null, false));
 			list.Add(new DealDamageAction(base.GetCardSource(null), new DamageSource(this.GameController, Card), null, 2, DamageType.Projectile, false, null, null, null, false));
-			List<DealDamageAction> storedDamage = list;
 			// Every target matches, including this deck's own cards and hero targets.
 			Func<Card, bool> arg = (Card c) => true;
-			IEnumerator coroutine = this.DealMultipleInstancesOfDamage(storedDamage, arg, null, null, null);
+			IEnumerator coroutine = this.DealMultipleInstancesOfDamage(list, arg, null, null, null);
 			if (this.UseUnityCoroutines)
 			{
 				yield return this.GameController.StartCoroutine(coroutine);

@@ -24,11 +24,10 @@ namespace Handelabra.Sentinels.Engine.Controller.TheOperativeTeam
 		{
 			// Each hero discards the top card of its own deck; the villain turn taker is passed as
 			// the cause of the discards.
-			HeroTurnTakerController hero = this.DecisionMaker;
 			LinqTurnTakerCriteria criteria = new LinqTurnTakerCriteria((TurnTaker tt) => tt.IsHero);
 			Func<TurnTaker, Location> deck = (TurnTaker tt) => tt.Deck;
 
-			IEnumerator coroutine = DiscardTopCards(hero, criteria, deck, 1, null, null, null, null, this.TurnTaker);
+			IEnumerator coroutine = DiscardTopCards(this.DecisionMaker, criteria, deck, 1, null, null, null, null, this.TurnTaker);
 			if(UseUnityCoroutines)
 			{
 				yield return GameController.StartCoroutine(coroutine);

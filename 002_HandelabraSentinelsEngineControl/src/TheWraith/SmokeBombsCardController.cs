@@ -53,9 +53,7 @@ namespace Handelabra.Sentinels.Engine.Controller.TheWraith
 				// exact answer is settled in the response.
 				return this.IsVillain(dealDamage.DamageSource.Card) & dealDamage.Target.IsHero & this.CanCardBeConsideredLowestHitPoints(dealDamage.Target, (Card c) => c.IsHero, 1);
 			};
-			Func<DealDamageAction, IEnumerator> response = RedirectAndLowerDamage;
-			List<TriggerType> types = list;
-			base.AddTrigger<DealDamageAction>(criteria, response, types, TriggerTiming.Before, null, false, true, default(bool?), false, default(bool?), default(TriggerPriority?));
+			base.AddTrigger<DealDamageAction>(criteria, RedirectAndLowerDamage, list, TriggerTiming.Before, null, false, true, default(bool?), false, default(bool?), default(TriggerPriority?));
 			// Applies the 1-point reduction itself only when a single hero target holds the lowest
 			// HP. The last argument is the card that is named as applying the reduction.
 			this._reduceTrigger = base.AddReduceDamageTrigger((DealDamageAction dd) => this.IsVillain(dd.DamageSource.Card) && this.OrderTargetsByLowestHitPoints((Card c) => c.IsHero).Count<Card>() == 1, 1, null, (Card c) => c == this.CharacterCard);
