@@ -32,14 +32,14 @@ namespace Handelabra.Sentinels.Engine.Controller.SilverGulch1883
 
 		private IEnumerator DealDamageToAllTargets(DestroyCardAction destroy)
 		{
-			List<DealDamageAction> list = new List<DealDamageAction>();
+			List<DealDamageAction> damageInstances = new List<DealDamageAction>();
 			// A null target is left for DealMultipleInstancesOfDamage to fill in for each target.
 			// Both instances come from this card.
-			list.Add(new DealDamageAction(base.GetCardSource(null), new DamageSource(this.GameController, Card), null, 2, DamageType.Fire, false, null, null, null, false));
-			list.Add(new DealDamageAction(base.GetCardSource(null), new DamageSource(this.GameController, Card), null, 2, DamageType.Projectile, false, null, null, null, false));
+			damageInstances.Add(new DealDamageAction(base.GetCardSource(null), new DamageSource(this.GameController, Card), null, 2, DamageType.Fire, false, null, null, null, false));
+			damageInstances.Add(new DealDamageAction(base.GetCardSource(null), new DamageSource(this.GameController, Card), null, 2, DamageType.Projectile, false, null, null, null, false));
 			// Every target matches, including this deck's own cards and hero targets.
-			Func<Card, bool> arg = (Card c) => true;
-			IEnumerator coroutine = this.DealMultipleInstancesOfDamage(list, arg, null, null, null);
+			Func<Card, bool> targetCriteria = (Card c) => true;
+			IEnumerator coroutine = this.DealMultipleInstancesOfDamage(damageInstances, targetCriteria, null, null, null);
 			if (this.UseUnityCoroutines)
 			{
 				yield return this.GameController.StartCoroutine(coroutine);

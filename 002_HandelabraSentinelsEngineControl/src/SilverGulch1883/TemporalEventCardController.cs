@@ -27,11 +27,11 @@ namespace Handelabra.Sentinels.Engine.Controller.SilverGulch1883
 				this.GameController.ExhaustCoroutine(coroutine);
 				yield return null;
 			}
-			List<Location> list = new List<Location>();
-			list.Add(base.TurnTaker.Revealed);
+			List<Location> locationsToCleanup = new List<Location>();
+			locationsToCleanup.Add(base.TurnTaker.Revealed);
 			// Sends cards left in Revealed back to the deck. Without this, non-portal cards would
 			// stay stuck in the revealed area.
-			IEnumerator cleanup = this.CleanupCardsAtLocations(list, base.TurnTaker.Deck, false, true, false, false, false, true);
+			IEnumerator cleanup = this.CleanupCardsAtLocations(locationsToCleanup, base.TurnTaker.Deck, false, true, false, false, false, true);
 			if (this.UseUnityCoroutines)
 			{
 				yield return this.GameController.StartCoroutine(cleanup);
