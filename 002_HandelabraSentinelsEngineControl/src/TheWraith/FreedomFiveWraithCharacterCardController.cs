@@ -43,16 +43,16 @@ namespace Handelabra.Sentinels.Engine.Controller.TheWraith
                         }
 
                         //get the hero that was chosen, and if they drew at least one card, make them discard a card
-                        SelectTurnTakerDecision d = storedTurnTaker.FirstOrDefault();
+                        SelectTurnTakerDecision decision = storedTurnTaker.FirstOrDefault();
                         // The chosen hero is only read back after the draw coroutine completes;
                         // with no choice made, nothing is discarded.
-                        if (d != null && d.SelectedTurnTaker != null)
+                        if (decision != null && decision.SelectedTurnTaker != null)
                         {
                             // The discard is owed only if at least one card was actually drawn, so
                             // a hero with an empty deck does not lose a card for nothing.
                             if (DidDrawCards(storedDraws))
                             {
-                                coroutine = SelectAndDiscardCard(FindHeroTurnTakerController(d.SelectedTurnTaker.ToHero()), false, null, null, SelectionType.DiscardCard, null, TurnTaker);
+                                coroutine = SelectAndDiscardCard(FindHeroTurnTakerController(decision.SelectedTurnTaker.ToHero()), false, null, null, SelectionType.DiscardCard, null, TurnTaker);
                                 if (UseUnityCoroutines)
                                 {
                                     yield return GameController.StartCoroutine(coroutine);
@@ -82,14 +82,14 @@ namespace Handelabra.Sentinels.Engine.Controller.TheWraith
                             yield return null;
                         }
                         //if a target was selected, give them damage reduction
-                        SelectCardDecision d = storedCard.FirstOrDefault();
-                        if (d != null && d.SelectedCard != null)
+                        SelectCardDecision decision = storedCard.FirstOrDefault();
+                        if (decision != null && decision.SelectedCard != null)
                         {                            
                             // Reduces damage by 2 and is spent after one use, limited to the
                             // single chosen card.
                             ReduceDamageStatusEffect effect = new ReduceDamageStatusEffect(2);
                             effect.NumberOfUses = 1;
-                            effect.TargetCriteria.IsSpecificCard = d.SelectedCard;
+                            effect.TargetCriteria.IsSpecificCard = decision.SelectedCard;
                             coroutine = AddStatusEffect(effect);
                             if (UseUnityCoroutines)
                             {
@@ -120,11 +120,11 @@ namespace Handelabra.Sentinels.Engine.Controller.TheWraith
                             yield return null;
                         }
 
-                        SelectTurnTakerDecision d = storedResults.FirstOrDefault();
-                        if (d != null && d.SelectedTurnTaker != null)
+                        SelectTurnTakerDecision decision = storedResults.FirstOrDefault();
+                        if (decision != null && decision.SelectedTurnTaker != null)
                         {
                             //select an equipment card from their deck and move it to their hand
-                            coroutine = SelectCardFromLocationAndMoveIt(FindHeroTurnTakerController(d.SelectedTurnTaker.ToHero()), d.SelectedTurnTaker.Deck, new LinqCardCriteria((Card c) => IsEquipment(c), "equipment"), d.SelectedTurnTaker.ToHero().Hand, false, true, true);
+                            coroutine = SelectCardFromLocationAndMoveIt(FindHeroTurnTakerController(decision.SelectedTurnTaker.ToHero()), decision.SelectedTurnTaker.Deck, new LinqCardCriteria((Card c) => IsEquipment(c), "equipment"), decision.SelectedTurnTaker.ToHero().Hand, false, true, true);
                             if (UseUnityCoroutines)
                             {
                                 yield return GameController.StartCoroutine(coroutine);

@@ -42,7 +42,7 @@ namespace Handelabra.Sentinels.Engine.Controller.TheWraith
 
 		public override void AddTriggers()
 		{
-			List<TriggerType> list = new List<TriggerType>
+			List<TriggerType> triggerTypes = new List<TriggerType>
 			{
 				TriggerType.RedirectDamage,
 				TriggerType.ReduceDamage
@@ -53,7 +53,7 @@ namespace Handelabra.Sentinels.Engine.Controller.TheWraith
 				// exact answer is settled in the response.
 				return this.IsVillain(dealDamage.DamageSource.Card) & dealDamage.Target.IsHero & this.CanCardBeConsideredLowestHitPoints(dealDamage.Target, (Card c) => c.IsHero, 1);
 			};
-			base.AddTrigger<DealDamageAction>(criteria, RedirectAndLowerDamage, list, TriggerTiming.Before, null, false, true, default(bool?), false, default(bool?), default(TriggerPriority?));
+			base.AddTrigger<DealDamageAction>(criteria, RedirectAndLowerDamage, triggerTypes, TriggerTiming.Before, null, false, true, default(bool?), false, default(bool?), default(TriggerPriority?));
 			// Applies the 1-point reduction itself only when a single hero target holds the lowest
 			// HP. The last argument is the card that is named as applying the reduction.
 			this._reduceTrigger = base.AddReduceDamageTrigger((DealDamageAction dd) => this.IsVillain(dd.DamageSource.Card) && this.OrderTargetsByLowestHitPoints((Card c) => c.IsHero).Count<Card>() == 1, 1, null, (Card c) => c == this.CharacterCard);
@@ -95,8 +95,8 @@ namespace Handelabra.Sentinels.Engine.Controller.TheWraith
 				// through unreduced.
 				if (storedResults.Count<Card>() > 0)
 				{
-					Card card2 = storedResults.FirstOrDefault<Card>();
-					IEnumerator redirect = base.RedirectDamage(dealDamage, card2, false);
+					Card redirectTarget = storedResults.FirstOrDefault<Card>();
+					IEnumerator redirect = base.RedirectDamage(dealDamage, redirectTarget, false);
 					// Passing _reduceTrigger connects this reduction to the trigger instance. It
 					// is applied after the redirect, so the damage keeps the 1-point cut on its
 					// new target.
