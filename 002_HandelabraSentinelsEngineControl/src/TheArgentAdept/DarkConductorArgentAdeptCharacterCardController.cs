@@ -65,9 +65,9 @@ namespace Handelabra.Sentinels.Engine.Controller.TheArgentAdept
                 Card otherCard = storedCards.Where(c => c.Location.IsRevealed).FirstOrDefault();
                 if (otherCard != null)
                 {
-                    List<Card> list = new List<Card>();
-                    list.Add(otherCard);
-                    coroutine = base.SendMessage(this.Card.Title + " put " + otherCard.Title + " into the trash.", Priority.Low, list);
+                    List<Card> associatedCards = new List<Card>();
+                    associatedCards.Add(otherCard);
+                    coroutine = base.SendMessage(this.Card.Title + " put " + otherCard.Title + " into the trash.", Priority.Low, associatedCards);
                     if (base.UseUnityCoroutines)
                     {
                         yield return this.GameController.StartCoroutine(coroutine);
