@@ -33,19 +33,19 @@ namespace Handelabra.Sentinels.Engine.Controller.TheChairman
 		private IEnumerator GainHPResponse(DestroyCardAction destroyCard)
 		{
 			string message = Card.Title + " causes " + TheChairmanCharacterCard.Title + " to regain 3 HP.";
-			IEnumerator coroutine1 = GainHP(TheChairmanCharacterCard, 3);
-			IEnumerator addMessage = null;
+			IEnumerator gainHPCoroutine = GainHP(TheChairmanCharacterCard, 3);
+			IEnumerator operativeGainHPCoroutine = null;
 			if (!TheOperativeCharacterCard.IsFlipped)
 			{
 				if (!TheChairmanCharacterCard.IsInPlayAndHasGameText)
 				{
 					message = Card.Title + " causes " + TheOperativeCharacterCard.Title + " to regain 3 HP.";
-					coroutine1 = GainHP(TheOperativeCharacterCard, 3);
+					gainHPCoroutine = GainHP(TheOperativeCharacterCard, 3);
 				}
 				else
 				{
 					message = Card.Title + " causes " + TheChairmanCharacterCard.Title + " and " + TheOperativeCharacterCard.Title + " to each regain 3 HP.";
-					addMessage = GainHP(TheOperativeCharacterCard, 3);
+					operativeGainHPCoroutine = GainHP(TheOperativeCharacterCard, 3);
 					
 				}
 			}
@@ -54,19 +54,19 @@ namespace Handelabra.Sentinels.Engine.Controller.TheChairman
 			if(UseUnityCoroutines)
             {
 				yield return GameController.StartCoroutine(messageCoroutine);
-				yield return GameController.StartCoroutine(coroutine1);
-				if(addMessage != null)
+				yield return GameController.StartCoroutine(gainHPCoroutine);
+				if(operativeGainHPCoroutine != null)
                 {
-					yield return GameController.StartCoroutine(addMessage);
+					yield return GameController.StartCoroutine(operativeGainHPCoroutine);
 				}
             }
 			else
             {
 				GameController.ExhaustCoroutine(messageCoroutine);
-				GameController.ExhaustCoroutine(coroutine1);
-				if (addMessage != null)
+				GameController.ExhaustCoroutine(gainHPCoroutine);
+				if (operativeGainHPCoroutine != null)
 				{
-					GameController.ExhaustCoroutine(addMessage);
+					GameController.ExhaustCoroutine(operativeGainHPCoroutine);
 				}
 				yield return null;
             }
