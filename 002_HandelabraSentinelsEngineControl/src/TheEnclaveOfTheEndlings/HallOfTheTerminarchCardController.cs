@@ -30,17 +30,17 @@ namespace Handelabra.Sentinels.Engine.Controller.TheEnclaveOfTheEndlings
 			if (GameController.IsCardInPlayAndNotUnderCard(JANSA_VI_DERO_IDENTIFIER))
 			{
 				// The Hall is destroyed only after the damage has been dealt.
-				IEnumerator coroutine2 = DealDamage(GetJansa(), (Card c) => !c.IsEnvironment, 2, DamageType.Sonic);
-				IEnumerator coroutine3 = DestroyCard(Card);
+				IEnumerator damageCoroutine = DealDamage(GetJansa(), (Card c) => !c.IsEnvironment, 2, DamageType.Sonic);
+				IEnumerator destroyCoroutine = DestroyCard(Card);
 				if (base.UseUnityCoroutines)
 				{
-					yield return base.GameController.StartCoroutine(coroutine2);
-					yield return base.GameController.StartCoroutine(coroutine3);
+					yield return base.GameController.StartCoroutine(damageCoroutine);
+					yield return base.GameController.StartCoroutine(destroyCoroutine);
 				}
 				else
 				{
-					base.GameController.ExhaustCoroutine(coroutine2);
-					base.GameController.ExhaustCoroutine(coroutine3);
+					base.GameController.ExhaustCoroutine(damageCoroutine);
+					base.GameController.ExhaustCoroutine(destroyCoroutine);
 				}
 			} else
 			{

@@ -22,18 +22,18 @@ namespace Handelabra.Sentinels.Engine.Controller.TheEnclaveOfTheEndlings
             IEnumerator coroutine = SendMessage("Slamara puts the top card of the villain deck, and then the top card of each hero deck into play in turn order.");
             // Environment decks are skipped. The villain deck goes first and the hero decks follow
             // in turn order.
-            IEnumerator coroutine2 = PlayTopCardOfEachDeckInTurnOrder((TurnTakerController ttc) => !ttc.TurnTaker.IsEnvironment, TurnTaker, true);
+            IEnumerator playTopCardsCoroutine = PlayTopCardOfEachDeckInTurnOrder((TurnTakerController ttc) => !ttc.TurnTaker.IsEnvironment, TurnTaker, true);
             if (base.UseUnityCoroutines)
             {
                 // The message is shown before any card is played, so players see the announcement
                 // first.
                 yield return GameController.StartCoroutine(coroutine);
-                yield return GameController.StartCoroutine(coroutine2);
+                yield return GameController.StartCoroutine(playTopCardsCoroutine);
             }
             else
             {
                 GameController.ExhaustCoroutine(coroutine);
-                GameController.ExhaustCoroutine(coroutine2);
+                GameController.ExhaustCoroutine(playTopCardsCoroutine);
                 yield return null;
             }
         }

@@ -20,13 +20,13 @@ namespace Handelabra.Sentinels.Engine.Controller.TheEnclaveOfTheEndlings
 
 		private IEnumerator DealDamageResponse(PhaseChangeAction action)
 		{
-			List<DealDamageAction> list = new List<DealDamageAction>();
+			List<DealDamageAction> damageInstances = new List<DealDamageAction>();
 			//"...deals the non-environment target with the highest HP 2 melee and 2 fire damage."
-			list.Add(new DealDamageAction(this.GetCardSource(), new DamageSource(this.GameController, this.Card), null, 2, DamageType.Melee, false, null, null, null, false));
-			list.Add(new DealDamageAction(this.GetCardSource(), new DamageSource(this.GameController, this.Card), null, 2, DamageType.Fire, false, null, null, null, false));
+			damageInstances.Add(new DealDamageAction(this.GetCardSource(), new DamageSource(this.GameController, this.Card), null, 2, DamageType.Melee, false, null, null, null, false));
+			damageInstances.Add(new DealDamageAction(this.GetCardSource(), new DamageSource(this.GameController, this.Card), null, 2, DamageType.Fire, false, null, null, null, false));
 			List<Card> storedResults = new List<Card>();
 			// Picks the second-highest-HP non-environment target.
-			IEnumerator coroutine = FindTargetWithHighestHitPoints(2, (Card c) => !c.IsEnvironment, storedResults, dealDamageInfo: list);
+			IEnumerator coroutine = FindTargetWithHighestHitPoints(2, (Card c) => !c.IsEnvironment, storedResults, dealDamageInfo: damageInstances);
 			if (base.UseUnityCoroutines)
 			{
 				yield return base.GameController.StartCoroutine(coroutine);
@@ -42,17 +42,17 @@ namespace Handelabra.Sentinels.Engine.Controller.TheEnclaveOfTheEndlings
 			{
 				// Melee is dealt before fire as two separate hits, so reductions or triggers apply
 				// to each instance.
-				IEnumerator coroutine2 = DealDamage(Card, card, 2, DamageType.Melee);
-				IEnumerator coroutine3 = DealDamage(Card, card, 2, DamageType.Fire);
+				IEnumerator meleeDamageCoroutine = DealDamage(Card, card, 2, DamageType.Melee);
+				IEnumerator fireDamageCoroutine = DealDamage(Card, card, 2, DamageType.Fire);
 				if (UseUnityCoroutines)
 				{
-					yield return GameController.StartCoroutine(coroutine2);
-					yield return GameController.StartCoroutine(coroutine3);
+					yield return GameController.StartCoroutine(meleeDamageCoroutine);
+					yield return GameController.StartCoroutine(fireDamageCoroutine);
 				}
 				else
 				{
-					GameController.ExhaustCoroutine(coroutine2);
-					GameController.ExhaustCoroutine(coroutine3);
+					GameController.ExhaustCoroutine(meleeDamageCoroutine);
+					GameController.ExhaustCoroutine(fireDamageCoroutine);
 				}
 			}
 			yield break;
