@@ -105,22 +105,22 @@ namespace Handelabra.Sentinels.Engine.Controller.TheEnnead
 
         public override IEnumerator BeforeFlipCardImmediateResponse(FlipCardAction flip)
         {
-            CardSource sourceCard = flip.CardSource;
+            CardSource flipSource = flip.CardSource;
             // Uses the card responsible for the flip, falling back to this card so that
             // RemoveTarget always receives a source.
-            if(sourceCard == null && flip.ActionSource != null)
+            if(flipSource == null && flip.ActionSource != null)
             {
-                sourceCard = flip.ActionSource.CardSource;
+                flipSource = flip.ActionSource.CardSource;
             }
 
-            if(sourceCard == null)
+            if(flipSource == null)
             {
-                sourceCard = GetCardSource();
+                flipSource = GetCardSource();
             }
             
             // Stops the god from being a target before it flips, which counts toward the rules
             // card ending the game.
-            IEnumerator coroutine = GameController.RemoveTarget(Card, sourceCard);
+            IEnumerator coroutine = GameController.RemoveTarget(Card, flipSource);
             if (UseUnityCoroutines)
             {
                 yield return GameController.StartCoroutine(coroutine);

@@ -21,9 +21,9 @@ namespace Handelabra.Sentinels.Engine.Controller.TheEnnead
             List<Card> villains = TurnTaker.GetAllCards(realCardsOnly: true).Where(c => c.IsVillainCharacterCard && c != CharacterCard).ToList();
             // H is the hero count, so a three-hero game starts with three gods.
             List<Card> chosenVillains = villains.TakeRandom(this.GameController.Game.H, this.GameController.Game.RNG).ToList();
-            foreach (Card item in chosenVillains)
+            foreach (Card villain in chosenVillains)
             {
-                IEnumerator coroutine = GameController.PlayCard(this, item, true);
+                IEnumerator coroutine = GameController.PlayCard(this, villain, true);
                 if (UseUnityCoroutines)
                 {
                     yield return GameController.StartCoroutine(coroutine);
@@ -35,26 +35,26 @@ namespace Handelabra.Sentinels.Engine.Controller.TheEnnead
                 }
 
                 // Removing the chosen cards leaves only the unused ones to move under the shrine.
-                villains.Remove(item);
+                villains.Remove(villain);
             }
 
             Card shrine = TurnTaker.FindCard("TheShrineOfTheEnnead");
 
             // The cards go under the shrine without entering play, so none of their play effects
             // fire.
-            IEnumerator coroutine2 = GameController.BulkMoveCards(this, villains, shrine.UnderLocation);
+            IEnumerator moveUnderShrineCoroutine = GameController.BulkMoveCards(this, villains, shrine.UnderLocation);
             // The shuffle follows the move so that the card order under the shrine is random.
-            IEnumerator coroutine3 = GameController.ShuffleCards(shrine.UnderLocation);
+            IEnumerator shuffleCoroutine = GameController.ShuffleCards(shrine.UnderLocation);
             if (UseUnityCoroutines)
             {
-                yield return GameController.StartCoroutine(coroutine2);
-                yield return GameController.StartCoroutine(coroutine3);
+                yield return GameController.StartCoroutine(moveUnderShrineCoroutine);
+                yield return GameController.StartCoroutine(shuffleCoroutine);
                 // The Unity path stops here so the non-Unity steps below never run as well.
                 yield break;
             }
 
-            GameController.ExhaustCoroutine(coroutine2);
-            GameController.ExhaustCoroutine(coroutine3);
+            GameController.ExhaustCoroutine(moveUnderShrineCoroutine);
+            GameController.ExhaustCoroutine(shuffleCoroutine);
             yield return null;
         }
     }
