@@ -26,12 +26,12 @@ namespace Handelabra.Sentinels.Engine.Controller.TheNaturalist
                 this.GameController.ExhaustCoroutine(e);
                 yield return null;
             }
-            int num = base.GetNumberOfCardsDiscarded(storedResults);
+            int discardedCount = base.GetNumberOfCardsDiscarded(storedResults);
             // Drawing zero cards is replaced by a message so the player sees why nothing was
             // drawn.
-            if (num > 0)
+            if (discardedCount > 0)
             {
-                e = base.DrawCards(base.DecisionMaker, num, false, false, null, true, null);
+                e = base.DrawCards(base.DecisionMaker, discardedCount, false, false, null, true, null);
             }
             else
             {

@@ -23,11 +23,11 @@ namespace Handelabra.Sentinels.Engine.Controller.TheNaturalist
 				return (forms.Count() <= 0) ? TurnTaker.Name + " does not have any form cards in play." : TurnTaker.Name + "'s current " + forms.Count().ToString_SingularOrPlural("form", "forms") + ": " + forms.ToCommaList();
 			};
 			this.SpecialStringMaker.ShowSpecialString(getCurrentForms);
-			var s = this.SpecialStringMaker.ShowEnvironmentTargetWithHighestHP();
+			var environmentTargetString = this.SpecialStringMaker.ShowEnvironmentTargetWithHighestHP();
 			// The highest-HP environment target matters only to the incapacitated ability that
 			// damages it, so it is shown only once the card is flipped.
-			s.Condition = () => this.Card.IsFlipped;
-			s.ShowWhileIncapacitated = true;
+			environmentTargetString.Condition = () => this.Card.IsFlipped;
+			environmentTargetString.ShowWhileIncapacitated = true;
 		}
 
 		public override IEnumerator UsePower(int index = 0)
@@ -54,11 +54,11 @@ namespace Handelabra.Sentinels.Engine.Controller.TheNaturalist
 			string selectedForm = base.GetSelectedWord(storedResults);
 			if (selectedForm != null)
 			{
-				var s = new ActivateEffectStatusEffect(TurnTaker, selectedForm);
+				var formEffect = new ActivateEffectStatusEffect(TurnTaker, selectedForm);
 				// The chosen form stays active until the end of the hero's next turn, not just for
 				// this turn.
-				s.UntilEndOfNextTurn(TurnTaker);
-				coroutine = base.AddStatusEffect(s);
+				formEffect.UntilEndOfNextTurn(TurnTaker);
+				coroutine = base.AddStatusEffect(formEffect);
 				if (base.UseUnityCoroutines)
 				{
 					yield return this.GameController.StartCoroutine(coroutine);
