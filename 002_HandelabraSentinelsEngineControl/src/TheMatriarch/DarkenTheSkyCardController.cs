@@ -21,17 +21,17 @@ namespace Handelabra.Sentinels.Engine.Controller.TheMatriarch
             IEnumerator coroutine = PlayCardsFromLocation(TurnTaker.Trash, new LinqCardCriteria((Card c) => c.IsFowl, "fowl", true, false, null, null), true, true);
             // Then returns the Mask of the Matriarch from the trash, if it is there, by
             // identifier.
-            IEnumerator coroutine2 = PlayCardFromLocation(TurnTaker.Trash, MASK_OF_THE_MATRIARCH_IDENTIFIER, true, null, false, true, true);
+            IEnumerator playMaskCoroutine = PlayCardFromLocation(TurnTaker.Trash, MASK_OF_THE_MATRIARCH_IDENTIFIER, true, null, false, true, true);
 
             if (UseUnityCoroutines)
             {
                 yield return GameController.StartCoroutine(coroutine);
-                yield return GameController.StartCoroutine(coroutine2);
+                yield return GameController.StartCoroutine(playMaskCoroutine);
             }
             else
             {
                 GameController.ExhaustCoroutine(coroutine);
-                GameController.ExhaustCoroutine(coroutine2);
+                GameController.ExhaustCoroutine(playMaskCoroutine);
             }
 
             yield break;

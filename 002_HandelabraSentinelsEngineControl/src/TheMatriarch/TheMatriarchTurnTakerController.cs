@@ -20,17 +20,17 @@ namespace Handelabra.Sentinels.Engine.Controller.TheMatriarch
             Card matriarchMask = TurnTaker.GetCardByIdentifier("MaskOfTheMatriarch");
             IEnumerator coroutine = GameController.PlayCard(this, matriarchMask, true, null, false, null, null, false, null, null, null, false, false, true, new CardSource(this.CharacterCardController));
             // Shuffled last so the deck order is random once the start card has been taken out.
-            IEnumerator coroutine2 = GameController.ShuffleCards(TurnTaker.Deck, new CardSource(this.CharacterCardController));
+            IEnumerator shuffleCoroutine = GameController.ShuffleCards(TurnTaker.Deck, new CardSource(this.CharacterCardController));
 
             if (UseUnityCoroutines)
             {
                 yield return GameController.StartCoroutine(coroutine);
-                yield return GameController.StartCoroutine(coroutine2);
+                yield return GameController.StartCoroutine(shuffleCoroutine);
             }
             else
             {
                 GameController.ExhaustCoroutine(coroutine);
-                GameController.ExhaustCoroutine(coroutine2);
+                GameController.ExhaustCoroutine(shuffleCoroutine);
             }
             yield break;
         }
