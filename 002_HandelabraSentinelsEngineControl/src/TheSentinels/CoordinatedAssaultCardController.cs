@@ -12,12 +12,12 @@ namespace Handelabra.Sentinels.Engine.Controller.TheSentinels
             : base(card, turnTakerController)
         {
 			// Restricts the shown count to this turn taker's play area.
-			List<TurnTaker> turnTakerLits = new List<TurnTaker>();
-			turnTakerLits.Add(TurnTaker);
+			List<TurnTaker> turnTakerList = new List<TurnTaker>();
+			turnTakerList.Add(TurnTaker);
 			//The damage amount is the number of active sentinels + 1
 			SpecialStringMaker.ShowNumberOfCardsInPlay(new LinqCardCriteria((c) => c.Owner == TurnTaker &&
 			c.IsHeroCharacterCard
-			&& c.IsActive, "active hero character"), null, turnTakerLits);
+			&& c.IsActive, "active hero character"), null, turnTakerList);
 		}
 
 		public override IEnumerator Play()

@@ -33,14 +33,14 @@ namespace Handelabra.Sentinels.Engine.Controller.TheSentinels
 				}
 			}
 			// The heal always happens, whether or not DrMedico is active.
-			IEnumerator coroutine2 = GainHP(DecisionMaker, (Card c) => c.IsHero, 1);
+			IEnumerator gainHPCoroutine = GainHP(DecisionMaker, (Card c) => c.IsHero, 1);
 			if (this.UseUnityCoroutines)
 			{
-				yield return base.GameController.StartCoroutine(coroutine2);
+				yield return base.GameController.StartCoroutine(gainHPCoroutine);
 			}
 			else
 			{
-				base.GameController.ExhaustCoroutine(coroutine2);
+				base.GameController.ExhaustCoroutine(gainHPCoroutine);
 			}
 			yield break;
 		}
