@@ -46,12 +46,12 @@ namespace Handelabra.Sentinels.Engine.Controller.TheTempleOfZhuLong
             {
                 TurnTaker hero = GetSelectedTurnTaker(storedResults);
                 HeroTurnTakerController selected = FindHeroTurnTakerController(hero.ToHero());
-                List<DrawCardAction> storedResults2 = new List<DrawCardAction>();
-                List<PlayCardAction> storedResults3 = new List<PlayCardAction>();
-                var functionDictionary = new List<Function>();
-                functionDictionary.Add(new Function(selected, "Draw 3 cards", SelectionType.DrawCard, () => DrawCards(selected, 3, true, false, storedResults2)));
-                functionDictionary.Add(new Function(selected, "Play a card", SelectionType.PlayCard, () => SelectAndPlayCardFromHand(selected, true, storedResults3)));
-                coroutine = SelectAndPerformFunction(selected, functionDictionary);
+                List<DrawCardAction> drawResults = new List<DrawCardAction>();
+                List<PlayCardAction> playResults = new List<PlayCardAction>();
+                var functions = new List<Function>();
+                functions.Add(new Function(selected, "Draw 3 cards", SelectionType.DrawCard, () => DrawCards(selected, 3, true, false, drawResults)));
+                functions.Add(new Function(selected, "Play a card", SelectionType.PlayCard, () => SelectAndPlayCardFromHand(selected, true, playResults)));
+                coroutine = SelectAndPerformFunction(selected, functions);
                 if (UseUnityCoroutines)
                 {
                     yield return GameController.StartCoroutine(coroutine);
@@ -62,7 +62,7 @@ namespace Handelabra.Sentinels.Engine.Controller.TheTempleOfZhuLong
                     yield return null;
                 }
                 // If hero didn't draw or play a card, destroy self
-                if (!DidDrawCards(storedResults2) && !DidPlayCards(storedResults3))
+                if (!DidDrawCards(drawResults) && !DidPlayCards(playResults))
                 {
                     coroutine = DestroyCard(base.Card);
                     if (UseUnityCoroutines)

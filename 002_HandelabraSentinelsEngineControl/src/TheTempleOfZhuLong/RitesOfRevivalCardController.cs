@@ -52,45 +52,45 @@ namespace Handelabra.Sentinels.Engine.Controller.TheTempleOfZhuLong
             if (cards >= (H + 2)) {
                 if (!incapHeroes)
                 {
-                    IEnumerator m = SendMessage("Heroes discarded " + cards + " cards, however there are no incapaciated heroes to revive!", Priority.High);
+                    IEnumerator sendMessage = SendMessage("Heroes discarded " + cards + " cards, however there are no incapaciated heroes to revive!", Priority.High);
                     if (UseUnityCoroutines)
                     {
-                        yield return GameController.StartCoroutine(m);
+                        yield return GameController.StartCoroutine(sendMessage);
                     }
                     else
                     {
-                        GameController.ExhaustCoroutine(m);
+                        GameController.ExhaustCoroutine(sendMessage);
                         yield return null;
                     }
                     yield break;
                 }
                 
-                List<UnincapacitateHeroAction> select = new List<UnincapacitateHeroAction>();
+                List<UnincapacitateHeroAction> unincapacitateResults = new List<UnincapacitateHeroAction>();
                 {
                     // The revived hero comes back with 8 HP.
-                    IEnumerator und = SelectAndUnincapacitateHero(DecisionMaker, 8, 2, select);
+                    IEnumerator unincapacitate = SelectAndUnincapacitateHero(DecisionMaker, 8, 2, unincapacitateResults);
                     if (UseUnityCoroutines)
                     {
-                        yield return GameController.StartCoroutine(und);
+                        yield return GameController.StartCoroutine(unincapacitate);
                     }
                     else
                     {
-                        GameController.ExhaustCoroutine(und);
+                        GameController.ExhaustCoroutine(unincapacitate);
                         yield return null;
                     }
                 }
 
-                CardController unincapped = GetUnincapacitatedHero(select);
+                CardController unincapped = GetUnincapacitatedHero(unincapacitateResults);
                 // The damage ban against environment targets is added only while this card is
                 // still in play, and only if a hero was revived.
                 if (unincapped != null && Card.IsInPlayAndHasGameText)
                 {
-                    var expire = new CannotDealDamageStatusEffect();
-                    expire.SourceCriteria.IsSpecificCard = unincapped.CardWithoutReplacements;
-                    expire.TargetCriteria.IsEnvironment = true;
-                    expire.UntilCardLeavesPlay(Card);
+                    var cannotDealDamageEffect = new CannotDealDamageStatusEffect();
+                    cannotDealDamageEffect.SourceCriteria.IsSpecificCard = unincapped.CardWithoutReplacements;
+                    cannotDealDamageEffect.TargetCriteria.IsEnvironment = true;
+                    cannotDealDamageEffect.UntilCardLeavesPlay(Card);
 
-                    IEnumerator addStatus = AddStatusEffect(expire);
+                    IEnumerator addStatus = AddStatusEffect(cannotDealDamageEffect);
                     if (UseUnityCoroutines)
                     {
                         yield return GameController.StartCoroutine(addStatus);
@@ -110,14 +110,14 @@ namespace Handelabra.Sentinels.Engine.Controller.TheTempleOfZhuLong
                 {
                     message = ("Heroes only discarded " + cards + " " + cards.ToString_CardOrCards() + ", so no heroes will be revived.");
                 }
-                IEnumerator m = SendMessage(message, Priority.High);
+                IEnumerator sendMessage = SendMessage(message, Priority.High);
                 if (UseUnityCoroutines)
                 {
-                    yield return GameController.StartCoroutine(m);
+                    yield return GameController.StartCoroutine(sendMessage);
                 }
                 else
                 {
-                    GameController.ExhaustCoroutine(m);
+                    GameController.ExhaustCoroutine(sendMessage);
                     yield return null;
                 }
             }

@@ -73,15 +73,15 @@ namespace Handelabra.Sentinels.Engine.Controller.TheTempleOfZhuLong
         private IEnumerator OnTopOfDeckResponse(GameAction ga)
         {
             bool hasBeenPlayed = false;
-            string tt = Card.Location.OwnerTurnTaker.Name;
+            string ownerName = Card.Location.OwnerTurnTaker.Name;
             string message = null;
             if (ga is DrawCardAction)
             {
-                message = tt + " would have drawn " + Card.Title + "! It will be put into play instead, then the next card will be drawn.";
+                message = ownerName + " would have drawn " + Card.Title + "! It will be put into play instead, then the next card will be drawn.";
             }
             else if (ga is MoveCardAction)
             {
-                message = tt + " would have discarded " + Card.Title + "! It will be put into play instead, then the next card will be discarded.";
+                message = ownerName + " would have discarded " + Card.Title + "! It will be put into play instead, then the next card will be discarded.";
             }
             else if (ga is RevealCardsAction)
             {
@@ -91,7 +91,7 @@ namespace Handelabra.Sentinels.Engine.Controller.TheTempleOfZhuLong
                 {
                     nextCard = ", then the next card will be revealed.";
                 }
-                message = tt + " would have revealed " + Card.Title + "! It will be put into play instead" + nextCard;
+                message = ownerName + " would have revealed " + Card.Title + "! It will be put into play instead" + nextCard;
             }
             else if (ga is PlayCardAction)
             {
@@ -297,14 +297,14 @@ namespace Handelabra.Sentinels.Engine.Controller.TheTempleOfZhuLong
             // as that draw, then unlinked.
             _drawCardSource = d.CardSource;
             AddAssociatedCardSource(_drawCardSource);
-            IEnumerator ec1 = DrawCard(d.HeroTurnTaker, false, null, true);
+            IEnumerator drawCoroutine = DrawCard(d.HeroTurnTaker, false, null, true);
             if (UseUnityCoroutines)
             {
-                yield return GameController.StartCoroutine(ec1);
+                yield return GameController.StartCoroutine(drawCoroutine);
             }
             else
             {
-                GameController.ExhaustCoroutine(ec1);
+                GameController.ExhaustCoroutine(drawCoroutine);
                 yield return null;
             }
             RemoveAssociatedCardSource(_drawCardSource);
