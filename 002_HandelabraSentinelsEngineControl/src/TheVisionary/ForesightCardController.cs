@@ -80,17 +80,17 @@ namespace Handelabra.Sentinels.Engine.Controller.TheVisionary
                 //Move that selected card to your hand.
                 if (cardToPutInHand != null)
                 {
-                    IEnumerator moveCard1 = this.MoveCard(cardToPutInHand, base.HeroTurnTaker.Hand, showMessage: false, decisionSources: selectCardDecision.CastEnumerable<SelectCardDecision, IDecision>());
+                    IEnumerator moveToHand = this.MoveCard(cardToPutInHand, base.HeroTurnTaker.Hand, showMessage: false, decisionSources: selectCardDecision.CastEnumerable<SelectCardDecision, IDecision>());
                     // The card is dropped from the list before the move runs, so the top and
                     // bottom choices never offer it again.
                     revealedCards.Remove(cardToPutInHand);
                     if (base.UseUnityCoroutines)
                     {
-                        yield return base.GameController.StartCoroutine(moveCard1);
+                        yield return base.GameController.StartCoroutine(moveToHand);
                     }
                     else
                     {
-                        base.GameController.ExhaustCoroutine(moveCard1);
+                        base.GameController.ExhaustCoroutine(moveToHand);
                         yield return null;
                     }
                 }
@@ -117,14 +117,14 @@ namespace Handelabra.Sentinels.Engine.Controller.TheVisionary
                     Card cardToPutOnTop = (from d in selectCardDecision where d.SelectedCard != null select d.SelectedCard).FirstOrDefault();
                     if (cardToPutOnTop != null)
                     {
-                        IEnumerator moveCard2 = this.MoveCard(cardToPutOnTop, base.TurnTaker.Deck, showMessage: false, decisionSources: selectCardDecision.CastEnumerable<SelectCardDecision, IDecision>());
+                        IEnumerator moveToTop = this.MoveCard(cardToPutOnTop, base.TurnTaker.Deck, showMessage: false, decisionSources: selectCardDecision.CastEnumerable<SelectCardDecision, IDecision>());
                         if (base.UseUnityCoroutines)
                         {
-                            yield return base.GameController.StartCoroutine(moveCard2);
+                            yield return base.GameController.StartCoroutine(moveToTop);
                         }
                         else
                         {
-                            base.GameController.ExhaustCoroutine(moveCard2);
+                            base.GameController.ExhaustCoroutine(moveToTop);
                             yield return null;
                         }
 

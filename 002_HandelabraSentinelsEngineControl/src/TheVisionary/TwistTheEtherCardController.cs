@@ -17,7 +17,7 @@ namespace Handelabra.Sentinels.Engine.Controller.TheVisionary
         // When that target leaves play, destroy this card.
         //=====================================================
 
-        private ITrigger _modifyDamageAmount;
+        private ITrigger _modifyDamageTrigger;
         private DealDamageAction DealDamageAction { get; set; }
         private SelectFunctionDecision SelectFunctionDecision { get; set; }
         private Card Target { get; set; }
@@ -38,7 +38,7 @@ namespace Handelabra.Sentinels.Engine.Controller.TheVisionary
             AddTrigger(new ChangeDamageTypeTrigger(GameController, (DealDamageAction dd) => IsThisCardNextToCard(dd.DamageSource), SelectDamageTypeForDealDamageAction, new TriggerType[] { TriggerType.ChangeDamageType }, null, cardSource: GetCardSource()));
             // The handle is kept so ReduceFunction can pass it to ReduceDamage as the reducing
             // trigger.
-            _modifyDamageAmount = AddTrigger((DealDamageAction dealDamage) => IsThisCardNextToCard(dealDamage.DamageSource), ModifyDamageAmountResponse, TriggerType.ModifyDamageAmount, TriggerTiming.Before);
+            _modifyDamageTrigger = AddTrigger((DealDamageAction dealDamage) => IsThisCardNextToCard(dealDamage.DamageSource), ModifyDamageAmountResponse, TriggerType.ModifyDamageAmount, TriggerTiming.Before);
             AddIfTheCardThatThisCardIsNextToLeavesPlayDestroyThisCardTrigger();      // Destroy this card when target is destroyed                         
         }
 
@@ -126,7 +126,7 @@ namespace Handelabra.Sentinels.Engine.Controller.TheVisionary
 
         private IEnumerator ReduceFunction()
         {
-            IEnumerator reduceE = this.ReduceDamage(this.DealDamageAction, 1, this._modifyDamageAmount);
+            IEnumerator reduceE = this.ReduceDamage(this.DealDamageAction, 1, this._modifyDamageTrigger);
             if (base.UseUnityCoroutines)
             {
                 yield return base.GameController.StartCoroutine(reduceE);
