@@ -24,8 +24,8 @@ namespace Handelabra.Sentinels.Engine.Controller.TombOfAnubis
         public override void AddTriggers()
         {
             //"All damage dealt by Environment Targets deals 1 additional damage."
-            Func<DealDamageAction, bool> c = (DealDamageAction dealDamage) => dealDamage.DamageSource.IsEnvironment && dealDamage.DamageSource.IsTarget;
-            this.AddIncreaseDamageTrigger(c, 1);
+            Func<DealDamageAction, bool> damageCriteria = (DealDamageAction dealDamage) => dealDamage.DamageSource.IsEnvironment && dealDamage.DamageSource.IsTarget;
+            this.AddIncreaseDamageTrigger(damageCriteria, 1);
 
             //START — Destroy this if {H} or more environment cards in play
             this.AddStartOfTurnTrigger((TurnTaker tt) => tt == base.TurnTaker, this.DestroyThisCardResponse, TriggerType.DestroyCard,

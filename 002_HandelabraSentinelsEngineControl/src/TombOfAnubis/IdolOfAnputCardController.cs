@@ -37,10 +37,10 @@ namespace Handelabra.Sentinels.Engine.Controller.TombOfAnubis
                 base.GameController.ExhaustCoroutine(coroutine);
                 yield return null;
             }
-            Card hero2 = storedCharacter.FirstOrDefault();
-            if (hero2 != null)
+            Card selectedCharacter = storedCharacter.FirstOrDefault();
+            if (selectedCharacter != null)
             {
-                coroutine = GainHP(hero2, 2);
+                coroutine = GainHP(selectedCharacter, 2);
                 if (base.UseUnityCoroutines)
                 {
                     yield return base.GameController.StartCoroutine(coroutine);

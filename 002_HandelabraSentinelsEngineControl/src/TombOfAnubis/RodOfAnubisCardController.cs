@@ -37,12 +37,12 @@ namespace Handelabra.Sentinels.Engine.Controller.TombOfAnubis
                 base.GameController.ExhaustCoroutine(coroutine);
                 yield return null;
             }
-            Card hero2 = storedCharacter.FirstOrDefault();
+            Card selectedCharacter = storedCharacter.FirstOrDefault();
             // If no character card is found, the power does nothing rather than dealing damage
             // from no source.
-            if (hero2 != null)
+            if (selectedCharacter != null)
             {
-                coroutine = SelectTargetAndDealDamage(hero2, 2, DamageType.Infernal);
+                coroutine = SelectTargetAndDealDamage(selectedCharacter, 2, DamageType.Infernal);
                 if (base.UseUnityCoroutines)
                 {
                     yield return base.GameController.StartCoroutine(coroutine);
