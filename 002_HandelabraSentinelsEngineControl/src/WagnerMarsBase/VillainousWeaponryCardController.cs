@@ -17,8 +17,8 @@ namespace Handelabra.Sentinels.Engine.Controller.WagnerMarsBase
 
         public override void AddTriggers()
         {
-            Func<DealDamageAction, bool> c = (DealDamageAction dealDamage) => dealDamage.DamageSource.IsVillain;
-            AddIncreaseDamageTrigger(c, 1);
+            Func<DealDamageAction, bool> damageCriteria = (DealDamageAction dealDamage) => dealDamage.DamageSource.IsVillain;
+            AddIncreaseDamageTrigger(damageCriteria, 1);
         }
 
         public override IEnumerator Play()
