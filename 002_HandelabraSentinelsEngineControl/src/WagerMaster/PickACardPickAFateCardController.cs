@@ -26,14 +26,14 @@ namespace Handelabra.Sentinels.Engine.Controller.WagerMaster
                 // deduplicated and sorted so the choice list is stable and alphabetical.
                 IOrderedEnumerable<string> keywords = this.TurnTaker.Deck.Cards.SelectMany((Card c) => c.Definition.Keywords.Concat(this.GameController.GetAdditionalKeywords(c))).Distinct().OrderBy((string s) => s);
                 List<SelectWordDecision> storedResults = new List<SelectWordDecision>();
-                IEnumerator coroutine1 = SelectWord(DecisionMaker, keywords, SelectionType.SelectKeyword, storedResults, false);
+                IEnumerator selectWordCoroutine = SelectWord(DecisionMaker, keywords, SelectionType.SelectKeyword, storedResults, false);
                 if (this.UseUnityCoroutines)
                 {
-                    yield return this.GameController.StartCoroutine(coroutine1);
+                    yield return this.GameController.StartCoroutine(selectWordCoroutine);
                 }
                 else
                 {
-                    this.GameController.ExhaustCoroutine(coroutine1);
+                    this.GameController.ExhaustCoroutine(selectWordCoroutine);
                     yield return null;
                 }
                 // Without a chosen word nothing is revealed, so the deck is left untouched.
@@ -41,14 +41,14 @@ namespace Handelabra.Sentinels.Engine.Controller.WagerMaster
                 {
                     string keyword = this.GetSelectedWord(storedResults);
                     List<Card> revealStored = new List<Card>();
-                    IEnumerator coroutine2 = this.RevealCards(this.TurnTaker.Deck, 1, revealStored, false, RevealedCardDisplay.Message, null);
+                    IEnumerator revealedCardCoroutine = this.RevealCards(this.TurnTaker.Deck, 1, revealStored, false, RevealedCardDisplay.Message, null);
                     if (this.UseUnityCoroutines)
                     {
-                        yield return this.GameController.StartCoroutine(coroutine2);
+                        yield return this.GameController.StartCoroutine(revealedCardCoroutine);
                     }
                     else
                     {
-                        this.GameController.ExhaustCoroutine(coroutine2);
+                        this.GameController.ExhaustCoroutine(revealedCardCoroutine);
                         yield return null;
                     }
                     // The reveal can yield no card, in which case neither the discard nor the play
@@ -62,19 +62,19 @@ namespace Handelabra.Sentinels.Engine.Controller.WagerMaster
                         {
                             // The discard reads from the Revealed location, so this relies on the
                             // revealed card still being there.
-                            coroutine2 = this.DiscardTopCard(this.TurnTaker.Revealed, null, null, (Card c) => true);
+                            revealedCardCoroutine = this.DiscardTopCard(this.TurnTaker.Revealed, null, null, (Card c) => true);
                         }
                         else
                         {
-                            coroutine2 = this.PlayCard(revealedCard, true, null, false, null, false, null);
+                            revealedCardCoroutine = this.PlayCard(revealedCard, true, null, false, null, false, null);
                         }
                         if (this.UseUnityCoroutines)
                         {
-                            yield return this.GameController.StartCoroutine(coroutine2);
+                            yield return this.GameController.StartCoroutine(revealedCardCoroutine);
                         }
                         else
                         {
-                            this.GameController.ExhaustCoroutine(coroutine2);
+                            this.GameController.ExhaustCoroutine(revealedCardCoroutine);
                             yield return null;
                         }
                     }
