@@ -121,11 +121,11 @@ namespace Handelabra.Sentinels.Engine.Controller.TheCelestialTribunal
 					this.GameController.ExhaustCoroutine(e);
 					yield return null;
 				}
-				SelectCardDecision sc = storedResults.FirstOrDefault<SelectCardDecision>();
-				if (sc != null && sc.SelectedCard != null)
+				SelectCardDecision decision = storedResults.FirstOrDefault<SelectCardDecision>();
+				if (decision != null && decision.SelectedCard != null)
 				{
-					this._powerUser = sc.SelectedCard;
-					HeroTurnTakerController userHttc = this.FindHeroTurnTakerController(sc.SelectedCard.Owner.ToHero());
+					this._powerUser = decision.SelectedCard;
+					HeroTurnTakerController userHttc = this.FindHeroTurnTakerController(decision.SelectedCard.Owner.ToHero());
 					// Only powers whose source card is the stored card are offered to the chosen
 					// hero's controller.
 					e = this.SelectAndUsePower(userHttc, true, (Power power) => power.CardSource != null && power.CardSource.Card == this._representative, null, true, true, true);

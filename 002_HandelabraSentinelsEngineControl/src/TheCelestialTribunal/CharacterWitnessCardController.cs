@@ -142,9 +142,9 @@ namespace Handelabra.Sentinels.Engine.Controller.TheCelestialTribunal
 			// that go through both the summoned card and this card.
 			if (_representative != null && _powerUser != null && card.IsHeroCharacterCard)
 			{
-				CardController repcc = FindCardController(_representative);
-				IEnumerable<CardController> csccs = cardSource.CardSourceChain.Select((CardSource cs) => cs.CardController);
-				if (csccs.Contains(repcc) && csccs.Contains(this) && _representative == cardSource.Card && card == cardSource.CardController.CardWithoutReplacements)
+				CardController representativeController = FindCardController(_representative);
+				IEnumerable<CardController> sourceChainControllers = cardSource.CardSourceChain.Select((CardSource cs) => cs.CardController);
+				if (sourceChainControllers.Contains(representativeController) && sourceChainControllers.Contains(this) && _representative == cardSource.Card && card == cardSource.CardController.CardWithoutReplacements)
 				{
 					return _powerUser;
 				}

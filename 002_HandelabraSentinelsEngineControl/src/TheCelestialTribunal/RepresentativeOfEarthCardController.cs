@@ -20,7 +20,7 @@ namespace Handelabra.Sentinels.Engine.Controller.TheCelestialTribunal
 		public override IEnumerator Play()
 		{
 			//Pick a hero character card from the box that is not already in the game.
-			Func<string, bool> del = delegate (string s)
+			Func<string, bool> notInGame = delegate (string s)
 			{
 				if (FindCardsWhere((Card c) => c.Identifier == s).Count() > 0)
 				{
@@ -31,7 +31,7 @@ namespace Handelabra.Sentinels.Engine.Controller.TheCelestialTribunal
 			};
 
 			List<SelectFromBoxDecision> storedResults = new List<SelectFromBoxDecision>();
-			IEnumerator e = SelectFromBox(DecisionMaker, del, SelectionType.HeroCharacterCard, storedResults);
+			IEnumerator e = SelectFromBox(DecisionMaker, notInGame, SelectionType.HeroCharacterCard, storedResults);
 			if (UseUnityCoroutines)
 			{
 				yield return GameController.StartCoroutine(e);
@@ -51,16 +51,16 @@ namespace Handelabra.Sentinels.Engine.Controller.TheCelestialTribunal
 				TurnTakerController ttc = TurnTakerController;
 				DeckDefinition deck = new DeckDefinition(selection.SelectedTurnTakerIdentifier);
 				// Looks up the regular definition first and falls back to promo identifiers.
-				CardDefinition cd = deck.CardDefinitions.Where((CardDefinition c) => c.Identifier == selection.SelectedIdentifier).FirstOrDefault();
-				if (cd == null)
+				CardDefinition definition = deck.CardDefinitions.Where((CardDefinition c) => c.Identifier == selection.SelectedIdentifier).FirstOrDefault();
+				if (definition == null)
 				{
-					cd = deck.PromoCardDefinitions.Where((CardDefinition c) => c.PromoIdentifier == selection.SelectedIdentifier).FirstOrDefault();
+					definition = deck.PromoCardDefinitions.Where((CardDefinition c) => c.PromoIdentifier == selection.SelectedIdentifier).FirstOrDefault();
 				}
-				if (cd != null)
+				if (definition != null)
 				{
 					// The new card is owned by the environment and placed off to the side before
 					// it is played, so it has a location when it is played.
-					Card card = new Card(cd, ttc.TurnTaker, 0, false);
+					Card card = new Card(definition, ttc.TurnTaker, 0, false);
 					ttc.TurnTaker.OffToTheSide.AddCard(card, false, 0);
 					targetCC = CardControllerFactory.CreateInstance(card, ttc, selection.SelectedTurnTakerIdentifier);
 					ttc.AddCardController(targetCC);
