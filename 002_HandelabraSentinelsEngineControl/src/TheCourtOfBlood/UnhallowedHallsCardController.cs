@@ -25,8 +25,8 @@ namespace Handelabra.Sentinels.Engine.Controller.TheCourtOfBlood
             // Only Radiant damage whose source is a target is blocked; Radiant damage from a
             // non-target source still lands.
             AddImmuneToDamageTrigger((DealDamageAction dd) => dd.DamageType == DamageType.Radiant && dd.DamageSource.IsTarget);
-            Func<DealDamageAction, bool> incraseInfernoCriteria = (DealDamageAction dd) => dd.DamageType == DamageType.Infernal;
-            AddIncreaseDamageTrigger(incraseInfernoCriteria, 1);
+            Func<DealDamageAction, bool> increaseInfernoCriteria = (DealDamageAction dd) => dd.DamageType == DamageType.Infernal;
+            AddIncreaseDamageTrigger(increaseInfernoCriteria, 1);
         }
 
         /// <summary>
