@@ -28,8 +28,8 @@ namespace Handelabra.Sentinels.Engine.Controller.MissInformation
             {
                 // Reveals H cards, one per hero. Diversion matches are put into play and the rest
                 // go to the trash.
-                List<Card> trashBefore = base.TurnTaker.Trash.Cards.ToList();
-                IEnumerator coroutine = RevealCards_PutSomeIntoPlay_DiscardRemaining(base.TurnTaker.Deck, this.H, new LinqCardCriteria((Card c) => c.IsDiversion, "diversion"), true);
+                List<Card> discardedCards = new List<Card>();
+                IEnumerator coroutine = RevealCards_PutSomeIntoPlay_DiscardRemaining(base.TurnTaker.Deck, this.H, new LinqCardCriteria((Card c) => c.IsDiversion, "diversion"), true, discardedCards: discardedCards);
                 if (base.UseUnityCoroutines)
                 {
                     yield return base.GameController.StartCoroutine(coroutine);
@@ -40,8 +40,7 @@ namespace Handelabra.Sentinels.Engine.Controller.MissInformation
                 }
                 // Moving only the discarded reveals back and shuffling the deck returns them, as the card
                 // text asks.
-                List<Card> remaining = base.TurnTaker.Trash.Cards.Where((Card c) => !trashBefore.Contains(c)).ToList();
-                coroutine = base.GameController.MoveCards(base.TurnTakerController, remaining, base.TurnTaker.Deck, cardSource: GetCardSource());
+                coroutine = base.GameController.MoveCards(base.TurnTakerController, discardedCards, base.TurnTaker.Deck, cardSource: GetCardSource());
                 if (base.UseUnityCoroutines)
                 {
                     yield return base.GameController.StartCoroutine(coroutine);
