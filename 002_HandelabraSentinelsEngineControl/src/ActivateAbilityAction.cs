@@ -49,11 +49,13 @@ namespace Handelabra.Sentinels.Engine.Controller
             }
 
             Log.Debug(LogName.Game, string.Format("{0} activates the text on {1}.", ActivatableAbility.TurnTakerController != null ? ActivatableAbility.TurnTakerController.Name : "Null", ActivatableAbility.CardController.Card.Title));
-            // CardSource is read without a null check here and in the steps below.
-            GameController.Game.Journal.RecordActivateAbility(ActivatableAbility.CardController.Card, ActivatableAbility.AbilityKey, ActivatableAbility.Index, ActivatableAbility.TurnTakerController != null ? ActivatableAbility.TurnTakerController.TurnTaker : null, CardSource.Card);
+            GameController.Game.Journal.RecordActivateAbility(ActivatableAbility.CardController.Card, ActivatableAbility.AbilityKey, ActivatableAbility.Index, ActivatableAbility.TurnTakerController != null ? ActivatableAbility.TurnTakerController.TurnTaker : null, CardSource != null ? CardSource.Card : null);
             
             //Carry the ability's card source with the card, as we may want to know its original source when processing its triggers. 
-            ActivatableAbility.CardController.AddAssociatedCardSource(CardSource);
+            if (CardSource != null)
+            {
+                ActivatableAbility.CardController.AddAssociatedCardSource(CardSource);
+            }
 
             // The owner activating its own card gets the no-replacements limit; anyone else has
             // that limit cleared.

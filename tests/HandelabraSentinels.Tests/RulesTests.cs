@@ -281,5 +281,20 @@ namespace HandelabraSentinels.Tests
             Assert.Equal(hitPoints - 2, ra.HitPoints.Value);
             Assert.Equal(meteorStorm.MaximumHitPoints, meteorStorm.HitPoints);
         }
+
+        [Fact]
+        public void AbilityActivatedWithoutACardSourceStillRuns()
+        {
+            var game = new ConsoleGame(new[] { "BaronBlade", "TheArgentAdept", "Legacy", "Ra", "Megalopolis" }, 1, TextWriter.Null);
+            GameController gameController = game.GameController;
+            TurnTakerController adept = gameController.FindTurnTakerController("TheArgentAdept");
+            gameController.ExhaustCoroutine(gameController.PlayCard(adept, adept.TurnTaker.GetCardByIdentifier("InspiringSupertonic"), true));
+            gameController.ExhaustCoroutine(gameController.DealDamage(new DamageSource(gameController, gameController.FindTurnTakerController("BaronBlade").CharacterCard), adept.CharacterCard, 5, DamageType.Melee, true));
+            int? hitPoints = adept.CharacterCard.HitPoints;
+
+            gameController.ExhaustCoroutine(gameController.ActivateAbility(gameController.GetActivatableAbilitiesInPlay(adept, "accompany").Single()));
+
+            Assert.Equal(hitPoints + 2, adept.CharacterCard.HitPoints);
+        }
     }
 }
