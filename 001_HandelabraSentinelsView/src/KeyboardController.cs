@@ -232,16 +232,16 @@ namespace Handelabra.Sentinels.View
         }
 
         /// <summary>
-        /// Sets the first child sprite of the focused object to the button's default or hover
+        /// Sets the first child sprite of the given object to the button's default or hover
         /// color, with hover winning when both flags are set. Disabled buttons, and objects without
         /// both a sprite and a button, are left alone.
         /// </summary>
         private void MakeCorrectColor(GameObject go, bool defaultColor, bool hoverColor)
         {
-            if (GameObjectWithKeyboardFocus != null)
+            if (go != null)
             {
-                UISprite sprite = GameObjectWithKeyboardFocus.GetComponentInChildren<UISprite>();
-                UIButton button = GameObjectWithKeyboardFocus.GetComponentInChildren<UIButton>();
+                UISprite sprite = go.GetComponentInChildren<UISprite>();
+                UIButton button = go.GetComponentInChildren<UIButton>();
 
                 if (sprite != null && button != null && button.state != UIButtonColor.State.Disabled)
                 {
@@ -254,7 +254,7 @@ namespace Handelabra.Sentinels.View
                             toColor = button.hover;
                         }
 
-                        TweenColor tweenColor = GameObjectWithKeyboardFocus.GetComponentInChildren<TweenColor>();
+                        TweenColor tweenColor = go.GetComponentInChildren<TweenColor>();
                         // A running color tween toward another color would overwrite the direct
                         // assignment below, so it is stopped first.
                         if (tweenColor != null && tweenColor.enabled && tweenColor.to != toColor)

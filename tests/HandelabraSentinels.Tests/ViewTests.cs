@@ -264,5 +264,21 @@ namespace HandelabraSentinels.Tests
             Assert.Equal(new[] { held.transform, empty.transform }, table.GetChildList());
             UnityEngine.Object.Destroy(table.gameObject);
         }
+
+        [Fact]
+        public void KeyboardControllerResetsTheColorOfTheObjectsItIsGiven()
+        {
+            var keyboard = new GameObject("MainMenu").AddComponent<MainMenuKeyboardController>();
+            var item = new GameObject("Item");
+            var sprite = item.AddComponent<UISprite>();
+            item.AddComponent<UIButton>().defaultColor = Color.white;
+            sprite.color = Color.red;
+
+            typeof(KeyboardController).GetMethod("AssureNotSelected", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(keyboard, new object[] { new[] { item } });
+
+            Assert.Equal(Color.white, sprite.color);
+            UnityEngine.Object.Destroy(keyboard.gameObject);
+            UnityEngine.Object.Destroy(item);
+        }
     }
 }
