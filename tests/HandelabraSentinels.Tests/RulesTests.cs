@@ -296,5 +296,23 @@ namespace HandelabraSentinels.Tests
 
             Assert.Equal(hitPoints + 2, adept.CharacterCard.HitPoints);
         }
+
+        [Fact]
+        public void UhYeahImThatGuyCopiesAnOngoingAlreadyInPlayAfterItsOwnDestroyTriggers()
+        {
+            var game = new ConsoleGame(new[] { "BaronBlade", "Guise", "Knyfe", "Legacy", "Megalopolis" }, 1, TextWriter.Null);
+            GameController gameController = game.GameController;
+            game.PlayNextPhase();
+            TurnTakerController knyfe = gameController.FindTurnTakerController("Knyfe");
+            TurnTakerController guise = gameController.FindTurnTakerController("Guise");
+            gameController.ExhaustCoroutine(gameController.PlayCard(knyfe, knyfe.TurnTaker.GetCardByIdentifier("BattlefieldExperience"), true));
+            Card uhYeah = guise.TurnTaker.GetCardByIdentifier("UhYeahImThatGuy");
+            gameController.ExhaustCoroutine(gameController.PlayCard(guise, uhYeah, true));
+            CardController uhYeahController = gameController.FindCardController(uhYeah);
+
+            Assert.DoesNotContain(null, uhYeahController.GetWhenDestroyedTriggers());
+            gameController.ExhaustCoroutine(gameController.DestroyCard(uhYeahController));
+            Assert.Single(gameController.Game.Journal.DrawCardEntries(), e => e.Hero == guise.TurnTaker && e.CardSource == uhYeah);
+        }
     }
 }

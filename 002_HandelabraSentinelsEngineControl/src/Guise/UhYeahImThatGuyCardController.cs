@@ -153,10 +153,6 @@ namespace Handelabra.Sentinels.Engine.Controller.Guise
                 base.AddThisCardControllerToList(CardControllerListType.ReplacesCardSource);
                 base.AddThisCardControllerToList(CardControllerListType.ReplacesTurnTakerController);
                 base.AddThisCardControllerToList(CardControllerListType.AddsPowers);
-                this.FindCardsWhere((Card c) => c.Location.IsPlayAreaOf(highFiveReceiver) && c.IsOngoing).ForEach(delegate (Card c)
-                {
-                    this.AddOngoingCard(c);
-                });
                 // Ongoings entering the receiver's play area later are copied as well. Ongoings
                 // that are moved out of it lose their copied triggers.
                 base.AddTrigger<CardEntersPlayAction>((CardEntersPlayAction p) => p.CardEnteringPlay.IsOngoing && p.CardEnteringPlay.Location == highFiveReceiver.PlayArea, (CardEntersPlayAction p) => this.AddOngoingCardEnumerator(p.CardEnteringPlay), TriggerType.Hidden, TriggerTiming.After, ActionDescription.Unspecified, false, true, null, false, null, null);
@@ -167,6 +163,10 @@ namespace Handelabra.Sentinels.Engine.Controller.Guise
                 this.AddWhenDestroyedTrigger(ReplaceCardSourceWhenDestroyed, TriggerType.Hidden);
                 this._removeCardSourceWhenDestroyedTrigger = this.AddWhenDestroyedTrigger(this.RemoveCardSourceWhenDestroyed, TriggerType.Hidden);
                 this.AddAfterDestroyedAction(this.AfterDestroyCleanup);
+                this.FindCardsWhere((Card c) => c.Location.IsPlayAreaOf(highFiveReceiver) && c.IsOngoing).ForEach(delegate (Card c)
+                {
+                    this.AddOngoingCard(c);
+                });
             }
         }
 
