@@ -314,5 +314,26 @@ namespace HandelabraSentinels.Tests
             gameController.ExhaustCoroutine(gameController.DestroyCard(uhYeahController));
             Assert.Single(gameController.Game.Journal.DrawCardEntries(), e => e.Hero == guise.TurnTaker && e.CardSource == uhYeah);
         }
+
+        [Fact]
+        public void WalkThePlankStillDealsGunFireDamageWhenTheHeroHitIsReducedToZero()
+        {
+            var game = new ConsoleGame(new[] { "LaCapitan", "Expatriette", "Legacy", "Ra", "Megalopolis" }, 1, TextWriter.Null);
+            GameController gameController = game.GameController;
+            TurnTakerController laCapitan = gameController.FindTurnTakerController("LaCapitan");
+            TurnTakerController expatriette = gameController.FindTurnTakerController("Expatriette");
+            gameController.ExhaustCoroutine(gameController.PlayCard(expatriette, expatriette.TurnTaker.GetCardByIdentifier("Prejudice"), true));
+            var effect = new ReduceDamageStatusEffect(3);
+            effect.DamageTypeCriteria.AddType(DamageType.Projectile);
+            effect.UntilThisTurnIsOver(gameController.Game);
+            gameController.ExhaustCoroutine(gameController.AddStatusEffect(effect, true, new CardSource(gameController.FindCardController("RaCharacter"))));
+            int before = gameController.Game.Journal.DealDamageEntries().Count();
+
+            gameController.ExhaustCoroutine(gameController.PlayCard(laCapitan, laCapitan.TurnTaker.GetCardByIdentifier("WalkThePlank")));
+
+            var damage = gameController.Game.Journal.DealDamageEntries().Skip(before).ToList();
+            Assert.Equal(0, damage.Where(e => e.DamageType == DamageType.Projectile).Sum(e => e.Amount));
+            Assert.Equal(2, damage.Where(e => e.DamageType == DamageType.Fire).Sum(e => e.Amount));
+        }
     }
 }

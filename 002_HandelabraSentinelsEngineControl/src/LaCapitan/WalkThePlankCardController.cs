@@ -10,8 +10,8 @@ namespace Handelabra.Sentinels.Engine.Controller.LaCapitan
 {
 
     /// <summary>
-    /// One-shot villain card: the status effects and the gun damage follow only when the hit hero
-    /// character card was actually damaged.
+    /// One-shot villain card: the power ban follows only when the hit hero character card was
+    /// actually damaged; the gun damage and the power phase effect follow regardless.
     /// </summary>
     public class WalkThePlankCardController : CardController
     {
@@ -43,27 +43,31 @@ namespace Handelabra.Sentinels.Engine.Controller.LaCapitan
         }
 
         /// <summary>
-        /// Does nothing unless damage was dealt, so a fully reduced or prevented hit skips the gun
-        /// damage and both effects.
+        /// Adds the power ban only if damage was dealt; a fully reduced or prevented hit still gets
+        /// the gun damage and the power phase effect.
         /// </summary>
         private IEnumerator HeroCannotDealDamageStatusEffect(DealDamageAction dd)
         {
-            if (dd.Target.IsHeroCharacterCard && dd.DidDealDamage)
+            if (dd.Target.IsHeroCharacterCard)
             {
-                CannotUsePowersStatusEffect CannotUsePowersTargetEffect = new CannotUsePowersStatusEffect();
-
-                // The effect goes to the damaged card's owner, not the player who was deciding.
-                CannotUsePowersTargetEffect.TurnTakerCriteria.IsSpecificTurnTaker = dd.Target.Owner;
-                CannotUsePowersTargetEffect.UntilStartOfNextTurn(TurnTaker);
-
-                var coroutine = this.AddStatusEffect(CannotUsePowersTargetEffect, true);
-                if (base.UseUnityCoroutines)
+                IEnumerator coroutine;
+                if (dd.DidDealDamage)
                 {
-                    yield return base.GameController.StartCoroutine(coroutine);
-                }
-                else
-                {
-                    base.GameController.ExhaustCoroutine(coroutine);
+                    CannotUsePowersStatusEffect CannotUsePowersTargetEffect = new CannotUsePowersStatusEffect();
+
+                    // The effect goes to the damaged card's owner, not the player who was deciding.
+                    CannotUsePowersTargetEffect.TurnTakerCriteria.IsSpecificTurnTaker = dd.Target.Owner;
+                    CannotUsePowersTargetEffect.UntilStartOfNextTurn(TurnTaker);
+
+                    coroutine = this.AddStatusEffect(CannotUsePowersTargetEffect, true);
+                    if (base.UseUnityCoroutines)
+                    {
+                        yield return base.GameController.StartCoroutine(coroutine);
+                    }
+                    else
+                    {
+                        base.GameController.ExhaustCoroutine(coroutine);
+                    }
                 }
 
                 // Counted when targets are chosen; a minimum of 0 lets no targets be picked, so
@@ -79,8 +83,8 @@ namespace Handelabra.Sentinels.Engine.Controller.LaCapitan
                     base.GameController.ExhaustCoroutine(coroutine);
                 }
 
-                // Blocks the power phase itself as well, in addition to the power ban above, both
-                // lasting until this villain's next turn starts.
+                // Blocks the power phase itself as well, in addition to the power ban above if it was
+                // added, both lasting until this villain's next turn starts.
                 PreventPhaseActionStatusEffect preventPowerPhaseEffect = new PreventPhaseActionStatusEffect();
                 preventPowerPhaseEffect.ToTurnPhaseCriteria.Phase = new Phase?(Phase.UsePower);
                 preventPowerPhaseEffect.ToTurnPhaseCriteria.TurnTaker = dd.Target.Owner;
