@@ -117,10 +117,10 @@ namespace Handelabra.Sentinels.Engine.Controller
             // that lands in a play area, and that is not being put there face down.
             if (!wasInPlayAndHadGameText && Destination.IsPlayArea && !FlipFaceDown)
             {
-                // This re-check uses the card's location after the move, so a card already placed
-                // in a play area by the move only enters play if it came from under a card or is
-                // flipped.
-                if (Origin.IsUnderCard || CardToMove.IsFlipped || !CardToMove.Location.IsPlayArea)
+                // The card enters play if it came from under a card, is flipped, or came from out
+                // of play. A move made by a play leaves entering play to that play, which runs it
+                // after the move.
+                if (Origin.IsUnderCard || CardToMove.IsFlipped || (!Origin.IsInPlay && !(ActionSource is PlayCardAction)))
                 {
                     IEnumerator coroutine = GameController.CardEntersPlay(CardToMove, true, GameController.FindTurnTakerController(ResponsibleTurnTaker), Origin, null, this.CardSource);
                     if (base.UseUnityCoroutines)

@@ -240,8 +240,8 @@ namespace Handelabra.Sentinels.Engine.Controller
                 else
                 {
                     // Any other destination goes through a full move-card action, so move triggers
-                    // can respond; that action journals the move.
-                    IEnumerator moveRoutine = GameController.MoveCard(TurnTakerController, CardToPlay, destination.Location, destination.ToBottom, false, true, null, false, decisionSources, null, null, false, FlipFaceDown, null, false, false);
+                    // can respond; that action journals the move. This play is its action source.
+                    IEnumerator moveRoutine = GameController.MoveCard(TurnTakerController, CardToPlay, destination.Location, destination.ToBottom, false, true, null, false, decisionSources, null, null, false, FlipFaceDown, this, false, false);
                     if (UseUnityCoroutines)
                     {
                         yield return GameController.StartCoroutine(moveRoutine);

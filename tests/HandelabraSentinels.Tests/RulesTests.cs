@@ -335,5 +335,21 @@ namespace HandelabraSentinels.Tests
             Assert.Equal(0, damage.Where(e => e.DamageType == DamageType.Projectile).Sum(e => e.Amount));
             Assert.Equal(2, damage.Where(e => e.DamageType == DamageType.Fire).Sum(e => e.Amount));
         }
+
+        [Fact]
+        public void CardMovedFromADeckIntoAPlayAreaEntersPlay()
+        {
+            var game = new ConsoleGame(new[] { "KaargraWarfang", "Legacy", "Ra", "Tachyon", "Megalopolis" }, 1, TextWriter.Null);
+            GameController gameController = game.GameController;
+            TurnTakerController kaargra = gameController.FindTurnTakerController("KaargraWarfang");
+            gameController.ExhaustCoroutine(gameController.PlayCard(kaargra, kaargra.TurnTaker.GetCardByIdentifier("SsdariTheBloody"), true));
+            TurnTakerController environment = gameController.FindEnvironmentTurnTakerController();
+            Card police = environment.TurnTaker.Deck.Cards.First(c => c.Identifier == "PoliceBackup");
+
+            gameController.ExhaustCoroutine(gameController.MoveCard(environment, police, environment.TurnTaker.PlayArea, playCardIfMovingToPlayArea: false));
+
+            Assert.True(police.IsInPlayAndHasGameText);
+            Assert.Equal(police.MaximumHitPoints - 2, police.HitPoints);
+        }
     }
 }
